@@ -1,0 +1,10 @@
+namespace FNSDK.Plugin
+{
+    /// <summary>
+    /// Empty marker type with no members.
+    /// </summary>
+    public class Handshank
+    {
+
+    }
+}

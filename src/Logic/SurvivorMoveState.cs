@@ -1,0 +1,13 @@
+namespace Logic
+{
+    /// <summary>
+    /// Walk is zero, so an unset field reads as Walk.
+    /// </summary>
+    enum SurvivorMoveState
+    {
+        Walk,
+        Run,
+        Crouch,
+        Crawl,
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Map;
+
+using Logic;
+using View;
+using NSGame;
+
+class BaseViewGameModeAction
+{
+    public virtual void MapObjEventCallBack(LogicGame.EventType typ, UnionParam o)
+    {
+    }
+}
+
+
+/// <summary>
+/// Hide mode swallows every map object event, so nothing is shown while active.
+/// </summary>
+class ViewGameModeHide : BaseViewGameModeAction
+{
+    public override void MapObjEventCallBack(LogicGame.EventType typ, UnionParam o)
+    {
+    }
+}
