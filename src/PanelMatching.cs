@@ -331,7 +331,7 @@ public class PanelMatching : BasePanel
             return;
         }
 
-        UIManager.PopPanel<PanelMatchRoom>(new object[] { mMatchType, m_toggleKiller.isOn ? Logic.CAMP.KILLER : Logic.CAMP.SURVIVOR }, true, null, false, LayerType.POP, false, 0.5f);
+        UIManager.PopPanel<PanelMatchRoom>(new object[] { mMatchType, m_toggleKiller.isOn ? Logic.CAMP.Killer : Logic.CAMP.Survivor }, true, null, false, LayerType.POP, false, 0.5f);
         HidePanel();
     }
 

@@ -83,7 +83,7 @@ internal class ViewLauncher : ViewSceneItem {
         if (mViewGame.MyViewActor.IsKiller) {
             // A killer who is catching sees idle or breaking hooks in green; a locked hook shows
             // yellow to both roles.
-            if (launcherStatus == Logic.LauncherStatus.Idle || launcherStatus == Logic.LauncherStatus.Breaking) {
+            if (launcherStatus == Logic.LauncherStatus.Normal || launcherStatus == Logic.LauncherStatus.Breaking) {
                 if (mViewGame.MyViewActor.Actor.Killer.Catching) {
                     SetMaterial("XRay_Green");
                     return;

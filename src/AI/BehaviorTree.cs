@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Logic;
+using Thrift.Protocol;
 
 namespace AI
 {

@@ -57,7 +57,7 @@ namespace AI
             DoNothingContext context = this.GetContext<DoNothingContext>(data);
 
             //总帧数
-            if (data.Owner.Game.FrameCount < context.StartFrameCount + WaitTime * LogicUtil.FPS)
+            if (data.Owner.Game.FrameCount < context.StartFrameCount + WaitTime * LogicConst.FPS)
             {
                 return BehaviorStatus.Running;
             }

@@ -36,7 +36,7 @@ namespace AI
             context.Target = data.Owner.Pos + new V3(tmpX, 0, tmpZ);
             // Step = offset / FPS / 10, so the target is reached after FPS * 10 updates. For
             // example, offset (8,0,6) with FPS 10 gives a step of (0.08,0,0.06) and 100 updates.
-            context.Step = (context.Target - data.Owner.Pos) / LogicUtil.FPS / 10;
+            context.Step = (context.Target - data.Owner.Pos) / LogicConst.FPS / 10;
 
             if (LogicUtil.IsShowLog)
                 LogicUtil.LogDebug("{0} 选择目标点 {1}", data.Owner.Game.FrameCount, context.Target);

@@ -33,7 +33,7 @@ namespace AI
             {
                 Launcher fm = findsceneitems[i] as Launcher;
                 // Each item is cast without a null check, so the query must return only launchers.
-                if (fm.Status == LauncherStatus.Idle)
+                if (fm.Status == LauncherStatus.Normal)
                 {
                     var distance = data.Owner.Pos.DistanceSquare(fm.Pos);
                     if (mindistance >= distance)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using MapCreator;
 using Logic;
 
 namespace AI

@@ -98,7 +98,7 @@ namespace AI
             }
 
             // 总帧数
-            if (data.Owner.Game.FrameCount >= context.StartFrameCount + this.LastTime * LogicUtil.FPS)
+            if (data.Owner.Game.FrameCount >= context.StartFrameCount + this.LastTime * LogicConst.FPS)
             {
                 data.Owner.StopAutoPath();
                 return BehaviorStatus.Success;

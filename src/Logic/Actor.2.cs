@@ -695,7 +695,7 @@ namespace Logic
             // already end or replace it.
             ActionBase curAction = mCurAction;
             mCurQTE.HandleResult(result);
-            if (result == QTEResult.Fail && mCurAction != null && mCurAction == curAction)
+            if (result == QTEResult.Failed && mCurAction != null && mCurAction == curAction)
             {
                 CheckBreakCurAction(ActionBreakEvent.QTEFailed);
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameMath;
 
 namespace Logic
 {
@@ -46,7 +45,7 @@ namespace Logic
             var cameraPos = pos;
             // The camera sits CameraRadius behind the eye, opposite the sight direction.
             cameraPos += survivor.SightDir * -1 * survivor.Cfg.CameraRadius;
-            var newPos = V3.zero;
+            var newPos = V3.Zero;
             // If geometry blocks the line from eye to camera, the camera is pulled in to the hit
             // point, so visibility is never tested from inside a wall.
             if (!survivor.Game.Physics.IsConnected(pos, cameraPos, out newPos))

@@ -18,7 +18,7 @@ namespace Logic
                 // simply missing from the table. The key string is the only link between
                 // configuration data and the field, so renaming a field means changing its key
                 // here as well.
-                Actor.msPropAddFunc["SurvivorStandHeight"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SurvivorStandHeight"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     // The add handler is reversible. Applying a config with add = true and later
                     // with add = false moves the value by +Param1 and then -Param1. For example,
@@ -31,835 +31,835 @@ namespace Logic
                 // any property block, including one that is not yet attached to an actor. An
                 // outright set discards every additive change made so far. A later removal still
                 // subtracts its amount from the new value: set to 2.0, then remove 0.5, gives 1.5.
-                Actor.msPropSetFunc["SurvivorStandHeight"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SurvivorStandHeight"] = delegate (ActorProp p, double v)
                 {
                     p.SurvivorStandHeight = v;
                 };
-                Actor.msPropAddFunc["SurvivorCrouchHeight"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SurvivorCrouchHeight"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SurvivorCrouchHeight = actor.mProp.SurvivorCrouchHeight + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SurvivorCrouchHeight"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SurvivorCrouchHeight"] = delegate (ActorProp p, double v)
                 {
                     p.SurvivorCrouchHeight = v;
                 };
                 // Speeds are adjusted by absolute amounts, not percentages. A walk speed of 3.0
                 // with two +0.5 effects becomes 4.0. Removing more than was added can push the
                 // speed below zero, and no check here stops that.
-                Actor.msPropAddFunc["WalkSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["WalkSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.WalkSpeed = actor.mProp.WalkSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["WalkSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["WalkSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.WalkSpeed = v;
                 };
-                Actor.msPropAddFunc["RunSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RunSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RunSpeed = actor.mProp.RunSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RunSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RunSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.RunSpeed = v;
                 };
-                Actor.msPropAddFunc["CrouchMoveSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CrouchMoveSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CrouchMoveSpeed = actor.mProp.CrouchMoveSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CrouchMoveSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CrouchMoveSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.CrouchMoveSpeed = v;
                 };
-                Actor.msPropAddFunc["CrawlSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CrawlSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CrawlSpeed = actor.mProp.CrawlSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CrawlSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CrawlSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.CrawlSpeed = v;
                 };
                 // Maximum values are changed on their own. A current value that depends on them is
                 // not rescaled by this handler.
-                Actor.msPropAddFunc["FallMaxHP"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FallMaxHP"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FallMaxHP = actor.mProp.FallMaxHP + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FallMaxHP"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FallMaxHP"] = delegate (ActorProp p, double v)
                 {
                     p.FallMaxHP = v;
                 };
-                Actor.msPropAddFunc["FallBleedSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FallBleedSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FallBleedSpeed = actor.mProp.FallBleedSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FallBleedSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FallBleedSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.FallBleedSpeed = v;
                 };
-                Actor.msPropAddFunc["VisualField"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["VisualField"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.VisualField = actor.mProp.VisualField + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["VisualField"] = delegate (ActorProp p, double v)
+                msPropSetFunc["VisualField"] = delegate (ActorProp p, double v)
                 {
                     p.VisualField = v;
                 };
-                Actor.msPropAddFunc["HangedMaxHP1"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["HangedMaxHP1"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.HangedMaxHP1 = actor.mProp.HangedMaxHP1 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["HangedMaxHP1"] = delegate (ActorProp p, double v)
+                msPropSetFunc["HangedMaxHP1"] = delegate (ActorProp p, double v)
                 {
                     p.HangedMaxHP1 = v;
                 };
-                Actor.msPropAddFunc["HangedMaxHP2"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["HangedMaxHP2"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.HangedMaxHP2 = actor.mProp.HangedMaxHP2 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["HangedMaxHP2"] = delegate (ActorProp p, double v)
+                msPropSetFunc["HangedMaxHP2"] = delegate (ActorProp p, double v)
                 {
                     p.HangedMaxHP2 = v;
                 };
-                Actor.msPropAddFunc["HangedBleedSpeed1"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["HangedBleedSpeed1"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.HangedBleedSpeed1 = actor.mProp.HangedBleedSpeed1 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["HangedBleedSpeed1"] = delegate (ActorProp p, double v)
+                msPropSetFunc["HangedBleedSpeed1"] = delegate (ActorProp p, double v)
                 {
                     p.HangedBleedSpeed1 = v;
                 };
-                Actor.msPropAddFunc["HangedBleedSpeed2"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["HangedBleedSpeed2"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.HangedBleedSpeed2 = actor.mProp.HangedBleedSpeed2 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["HangedBleedSpeed2"] = delegate (ActorProp p, double v)
+                msPropSetFunc["HangedBleedSpeed2"] = delegate (ActorProp p, double v)
                 {
                     p.HangedBleedSpeed2 = v;
                 };
-                Actor.msPropAddFunc["SurvivorEnergy"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SurvivorEnergy"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SurvivorEnergy = actor.mProp.SurvivorEnergy + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SurvivorEnergy"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SurvivorEnergy"] = delegate (ActorProp p, double v)
                 {
                     p.SurvivorEnergy = v;
                 };
-                Actor.msPropAddFunc["EnergyRecover"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["EnergyRecover"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.EnergyRecover = actor.mProp.EnergyRecover + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["EnergyRecover"] = delegate (ActorProp p, double v)
+                msPropSetFunc["EnergyRecover"] = delegate (ActorProp p, double v)
                 {
                     p.EnergyRecover = v;
                 };
-                Actor.msPropAddFunc["EnergyRecoverCrouch"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["EnergyRecoverCrouch"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.EnergyRecoverCrouch = actor.mProp.EnergyRecoverCrouch + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["EnergyRecoverCrouch"] = delegate (ActorProp p, double v)
+                msPropSetFunc["EnergyRecoverCrouch"] = delegate (ActorProp p, double v)
                 {
                     p.EnergyRecoverCrouch = v;
                 };
-                Actor.msPropAddFunc["RunUseEnergy"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RunUseEnergy"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RunUseEnergy = actor.mProp.RunUseEnergy + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RunUseEnergy"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RunUseEnergy"] = delegate (ActorProp p, double v)
                 {
                     p.RunUseEnergy = v;
                 };
                 // A time and its matching ...Min entry are separate fields. Neither handler keeps
                 // the time at or above its minimum.
-                Actor.msPropAddFunc["AcrossWindowTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AcrossWindowTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AcrossWindowTime = actor.mProp.AcrossWindowTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AcrossWindowTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AcrossWindowTime"] = delegate (ActorProp p, double v)
                 {
                     p.AcrossWindowTime = v;
                 };
-                Actor.msPropAddFunc["AcrossWindowTimeMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AcrossWindowTimeMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AcrossWindowTimeMin = actor.mProp.AcrossWindowTimeMin + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AcrossWindowTimeMin"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AcrossWindowTimeMin"] = delegate (ActorProp p, double v)
                 {
                     p.AcrossWindowTimeMin = v;
                 };
-                Actor.msPropAddFunc["AcrossWoodTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AcrossWoodTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AcrossWoodTime = actor.mProp.AcrossWoodTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AcrossWoodTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AcrossWoodTime"] = delegate (ActorProp p, double v)
                 {
                     p.AcrossWoodTime = v;
                 };
-                Actor.msPropAddFunc["AcrossWoodTimeMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AcrossWoodTimeMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AcrossWoodTimeMin = actor.mProp.AcrossWoodTimeMin + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AcrossWoodTimeMin"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AcrossWoodTimeMin"] = delegate (ActorProp p, double v)
                 {
                     p.AcrossWoodTimeMin = v;
                 };
-                Actor.msPropAddFunc["EnterExitHoleTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["EnterExitHoleTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.EnterExitHoleTime = actor.mProp.EnterExitHoleTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["EnterExitHoleTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["EnterExitHoleTime"] = delegate (ActorProp p, double v)
                 {
                     p.EnterExitHoleTime = v;
                 };
-                Actor.msPropAddFunc["AfterJumpSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AfterJumpSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AfterJumpSpeed = actor.mProp.AfterJumpSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AfterJumpSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AfterJumpSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.AfterJumpSpeed = v;
                 };
-                Actor.msPropAddFunc["JumpBackSwingTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["JumpBackSwingTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.JumpBackSwingTime = actor.mProp.JumpBackSwingTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["JumpBackSwingTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["JumpBackSwingTime"] = delegate (ActorProp p, double v)
                 {
                     p.JumpBackSwingTime = v;
                 };
                 // The key keeps the field's spelling exactly. A configuration row that uses a
                 // differently spelled key finds no handler.
-                Actor.msPropAddFunc["FootMarkDuation"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FootMarkDuation"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FootMarkDuation = actor.mProp.FootMarkDuation + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FootMarkDuation"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FootMarkDuation"] = delegate (ActorProp p, double v)
                 {
                     p.FootMarkDuation = v;
                 };
-                Actor.msPropAddFunc["RepairSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RepairSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RepairSpeed = actor.mProp.RepairSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RepairSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RepairSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.RepairSpeed = v;
                 };
                 // ...Factor fields are also changed by addition, not multiplication. A factor of
                 // 1.0 with +0.2 and +0.3 becomes 1.5, not 1.56, and removing either one leaves a
                 // result that does not depend on order.
-                Actor.msPropAddFunc["RepairSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RepairSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RepairSpeedFactor = actor.mProp.RepairSpeedFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RepairSpeedFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RepairSpeedFactor"] = delegate (ActorProp p, double v)
                 {
                     p.RepairSpeedFactor = v;
                 };
-                Actor.msPropAddFunc["InjuredCureOtherSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["InjuredCureOtherSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.InjuredCureOtherSpeed = actor.mProp.InjuredCureOtherSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["InjuredCureOtherSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["InjuredCureOtherSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.InjuredCureOtherSpeed = v;
                 };
-                Actor.msPropAddFunc["InjuredCureSelfSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["InjuredCureSelfSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.InjuredCureSelfSpeed = actor.mProp.InjuredCureSelfSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["InjuredCureSelfSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["InjuredCureSelfSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.InjuredCureSelfSpeed = v;
                 };
-                Actor.msPropAddFunc["FallCureOtherSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FallCureOtherSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FallCureOtherSpeed = actor.mProp.FallCureOtherSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FallCureOtherSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FallCureOtherSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.FallCureOtherSpeed = v;
                 };
-                Actor.msPropAddFunc["FallCureSelfSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FallCureSelfSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FallCureSelfSpeed = actor.mProp.FallCureSelfSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FallCureSelfSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FallCureSelfSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.FallCureSelfSpeed = v;
                 };
-                Actor.msPropAddFunc["CureSelfSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CureSelfSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CureSelfSpeedFactor = actor.mProp.CureSelfSpeedFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CureSelfSpeedFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CureSelfSpeedFactor"] = delegate (ActorProp p, double v)
                 {
                     p.CureSelfSpeedFactor = v;
                 };
-                Actor.msPropAddFunc["CureSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CureSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CureSpeedFactor = actor.mProp.CureSpeedFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CureSpeedFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CureSpeedFactor"] = delegate (ActorProp p, double v)
                 {
                     p.CureSpeedFactor = v;
                 };
-                Actor.msPropAddFunc["BreakLauncherSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakLauncherSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakLauncherSpeed = actor.mProp.BreakLauncherSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakLauncherSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakLauncherSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.BreakLauncherSpeed = v;
                 };
-                Actor.msPropAddFunc["BreakLauncherSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakLauncherSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakLauncherSpeedFactor = actor.mProp.BreakLauncherSpeedFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakLauncherSpeedFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakLauncherSpeedFactor"] = delegate (ActorProp p, double v)
                 {
                     p.BreakLauncherSpeedFactor = v;
                 };
-                Actor.msPropAddFunc["OpenGateSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["OpenGateSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.OpenGateSpeed = actor.mProp.OpenGateSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["OpenGateSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["OpenGateSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.OpenGateSpeed = v;
                 };
-                Actor.msPropAddFunc["OpenGateSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["OpenGateSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.OpenGateSpeedFactor = actor.mProp.OpenGateSpeedFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["OpenGateSpeedFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["OpenGateSpeedFactor"] = delegate (ActorProp p, double v)
                 {
                     p.OpenGateSpeedFactor = v;
                 };
-                Actor.msPropAddFunc["OpenChestSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["OpenChestSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.OpenChestSpeed = actor.mProp.OpenChestSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["OpenChestSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["OpenChestSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.OpenChestSpeed = v;
                 };
-                Actor.msPropAddFunc["OpenClosetTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["OpenClosetTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.OpenClosetTime = actor.mProp.OpenClosetTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["OpenClosetTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["OpenClosetTime"] = delegate (ActorProp p, double v)
                 {
                     p.OpenClosetTime = v;
                 };
-                Actor.msPropAddFunc["OpenClosetTimeFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["OpenClosetTimeFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.OpenClosetTimeFactor = actor.mProp.OpenClosetTimeFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["OpenClosetTimeFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["OpenClosetTimeFactor"] = delegate (ActorProp p, double v)
                 {
                     p.OpenClosetTimeFactor = v;
                 };
-                Actor.msPropAddFunc["OpenClosetTimeMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["OpenClosetTimeMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.OpenClosetTimeMin = actor.mProp.OpenClosetTimeMin + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["OpenClosetTimeMin"] = delegate (ActorProp p, double v)
+                msPropSetFunc["OpenClosetTimeMin"] = delegate (ActorProp p, double v)
                 {
                     p.OpenClosetTimeMin = v;
                 };
-                Actor.msPropAddFunc["LeaveClosetTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["LeaveClosetTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.LeaveClosetTime = actor.mProp.LeaveClosetTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["LeaveClosetTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["LeaveClosetTime"] = delegate (ActorProp p, double v)
                 {
                     p.LeaveClosetTime = v;
                 };
-                Actor.msPropAddFunc["LeaveClosetTimeMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["LeaveClosetTimeMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.LeaveClosetTimeMin = actor.mProp.LeaveClosetTimeMin + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["LeaveClosetTimeMin"] = delegate (ActorProp p, double v)
+                msPropSetFunc["LeaveClosetTimeMin"] = delegate (ActorProp p, double v)
                 {
                     p.LeaveClosetTimeMin = v;
                 };
-                Actor.msPropAddFunc["OpenClosetTime3"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["OpenClosetTime3"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.OpenClosetTime3 = actor.mProp.OpenClosetTime3 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["OpenClosetTime3"] = delegate (ActorProp p, double v)
+                msPropSetFunc["OpenClosetTime3"] = delegate (ActorProp p, double v)
                 {
                     p.OpenClosetTime3 = v;
                 };
-                Actor.msPropAddFunc["RemoveSacrificeSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RemoveSacrificeSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RemoveSacrificeSpeed = actor.mProp.RemoveSacrificeSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RemoveSacrificeSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RemoveSacrificeSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.RemoveSacrificeSpeed = v;
                 };
-                Actor.msPropAddFunc["ShakeSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["ShakeSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.ShakeSpeed = actor.mProp.ShakeSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["ShakeSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["ShakeSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.ShakeSpeed = v;
                 };
-                Actor.msPropAddFunc["ShakeSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["ShakeSpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.ShakeSpeedFactor = actor.mProp.ShakeSpeedFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["ShakeSpeedFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["ShakeSpeedFactor"] = delegate (ActorProp p, double v)
                 {
                     p.ShakeSpeedFactor = v;
                 };
-                Actor.msPropAddFunc["FallProgressReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FallProgressReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FallProgressReward = actor.mProp.FallProgressReward + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FallProgressReward"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FallProgressReward"] = delegate (ActorProp p, double v)
                 {
                     p.FallProgressReward = v;
                 };
-                Actor.msPropAddFunc["ShakeProgressMax"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["ShakeProgressMax"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.ShakeProgressMax = actor.mProp.ShakeProgressMax + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["ShakeProgressMax"] = delegate (ActorProp p, double v)
+                msPropSetFunc["ShakeProgressMax"] = delegate (ActorProp p, double v)
                 {
                     p.ShakeProgressMax = v;
                 };
-                Actor.msPropAddFunc["RepairTestPPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RepairTestPPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RepairTestPPoint = actor.mProp.RepairTestPPoint + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RepairTestPPoint"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RepairTestPPoint"] = delegate (ActorProp p, double v)
                 {
                     p.RepairTestPPoint = v;
                 };
-                Actor.msPropAddFunc["RepairPerfectReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RepairPerfectReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RepairPerfectReward = actor.mProp.RepairPerfectReward + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RepairPerfectReward"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RepairPerfectReward"] = delegate (ActorProp p, double v)
                 {
                     p.RepairPerfectReward = v;
                 };
-                Actor.msPropAddFunc["RepairTestPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RepairTestPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RepairTestPoint = actor.mProp.RepairTestPoint + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RepairTestPoint"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RepairTestPoint"] = delegate (ActorProp p, double v)
                 {
                     p.RepairTestPoint = v;
                 };
-                Actor.msPropAddFunc["RepairReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RepairReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RepairReward = actor.mProp.RepairReward + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RepairReward"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RepairReward"] = delegate (ActorProp p, double v)
                 {
                     p.RepairReward = v;
                 };
-                Actor.msPropAddFunc["RepairTestRateFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RepairTestRateFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RepairTestRateFactor = actor.mProp.RepairTestRateFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RepairTestRateFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RepairTestRateFactor"] = delegate (ActorProp p, double v)
                 {
                     p.RepairTestRateFactor = v;
                 };
                 // Probability fields are not clamped to the 0–1 range. Stacked effects can take
                 // them outside it.
-                Actor.msPropAddFunc["RepairFailNotifyProbability"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RepairFailNotifyProbability"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RepairFailNotifyProbability = actor.mProp.RepairFailNotifyProbability + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RepairFailNotifyProbability"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RepairFailNotifyProbability"] = delegate (ActorProp p, double v)
                 {
                     p.RepairFailNotifyProbability = v;
                 };
-                Actor.msPropAddFunc["RepairStiffTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RepairStiffTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RepairStiffTime = actor.mProp.RepairStiffTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RepairStiffTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RepairStiffTime"] = delegate (ActorProp p, double v)
                 {
                     p.RepairStiffTime = v;
                 };
-                Actor.msPropAddFunc["CureTestPPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CureTestPPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CureTestPPoint = actor.mProp.CureTestPPoint + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CureTestPPoint"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CureTestPPoint"] = delegate (ActorProp p, double v)
                 {
                     p.CureTestPPoint = v;
                 };
-                Actor.msPropAddFunc["CurePerfectReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CurePerfectReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CurePerfectReward = actor.mProp.CurePerfectReward + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CurePerfectReward"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CurePerfectReward"] = delegate (ActorProp p, double v)
                 {
                     p.CurePerfectReward = v;
                 };
-                Actor.msPropAddFunc["CureTestPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CureTestPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CureTestPoint = actor.mProp.CureTestPoint + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CureTestPoint"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CureTestPoint"] = delegate (ActorProp p, double v)
                 {
                     p.CureTestPoint = v;
                 };
-                Actor.msPropAddFunc["CureReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CureReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CureReward = actor.mProp.CureReward + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CureReward"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CureReward"] = delegate (ActorProp p, double v)
                 {
                     p.CureReward = v;
                 };
-                Actor.msPropAddFunc["CureTestRateFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CureTestRateFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CureTestRateFactor = actor.mProp.CureTestRateFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CureTestRateFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CureTestRateFactor"] = delegate (ActorProp p, double v)
                 {
                     p.CureTestRateFactor = v;
                 };
-                Actor.msPropAddFunc["CureFailNotifyProbability"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CureFailNotifyProbability"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CureFailNotifyProbability = actor.mProp.CureFailNotifyProbability + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CureFailNotifyProbability"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CureFailNotifyProbability"] = delegate (ActorProp p, double v)
                 {
                     p.CureFailNotifyProbability = v;
                 };
-                Actor.msPropAddFunc["CureStiffTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CureStiffTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CureStiffTime = actor.mProp.CureStiffTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CureStiffTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CureStiffTime"] = delegate (ActorProp p, double v)
                 {
                     p.CureStiffTime = v;
                 };
-                Actor.msPropAddFunc["BreakTestPPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakTestPPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakTestPPoint = actor.mProp.BreakTestPPoint + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakTestPPoint"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakTestPPoint"] = delegate (ActorProp p, double v)
                 {
                     p.BreakTestPPoint = v;
                 };
-                Actor.msPropAddFunc["BreakPerfectReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakPerfectReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakPerfectReward = actor.mProp.BreakPerfectReward + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakPerfectReward"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakPerfectReward"] = delegate (ActorProp p, double v)
                 {
                     p.BreakPerfectReward = v;
                 };
-                Actor.msPropAddFunc["BreakTestPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakTestPoint"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakTestPoint = actor.mProp.BreakTestPoint + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakTestPoint"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakTestPoint"] = delegate (ActorProp p, double v)
                 {
                     p.BreakTestPoint = v;
                 };
-                Actor.msPropAddFunc["BreakReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakReward"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakReward = actor.mProp.BreakReward + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakReward"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakReward"] = delegate (ActorProp p, double v)
                 {
                     p.BreakReward = v;
                 };
-                Actor.msPropAddFunc["BreakTestRateFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakTestRateFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakTestRateFactor = actor.mProp.BreakTestRateFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakTestRateFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakTestRateFactor"] = delegate (ActorProp p, double v)
                 {
                     p.BreakTestRateFactor = v;
                 };
-                Actor.msPropAddFunc["BreakFailNotifyProbability"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakFailNotifyProbability"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakFailNotifyProbability = actor.mProp.BreakFailNotifyProbability + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakFailNotifyProbability"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakFailNotifyProbability"] = delegate (ActorProp p, double v)
                 {
                     p.BreakFailNotifyProbability = v;
                 };
-                Actor.msPropAddFunc["BreakStiffTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakStiffTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakStiffTime = actor.mProp.BreakStiffTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakStiffTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakStiffTime"] = delegate (ActorProp p, double v)
                 {
                     p.BreakStiffTime = v;
                 };
-                Actor.msPropAddFunc["BreakHookQTEFailStillTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakHookQTEFailStillTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakHookQTEFailStillTime = actor.mProp.BreakHookQTEFailStillTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakHookQTEFailStillTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakHookQTEFailStillTime"] = delegate (ActorProp p, double v)
                 {
                     p.BreakHookQTEFailStillTime = v;
                 };
                 // Rise and fall rates are independent fields. Changing one leaves the other as it
                 // was.
-                Actor.msPropAddFunc["HatredUpSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["HatredUpSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.HatredUpSpeed = actor.mProp.HatredUpSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["HatredUpSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["HatredUpSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.HatredUpSpeed = v;
                 };
-                Actor.msPropAddFunc["HatredDownSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["HatredDownSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.HatredDownSpeed = actor.mProp.HatredDownSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["HatredDownSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["HatredDownSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.HatredDownSpeed = v;
                 };
                 // Score fields accept the same signed changes as every other attribute, so a
                 // removal can lower a score below its starting value.
-                Actor.msPropAddFunc["CourageScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CourageScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CourageScore = actor.mProp.CourageScore + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CourageScore"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CourageScore"] = delegate (ActorProp p, double v)
                 {
                     p.CourageScore = v;
                 };
-                Actor.msPropAddFunc["TargetScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["TargetScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.TargetScore = actor.mProp.TargetScore + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["TargetScore"] = delegate (ActorProp p, double v)
+                msPropSetFunc["TargetScore"] = delegate (ActorProp p, double v)
                 {
                     p.TargetScore = v;
                 };
-                Actor.msPropAddFunc["AssistanceScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AssistanceScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AssistanceScore = actor.mProp.AssistanceScore + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AssistanceScore"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AssistanceScore"] = delegate (ActorProp p, double v)
                 {
                     p.AssistanceScore = v;
                 };
-                Actor.msPropAddFunc["ExplorationScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["ExplorationScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.ExplorationScore = actor.mProp.ExplorationScore + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["ExplorationScore"] = delegate (ActorProp p, double v)
+                msPropSetFunc["ExplorationScore"] = delegate (ActorProp p, double v)
                 {
                     p.ExplorationScore = v;
                 };
-                Actor.msPropAddFunc["CrouchShockCrow"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CrouchShockCrow"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CrouchShockCrow = actor.mProp.CrouchShockCrow + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CrouchShockCrow"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CrouchShockCrow"] = delegate (ActorProp p, double v)
                 {
                     p.CrouchShockCrow = v;
                 };
-                Actor.msPropAddFunc["WalkShockCrow"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["WalkShockCrow"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.WalkShockCrow = actor.mProp.WalkShockCrow + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["WalkShockCrow"] = delegate (ActorProp p, double v)
+                msPropSetFunc["WalkShockCrow"] = delegate (ActorProp p, double v)
                 {
                     p.WalkShockCrow = v;
                 };
-                Actor.msPropAddFunc["RunShockCrow"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RunShockCrow"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RunShockCrow = actor.mProp.RunShockCrow + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RunShockCrow"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RunShockCrow"] = delegate (ActorProp p, double v)
                 {
                     p.RunShockCrow = v;
                 };
-                Actor.msPropAddFunc["CrouchShockCrowDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CrouchShockCrowDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CrouchShockCrowDis = actor.mProp.CrouchShockCrowDis + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CrouchShockCrowDis"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CrouchShockCrowDis"] = delegate (ActorProp p, double v)
                 {
                     p.CrouchShockCrowDis = v;
                 };
-                Actor.msPropAddFunc["WalkShockCrowDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["WalkShockCrowDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.WalkShockCrowDis = actor.mProp.WalkShockCrowDis + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["WalkShockCrowDis"] = delegate (ActorProp p, double v)
+                msPropSetFunc["WalkShockCrowDis"] = delegate (ActorProp p, double v)
                 {
                     p.WalkShockCrowDis = v;
                 };
-                Actor.msPropAddFunc["RunShockCrowDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RunShockCrowDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RunShockCrowDis = actor.mProp.RunShockCrowDis + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RunShockCrowDis"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RunShockCrowDis"] = delegate (ActorProp p, double v)
                 {
                     p.RunShockCrowDis = v;
                 };
                 // Distance and time limits are plain numbers here. A zero or negative result is
                 // stored as is.
-                Actor.msPropAddFunc["AFKDistance"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AFKDistance"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AFKDistance = actor.mProp.AFKDistance + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AFKDistance"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AFKDistance"] = delegate (ActorProp p, double v)
                 {
                     p.AFKDistance = v;
                 };
-                Actor.msPropAddFunc["AFKTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AFKTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AFKTime = actor.mProp.AFKTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AFKTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AFKTime"] = delegate (ActorProp p, double v)
                 {
                     p.AFKTime = v;
                 };
-                Actor.msPropAddFunc["CrowsValue"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CrowsValue"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CrowsValue = actor.mProp.CrowsValue + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CrowsValue"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CrowsValue"] = delegate (ActorProp p, double v)
                 {
                     p.CrowsValue = v;
                 };
-                Actor.msPropAddFunc["CrowsProgress1"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CrowsProgress1"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CrowsProgress1 = actor.mProp.CrowsProgress1 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CrowsProgress1"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CrowsProgress1"] = delegate (ActorProp p, double v)
                 {
                     p.CrowsProgress1 = v;
                 };
-                Actor.msPropAddFunc["CrowsProgress2"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CrowsProgress2"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CrowsProgress2 = actor.mProp.CrowsProgress2 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CrowsProgress2"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CrowsProgress2"] = delegate (ActorProp p, double v)
                 {
                     p.CrowsProgress2 = v;
                 };
-                Actor.msPropAddFunc["CrowsProgress3"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CrowsProgress3"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CrowsProgress3 = actor.mProp.CrowsProgress3 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CrowsProgress3"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CrowsProgress3"] = delegate (ActorProp p, double v)
                 {
                     p.CrowsProgress3 = v;
                 };
-                Actor.msPropAddFunc["QTEWarning"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["QTEWarning"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.QTEWarning = actor.mProp.QTEWarning + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["QTEWarning"] = delegate (ActorProp p, double v)
+                msPropSetFunc["QTEWarning"] = delegate (ActorProp p, double v)
                 {
                     p.QTEWarning = v;
                 };
-                Actor.msPropAddFunc["RunAcrossWoodNotifyRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RunAcrossWoodNotifyRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RunAcrossWoodNotifyRadius = actor.mProp.RunAcrossWoodNotifyRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RunAcrossWoodNotifyRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RunAcrossWoodNotifyRadius"] = delegate (ActorProp p, double v)
                 {
                     p.RunAcrossWoodNotifyRadius = v;
                 };
-                Actor.msPropAddFunc["RunAcrossWindowNotifyRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RunAcrossWindowNotifyRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RunAcrossWindowNotifyRadius = actor.mProp.RunAcrossWindowNotifyRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RunAcrossWindowNotifyRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RunAcrossWindowNotifyRadius"] = delegate (ActorProp p, double v)
                 {
                     p.RunAcrossWindowNotifyRadius = v;
                 };
-                Actor.msPropAddFunc["RunEnterClosetNotifyRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RunEnterClosetNotifyRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RunEnterClosetNotifyRadius = actor.mProp.RunEnterClosetNotifyRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RunEnterClosetNotifyRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RunEnterClosetNotifyRadius"] = delegate (ActorProp p, double v)
                 {
                     p.RunEnterClosetNotifyRadius = v;
                 };
-                Actor.msPropAddFunc["PutDownWoodNotifyRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["PutDownWoodNotifyRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.PutDownWoodNotifyRadius = actor.mProp.PutDownWoodNotifyRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["PutDownWoodNotifyRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["PutDownWoodNotifyRadius"] = delegate (ActorProp p, double v)
                 {
                     p.PutDownWoodNotifyRadius = v;
                 };
-                Actor.msPropAddFunc["OpenCabinetWarning"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["OpenCabinetWarning"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.OpenCabinetWarning = actor.mProp.OpenCabinetWarning + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["OpenCabinetWarning"] = delegate (ActorProp p, double v)
+                msPropSetFunc["OpenCabinetWarning"] = delegate (ActorProp p, double v)
                 {
                     p.OpenCabinetWarning = v;
                 };
-                Actor.msPropAddFunc["SaveTimeAdd"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SaveTimeAdd"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SaveTimeAdd = actor.mProp.SaveTimeAdd + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SaveTimeAdd"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SaveTimeAdd"] = delegate (ActorProp p, double v)
                 {
                     p.SaveTimeAdd = v;
                 };
-                Actor.msPropAddFunc["RecallFireworksMachine"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RecallFireworksMachine"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RecallFireworksMachine = actor.mProp.RecallFireworksMachine + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RecallFireworksMachine"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RecallFireworksMachine"] = delegate (ActorProp p, double v)
                 {
                     p.RecallFireworksMachine = v;
                 };
-                Actor.msPropAddFunc["RocketTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RocketTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RocketTime = actor.mProp.RocketTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RocketTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RocketTime"] = delegate (ActorProp p, double v)
                 {
                     p.RocketTime = v;
                 };
-                Actor.msPropAddFunc["FearBy2Killer"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FearBy2Killer"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FearBy2Killer = actor.mProp.FearBy2Killer + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FearBy2Killer"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FearBy2Killer"] = delegate (ActorProp p, double v)
                 {
                     p.FearBy2Killer = v;
                 };
-                Actor.msPropAddFunc["PutDownWoodStunTimeFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["PutDownWoodStunTimeFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.PutDownWoodStunTimeFactor = actor.mProp.PutDownWoodStunTimeFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["PutDownWoodStunTimeFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["PutDownWoodStunTimeFactor"] = delegate (ActorProp p, double v)
                 {
                     p.PutDownWoodStunTimeFactor = v;
                 };
-                Actor.msPropAddFunc["ShakeOffStunTimeFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["ShakeOffStunTimeFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.ShakeOffStunTimeFactor = actor.mProp.ShakeOffStunTimeFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["ShakeOffStunTimeFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["ShakeOffStunTimeFactor"] = delegate (ActorProp p, double v)
                 {
                     p.ShakeOffStunTimeFactor = v;
                 };
-                Actor.msPropAddFunc["FindKillerLookAtRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FindKillerLookAtRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FindKillerLookAtRadius = actor.mProp.FindKillerLookAtRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FindKillerLookAtRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FindKillerLookAtRadius"] = delegate (ActorProp p, double v)
                 {
                     p.FindKillerLookAtRadius = v;
                 };
@@ -867,676 +867,676 @@ namespace Logic
                 // each add 1 give 2, and removing one leaves 1. The value acts as a count of
                 // active sources, and it reaches zero only when every add has been matched by a
                 // removal. A set in the middle of this breaks the count.
-                Actor.msPropAddFunc["BreakSwitch"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakSwitch"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakSwitch = actor.mProp.BreakSwitch + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakSwitch"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakSwitch"] = delegate (ActorProp p, double v)
                 {
                     p.BreakSwitch = v;
                 };
-                Actor.msPropAddFunc["CureSelfSwitch"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CureSelfSwitch"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CureSelfSwitch = actor.mProp.CureSelfSwitch + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CureSelfSwitch"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CureSelfSwitch"] = delegate (ActorProp p, double v)
                 {
                     p.CureSelfSwitch = v;
                 };
-                Actor.msPropAddFunc["DrinkCostFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["DrinkCostFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.DrinkCostFactor = actor.mProp.DrinkCostFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["DrinkCostFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["DrinkCostFactor"] = delegate (ActorProp p, double v)
                 {
                     p.DrinkCostFactor = v;
                 };
-                Actor.msPropAddFunc["FallCureSelfMaxRatio"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FallCureSelfMaxRatio"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FallCureSelfMaxRatio = actor.mProp.FallCureSelfMaxRatio + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FallCureSelfMaxRatio"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FallCureSelfMaxRatio"] = delegate (ActorProp p, double v)
                 {
                     p.FallCureSelfMaxRatio = v;
                 };
-                Actor.msPropAddFunc["DeadEyeProgressMax"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["DeadEyeProgressMax"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.DeadEyeProgressMax = actor.mProp.DeadEyeProgressMax + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["DeadEyeProgressMax"] = delegate (ActorProp p, double v)
+                msPropSetFunc["DeadEyeProgressMax"] = delegate (ActorProp p, double v)
                 {
                     p.DeadEyeProgressMax = v;
                 };
                 // These flags follow the same counting rule. Whatever reads them sees a number,
                 // not a bool.
-                Actor.msPropAddFunc["NoDamage"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["NoDamage"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.NoDamage = actor.mProp.NoDamage + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["NoDamage"] = delegate (ActorProp p, double v)
+                msPropSetFunc["NoDamage"] = delegate (ActorProp p, double v)
                 {
                     p.NoDamage = v;
                 };
-                Actor.msPropAddFunc["NoTrace"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["NoTrace"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.NoTrace = actor.mProp.NoTrace + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["NoTrace"] = delegate (ActorProp p, double v)
+                msPropSetFunc["NoTrace"] = delegate (ActorProp p, double v)
                 {
                     p.NoTrace = v;
                 };
-                Actor.msPropAddFunc["NoAutoAttack"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["NoAutoAttack"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.NoAutoAttack = actor.mProp.NoAutoAttack + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["NoAutoAttack"] = delegate (ActorProp p, double v)
+                msPropSetFunc["NoAutoAttack"] = delegate (ActorProp p, double v)
                 {
                     p.NoAutoAttack = v;
                 };
-                Actor.msPropAddFunc["WalkSpeed1"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["WalkSpeed1"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.WalkSpeed1 = actor.mProp.WalkSpeed1 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["WalkSpeed1"] = delegate (ActorProp p, double v)
+                msPropSetFunc["WalkSpeed1"] = delegate (ActorProp p, double v)
                 {
                     p.WalkSpeed1 = v;
                 };
-                Actor.msPropAddFunc["CarrySpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CarrySpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CarrySpeed = actor.mProp.CarrySpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CarrySpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CarrySpeed"] = delegate (ActorProp p, double v)
                 {
                     p.CarrySpeed = v;
                 };
-                Actor.msPropAddFunc["KillerStandHeight"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["KillerStandHeight"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.KillerStandHeight = actor.mProp.KillerStandHeight + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["KillerStandHeight"] = delegate (ActorProp p, double v)
+                msPropSetFunc["KillerStandHeight"] = delegate (ActorProp p, double v)
                 {
                     p.KillerStandHeight = v;
                 };
-                Actor.msPropAddFunc["DamageAngle"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["DamageAngle"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.DamageAngle = actor.mProp.DamageAngle + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["DamageAngle"] = delegate (ActorProp p, double v)
+                msPropSetFunc["DamageAngle"] = delegate (ActorProp p, double v)
                 {
                     p.DamageAngle = v;
                 };
-                Actor.msPropAddFunc["AimAidRange"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AimAidRange"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AimAidRange = actor.mProp.AimAidRange + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AimAidRange"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AimAidRange"] = delegate (ActorProp p, double v)
                 {
                     p.AimAidRange = v;
                 };
-                Actor.msPropAddFunc["OperateAngle"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["OperateAngle"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.OperateAngle = actor.mProp.OperateAngle + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["OperateAngle"] = delegate (ActorProp p, double v)
+                msPropSetFunc["OperateAngle"] = delegate (ActorProp p, double v)
                 {
                     p.OperateAngle = v;
                 };
-                Actor.msPropAddFunc["AimAidDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AimAidDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AimAidDis = actor.mProp.AimAidDis + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AimAidDis"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AimAidDis"] = delegate (ActorProp p, double v)
                 {
                     p.AimAidDis = v;
                 };
-                Actor.msPropAddFunc["AttackSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AttackSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AttackSpeed = actor.mProp.AttackSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AttackSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AttackSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.AttackSpeed = v;
                 };
-                Actor.msPropAddFunc["AttackTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AttackTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AttackTime = actor.mProp.AttackTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AttackTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AttackTime"] = delegate (ActorProp p, double v)
                 {
                     p.AttackTime = v;
                 };
-                Actor.msPropAddFunc["DamageDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["DamageDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.DamageDis = actor.mProp.DamageDis + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["DamageDis"] = delegate (ActorProp p, double v)
+                msPropSetFunc["DamageDis"] = delegate (ActorProp p, double v)
                 {
                     p.DamageDis = v;
                 };
-                Actor.msPropAddFunc["AttackMissBackSwingTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AttackMissBackSwingTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AttackMissBackSwingTime = actor.mProp.AttackMissBackSwingTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AttackMissBackSwingTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AttackMissBackSwingTime"] = delegate (ActorProp p, double v)
                 {
                     p.AttackMissBackSwingTime = v;
                 };
-                Actor.msPropAddFunc["AttackWallBackSwingTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AttackWallBackSwingTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AttackWallBackSwingTime = actor.mProp.AttackWallBackSwingTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AttackWallBackSwingTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AttackWallBackSwingTime"] = delegate (ActorProp p, double v)
                 {
                     p.AttackWallBackSwingTime = v;
                 };
-                Actor.msPropAddFunc["AttackBackSwingTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AttackBackSwingTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AttackBackSwingTime = actor.mProp.AttackBackSwingTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AttackBackSwingTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AttackBackSwingTime"] = delegate (ActorProp p, double v)
                 {
                     p.AttackBackSwingTime = v;
                 };
-                Actor.msPropAddFunc["BackSwingTimeSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BackSwingTimeSpeed"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BackSwingTimeSpeed = actor.mProp.BackSwingTimeSpeed + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BackSwingTimeSpeed"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BackSwingTimeSpeed"] = delegate (ActorProp p, double v)
                 {
                     p.BackSwingTimeSpeed = v;
                 };
-                Actor.msPropAddFunc["AcrossWindowTime1"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["AcrossWindowTime1"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.AcrossWindowTime1 = actor.mProp.AcrossWindowTime1 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["AcrossWindowTime1"] = delegate (ActorProp p, double v)
+                msPropSetFunc["AcrossWindowTime1"] = delegate (ActorProp p, double v)
                 {
                     p.AcrossWindowTime1 = v;
                 };
-                Actor.msPropAddFunc["SearchClosetTime1"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SearchClosetTime1"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SearchClosetTime1 = actor.mProp.SearchClosetTime1 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SearchClosetTime1"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SearchClosetTime1"] = delegate (ActorProp p, double v)
                 {
                     p.SearchClosetTime1 = v;
                 };
-                Actor.msPropAddFunc["SearchClosetTime2"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SearchClosetTime2"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SearchClosetTime2 = actor.mProp.SearchClosetTime2 + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SearchClosetTime2"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SearchClosetTime2"] = delegate (ActorProp p, double v)
                 {
                     p.SearchClosetTime2 = v;
                 };
-                Actor.msPropAddFunc["BreakWoodAfterTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakWoodAfterTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakWoodAfterTime = actor.mProp.BreakWoodAfterTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakWoodAfterTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakWoodAfterTime"] = delegate (ActorProp p, double v)
                 {
                     p.BreakWoodAfterTime = v;
                 };
-                Actor.msPropAddFunc["BreakFireworksMachineTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakFireworksMachineTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakFireworksMachineTime = actor.mProp.BreakFireworksMachineTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakFireworksMachineTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakFireworksMachineTime"] = delegate (ActorProp p, double v)
                 {
                     p.BreakFireworksMachineTime = v;
                 };
-                Actor.msPropAddFunc["BleedingRate"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BleedingRate"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BleedingRate = actor.mProp.BleedingRate + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BleedingRate"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BleedingRate"] = delegate (ActorProp p, double v)
                 {
                     p.BleedingRate = v;
                 };
-                Actor.msPropAddFunc["BleedingCount"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BleedingCount"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BleedingCount = actor.mProp.BleedingCount + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BleedingCount"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BleedingCount"] = delegate (ActorProp p, double v)
                 {
                     p.BleedingCount = v;
                 };
-                Actor.msPropAddFunc["BleedingTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BleedingTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BleedingTime = actor.mProp.BleedingTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BleedingTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BleedingTime"] = delegate (ActorProp p, double v)
                 {
                     p.BleedingTime = v;
                 };
-                Actor.msPropAddFunc["FrightRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FrightRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FrightRadius = actor.mProp.FrightRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FrightRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FrightRadius"] = delegate (ActorProp p, double v)
                 {
                     p.FrightRadius = v;
                 };
-                Actor.msPropAddFunc["HunterScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["HunterScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.HunterScore = actor.mProp.HunterScore + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["HunterScore"] = delegate (ActorProp p, double v)
+                msPropSetFunc["HunterScore"] = delegate (ActorProp p, double v)
                 {
                     p.HunterScore = v;
                 };
-                Actor.msPropAddFunc["BrutaityScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BrutaityScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BrutaityScore = actor.mProp.BrutaityScore + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BrutaityScore"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BrutaityScore"] = delegate (ActorProp p, double v)
                 {
                     p.BrutaityScore = v;
                 };
-                Actor.msPropAddFunc["SacrificeScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SacrificeScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SacrificeScore = actor.mProp.SacrificeScore + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SacrificeScore"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SacrificeScore"] = delegate (ActorProp p, double v)
                 {
                     p.SacrificeScore = v;
                 };
-                Actor.msPropAddFunc["BreakScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BreakScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BreakScore = actor.mProp.BreakScore + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BreakScore"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BreakScore"] = delegate (ActorProp p, double v)
                 {
                     p.BreakScore = v;
                 };
-                Actor.msPropAddFunc["HideScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["HideScore"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.HideScore = actor.mProp.HideScore + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["HideScore"] = delegate (ActorProp p, double v)
+                msPropSetFunc["HideScore"] = delegate (ActorProp p, double v)
                 {
                     p.HideScore = v;
                 };
-                Actor.msPropAddFunc["KillerShockCrow"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["KillerShockCrow"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.KillerShockCrow = actor.mProp.KillerShockCrow + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["KillerShockCrow"] = delegate (ActorProp p, double v)
+                msPropSetFunc["KillerShockCrow"] = delegate (ActorProp p, double v)
                 {
                     p.KillerShockCrow = v;
                 };
-                Actor.msPropAddFunc["KillerShockCrowDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["KillerShockCrowDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.KillerShockCrowDis = actor.mProp.KillerShockCrowDis + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["KillerShockCrowDis"] = delegate (ActorProp p, double v)
+                msPropSetFunc["KillerShockCrowDis"] = delegate (ActorProp p, double v)
                 {
                     p.KillerShockCrowDis = v;
                 };
-                Actor.msPropAddFunc["CatchingShakeTriggerCD"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CatchingShakeTriggerCD"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CatchingShakeTriggerCD = actor.mProp.CatchingShakeTriggerCD + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CatchingShakeTriggerCD"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CatchingShakeTriggerCD"] = delegate (ActorProp p, double v)
                 {
                     p.CatchingShakeTriggerCD = v;
                 };
                 // Min and Max pairs are adjusted independently. After stacked changes the Min can
                 // exceed the Max, and nothing here swaps or clamps them.
-                Actor.msPropAddFunc["CatchingShakeMoveTimeMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CatchingShakeMoveTimeMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CatchingShakeMoveTimeMin = actor.mProp.CatchingShakeMoveTimeMin + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CatchingShakeMoveTimeMin"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CatchingShakeMoveTimeMin"] = delegate (ActorProp p, double v)
                 {
                     p.CatchingShakeMoveTimeMin = v;
                 };
-                Actor.msPropAddFunc["CatchingShakeMoveTimeMax"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CatchingShakeMoveTimeMax"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CatchingShakeMoveTimeMax = actor.mProp.CatchingShakeMoveTimeMax + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CatchingShakeMoveTimeMax"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CatchingShakeMoveTimeMax"] = delegate (ActorProp p, double v)
                 {
                     p.CatchingShakeMoveTimeMax = v;
                 };
-                Actor.msPropAddFunc["CatchingShakeMoveDisMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CatchingShakeMoveDisMin"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CatchingShakeMoveDisMin = actor.mProp.CatchingShakeMoveDisMin + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CatchingShakeMoveDisMin"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CatchingShakeMoveDisMin"] = delegate (ActorProp p, double v)
                 {
                     p.CatchingShakeMoveDisMin = v;
                 };
-                Actor.msPropAddFunc["CatchingShakeMoveDisMax"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["CatchingShakeMoveDisMax"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.CatchingShakeMoveDisMax = actor.mProp.CatchingShakeMoveDisMax + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["CatchingShakeMoveDisMax"] = delegate (ActorProp p, double v)
+                msPropSetFunc["CatchingShakeMoveDisMax"] = delegate (ActorProp p, double v)
                 {
                     p.CatchingShakeMoveDisMax = v;
                 };
-                Actor.msPropAddFunc["SightDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SightDis"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SightDis = actor.mProp.SightDis + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SightDis"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SightDis"] = delegate (ActorProp p, double v)
                 {
                     p.SightDis = v;
                 };
-                Actor.msPropAddFunc["FootMarkDuationFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FootMarkDuationFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FootMarkDuationFactor = actor.mProp.FootMarkDuationFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FootMarkDuationFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FootMarkDuationFactor"] = delegate (ActorProp p, double v)
                 {
                     p.FootMarkDuationFactor = v;
                 };
                 // An enabling flag stored as a count. Adding and removing must be paired, or the
                 // flag stays on or goes negative.
-                Actor.msPropAddFunc["SpotLightEnabled"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SpotLightEnabled"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SpotLightEnabled = actor.mProp.SpotLightEnabled + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SpotLightEnabled"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SpotLightEnabled"] = delegate (ActorProp p, double v)
                 {
                     p.SpotLightEnabled = v;
                 };
-                Actor.msPropAddFunc["ShakeOffStunTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["ShakeOffStunTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.ShakeOffStunTime = actor.mProp.ShakeOffStunTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["ShakeOffStunTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["ShakeOffStunTime"] = delegate (ActorProp p, double v)
                 {
                     p.ShakeOffStunTime = v;
                 };
-                Actor.msPropAddFunc["PutDownWoodStunTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["PutDownWoodStunTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.PutDownWoodStunTime = actor.mProp.PutDownWoodStunTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["PutDownWoodStunTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["PutDownWoodStunTime"] = delegate (ActorProp p, double v)
                 {
                     p.PutDownWoodStunTime = v;
                 };
-                Actor.msPropAddFunc["DeadEyeWorking"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["DeadEyeWorking"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.DeadEyeWorking = actor.mProp.DeadEyeWorking + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["DeadEyeWorking"] = delegate (ActorProp p, double v)
+                msPropSetFunc["DeadEyeWorking"] = delegate (ActorProp p, double v)
                 {
                     p.DeadEyeWorking = v;
                 };
-                Actor.msPropAddFunc["DeadEyeRange"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["DeadEyeRange"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.DeadEyeRange = actor.mProp.DeadEyeRange + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["DeadEyeRange"] = delegate (ActorProp p, double v)
+                msPropSetFunc["DeadEyeRange"] = delegate (ActorProp p, double v)
                 {
                     p.DeadEyeRange = v;
                 };
-                Actor.msPropAddFunc["DeadEyeIncVal"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["DeadEyeIncVal"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.DeadEyeIncVal = actor.mProp.DeadEyeIncVal + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["DeadEyeIncVal"] = delegate (ActorProp p, double v)
+                msPropSetFunc["DeadEyeIncVal"] = delegate (ActorProp p, double v)
                 {
                     p.DeadEyeIncVal = v;
                 };
-                Actor.msPropAddFunc["DeadEyeDecVal"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["DeadEyeDecVal"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.DeadEyeDecVal = actor.mProp.DeadEyeDecVal + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["DeadEyeDecVal"] = delegate (ActorProp p, double v)
+                msPropSetFunc["DeadEyeDecVal"] = delegate (ActorProp p, double v)
                 {
                     p.DeadEyeDecVal = v;
                 };
-                Actor.msPropAddFunc["PursuitStage1ReduceTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["PursuitStage1ReduceTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.PursuitStage1ReduceTime = actor.mProp.PursuitStage1ReduceTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["PursuitStage1ReduceTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["PursuitStage1ReduceTime"] = delegate (ActorProp p, double v)
                 {
                     p.PursuitStage1ReduceTime = v;
                 };
-                Actor.msPropAddFunc["PursuitStage2ReduceTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["PursuitStage2ReduceTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.PursuitStage2ReduceTime = actor.mProp.PursuitStage2ReduceTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["PursuitStage2ReduceTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["PursuitStage2ReduceTime"] = delegate (ActorProp p, double v)
                 {
                     p.PursuitStage2ReduceTime = v;
                 };
-                Actor.msPropAddFunc["PursuitStage3ReduceTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["PursuitStage3ReduceTime"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.PursuitStage3ReduceTime = actor.mProp.PursuitStage3ReduceTime + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["PursuitStage3ReduceTime"] = delegate (ActorProp p, double v)
+                msPropSetFunc["PursuitStage3ReduceTime"] = delegate (ActorProp p, double v)
                 {
                     p.PursuitStage3ReduceTime = v;
                 };
-                Actor.msPropAddFunc["ColliderRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["ColliderRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.ColliderRadius = actor.mProp.ColliderRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["ColliderRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["ColliderRadius"] = delegate (ActorProp p, double v)
                 {
                     p.ColliderRadius = v;
                 };
-                Actor.msPropAddFunc["ColliderSwitch"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["ColliderSwitch"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.ColliderSwitch = actor.mProp.ColliderSwitch + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["ColliderSwitch"] = delegate (ActorProp p, double v)
+                msPropSetFunc["ColliderSwitch"] = delegate (ActorProp p, double v)
                 {
                     p.ColliderSwitch = v;
                 };
-                Actor.msPropAddFunc["SpeedAcc"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SpeedAcc"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SpeedAcc = actor.mProp.SpeedAcc + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SpeedAcc"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SpeedAcc"] = delegate (ActorProp p, double v)
                 {
                     p.SpeedAcc = v;
                 };
                 // Fog start, end and exponent are moved independently. A change to one does not
                 // keep start below end.
-                Actor.msPropAddFunc["FogStart"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FogStart"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FogStart = actor.mProp.FogStart + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FogStart"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FogStart"] = delegate (ActorProp p, double v)
                 {
                     p.FogStart = v;
                 };
-                Actor.msPropAddFunc["FogEnd"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FogEnd"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FogEnd = actor.mProp.FogEnd + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FogEnd"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FogEnd"] = delegate (ActorProp p, double v)
                 {
                     p.FogEnd = v;
                 };
-                Actor.msPropAddFunc["FogExponential"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FogExponential"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FogExponential = actor.mProp.FogExponential + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FogExponential"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FogExponential"] = delegate (ActorProp p, double v)
                 {
                     p.FogExponential = v;
                 };
                 // Limit fields are counters like the switches above. Each source that imposes a
                 // limit adds to the count and must remove the same amount when it ends.
-                Actor.msPropAddFunc["LimitMove"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["LimitMove"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.LimitMove = actor.mProp.LimitMove + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["LimitMove"] = delegate (ActorProp p, double v)
+                msPropSetFunc["LimitMove"] = delegate (ActorProp p, double v)
                 {
                     p.LimitMove = v;
                 };
-                Actor.msPropAddFunc["LimitSkill"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["LimitSkill"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.LimitSkill = actor.mProp.LimitSkill + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["LimitSkill"] = delegate (ActorProp p, double v)
+                msPropSetFunc["LimitSkill"] = delegate (ActorProp p, double v)
                 {
                     p.LimitSkill = v;
                 };
                 // The Sub... limits are kept apart from LimitMove and LimitSkill. Changing one
                 // family leaves the other untouched.
-                Actor.msPropAddFunc["SubLimitMove"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SubLimitMove"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SubLimitMove = actor.mProp.SubLimitMove + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SubLimitMove"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SubLimitMove"] = delegate (ActorProp p, double v)
                 {
                     p.SubLimitMove = v;
                 };
-                Actor.msPropAddFunc["SubLimitRot"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SubLimitRot"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SubLimitRot = actor.mProp.SubLimitRot + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SubLimitRot"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SubLimitRot"] = delegate (ActorProp p, double v)
                 {
                     p.SubLimitRot = v;
                 };
-                Actor.msPropAddFunc["SubLimitSwitch"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SubLimitSwitch"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SubLimitSwitch = actor.mProp.SubLimitSwitch + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SubLimitSwitch"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SubLimitSwitch"] = delegate (ActorProp p, double v)
                 {
                     p.SubLimitSwitch = v;
                 };
-                Actor.msPropAddFunc["SubLimitAttack"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SubLimitAttack"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SubLimitAttack = actor.mProp.SubLimitAttack + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SubLimitAttack"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SubLimitAttack"] = delegate (ActorProp p, double v)
                 {
                     p.SubLimitAttack = v;
                 };
-                Actor.msPropAddFunc["SubLimitSkill"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SubLimitSkill"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SubLimitSkill = actor.mProp.SubLimitSkill + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SubLimitSkill"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SubLimitSkill"] = delegate (ActorProp p, double v)
                 {
                     p.SubLimitSkill = v;
                 };
-                Actor.msPropAddFunc["SurvivorXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SurvivorXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SurvivorXRayRadius = actor.mProp.SurvivorXRayRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SurvivorXRayRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SurvivorXRayRadius"] = delegate (ActorProp p, double v)
                 {
                     p.SurvivorXRayRadius = v;
                 };
                 // A radius and its ...Factor are separate fields. Adding to the factor does not
                 // change the stored radius.
-                Actor.msPropAddFunc["SurvivorXRayRadiusFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SurvivorXRayRadiusFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SurvivorXRayRadiusFactor = actor.mProp.SurvivorXRayRadiusFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SurvivorXRayRadiusFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SurvivorXRayRadiusFactor"] = delegate (ActorProp p, double v)
                 {
                     p.SurvivorXRayRadiusFactor = v;
                 };
-                Actor.msPropAddFunc["InjuredSurvivorXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["InjuredSurvivorXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.InjuredSurvivorXRayRadius = actor.mProp.InjuredSurvivorXRayRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["InjuredSurvivorXRayRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["InjuredSurvivorXRayRadius"] = delegate (ActorProp p, double v)
                 {
                     p.InjuredSurvivorXRayRadius = v;
                 };
-                Actor.msPropAddFunc["BeCuringSurvivorXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BeCuringSurvivorXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BeCuringSurvivorXRayRadius = actor.mProp.BeCuringSurvivorXRayRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BeCuringSurvivorXRayRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BeCuringSurvivorXRayRadius"] = delegate (ActorProp p, double v)
                 {
                     p.BeCuringSurvivorXRayRadius = v;
                 };
-                Actor.msPropAddFunc["KillerXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["KillerXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.KillerXRayRadius = actor.mProp.KillerXRayRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["KillerXRayRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["KillerXRayRadius"] = delegate (ActorProp p, double v)
                 {
                     p.KillerXRayRadius = v;
                 };
-                Actor.msPropAddFunc["KillerXRayRadiusFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["KillerXRayRadiusFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.KillerXRayRadiusFactor = actor.mProp.KillerXRayRadiusFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["KillerXRayRadiusFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["KillerXRayRadiusFactor"] = delegate (ActorProp p, double v)
                 {
                     p.KillerXRayRadiusFactor = v;
                 };
-                Actor.msPropAddFunc["ExitGateXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["ExitGateXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.ExitGateXRayRadius = actor.mProp.ExitGateXRayRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["ExitGateXRayRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["ExitGateXRayRadius"] = delegate (ActorProp p, double v)
                 {
                     p.ExitGateXRayRadius = v;
                 };
-                Actor.msPropAddFunc["ExitHoleXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["ExitHoleXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.ExitHoleXRayRadius = actor.mProp.ExitHoleXRayRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["ExitHoleXRayRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["ExitHoleXRayRadius"] = delegate (ActorProp p, double v)
                 {
                     p.ExitHoleXRayRadius = v;
                 };
-                Actor.msPropAddFunc["FireworksMachineXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["FireworksMachineXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.FireworksMachineXRayRadius = actor.mProp.FireworksMachineXRayRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["FireworksMachineXRayRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["FireworksMachineXRayRadius"] = delegate (ActorProp p, double v)
                 {
                     p.FireworksMachineXRayRadius = v;
                 };
-                Actor.msPropAddFunc["BeSurvivorXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BeSurvivorXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BeSurvivorXRayRadius = actor.mProp.BeSurvivorXRayRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BeSurvivorXRayRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BeSurvivorXRayRadius"] = delegate (ActorProp p, double v)
                 {
                     p.BeSurvivorXRayRadius = v;
                 };
-                Actor.msPropAddFunc["BeKillerXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["BeKillerXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.BeKillerXRayRadius = actor.mProp.BeKillerXRayRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["BeKillerXRayRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["BeKillerXRayRadius"] = delegate (ActorProp p, double v)
                 {
                     p.BeKillerXRayRadius = v;
                 };
-                Actor.msPropAddFunc["RepairingFireworksMachineXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RepairingFireworksMachineXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RepairingFireworksMachineXRayRadius = actor.mProp.RepairingFireworksMachineXRayRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RepairingFireworksMachineXRayRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RepairingFireworksMachineXRayRadius"] = delegate (ActorProp p, double v)
                 {
                     p.RepairingFireworksMachineXRayRadius = v;
                 };
-                Actor.msPropAddFunc["RocketXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["RocketXRayRadius"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.RocketXRayRadius = actor.mProp.RocketXRayRadius + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["RocketXRayRadius"] = delegate (ActorProp p, double v)
+                msPropSetFunc["RocketXRayRadius"] = delegate (ActorProp p, double v)
                 {
                     p.RocketXRayRadius = v;
                 };
                 // This is the last registration, so every key is present once the static
                 // constructor finishes. Adding a new attribute means adding both an add handler
                 // and a set handler here under one matching key.
-                Actor.msPropAddFunc["SpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
+                msPropAddFunc["SpeedFactor"] = delegate (Actor actor, bool add, PropAddDef cfg)
                 {
                     actor.mProp.SpeedFactor = actor.mProp.SpeedFactor + (double)(add ? cfg.Param1 : (-cfg.Param1));
                 };
-                Actor.msPropSetFunc["SpeedFactor"] = delegate (ActorProp p, double v)
+                msPropSetFunc["SpeedFactor"] = delegate (ActorProp p, double v)
                 {
                     p.SpeedFactor = v;
                 };

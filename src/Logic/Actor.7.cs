@@ -358,12 +358,12 @@ namespace Logic
                     if (mCfg.QTEType != 2 && (timelen - mTriggerFrame >
                         mCfg.DelayFrame + mCfg.OperateFrame))
                     {
-                        HandleResult(Actor.QTEResult.Failed);
+                        HandleResult(QTEResult.Failed);
                     }
                     //有移动则QTE判定为失败
                     else if (mOwner.mMoveDir != V3.Zero && mOwner.CanMove)
                     {
-                        HandleResult(Actor.QTEResult.Failed);
+                        HandleResult(QTEResult.Failed);
                     }
                     return false;
                 }

@@ -15,15 +15,15 @@ namespace Logic
         public const string QTE_CURE = "Cure";
         public const string QTE_SAVE = "Save";
         public const string QTE_BREAKLAUNCHER = "BreakLauncher";
-        public static V3 ACTOR_HEIGHT_V3;
+        public static V3 ACTOR_HEIGHT_V3 = new V3(0, ACTOR_HEIGHT, 0);
         public static double STEP_HEIGHT;
 
-        private static Dictionary<string, PropAddFunc> msPropAddFunc;
-        private static Dictionary<string, PropSetFunc> msPropSetFunc;
-        private static ActorProp msDefaultProp;
-        private static Dictionary<string, CheckFunc> msBuffCheck;
-        private static Dictionary<string, CastFunc<int>> msSkillClick;
-        private static Dictionary<string, CastFunc<bool>> msSkillPress;
+        private static Dictionary<string, PropAddFunc> msPropAddFunc = new Dictionary<string, PropAddFunc>();
+        private static Dictionary<string, PropSetFunc> msPropSetFunc = new Dictionary<string, PropSetFunc>();
+        private static ActorProp msDefaultProp = new ActorProp();
+        private static Dictionary<string, CheckFunc> msBuffCheck = new Dictionary<string, CheckFunc>();
+        private static Dictionary<string, CastFunc<int>> msSkillClick = new Dictionary<string, CastFunc<int>>();
+        private static Dictionary<string, CastFunc<bool>> msSkillPress = new Dictionary<string, CastFunc<bool>>();
         private static double mBeginIdleFrame;
         private static bool mLastCheckIdle;
 
@@ -120,7 +120,7 @@ namespace Logic
         //角色锁定当前朝向
         public bool IsLockCurDir { get { return mIsLockCurDir || Prop.LimitMove > 0 || Prop.SubLimitRot > 0; } }
         //在该帧before不接受viewPos的同步
-        protected int mStopViewPosSyncEndFrame;
+        protected internal int mStopViewPosSyncEndFrame;
         //是否不再接受viewPos的同步
         public bool StopViewPosSync
         {

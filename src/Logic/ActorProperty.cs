@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Logic;
-using GameMath;
 
 namespace Logic
 {
     partial class Actor
     {
         #region buff
-        class ActorBuff : IBuff
+        internal class ActorBuff : IBuff
         {
             public int EndFrame { get; set;  }
             public int BuffFrame { get; set; }
@@ -280,7 +279,7 @@ namespace Logic
                             Boolean needRemove = false;
                             // With any other radius type neither check runs, so no one is ever
                             // added or removed.
-                            if (mCfg.RadiusType == HaloRadiusType.ConstRadius)
+                            if (mCfg.RadiusType == HaloRadiusType.Const)
                             {
                                 needRemove = mOwner.Pos.DistanceSquare(temp.Pos) > mCfg.ConstRadius * mCfg.ConstRadius;
                             }
@@ -298,7 +297,7 @@ namespace Logic
                         else
                         {
                             bool needAdd = false;
-                            if (mCfg.RadiusType == HaloRadiusType.ConstRadius)
+                            if (mCfg.RadiusType == HaloRadiusType.Const)
                             {
                                 needAdd = mOwner.Pos.DistanceSquare(temp.Pos) <= mCfg.ConstRadius * mCfg.ConstRadius;
                             }

@@ -161,7 +161,7 @@ namespace Logic
                     if (success)
                     {
                         mOwner.OnBehaviorDone(BehaviourScore.Damage);
-                        mOwner.TriggerAutoCast(Actor.AutoCastType.AttackSuccess, collideObj);
+                        mOwner.TriggerAutoCast(Logic.Actor.AutoCastType.AttackSuccess, collideObj);
                     }
                     if (mCfg.Id.Contains("axeLight"))
                     {
@@ -203,7 +203,7 @@ namespace Logic
                         isAttackSuccess |= success;
                         if (success)
                         {
-                            mOwner.TriggerAutoCast(Actor.AutoCastType.AttackSuccess, survivor);
+                            mOwner.TriggerAutoCast(Logic.Actor.AutoCastType.AttackSuccess, survivor);
                         }
                     }
                 }

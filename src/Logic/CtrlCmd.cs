@@ -1,6 +1,6 @@
 using System.IO;
 using System.Text;
-using LogicNet;
+using static Logic.LogicNet;
 
 namespace Logic
 {

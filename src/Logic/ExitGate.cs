@@ -42,7 +42,7 @@ namespace Logic
             mCollider.Enable = false;
             IsOpen = true;
             CastEvent(LogicGame.EventType.ExitGateOpen);
-            mGame.BuffTriggerAllActors(Actor.AutoCastType.GateOpen);
+            mGame.BuffTriggerAllActors(Logic.Actor.AutoCastType.GateOpen);
             Game.ExitGateOpen = true;
 
             if (Owner != null && Owner.IsSurvivor)

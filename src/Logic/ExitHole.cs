@@ -33,7 +33,7 @@ namespace Logic
                 mGame.exitHoleOpenNum += 1;
                 CastEvent(LogicGame.EventType.ExitHoleStatusChange);
             }
-            mGame.BuffEnableAllActors(Actor.AutoEnabledType.ExitHoleOpen, mStatus == ExitHoleStatus.OPEN);
+            mGame.BuffEnableAllActors(Logic.Actor.AutoEnabledType.ExitHoleOpen, mStatus == ExitHoleStatus.OPEN);
         }
     }
 }

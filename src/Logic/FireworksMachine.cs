@@ -158,8 +158,8 @@ namespace Logic
                 this.mRepairers.Clear();
                 this.SetRepaired();
                 base.mGame.UpdateEscapeAvailable();
-                base.CastEventToNotifyToKiller(LogicGame.EventType.SceneItemChange_FireworksMachine_Repaired);
-                base.CastEventToNotifyToSurvivors(LogicGame.EventType.SceneItemChange_FireworksMachine_Repaired, actors);
+                base.CastEventToNotifyToKiller(EventNotifyId.KILLER_FOUND_FIREWORK_FIX);
+                base.CastEventToNotifyToSurvivors(EventNotifyId.SURVIVOR_FOUND_FIREWORK_FIX, actors);
             }
         }
 
@@ -231,8 +231,8 @@ namespace Logic
                 this.mRepairers.Clear();
                 this.SetRepaired();
                 base.mGame.UpdateEscapeAvailable();
-                base.CastEventToNotifyToKiller(LogicGame.EventType.SceneItemChange_FireworksMachine_Repaired);
-                base.CastEventToNotifyToSurvivors(LogicGame.EventType.SceneItemChange_FireworksMachine_Repaired, actors);
+                base.CastEventToNotifyToKiller(EventNotifyId.KILLER_FOUND_FIREWORK_FIX);
+                base.CastEventToNotifyToSurvivors(EventNotifyId.SURVIVOR_FOUND_FIREWORK_FIX, actors);
             }
             return (num / this.mRepairProgressMax);
         }

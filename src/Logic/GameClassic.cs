@@ -1,7 +1,6 @@
 namespace Logic
 {
     using System.Runtime.CompilerServices;
-    using Utils;
 
     internal class GameClassic : BaseGameMode
     {

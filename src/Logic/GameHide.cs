@@ -1,6 +1,5 @@
 namespace Logic
 {
-    using Proto;
     using System;
     using System.Collections.Generic;
 

@@ -218,7 +218,7 @@ namespace Logic
             {
                 // Line of sight is tested from actor height, not the feet, so low obstacles do not
                 // block sight.
-                if (!this.mGame.Physics.IsActorConnected(this.mPos + Actor.ACTOR_HEIGHT_V3, (Actor) result[i]))
+                if (!this.mGame.Physics.IsActorConnected(this.mPos + ACTOR_HEIGHT_V3, (Actor) result[i]))
                 {
                     result.RemoveAt(i);
                 }
@@ -233,7 +233,7 @@ namespace Logic
 
             for (int i = 0; i < result.Count; ++i)
             {
-                if (result[i] == survivor && mGame.Physics.IsActorConnected(this.mPos + Actor.ACTOR_HEIGHT_V3, (Actor)survivor))
+                if (result[i] == survivor && mGame.Physics.IsActorConnected(this.mPos + ACTOR_HEIGHT_V3, (Actor)survivor))
                 {
                     return true;
                 }
@@ -275,7 +275,7 @@ namespace Logic
                 {
                     // The connection test runs only for a closer candidate, to limit the number of
                     // physics checks.
-                    if (this.mGame.Physics.IsActorConnected(pos + Actor.ACTOR_HEIGHT_V3, (Actor)s))
+                    if (this.mGame.Physics.IsActorConnected(pos + ACTOR_HEIGHT_V3, (Actor)s))
                     {
                         minDisSqr = disSqr;
                         survivor = s;
@@ -317,7 +317,7 @@ namespace Logic
                 double dis = dot/(face.Magnitude()*v.Magnitude());
                 if (dis > maxDotDisSqr)
                 {
-                    if (this.mGame.Physics.IsActorConnected(pos + Actor.ACTOR_HEIGHT_V3, (Actor)s))
+                    if (this.mGame.Physics.IsActorConnected(pos + ACTOR_HEIGHT_V3, (Actor)s))
                     {
                         // 玩家放过技能，给玩家追击时间，不再查找到
                         if (excludeBuffId != 0 && s.FindBuff(excludeBuffId) != null)
@@ -511,7 +511,7 @@ namespace Logic
                 // range and in plain sight.
                 if ((survivor.ShapeShifting || survivor.Stealthing) ||
                     dis > mProp.SightDis || !mGame.Physics.InSector(this, survivor, mProp.AimAidRange) ||
-                    !mGame.Physics.IsActorConnected(mPos + Actor.ACTOR_HEIGHT_V3, survivor))
+                    !mGame.Physics.IsActorConnected(mPos + ACTOR_HEIGHT_V3, survivor))
                 {
                     value -= UnFoundSubSpeed / 10 * find_error;
                     if (value < 0)
@@ -983,7 +983,7 @@ namespace Logic
         {
             base.CheckBreakCurAction(ev);
             
-            if ((ev & ActionBreakEvent.BeDamageFalling) != 0 && this.Catching)
+            if ((ev & ActionBreakEvent.OnDamage) != 0 && this.Catching)
             {
                 this.mCatching.OnShakeOff();
                 this.mCatching = null;
@@ -1362,7 +1362,7 @@ namespace Logic
                     }
                     switch (result)
                     {
-                        case QTEResult.Succeed:
+                        case QTEResult.Success:
                             ((Survivor)actor).SetShakeOffSwitch(false);
                             break;
 

@@ -491,7 +491,7 @@ namespace Logic
         /// checked. A survivor at exactly pos has a zero diff, giving a NaN cosine that fails the
         /// comparison. The returned list is a shared cache, and the next call clears it.
         /// </summary>
-        public List<Survivor> GetSectorSurvivors(V3 pos, V3 face, double cosHalfRad, double radius, SurvivorStatus statusBit)
+        public List<Survivor> GetSectorSurvivors(V3 pos, V3 face, double cosHalfRad, double radius, SurvivorStatus statusBit = SurvivorStatus.None)
         {
             mCacheSurvivorList.Clear();
             for (int i = 0; i < mActorList.Count; i++)
@@ -678,7 +678,7 @@ namespace Logic
         /// The returned list is the shared mCacheMapObjList, and the next call that uses it clears
         /// it.
         /// </summary>
-        public List<MapObj> GetSceneItemsAround<T>(V3 pos, double radius, bool ignoreHeight) where T : SceneItem
+        public List<MapObj> GetSceneItemsAround<T>(V3 pos, double radius, bool ignoreHeight = false) where T : SceneItem
         {
             List<SceneItem> itemList;
             if (radius > MAX_RADIUS)
@@ -847,7 +847,7 @@ namespace Logic
         /// Returns the highest floor at or below pos.y + addHeight under a circle of the given
         /// radius, following any incline. It returns 0 when there is no such floor.
         /// </summary>
-        public double GetGroundHeight(V3 pos, double addHeight, double radius)
+        public double GetGroundHeight(V3 pos, double addHeight = 0, double radius = 0)
         {
             V2 posMin = pos;
             posMin.x -= radius;
@@ -891,7 +891,7 @@ namespace Logic
         /// Returns the lowest collider bottom at or above pos.y, or double.MaxValue when there is
         /// none. Candidates come from a point query at pos, not from the radius box.
         /// </summary>
-        public double GetCeilingHeight(V3 pos, double radius)
+        public double GetCeilingHeight(V3 pos, double radius = 0)
         {
             V2 posMin = pos;
             posMin.x -= radius;

@@ -1694,7 +1694,7 @@ namespace Logic
                     continue;
                 it.Current.CalcCureRatioScore(config);
 
-                it.Current.TriggerAutoCast(config == mCfgCureInjuredProgress ? AutoCastType.CureOtherInjuredSuccess : AutoCastType.CureOtherFallSuccess, this);
+                it.Current.TriggerAutoCast(config == mCfgCureInjuredProgress ? AutoCastType.CureInjuredSucess : AutoCastType.CureFallSuccess, this);
 
                 if (it.Current == this)
                 {
@@ -2514,7 +2514,7 @@ namespace Logic
                 var survivor = owner.Survivor as Survivor;
                 if (survivor.Removed)
                     return;
-                if (launcher.Status != LauncherStatus.Idle)
+                if (launcher.Status != LauncherStatus.Normal)
                     return;
                 if (!launcher.AddBreaker(owner as Survivor, oa))
                     return;

@@ -24,7 +24,7 @@ namespace Logic
             return new V2(double.Parse(arr[0]), double.Parse(arr[1]));
         }
 
-        public static explicit operator V2(V3 p)
+        public static implicit operator V2(V3 p)
         {
             return new V2(p.x, p.z);
         }

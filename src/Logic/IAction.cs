@@ -1,0 +1,10 @@
+namespace Logic
+{
+    /// <summary>
+    /// An actor's current action (Actor.ActionBase implements it).
+    /// </summary>
+    interface IAction
+    {
+        void Stop();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Logic
+{
+    interface IBuff
+    {
+    }
+}

@@ -1,0 +1,15 @@
+namespace Logic
+{
+    /// <summary>
+    /// The player behind an actor (Actor.PlayerCtrl implements it).
+    /// </summary>
+    interface IPlayerData
+    {
+        int CtrlId { get; }
+        long PlayerId { get; }
+        string PlayerName { get; }
+        int ActorId { get; }
+        bool IsAI { get; }
+        void SetAITreeName(string name);
+    }
+}

@@ -1,0 +1,34 @@
+namespace Logic
+{
+    enum FireworksMachineStatus
+    {
+        Normal,
+        Repairing,
+        Breaking,
+        Broken,
+        Comming,
+        Repaired,
+    }
+
+    enum BoardStatus
+    {
+        Normal,
+        Holding,
+        GroundDown,
+        Destoryed,
+    }
+
+    enum ExitHoleStatus
+    {
+        HIDE,
+        SHOW,
+        OPEN,
+    }
+
+    enum BulletStatus
+    {
+        Prepare,
+        Fire,
+        Stop,
+    }
+}
