@@ -4,6 +4,8 @@ using Xunit;
 
 public class ConfigLoaderTests
 {
+    public ConfigLoaderTests() { ConfigMgr.UnloadAllCfg(); }
+
     [Fact]
     public void TableTextLoadsThroughConfigMgrIntoTypedRows()
     {

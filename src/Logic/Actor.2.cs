@@ -728,8 +728,8 @@ namespace Logic
         private static void _AddCastT<Ta, Tv>(Dictionary<string, CastFunc<Tv>> dict, CastFunc<Ta, Tv> func) where Ta : Actor
         {
             // Delegates are keyed by method name, which is also the skill Action string.
-            // Dictionary.Add throws on a duplicate name.
-            dict.Add(func.Method.Name, (a, v, c, i) => func(((Ta)a), ((Tv)v), c, i));
+            // Dictionary.Add throws on a duplicate name. An actor of another class cannot cast it.
+            dict.Add(func.Method.Name, (a, v, c, i) => a is Ta && func(((Ta)a), ((Tv)v), c, i));
         }
 
         private bool _SkillCast<T>(Dictionary<string, CastFunc<T>> dict, string type, Actor owner, int id, T value, bool isTry)
@@ -752,9 +752,9 @@ namespace Logic
 
             if (LogicUtil.IsShowLog && !isTry)
                 LogicUtil.LogDebug("{3}:[{4}]{0}Skill {1}[{2}]", type, cfg.Action, cfg.Id, owner.Player.CtrlId, owner.Game.FrameCount);
-            // Skills with a wind-up (BeforeFrame > 0) are only checked here, never run: the CD
-            // starts now, but charges and energy are not spent on this path. Dry runs (isTry)
-            // always take the direct path, so they never start a CD.
+            // Skills with a wind-up (BeforeFrame > 0) are only checked here and run when the
+            // wind-up action ends: the CD starts now, but charges and energy are not spent on this
+            // path. Dry runs (isTry) always take the direct path, so they never start a CD.
             if (isTry || cfg.BeforeFrame <= 0)
             {
                 bool succ = func(owner, value, cfg, isTry);
@@ -792,6 +792,7 @@ namespace Logic
                 if (!func(owner, value, cfg, true))
                     return false;
                 owner.SetSkillCDFrame(cfg, owner.mGame.FrameCount + cfg.CDFrame);
+                new ActionBeforeSkillCast<T>(owner, value, cfg, func);
                 return true;
             }
         }

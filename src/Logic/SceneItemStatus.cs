@@ -13,7 +13,6 @@ namespace Logic
     enum BoardStatus
     {
         Normal,
-        Holding,
         GroundDown,
         Destoryed,
     }

@@ -2592,7 +2592,7 @@ namespace Logic
             {
                 LogicUtil.Assert(owner.IsSurvivor);
 
-                if (null == wood || wood.Removed || wood.Status != BoardStatus.Holding)
+                if (null == wood || wood.Removed || wood.Status != BoardStatus.Normal)
                     return;
 
                 mWood = wood;

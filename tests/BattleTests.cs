@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Logic;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class BattleTests
+{
+    const int Killer = 1002, Surv = 2001;
+
+    public BattleTests() { Battle.Load(); }
+
+    [Fact]
+    public void ClassicBotMatchEndsWithAResultAfterBothSidesPlayed()
+    {
+        var b = new Battle("Classic_1", 4, new[] { Killer, Surv, Surv, Surv, Surv }).Run(3000);
+
+        Assert.False(b.Game.IsRunning);
+        Assert.True(b.Game.FrameCount < b.Game.EndFrame, "ended before the time limit");
+        Assert.Equal(5, b.Count("GameResult"));
+        // Survivors repaired, powered and opened a gate and got out; the killer hit, carried and hung.
+        Assert.True(b.Game.UnlockGateAvailable && b.Game.ExitGateOpen);
+        Assert.True(b.Count("FireworkMachineRepaired") >= 2);
+        Assert.True(b.Count("ActorBeHit") >= 2);
+        Assert.Equal(1, b.Count("ActorCatch P1"));
+        Assert.Equal(1, b.Count("ActorBeHook Launcher"));
+        var escaped = b.Game.Survivors.Where(s => s.Status == SurvivorStatus.Escaped).ToList();
+        Assert.Equal(3, escaped.Count);
+        Assert.Single(b.Game.Survivors, s => s.Status == SurvivorStatus.Dead);
+        Assert.All(escaped, s => Assert.True(b.Game.CurGameMode.CalcActorResult(s)));
+        Assert.False(b.Game.CurGameMode.CalcActorResult(b.Killer));
+    }
+
+    [Fact]
+    public void HideBotMatchRunsItsRoundsAndEndsAtTheLastOne()
+    {
+        var b = new Battle("Hide_1", 1, new[] { Killer, Surv, Surv, Surv, Surv });
+        Assert.IsType<GameHide>(b.Game.CurGameMode);
+        Assert.Equal(9999, b.Killer.Pos.x);
+        b.Run(101);
+        Assert.True(Math.Abs(b.Killer.Pos.x) < 20, "the search round brings the killer in");
+        b.Run(1000);
+
+        Assert.False(b.Game.IsRunning);
+        Assert.Equal(500, b.Game.FrameCount);
+        Assert.Equal(2 * 5, b.Count("GameModeRoundChange"));
+        Assert.Contains(b.Game.Survivors, s => s.Status == SurvivorStatus.Dead);
+        Assert.All(b.Game.Survivors, s => Assert.Equal(s.Status == SurvivorStatus.Escaped, b.Game.CurGameMode.CalcActorResult(s)));
+        Assert.Equal(b.Game.Survivors.All(s => s.Status == SurvivorStatus.Dead), b.Game.CurGameMode.CalcActorResult(b.Killer));
+    }
+
+    [Fact]
+    public void RepairsPowerTheGatesOnlyAtThePreconditionThenASurvivorEscapes()
+    {
+        var b = new Battle("Classic_1", 1, new[] { Killer, Surv, Surv }, human: true);
+        var s = b.Survivor(0);
+        var machines = b.Game.FireworksList;
+
+        b.Place(s, machines[0].Areas[0]).Click(2, 10).Run(50);
+        Assert.Equal(FireworksMachineStatus.Repairing, machines[0].Status);
+        Assert.InRange(machines[0].RepairRatio, 0.4, 0.6);
+        b.Run(100, () => machines[0].Status == FireworksMachineStatus.Repaired);
+        Assert.Equal(FireworksMachineStatus.Repaired, machines[0].Status);
+        Assert.Equal(1, b.Game.FixedFireworkMachineCnt);
+        Assert.False(b.Game.UnlockGateAvailable);
+
+        // Below the precondition a gate unlocks only up to its stage ratio and stalls there.
+        var gate = b.Game.ExitGates[0];
+        b.Place(s, gate.GetOAByType("Exit")).Click(2, 104).Run(60);
+        Assert.Equal(0.5, gate.Progress, 3);
+        Assert.False(gate.IsOpen);
+        Assert.False(gate.CanUnlock());
+
+        b.Place(s, machines[1].Areas[0]).Click(2, 10).Run(200, () => b.Game.UnlockGateAvailable);
+        Assert.True(b.Game.UnlockGateAvailable);
+        Assert.All(machines, m => Assert.Equal(FireworksMachineStatus.Repaired, m.Status));
+
+        b.Place(s, gate.GetOAByType("Exit")).Click(2, 104).Run(60, () => gate.IsOpen);
+        Assert.True(gate.IsOpen);
+        Assert.Equal(SurvivorStatus.Normal, s.Status);
+        b.Input(2).SetMove(-gate.CurDir.x, -gate.CurDir.z);
+        b.Run(30, () => s.Status == SurvivorStatus.Escaped);
+        Assert.Equal(SurvivorStatus.Escaped, s.Status);
+        Assert.Equal(1, b.Count("ActorEscape P2"));
+    }
+
+    [Fact]
+    public void KillerHitsTwiceToFellThenCatchesAndHangsTheSurvivor()
+    {
+        var b = new Battle("Classic_1", 1, new[] { Killer, Surv, Surv }, human: true);
+        var k = b.Killer;
+        var s = b.Survivor(0);
+        s.SetPos(new V3(0, 0, -8));
+        k.SetPos(new V3(0, 0, -6.5));
+        k.SetRotate(0, 0, -1);
+
+        b.Press(1, 4).Run(12);
+        Assert.Equal(SurvivorStatus.Injured, s.Status);
+        b.Press(1, 4).Run(12);
+        Assert.Equal(SurvivorStatus.Fall, s.Status);
+        Assert.Equal(2, b.Count("ActorBeHit P2"));
+
+        b.Click(1, 5).Run(2);
+        Assert.Equal(1, b.Count("ActorBeforeSkill P1"));
+        Assert.Equal(SurvivorStatus.Fall, s.Status);
+        b.Run(2);
+        Assert.Equal(SurvivorStatus.Lifted, s.Status);
+        Assert.True(k.Catching);
+        b.Run(10);
+
+        var launcher = b.Game.Launchers[0];
+        b.Place(k, launcher.GetOAByType("lock")).Click(1, 6).Run(2);
+        Assert.Equal(SurvivorStatus.HangUp, s.Status);
+        Assert.Same(s, launcher.Locked);
+        Assert.False(k.Catching);
+        b.Run(300, () => s.Status == SurvivorStatus.Dead);
+        Assert.Equal(SurvivorStatus.Dead, s.Status);
+        Assert.Equal(1, k.KillNum);
+        Assert.True(b.Game.IsRunning, "the other survivor still plays");
+    }
+
+    [Fact]
+    public void SurvivorVaultsTheWindowAndDropsTheBoard()
+    {
+        var b = new Battle("Classic_1", 1, new[] { Killer, Surv }, human: true);
+        var s = b.Survivor(0);
+        var window = (Window)b.Game.Physics.GetMapObjAround(V3.Zero, 99, SceneItemType.Window);
+        var wood = (Wood)b.Game.Physics.GetMapObjAround(V3.Zero, 99, SceneItemType.Wood);
+
+        b.Place(s, window.Areas[0]).Click(2, 14).Run(15);
+        Assert.Equal(1, b.Count("ActorCrossWindow P2"));
+        Assert.True((s.Pos - window.Areas[1].operatingPoint.pos).Magnitude() < 0.3, "landed on the far side");
+
+        b.Place(s, wood.Areas[0]).Click(2, 11).Run(10);
+        Assert.Equal(BoardStatus.GroundDown, wood.Status);
+        Assert.Equal(1, b.Count("WoodGroundDown Wood"));
+    }
+
+    [Fact]
+    public void LoaderRejectsAnUnknownMapAndAMissingFightMiscKey()
+    {
+        Assert.Throws<KeyNotFoundException>(() => new Battle("Classic_1", 1, new int[0], map: "9999"));
+
+        Battle.Load((key, text) => key == "ConfigFightMisc" ? text.Replace("MatchTime\t300\t0\n", "") : text);
+        Assert.Throws<KeyNotFoundException>(() => new Battle("Classic_1", 1, new int[0]));
+    }
+}
