@@ -15,8 +15,11 @@ public class BattleTests
     [Fact]
     public void ClassicBotMatchEndsWithAResultAfterBothSidesPlayed()
     {
-        var b = new Battle("Classic_1", 4, new[] { Killer, Surv, Surv, Surv, Surv }).Run(3000);
+        // The rule the tutorial starts a map with: its first in MapList.
+        string rule = ConfigMgr.GetTextCfg<ConfigMapList>()["1001"].GameRule[0];
+        var b = new Battle(rule, 4, new[] { Killer, Surv, Surv, Surv, Surv }).Run(3000);
 
+        Assert.IsType<GameClassic>(b.Game.CurGameMode);
         Assert.False(b.Game.IsRunning);
         Assert.True(b.Game.FrameCount < b.Game.EndFrame, "ended before the time limit");
         Assert.Equal(5, b.Count("GameResult"));
