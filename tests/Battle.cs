@@ -38,11 +38,12 @@ class Battle
         LogicUtil.Init();
     }
 
-    /// <summary>InitGame, SetMyCtrlId(1), then one PlayerJoin per actor id; ctrl ids from 1 and
-    /// negative player ids, so every actor gets its AI tree unless human is set.</summary>
+    /// <summary>Recording on, InitGame, SetMyCtrlId(1), then one PlayerJoin per actor id; ctrl ids
+    /// from 1 and negative player ids, so every actor gets its AI tree unless human is set.</summary>
     public Battle(string rule, uint seed, int[] actors, bool human = false, string map = "1001")
     {
         Game.CallBack = (g, type, obj, p) => Log.Add(type + " " + Describe(obj));
+        Game.SetRecord(new MemoryStream());
         Sys(CtrlCmdSys.CMD.InitGame, bw => { bw.Write(map); bw.Write(rule); bw.Write(seed); });
         Game.SetMyCtrlId(1);
         for (int i = 0; i < actors.Length; i++)
