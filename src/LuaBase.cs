@@ -287,7 +287,7 @@ internal static class LuaBase {
     }
 
     static object[] GetArgs(ILuaState lua, ParameterInfo[] pis, int startIndex) {
-        object[] args = new Object[pis.Length];
+        object[] args = new object[pis.Length];
         for (int i = 0; i < pis.Length; i++) {
             var pi = pis[i];
             int index = startIndex + i;
