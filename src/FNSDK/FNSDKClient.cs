@@ -9,11 +9,17 @@ namespace FNSDK
 	///		invoke("setCallbackLoginState", param, callback)		
 	/// </code>
 	/// </summary>
+#if UNITY_ANDROID && !UNITY_EDITOR
 	public class FNSDKClient : FNSDKClientAndroid 
+#elif UNITY_IOS && !UNITY_EDITOR
+	public class FNSDKClient : FNSDKClientIOS
+#else
+	public class FNSDKClient : FNSDKClientEditor
+#endif
 	{
 		/// <summary>
-		/// Inherits the Android bridge, so calls made through FNSDK go to the Java class loaded in
-		/// the base constructor.
+		/// Inherits the bridge of the platform it is built for: the Android or iOS native client,
+		/// or elsewhere the editor client, which simulates the SDK.
 		/// </summary>
 		public FNSDKClient() : base()
 		{

@@ -150,7 +150,12 @@ namespace SDK
     }
 
     /// <summary>
-    /// Concrete name used by callers; it adds nothing to the Android client.
+    /// Concrete name used by callers; it adds nothing to the client of the platform it is built
+    /// for: Android, or elsewhere the editor stub.
     /// </summary>
+#if UNITY_ANDROID && !UNITY_EDITOR
     public class SDKClient : SDKClientAndroid{}
+#else
+    public class SDKClient : SDKClientEditor{}
+#endif
 }
