@@ -68,7 +68,7 @@ public class ItemAchievement : ItemRender
         // The mask shows only on the first tier while its status is below 2.
         m_mask.gameObject.TrySetActive(m_data.Index == 1 && syncMission != null && (int)syncMission.m_status < 2);
         bool showLayer = false;
-        List<ConfigMissionLine> list = Logic.ConfigMgr.GetTextCfg<ConfigMission>().GetListByTypeAndGroupAndTeam(MissionType.IT_ACHIEVEMENT, m_data.GroupId, m_data.TeamId);
+        List<ConfigMissionLine> list = Logic.ConfigMgr.GetTextCfg<ConfigMission>().GetListByTypeAndGroupAndTeam((int)PlayerMissionData.MISSION_TYPE.ACHIEVEMENT, m_data.GroupId, m_data.TeamId);
         // A team with a single tier shows its own badge instead of the next one.
         showLayer = list.Count == 1;
         if (syncMission.m_status == SyncMission.MISSION_STATE.GOTREWARD)

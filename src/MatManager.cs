@@ -6,7 +6,6 @@ using System;
 /// Holds per-key material instances. Each colour variant is a separate instance, so setting its
 /// colours does not change the loaded material.
 /// </summary>
-[SLua.CustomLuaClass]
 public class MatManager:Singleton<MatManager>,IDisposable
 {
     Dictionary<string, Material> mDic = new Dictionary<string, Material>();

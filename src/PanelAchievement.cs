@@ -305,7 +305,7 @@ public class PanelAchievement : BasePanel
 
     private ConfigMissionLine[] GetGroupMissions()
     {
-        List<ConfigMissionLine> list = Logic.ConfigMgr.GetTextCfg<ConfigMission>().GetListByTypeAndGroup(MissionType.IT_ACHIEVEMENT, m_achievementType);
+        List<ConfigMissionLine> list = Logic.ConfigMgr.GetTextCfg<ConfigMission>().GetListByTypeAndGroup((int)PlayerMissionData.MISSION_TYPE.ACHIEVEMENT, m_achievementType);
         return SortMissionList(list);
     }
 

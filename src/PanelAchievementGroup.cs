@@ -71,7 +71,7 @@ public class PanelAchievementGroup : BasePanel
         {
             m_list[i].gameObject.TrySetActive(true);
         }
-        List<ConfigMissionLine> list = Logic.ConfigMgr.GetTextCfg<ConfigMission>().GetListByTypeAndGroupAndTeam(MissionType.IT_ACHIEVEMENT, m_groupId, m_teamId);
+        List<ConfigMissionLine> list = Logic.ConfigMgr.GetTextCfg<ConfigMission>().GetListByTypeAndGroupAndTeam((int)PlayerMissionData.MISSION_TYPE.ACHIEVEMENT, m_groupId, m_teamId);
         // Title and description come from the first tier; an empty team list would throw.
         m_txtTitle.text = list[0].Name;
         m_txtDesc.text = list[0].AchieveDesc;

@@ -1,5 +1,4 @@
 using Logic;
-using Message;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -72,14 +71,14 @@ public class PanelCareerBattleData : BasePanel
         m_kDataList.autoSelectFirst = false;
 
         var configBehaviorScore = ConfigMgr.GetTextCfg<ConfigBehaviorScore>();
-        targetMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Target);
-        exploreMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Explore);
-        cooperationMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Cooperation);
-        braveMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Brave);
-        cruelMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Cruel);
+        targetMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Order);
+        exploreMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Exploration);
+        cooperationMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Assistance);
+        braveMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Courage);
+        cruelMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Brutaity);
         breakMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Break);
-        huntMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Hunt);
-        killMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Kill);
+        huntMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Hunter);
+        killMax = configBehaviorScore.GetTypeMaxScore(BehaviourScoreType.Sacrifice);
 
         m_sList = new List<DataInfo>();
         m_kList = new List<DataInfo>();

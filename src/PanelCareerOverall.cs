@@ -118,14 +118,14 @@ public class PanelCareerOverall : BasePanel{
         m_txtExp = m_tran.Find("Top/levelObj/txtExp").GetComponent<Text>();
 
         var cfg = Logic.ConfigMgr.GetTextCfg<ConfigBehaviorScore>();
-        targetMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Target);
-        exploreMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Explore);
-        cooperationMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Cooperation);
-        braveMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Brave);
-        cruelMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Cruel);
+        targetMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Order);
+        exploreMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Exploration);
+        cooperationMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Assistance);
+        braveMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Courage);
+        cruelMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Brutaity);
         breakMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Break);
-        huntMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Hunt);
-        killMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Kill);
+        huntMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Hunter);
+        killMax = cfg.GetTypeMaxScore(Logic.BehaviourScoreType.Sacrifice);
         // The gender icon and both checkmarks start hidden, and nothing in this panel turns them
         // back on. The rank toggles are disabled so the icons act only as a display and cannot be
         // switched.

@@ -75,7 +75,7 @@ public class PanelHeroLvlUp : BasePanel
         // earlier showing moved them.
         Reset();
         heroData = m_params[0] as HeroData;
-        if (heroData.camp == (int) eEntityCamp.Survivor)
+        if (heroData.camp == (int) CAMP.Survivor)
         {
             m_imgBg.SetSprite(ResourceManager.LoadSprite("RoleLvlUp", "survivor_center_bg"));
             m_imgBg.SetNativeSize();
@@ -83,7 +83,7 @@ public class PanelHeroLvlUp : BasePanel
             m_imgTitle.SetSprite(ResourceManager.LoadSprite("RoleLvlUp", "survivor_lvlup_title"));
             m_imgTitle.SetNativeSize();
         }
-        else if (heroData.camp == (int) eEntityCamp.Killer)
+        else if (heroData.camp == (int) CAMP.Killer)
         {
             m_imgBg.SetSprite(ResourceManager.LoadSprite("RoleLvlUp", "killer_center_bg"));
             m_imgBg.SetNativeSize();
@@ -113,7 +113,7 @@ public class PanelHeroLvlUp : BasePanel
     private void OnClickNextStep(GameObject target, PointerEventData eventData)
     {
         // Any camp that is not Survivor reads the killer level table.
-        if (heroData.camp == (int) eEntityCamp.Survivor)
+        if (heroData.camp == (int) CAMP.Survivor)
         {
             var heroCfg = ConfigMgr.GetTextCfg<ConfigLevelSurvivor>();
             var levelData = heroCfg.GetLine(heroData.heroid, heroData.level);

@@ -69,10 +69,10 @@ public class PanelPersonData : BasePanel
         public void SetValue(int totalScore, int[] typeScore)
         {
             ConfigBehaviorScore beCfg = ConfigMgr.GetTextCfg<ConfigBehaviorScore>();
-            int maxTargetScore       = beCfg.GetTypeMaxScore(BehaviourScoreType.Target);
-            int maxExploreScore      = beCfg.GetTypeMaxScore(BehaviourScoreType.Explore);
-            int maxCooperationScore  = beCfg.GetTypeMaxScore(BehaviourScoreType.Cooperation);
-            int maxBraveScore        = beCfg.GetTypeMaxScore(BehaviourScoreType.Brave);
+            int maxTargetScore       = beCfg.GetTypeMaxScore(BehaviourScoreType.Order);
+            int maxExploreScore      = beCfg.GetTypeMaxScore(BehaviourScoreType.Exploration);
+            int maxCooperationScore  = beCfg.GetTypeMaxScore(BehaviourScoreType.Assistance);
+            int maxBraveScore        = beCfg.GetTypeMaxScore(BehaviourScoreType.Courage);
 
             // Index 0 is unused, as the param doc says. Survivor scores sit at 1 to 4 and hunter
             // scores at 5 to 8 of the same array, so the array needs at least 5 entries here.
@@ -168,10 +168,10 @@ public class PanelPersonData : BasePanel
         public void SetValue(int totalScore, int[] typeScore)
         {
             ConfigBehaviorScore beCfg = ConfigMgr.GetTextCfg<ConfigBehaviorScore>();
-            int maxCruelScore  = beCfg.GetTypeMaxScore(BehaviourScoreType.Cruel);
+            int maxCruelScore  = beCfg.GetTypeMaxScore(BehaviourScoreType.Brutaity);
             int maxBreakScore  = beCfg.GetTypeMaxScore(BehaviourScoreType.Break);
-            int maxHuntScore   = beCfg.GetTypeMaxScore(BehaviourScoreType.Hunt);
-            int maxKillScore   = beCfg.GetTypeMaxScore(BehaviourScoreType.Kill);
+            int maxHuntScore   = beCfg.GetTypeMaxScore(BehaviourScoreType.Hunter);
+            int maxKillScore   = beCfg.GetTypeMaxScore(BehaviourScoreType.Sacrifice);
 
             // Hunter scores read indices 5 to 8, so the array needs at least 9 entries.
             int cruelScore = typeScore[5];

@@ -153,7 +153,7 @@ public class PanelSendSkin : BasePanel
         bool isDiscount = PanelMall.IsDiscount(info.mallData);
         if (info.mallData.Price.Length == 1)
         {
-            ConfigItemLine resData = ItemDataManager.GetItem(info.mallData.Price[0].moneyType);
+            ConfigItemLine resData = ItemDataManager.GetItem((int)info.mallData.Price[0].moneyType);
             m_imgMoney.SetSprite(ResourceManager.LoadIcon(resData.Icon));
             m_txtMoney.text = info.mallData.Price[0].price.ToString();
             m_txtCash.text = resData.Name;

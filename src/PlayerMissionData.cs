@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using ConfigCs;
 
 /// <summary>
 /// 玩玩家个人身上保存的任务数据
