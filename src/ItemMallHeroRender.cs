@@ -1,4 +1,5 @@
 using System;
+using Logic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,5 +1,4 @@
 using Logic;
-using Protocols;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -117,7 +117,7 @@ internal class PanelBag : BasePanel
 			{
 				"sell",
 				item
-			}, isBlur: true, null, isSound: false, LayerType.TV);
+			}, true, null, false, LayerType.TV);
 		}
 	}
 
@@ -132,7 +132,7 @@ internal class PanelBag : BasePanel
 		// Rename cards always open the name change panel instead of a use request.
 		if (item2.Type == "ITEM" && item2.SubType == "RENAMECARD")
 		{
-			UIManager.PopPanel<PanelChangeName>(null, isBlur: true, null, isSound: false, LayerType.TV);
+			UIManager.PopPanel<PanelChangeName>(null, true, null, false, LayerType.TV);
 		}
 		else if (item.item_cnt == 1)
 		{
@@ -149,7 +149,7 @@ internal class PanelBag : BasePanel
 			{
 				"use",
 				item
-			}, isBlur: true, null, isSound: false, LayerType.TV);
+			}, true, null, false, LayerType.TV);
 		}
 	}
 

@@ -1,5 +1,4 @@
 using Logic;
-using Message;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -203,7 +202,7 @@ public class PanelCareerBattleData : BasePanel
         SRadarGrade.SetValue(sTotalScore);
         KRadarGrade.SetValue(kTotalScore);
 
-        SRadar.SetValue(sRadarScore);
+        SRadar.SetValue(sRadarScore, true);
         KRadar.SetValue(kRadarScore, false);
 
         m_sList.Clear();

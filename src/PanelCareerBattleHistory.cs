@@ -1,5 +1,4 @@
 using Logic;
-using Message;
 using UnityEngine.UI;
 
 /// <summary>

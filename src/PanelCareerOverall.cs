@@ -276,8 +276,8 @@ public class PanelCareerOverall : BasePanel{
         m_rankKillerIcon.SetData((int)m_protoData.rank_killer, m_protoData.rank_killer_king != 0);
         m_rankSurvivorIcon.SetData((int)m_protoData.rank_survivor, m_protoData.rank_survivor_king != 0);
        
-        m_topRankKillerIcon.SetData((int)m_protoData.rank_killer_top);
-        m_topRankSurvivorIcon.SetData((int)m_protoData.rank_survivor_top);
+        m_topRankKillerIcon.SetData((int)m_protoData.rank_killer_top, false);
+        m_topRankSurvivorIcon.SetData((int)m_protoData.rank_survivor_top, false);
         // Only the season 1 "match" record is used. If there is none, a default CareerData with
         // zero counts is used, and every score becomes 0.
         CareerData[] temp = m_protoData.careerDatas;

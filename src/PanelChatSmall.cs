@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DataTable;
 using Logic;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System;
 using Logic;
-using Message;
 
 /// <summary>
 /// Final confirmation before a mall purchase or gift. It shows the cost, offers to cover a

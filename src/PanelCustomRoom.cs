@@ -1,4 +1,3 @@
-using Assets.Scripts.Framework;
 using DG.Tweening;
 using System.Collections.Generic;
 using System.Linq;

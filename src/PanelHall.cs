@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using SGF;
-using SGF.Network.Sproto;
-using LuaInterface;
 using DG.Tweening;
 using System;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Logic;
-using Protocol;
 using System;
 
 /// <summary>
@@ -337,7 +336,7 @@ public class PanelLoadingWithProBar : BasePanel
             randNum -= kv.Value;
             if (randNum <= 0)
             {
-                ConfigTipsLinkLine cfg = Logic.ConfigMgr.GetTextCfg<Logic.ConfigTipsLink>().GetLine(kv.Key);
+                ConfigTipsLinkLine cfg = Logic.ConfigMgr.GetTextCfg<ConfigTipsLink>().GetLine(kv.Key);
                 // A missing link row falls back to the default text.
                 if (cfg == null)
                     break;

@@ -1,7 +1,5 @@
 using System;
 using DG.Tweening;
-using fogs.proto.msg;
-using fogs.proto.config;
 using Logic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Logic;
-using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

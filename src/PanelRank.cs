@@ -207,7 +207,7 @@ PanelRank : BasePanel
         {
             m_openIndex = 0;
         }
-        (m_tabGrid.ItemRenders[m_openIndex] as RankTabItem).m_toggle.OnClickToggleFirst((m_tabGrid.ItemRenders[m_openIndex] as RankTabItem).gameObject);
+        (m_tabGrid.ItemRenders[m_openIndex] as RankTabItem).m_toggle.OnClickToggleFirst((m_tabGrid.ItemRenders[m_openIndex] as RankTabItem).gameObject, null);
 
         GameDispatcher.Dispatch<bool>("ui_show_btn_group", false);
     }

@@ -1,6 +1,5 @@
 #region Using
 
-using UI;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -122,7 +122,7 @@ class PanelTeamInvite : BasePanel
         }
         if (mType == "invite")
         {
-            TeamModel.Instance.ReplyInvitation(mInviteData, 1);
+            TeamModel.Instance.ReplyInvitation(mInviteData, 1, false);
             // Accepting one team invite declines every queued invite, without blocking the
             // senders.
             for (int i = 0; i < TeamModel.Instance.InviteList.Count; i++)
@@ -135,13 +135,13 @@ class PanelTeamInvite : BasePanel
         else if(mType == "room_invite")
         {
             // A room invite closes the pop-up directly without looking at the queue.
-            CustomRoomModel.Instance.ReplyInvitation(mRoomInviteData.player.playerid, 1);
+            CustomRoomModel.Instance.ReplyInvitation(mRoomInviteData.player.playerid, 1, false);
             HidePanel();
         }
         else
         {
             // Accepting a join request moves on to the next queued request instead of closing.
-            TeamModel.Instance.ReplyApplication(mApplyData, 1);
+            TeamModel.Instance.ReplyApplication(mApplyData, 1, false);
             CheckQueue();
         }
     }

@@ -1,7 +1,6 @@
 using Logic;
 using UnityEngine;
 using UnityEngine.UI;
-using cambrian.uui;
 
 /// <summary>
 /// 排行数据子菜单项

@@ -39,7 +39,7 @@ public static class UISystem
     /// </summary>
     /// <param name="_panelType">界面编号.</param>
     /// <param name="_params">界面参数.</param>
-	public static void Enqueue(EnumPanelType _panelType, object[] _params)
+	public static void Enqueue(EnumPanelType _panelType, object[] _params = null)
     {
         // Only RoleLvlUp is filtered for duplicates; Reward, Achievement and any other type always
         // go into the queue, so the same reward can be shown twice if it is enqueued twice.

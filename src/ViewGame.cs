@@ -571,11 +571,11 @@ class ViewGame : IDisposable
 
         if (Driver.singleton.mViewGame.Game.CurGameMode is GameHide)
         {
-            UIManager.PopPanel<PanelBalanceHide>(new object[] { viewActor }, true, overlayFadeTime: 0.5f, isPopedFormStack: false);
+            UIManager.PopPanel<PanelBalanceHide>(new object[] { viewActor }, true);
         }
         else
         {
-            UIManager.PopPanel<PanelBalance>(new object[] { viewActor }, true, overlayFadeTime: 0.5f, isPopedFormStack: false);
+            UIManager.PopPanel<PanelBalance>(new object[] { viewActor }, true);
         }
     }
 
@@ -1270,12 +1270,12 @@ class ViewGame : IDisposable
                 if (Driver.singleton.mViewGame.Game.CurGameMode is GameHide)
                 {
                     UIManager.HidePanel<PanelQTE>();
-                    UIManager.PopPanel<PanelBalanceHide>(new object[] { viewActor }, true, overlayFadeTime: 0.5f, isPopedFormStack: false);
+                    UIManager.PopPanel<PanelBalanceHide>(new object[] { viewActor }, true);
                 }
                 else
                 {
                     UIManager.HidePanel<PanelQTE>();
-                    UIManager.PopPanel<PanelBalance>(new object[] { viewActor }, true, overlayFadeTime: 0.5f, isPopedFormStack: false);
+                    UIManager.PopPanel<PanelBalance>(new object[] { viewActor }, true);
                 }
             }
         }

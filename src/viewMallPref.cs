@@ -113,7 +113,7 @@ public class viewMallPref : BasePanel
         if(data.mallData.Limitation != null)
         {
             //一次购买数量限制
-            MallRecord[] records = FNSDK.PlayerSystem.mallRecord;
+            MallRecord[] records = PlayerSystem.mallRecord;
             for (int i = 0; i < records.Length; i++)
             {
                 if (records[i].mall_id == data.mallData.Id)

@@ -1,0 +1,9 @@
+/// <summary>
+/// Pop-ups that UISystem queues and shows one at a time in the hall.
+/// </summary>
+public enum EnumPanelType
+{
+    Reward,
+    RoleLvlUp,
+    Achievement,
+}
