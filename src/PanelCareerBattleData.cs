@@ -202,7 +202,7 @@ public class PanelCareerBattleData : BasePanel
         SRadarGrade.SetValue(sTotalScore);
         KRadarGrade.SetValue(kTotalScore);
 
-        SRadar.SetValue(sRadarScore);
+        SRadar.SetValue(sRadarScore, true);
         KRadar.SetValue(kRadarScore, false);
 
         m_sList.Clear();
