@@ -170,13 +170,17 @@ namespace UnityEngine.UI
         internal void NotifyToggleOn(Toggle toggle)
         {
             foreach (Toggle t in Members().ToArray())
-                if (t != toggle && t.isOn) { bool allow = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = allow; }
+                if (t != toggle) SwitchOff(t);
         }
         public void SetAllTogglesOff()
         {
+            foreach (Toggle t in Members().ToArray()) SwitchOff(t);
+        }
+        void SwitchOff(Toggle t)
+        {
             bool allow = allowSwitchOff;
             allowSwitchOff = true;
-            foreach (Toggle t in Members().ToArray()) t.isOn = false;
+            t.isOn = false;
             allowSwitchOff = allow;
         }
     }
