@@ -3,7 +3,7 @@ using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
-using LitJson;
+using Thrift.Protocol;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Logic;
+using Thrift.Protocol;
 using UnityEngine;
 
 /// <summary>

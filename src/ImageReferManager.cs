@@ -1,13 +1,13 @@
 /// <summary>
 /// Holds, for each UI prefab name, the list of sprite keys for its Image components in
 /// GetComponentsInChildren order. It is used to set those sprites again after loading. Nothing is
-/// done in Local load mode.
+/// done in Resources load mode.
 /// </summary>
 public static class ImageReferManager
 {
     public static void Init()
     {
-        if (ResourceManager.m_loadMode == ResourceManager.LoadMode.Local)
+        if (ResourceManager.m_loadMode == ELoadMode.Resources)
         {
             return;
         }
@@ -41,7 +41,7 @@ public static class ImageReferManager
 
     public static void ResetRefer(UnityEngine.GameObject go)
     {
-        if (_dicKey.Count == 0 || ResourceManager.m_loadMode == ResourceManager.LoadMode.Local)
+        if (_dicKey.Count == 0 || ResourceManager.m_loadMode == ELoadMode.Resources)
         {
             return;
         }

@@ -33,7 +33,7 @@ class ItemHudEventNotify : ItemHud
         {
             string spriteName = mCfg.SpriteName;
             // Graphics level 0 uses the "_low" variant of the effect.
-            if ((int)GraphicSetting.Level == 0)
+            if ((int)GraphicSetting.CurLevel == 0)
                 spriteName += "_low";
             mEffect = UIEffect.ShowEffect(trans, spriteName, false);
 

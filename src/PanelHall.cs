@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using SGF;
-using SGF.Network.Sproto;
-using LuaInterface;
+using Thrift.Protocol;
 using DG.Tweening;
 using System;
 

@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Collections;
-using LitJson;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine.SceneManagement;
@@ -411,7 +410,7 @@ public static class ResourceManager
         }, resType, false, false, true, needCRC, 0);
     }
 
-    public static void LoadModel(string path, Action<GameObject> callBack, bool clearDepend)
+    public static void LoadModel(string path, Action<GameObject> callBack, bool clearDepend = false)
     {
         LoadCore(path, delegate (ResourceItem item)
         {

@@ -158,7 +158,7 @@ public static class Util
     /// </summary>
     /// <param name="go">要置灰的节点</param>
     /// <param name="isGray">是否要灰显</param>
-    public static void SetGoGrayShader(GameObject go, bool isGray = true)
+    public static void SetGoGrayShader(this GameObject go, bool isGray = true)
     {
         if (go == null) return;
 
@@ -633,7 +633,7 @@ public static class Util
         return false;
     }
 
-    static public string GetUTF8String(byte[] buffer)
+    static public string GetUTF8String(this byte[] buffer)
     {
         if (buffer == null)
         {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.IO;
 using FNSDK.Platform;
+using Thrift.Protocol;
 using DG.Tweening;
 
 namespace FNSDK

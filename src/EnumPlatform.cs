@@ -1,0 +1,11 @@
+/// <summary>
+/// The platform the client runs on (Driver.m_platform).
+/// </summary>
+public enum EnumPlatform
+{
+    android,
+    ios,
+    web,
+    pc,
+    other,
+}
