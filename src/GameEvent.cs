@@ -1,5 +1,5 @@
 /// <summary>
-/// Names of GameDispatcher events that are referred to by constant.
+/// Names of UI events dispatched through GameDispatcher.
 /// </summary>
 public static class GameEvent
 {

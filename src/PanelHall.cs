@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Thrift.Protocol;
 using DG.Tweening;
 using System;
 
 using FNSDK;
+using Thrift.Protocol;
 using System.Net;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;

@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// A MonoBehaviour of which one instance lives for the whole run. The first one to wake becomes
-/// Instance; when Instance is asked for before any exists, one is made on a new object named
-/// after the type, kept across scene loads.
+/// A MonoBehaviour of which one instance lives for the whole run. The first one to wake (or the
+/// one found in the scene) becomes Instance; when Instance is asked for before any exists, one is
+/// made on a new object named after the type, kept across scene loads.
 /// </summary>
 public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -15,6 +15,12 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
         {
             if (msInstance == null)
             {
+                T[] found = FindObjectsOfType<T>();
+                if (found.Length > 0)
+                {
+                    msInstance = found[0];
+                    return msInstance;
+                }
                 GameObject go = new GameObject(typeof(T).Name);
                 DontDestroyOnLoad(go);
                 msInstance = go.AddComponent<T>();

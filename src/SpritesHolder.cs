@@ -1,9 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the sprites of an atlas prefab, for loading atlases from Resources.
+/// Sits on an atlas prefab and lists its sprites; in Resources mode ResourceManager takes an
+/// atlas's sprites from here.
 /// </summary>
 public class SpritesHolder : MonoBehaviour
 {
-    public Sprite[] Sprites;
+    public Sprite[] Sprites = new Sprite[0];
 }
