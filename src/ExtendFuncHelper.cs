@@ -120,6 +120,14 @@ public static class ExtendFuncHelper
     }
 
     /// <summary>
+    /// The engine vector as the battle logic's double-precision vector.
+    /// </summary>
+    public static Logic.V3 ToV3(this Vector3 v)
+    {
+        return new Logic.V3(v.x, v.y, v.z);
+    }
+
+    /// <summary>
     /// The vector with its components at full float precision, e.g. "(0.125, 1, -2.5)".
     /// </summary>
     public static string ToStrFloat(Vector3 v)
