@@ -108,7 +108,7 @@ public static class ExtendFuncHelper
     /// </summary>
     public static float Angle2(Vector3 from, Vector3 to)
     {
-        return Vector2.Angle(new Vector2(from.x, from.y), new Vector2(to.x, to.y));
+        return Vector3.Angle(new Vector3(from.x, from.y, 0f), new Vector3(to.x, to.y, 0f));
     }
 
     /// <summary>
