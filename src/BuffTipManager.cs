@@ -471,7 +471,7 @@ internal class ItemBattleTip : ItemTip<Logic.ConfigBattleTipLine>
     public override float CalcHideTipTime(float defaultTime)
     {
         // Uses the configured Time instead of defaultTime, so Show must have set mData first.
-        mTipShowEndTime = Time.timeSinceLevelLoad + mData.Time;
+        mTipShowEndTime = Time.timeSinceLevelLoad + (float)mData.Time;
         return mTipShowEndTime;
     }
 }

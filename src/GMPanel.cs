@@ -761,7 +761,7 @@ public class GMPanel : MonoBehaviour
 
     void ChangePersionView(string[] args)
     {
-        Driver.singleton.mViewGame.ChangePersionView(args[0] == "1" ? PersionView.FirstPersion : PersionView.ThirdPersion);
+        Driver.singleton.mViewGame.ChangePersionView(args[0] == "1" ? PersionView.FP : PersionView.TP);
     }
 
     /// <summary>
@@ -1002,7 +1002,7 @@ public class GMPanel : MonoBehaviour
             {
                 return new string[0];
             }
-            return new[] { touchScreenInput.Ref_GetValue("sensitivityY").ToString() };
+            return new[] { touchScreenInput.Ref_GetValue("ySensitivity").ToString() };
         },
         WriteFunc = args =>
         {

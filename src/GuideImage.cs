@@ -38,8 +38,8 @@ class GuideImage : Guide
             // 引导已结束，完成异步
             return;
         }
-        mOriginPos = new Vector2(mCfg.Position.x, mCfg.Position.y);
-        mMoveOffset = new Vector2(mCfg.MoveToPos.x, mCfg.MoveToPos.y) - mOriginPos;
+        mOriginPos = new Vector2((float)mCfg.Position.x, (float)mCfg.Position.y);
+        mMoveOffset = new Vector2((float)mCfg.MoveToPos.x, (float)mCfg.MoveToPos.y) - mOriginPos;
         mMoveTime = mCfg.MoveTime;
         // A zero or negative move time would divide by zero in OnUpdate, so one second is used.
         if (mMoveTime <= 0)

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Util = UnityEngine.Util;
 
 internal class GuideWaitingSeenPosition : Guide
 {

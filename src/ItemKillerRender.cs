@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Logic;
-using fogs.proto.msg;
 
 /// <summary>
 /// Match-list entry for a hunter. It highlights the local player and greys out eliminated players.

@@ -131,7 +131,7 @@ internal class ItemSkillRender
 
         // Plays the ready effect once, on the frame the mask goes from on to off.
         if (mLastMaskEnable && !mImgSkillMask.enabled) {
-            UIEffect.ShowEffect (mBtnSkill.transform, UIEffectShowType.SiblingAfter, "UI_button1");
+            UIEffect.ShowEffectAfter (mBtnSkill.transform, "UI_button1");
         }
         mLastMaskEnable = mImgSkillMask.enabled;
     }

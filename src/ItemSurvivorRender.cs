@@ -1,5 +1,4 @@
 using Logic;
-using fogs.proto.msg;
 using UnityEngine;
 using UnityEngine.UI;
 

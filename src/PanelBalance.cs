@@ -4,7 +4,6 @@ using Logic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Util;
 
 /// <summary>
 /// End-of-match results panel for the quick-match mode, with a personal tab, an overall tab and the

@@ -522,7 +522,7 @@ public class PanelBattle : BasePanel
 
     bool mIsShowKillerOp { get { return !Driver.singleton.mViewGame.IsWatch && (Driver.singleton.mViewGame.MyViewActor as ViewKiller) != null; } }
     bool mIsShowSurvivorOp { get { return !Driver.singleton.mViewGame.IsWatch && mCurrentQteType == 0 && (Driver.singleton.mViewGame.MyViewActor as ViewSurvivor) != null; } }
-    bool mIsShowJoyStick { get { return !Driver.singleton.mViewGame.IsWatch && mCurrentQteType != (int)PanelBattleView.QTE_TYPE.JOY_STICK_INVALID_TYPE; } }
+    bool mIsShowJoyStick { get { return !Driver.singleton.mViewGame.IsWatch && mCurrentQteType != ViewQTE.QTE_TYPE_HITBTN; } }
     bool mIsShowQuickInput { get { return !Driver.singleton.mViewGame.IsWatch && Driver.singleton.mViewGame.Game.CfgGameRule.QuickInputOn; } }
     private void UpdateBattleUI()
     {
@@ -973,8 +973,8 @@ public class PanelBattle : BasePanel
     {
         ConfigSkillCastLine[] cfgPassiveSkillArr = cfgSkillCastArr;
 
-        ConfigSkillCastLine cfgOperateActor = cfgPassiveSkillArr[(int)CAST_SLOT.ACTOR];
-        ConfigSkillCastLine cfgOperateItem = cfgPassiveSkillArr[(int)CAST_SLOT.ITEM];
+        ConfigSkillCastLine cfgOperateActor = cfgPassiveSkillArr[(int)InputType.OperateActor];
+        ConfigSkillCastLine cfgOperateItem = cfgPassiveSkillArr[(int)InputType.OperateItem];
 
         // Killer buttons take priority. If neither panel is active, only the skill slots are
         // updated.
@@ -983,7 +983,7 @@ public class PanelBattle : BasePanel
             UpdateBtnKillerItem(cfgOperateItem);
             UpdateBtnKillerActor(cfgOperateActor);
 
-            UpdateBtnKillerAttack(cfgPassiveSkillArr[(int)CAST_SLOT.ATTACK]);
+            UpdateBtnKillerAttack(cfgPassiveSkillArr[(int)InputType.Attack]);
 
             // A highlight flashes only when a slot goes from empty to filled. The previous configs
             // are saved at the end, so the comparison uses the last call's values. The killer's
@@ -1012,14 +1012,14 @@ public class PanelBattle : BasePanel
             }
         }
 
-        ConfigSkillCastLine skillSkill = cfgPassiveSkillArr[(int)CAST_SLOT.SKILL];
+        ConfigSkillCastLine skillSkill = cfgPassiveSkillArr[(int)InputType.Skill];
         if (skillSkill != null)
         {
             mSkillRenders[0].OnSetData(skillSkill);
         }
         mSkillRenders[0].SetCanOperate(skillSkill != null);
 
-        ConfigSkillCastLine mSkill2 = cfgPassiveSkillArr[(int)CAST_SLOT.SKILL2];
+        ConfigSkillCastLine mSkill2 = cfgPassiveSkillArr[(int)InputType.Skill2];
         if (mSkill2 != null)
         {
             mSkillRenders[1].OnSetData(mSkill2);

@@ -1,4 +1,3 @@
-using cfg;
 using Logic;
 using System;
 using System.Collections.Generic;

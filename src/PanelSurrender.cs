@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Logic;
 
 /// <summary>
 /// Team surrender vote: a countdown bar, an agree/reject choice, and a row of vote states.

@@ -268,7 +268,7 @@ class ViewGame : IDisposable
         mNet = new LogicNet();
         if (token == 0)
         {
-            ret = mNet.Connect(host, port);
+            ret = mNet.Connect(host, port, 0);
             if (!ret)
                 return;
 
@@ -367,7 +367,7 @@ class ViewGame : IDisposable
     /// <param name="playerId"></param>
     /// <param name="actorId"></param>
     /// <param name="additionSkillIdList"></param>
-    public void Dbg_AddPlayer(string name, int ctrlId, long playerId, int actorId, int[] additionSkillIdList)
+    public void Dbg_AddPlayer(string name, int ctrlId, long playerId, int actorId, int[] additionSkillIdList = null)
     {
         CtrlCmdSys cmd = new CtrlCmdSys();
         cmd.cmd = CtrlCmdSys.CMD.PlayerJoin;
@@ -850,12 +850,12 @@ class ViewGame : IDisposable
                                 CtrlCmdPlayer cmdPlayer = cmd as CtrlCmdPlayer;
                                 if (mMyViewActor.IsKiller)
                                 {
-                                    Vector3 rot = Quaternion.LookRotation(new Vector3(cmdPlayer.rotateX, cmdPlayer.rotateY, cmdPlayer.rotateZ)).eulerAngles;
+                                    Vector3 rot = Quaternion.LookRotation(new Vector3((float)cmdPlayer.rotateX, (float)cmdPlayer.rotateY, (float)cmdPlayer.rotateZ)).eulerAngles;
                                     mSceneCamera.LookTowardLerp(rot, -1);
                                 }
                                 else
                                 {
-                                    Vector3 rot = Quaternion.LookRotation(new Vector3(cmdPlayer.rotateX, cmdPlayer.rotateY, cmdPlayer.rotateZ)).eulerAngles;
+                                    Vector3 rot = Quaternion.LookRotation(new Vector3((float)cmdPlayer.rotateX, (float)cmdPlayer.rotateY, (float)cmdPlayer.rotateZ)).eulerAngles;
                                     mSceneCamera.LookTowardLerp(rot, -1);
                                 }
                             }
@@ -911,7 +911,7 @@ class ViewGame : IDisposable
                         var cmd = mPlay.CurCmd as CtrlCmdPlayer;
                         if (cmd != null && cmd.PlayerCtrlId == mMyCtrlId)
                         {
-                            var rot = Quaternion.LookRotation(new Vector3(cmd.rotateX, cmd.rotateY, cmd.rotateZ)).eulerAngles;
+                            var rot = Quaternion.LookRotation(new Vector3((float)cmd.rotateX, (float)cmd.rotateY, (float)cmd.rotateZ)).eulerAngles;
                             mSceneCamera.LookTowardLerp(rot, 0.2f);
                         }
                     }
@@ -1420,25 +1420,25 @@ class ViewGame : IDisposable
                 behavior_score = k.TypeScore,
                 fight_time = (int)Game.GameTime,
                 is_ai = MyViewActor.Actor.Player.IsAI,
-                list = new Logic.SettleData[]
+                list = new SettleData[]
             {
-                new Logic.SettleData("KillSurvivor",k.KillNum),
-                new Logic.SettleData("KnockDownSurvivor",k.KonckDownNum),
-                new Logic.SettleData("BreakFireworksMachine",k.BreakMachineNum),
-                new Logic.SettleData("DeadNum",_deadNum),
-                new Logic.SettleData("EscapedNum",_escapedNum),
-                new Logic.SettleData("lock_survivor_on_launcher",k.LockOnChair),
-                new Logic.SettleData("lock_survivor_on_cellar_launcher",k.LockOnCellarChair),
-                new Logic.SettleData("kill_survivor_after_all_firemachinne_open",k.KillNumAfterAllFireMachinne),
-                new Logic.SettleData("four_survivor_locked_on_cellar_launcher",this.Game.FourSurvivorLockerOnCellarChair),
-                new Logic.SettleData("destory_wood",k.DestoryWoodNum),
-                new Logic.SettleData("catch_survivor_in_closet",k.CatchInClosetNum),
-                new Logic.SettleData("almost_damage",k.AlmostDamageNum),
-                new Logic.SettleData("hit_survivor_onrocket",k.HitSurvivorOnRocket),
-                new Logic.SettleData("fire_bottle_hit_survivor",k.FireBottleHitSurvivorNum),
-                new Logic.SettleData("axe_light_hit_survivor",k.AxeLightHitSurvivorNum),
-                new Logic.SettleData("stealth_time",k.StealthFrameCount/10d),
-                new Logic.SettleData("deadeye_hit_survivor",k.DeadEyeHitSurvivorNum),
+                new SettleData("KillSurvivor",k.KillNum),
+                new SettleData("KnockDownSurvivor",k.KonckDownNum),
+                new SettleData("BreakFireworksMachine",k.BreakMachineNum),
+                new SettleData("DeadNum",_deadNum),
+                new SettleData("EscapedNum",_escapedNum),
+                new SettleData("lock_survivor_on_launcher",k.LockOnChair),
+                new SettleData("lock_survivor_on_cellar_launcher",k.LockOnCellarChair),
+                new SettleData("kill_survivor_after_all_firemachinne_open",k.KillNumAfterAllFireMachinne),
+                new SettleData("four_survivor_locked_on_cellar_launcher",this.Game.FourSurvivorLockerOnCellarChair),
+                new SettleData("destory_wood",k.DestoryWoodNum),
+                new SettleData("catch_survivor_in_closet",k.CatchInClosetNum),
+                new SettleData("almost_damage",k.AlmostDamageNum),
+                new SettleData("hit_survivor_onrocket",k.HitSurvivorOnRocket),
+                new SettleData("fire_bottle_hit_survivor",k.FireBottleHitSurvivorNum),
+                new SettleData("axe_light_hit_survivor",k.AxeLightHitSurvivorNum),
+                new SettleData("stealth_time",k.StealthFrameCount/10d),
+                new SettleData("deadeye_hit_survivor",k.DeadEyeHitSurvivorNum),
                 new SettleData("exit_hole_open_num", Game.ExitHoleOpenNum),
 
                 new SettleData("first_find_enemy", Game.FirstFindEnemy/10d),
@@ -1469,39 +1469,39 @@ class ViewGame : IDisposable
                 total_score = s.TotalScore,
                 behavior_score = s.TypeScore,
                 fight_time = (int)Game.GameTime,
-                list = new Logic.SettleData[]
+                list = new SettleData[]
                 {
-                    new Logic.SettleData("RepairFireworksMachine",s.RepairRatioSum),
-                    new Logic.SettleData("SurvivorEscaped",s.Status == SurvivorStatus.Escaped?1:0),
-                    new Logic.SettleData("SurvivorCureOtherSum",s.CureOtherSum),
-                    new Logic.SettleData("DeadNum",_deadNum),
-                    new Logic.SettleData("EscapedNum",_escapedNum),
-                    new Logic.SettleData("AbilityId",abilityId),
-                    new Logic.SettleData("AbilityLeft",left),
-                    new Logic.SettleData("escaped_from_exithole",s.EscapedFromExitHoleNum),
-                    new Logic.SettleData("curing_fall",s.CuringFallNum),
-                    new Logic.SettleData("qte_success",s.QteSuccessNum),
-                    new Logic.SettleData("qte_num",s.QteNum),
-                    new Logic.SettleData("qte_perfect_success",s.QtePerfectSuccessNum),
-                    new Logic.SettleData("repair_brokenfireworksmachine",s.RepairBrokenFireworksMachineNum),
-                    new Logic.SettleData("cross_window",s.CrossWindowNum),
-                    new Logic.SettleData("save_hangup_survivor",s.SaveHangUpSurvivorNum),
-                    new Logic.SettleData("open_gate",s.OpenGateNum),
-                    new Logic.SettleData("escaped_ffter_falldown_ongroun",s.EscapedAfterFallDownOnGrounNum),
-                    new Logic.SettleData("protect_teammates",s.ProtectTeammatesNum),
-                    new Logic.SettleData("wood_hit_killer",s.WoodHitKillerNum),
-                    new Logic.SettleData("break_launcher_ratio",s.BreakLauncherRatioSum),
-                    new Logic.SettleData("other_all_die_escaped",s.OtherAllDieEscapedNum),
-                    new Logic.SettleData("no_hurt_escaped",s.NoHurtEscapedNum),
-                    new Logic.SettleData("save_hangup_survivor_after_gateopen",s.SaveHangUpSurvivorAfterGateOpen),
-                    new Logic.SettleData("eacaped_on_floor",s.EacapedOnFloorNum),
-                    new Logic.SettleData("escaped_after_two_hangup",s.EscapedAfterTwoHangUpNum),
-                    new Logic.SettleData("escaped_half_time_hurt",(s.HurtFrameCount/10d/Game.GameTime > 0.5 && s.Status == SurvivorStatus.Escaped)?1:0),
-                    new Logic.SettleData("be_huged_num",s.BeHugedNum),
-                    new Logic.SettleData("escaped_from_huged_num",s.EscapedFromHugedNum),
-                    new Logic.SettleData("escaped_type",s.EscapedType),
-                    new Logic.SettleData("dead_type",s.DeadType),
-                    new Logic.SettleData("be_save_from_chair_num",s.BeSaveFromChairNum),
+                    new SettleData("RepairFireworksMachine",s.RepairRatioSum),
+                    new SettleData("SurvivorEscaped",s.Status == SurvivorStatus.Escaped?1:0),
+                    new SettleData("SurvivorCureOtherSum",s.CureOtherSum),
+                    new SettleData("DeadNum",_deadNum),
+                    new SettleData("EscapedNum",_escapedNum),
+                    new SettleData("AbilityId",abilityId),
+                    new SettleData("AbilityLeft",left),
+                    new SettleData("escaped_from_exithole",s.EscapedFromExitHoleNum),
+                    new SettleData("curing_fall",s.CuringFallNum),
+                    new SettleData("qte_success",s.QteSuccessNum),
+                    new SettleData("qte_num",s.QteNum),
+                    new SettleData("qte_perfect_success",s.QtePerfectSuccessNum),
+                    new SettleData("repair_brokenfireworksmachine",s.RepairBrokenFireworksMachineNum),
+                    new SettleData("cross_window",s.CrossWindowNum),
+                    new SettleData("save_hangup_survivor",s.SaveHangUpSurvivorNum),
+                    new SettleData("open_gate",s.OpenGateNum),
+                    new SettleData("escaped_ffter_falldown_ongroun",s.EscapedAfterFallDownOnGrounNum),
+                    new SettleData("protect_teammates",s.ProtectTeammatesNum),
+                    new SettleData("wood_hit_killer",s.WoodHitKillerNum),
+                    new SettleData("break_launcher_ratio",s.BreakLauncherRatioSum),
+                    new SettleData("other_all_die_escaped",s.OtherAllDieEscapedNum),
+                    new SettleData("no_hurt_escaped",s.NoHurtEscapedNum),
+                    new SettleData("save_hangup_survivor_after_gateopen",s.SaveHangUpSurvivorAfterGateOpen),
+                    new SettleData("eacaped_on_floor",s.EacapedOnFloorNum),
+                    new SettleData("escaped_after_two_hangup",s.EscapedAfterTwoHangUpNum),
+                    new SettleData("escaped_half_time_hurt",(s.HurtFrameCount/10d/Game.GameTime > 0.5 && s.Status == SurvivorStatus.Escaped)?1:0),
+                    new SettleData("be_huged_num",s.BeHugedNum),
+                    new SettleData("escaped_from_huged_num",s.EscapedFromHugedNum),
+                    new SettleData("escaped_type",s.EscapedType),
+                    new SettleData("dead_type",s.DeadType),
+                    new SettleData("be_save_from_chair_num",s.BeSaveFromChairNum),
 
 
                     new SettleData("exit_hole_open_num", Game.ExitHoleOpenNum),

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Map;
 
 using Logic;
-using View;
-using NSGame;
 
 class BaseViewGameModeAction
 {

@@ -6,5 +6,8 @@ namespace Logic
     interface IAction
     {
         void Stop();
+        string ActionMethodName { get; }
+        double StartTime { get; }
+        double EndTime { get; }
     }
 }

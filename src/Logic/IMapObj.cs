@@ -1,6 +1,27 @@
 namespace Logic
 {
+    /// <summary>
+    /// An object on the map as the views read it (MapObj implements it).
+    /// </summary>
     interface IMapObj
     {
+        LogicGame Game { get; }
+        V3 Pos { get; }
+        V3 CurDir { get; }
+        bool Removed { get; }
+        LogicGame.MapObjEventCallBack CallBack { get; set; }
+
+        /// <summary>
+        /// Free slot for the side that shows the object (ExtendFuncHelper keeps the view here).
+        /// </summary>
+        object Tag { get; set; }
+
+        bool IsActor { get; }
+        IActor Actor { get; }
+        bool IsSceneItem { get; }
+        ISceneItem SceneItem { get; }
+        bool IsBullet { get; }
+        IBullet Bullet { get; }
+        bool IsDropItem { get; }
     }
 }

@@ -10,6 +10,10 @@ namespace Logic
         string PlayerName { get; }
         int ActorId { get; }
         bool IsAI { get; }
+        int InheritId { get; }
+        int PlayerLvl { get; }
+        int HeroLvl { get; }
+        int RoleIcon { get; }
         void SetAITreeName(string name);
     }
 }

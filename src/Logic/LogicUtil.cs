@@ -183,6 +183,11 @@ namespace Logic
             return InRange(0, max, value);
         }
 
+        public static bool ArrayContain(int[] arr, int value)
+        {
+            return Array.IndexOf(arr, value) >= 0;
+        }
+
         public static void ExportActorPropCode(StreamWriter sw)
         {
             ConfigPropDefLine[] arr = ConfigMgr.GetTextCfg<ConfigPropDef>().All;
