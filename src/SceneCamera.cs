@@ -33,6 +33,8 @@ class SceneCamera
 
     private float mPitch;
     private float mYaw;
+    // What the entrance shot adds to the yaw while it runs.
+    private float mBornYaw;
 
     private SimpleTweenRotation mLookTween = new SimpleTweenRotation();
     private SimpleTweenFloat mBornTween = new SimpleTweenFloat();
@@ -62,7 +64,7 @@ class SceneCamera
     /// </summary>
     public Vector3 EulerAngles
     {
-        get { return new Vector3(mPitch, mYaw + BornYawOffset, 0); }
+        get { return new Vector3(mPitch, mYaw + mBornYaw, 0); }
     }
 
     /// <summary>
@@ -86,17 +88,6 @@ class SceneCamera
     public bool ForceRotating
     {
         get { return !mLookTween.IsFinish || !mBornTween.IsFinish; }
-    }
-
-    private float BornYawOffset
-    {
-        get
-        {
-            if (mBornTween.IsFinish)
-                return 0;
-            float offset = mBornTween.CurValue;
-            return mBornTween.IsFinish ? 0 : offset;
-        }
     }
 
     public void InitCamera()
@@ -197,6 +188,7 @@ class SceneCamera
     public void BornRotate(float time)
     {
         mBornTween.Start(180, 0, SimpleTweenMethod.EaseOut, time);
+        mBornYaw = 180;
     }
 
     public void StartCameraAnim(string animName)
@@ -220,6 +212,12 @@ class SceneCamera
         {
             Quaternion rot = mLookTween.CurValue;
             SetLook(mLookTween.IsFinish ? mLookTween.ToValue : rot);
+        }
+
+        if (!mBornTween.IsFinish)
+        {
+            float yaw = mBornTween.CurValue;
+            mBornYaw = mBornTween.IsFinish ? 0 : yaw;
         }
 
         UpdateTransform();
