@@ -11,11 +11,6 @@ namespace Logic
         bool Removed { get; }
         LogicGame.MapObjEventCallBack CallBack { get; set; }
 
-        /// <summary>
-        /// Free slot for the side that shows the object (ExtendFuncHelper keeps the view here).
-        /// </summary>
-        object Tag { get; set; }
-
         bool IsActor { get; }
         IActor Actor { get; }
         bool IsSceneItem { get; }

@@ -28,7 +28,7 @@ namespace Logic
         LauncherStatus Status { get; }
     }
 
-    interface IRocket : IMapObj
+    interface IRocket
     {
         bool Used { get; }
     }
