@@ -522,7 +522,7 @@ public class PanelBattle : BasePanel
 
     bool mIsShowKillerOp { get { return !Driver.singleton.mViewGame.IsWatch && (Driver.singleton.mViewGame.MyViewActor as ViewKiller) != null; } }
     bool mIsShowSurvivorOp { get { return !Driver.singleton.mViewGame.IsWatch && mCurrentQteType == 0 && (Driver.singleton.mViewGame.MyViewActor as ViewSurvivor) != null; } }
-    bool mIsShowJoyStick { get { return !Driver.singleton.mViewGame.IsWatch && mCurrentQteType != ViewQTE.QTE_TYPE_HITBTN; } }
+    bool mIsShowJoyStick { get { return !Driver.singleton.mViewGame.IsWatch && mCurrentQteType != (int)PanelBattleView.QTE_TYPE.JOY_STICK_INVALID_TYPE; } }
     bool mIsShowQuickInput { get { return !Driver.singleton.mViewGame.IsWatch && Driver.singleton.mViewGame.Game.CfgGameRule.QuickInputOn; } }
     private void UpdateBattleUI()
     {
