@@ -54,6 +54,13 @@ namespace Logic
         {
             return string.Format("({0:f2},{1:f2})", x, z);
         }
+        /// <summary>
+        /// The engine's 2D vector (x, z), for the views.
+        /// </summary>
+        public UnityEngine.Vector2 ToVector2()
+        {
+            return new UnityEngine.Vector2((float)x, (float)z);
+        }
         public double Dot(V2 v1)
         {
             return x * v1.x + z * v1.z;

@@ -166,6 +166,13 @@ namespace Logic
         {
             return string.Format("({0:f2},{1:f2},{2:f2})", x, y, z);
         }
+        /// <summary>
+        /// The same point in the engine's single-precision vector, for the views.
+        /// </summary>
+        public UnityEngine.Vector3 ToVector3()
+        {
+            return new UnityEngine.Vector3((float)x, (float)y, (float)z);
+        }
         public static double Dot(V3 v1, V3 v2)
         {
             return (v1.x * v2.x + v1.y * v2.y + v1.z * v2.z);
