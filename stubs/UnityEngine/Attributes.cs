@@ -22,3 +22,12 @@ namespace UnityEngine
         public AddComponentMenu(string menuName, int order) { }
     }
 }
+
+namespace AOT
+{
+    // Marks a static method that native code calls back (needed by Mono's AOT compiler on iOS).
+    public sealed class MonoPInvokeCallbackAttribute : Attribute
+    {
+        public MonoPInvokeCallbackAttribute(Type type) { }
+    }
+}
