@@ -7,6 +7,12 @@ public class AchievementDataMananger
     public int achievementPointSurvivor;
     public int achievementPointCommon;
     public static AchievementDataMananger singleton;
+
+    // Claim states of a point reward, as AchievementPointStatus returns them; 0 is not claimed.
+    public static class STATE_TYPE
+    {
+        public const int ACHIEVEMENT_GOT = 1;
+    }
     public p_achievement_point_status[] killerAchievementPointStatuses;
     public p_achievement_point_status[] survivorAchievementPointStatuses;
     public p_achievement_point_status[] commonAchievementPointStatuses;

@@ -403,7 +403,7 @@ public class PanelDailyMissionView : BasePanel
             {
                 doneList.Add(missionId);
             }
-            else if (mission.m_status == SyncMission.MISSION_STATE.DOING || mission.m_status == SyncMission.MISSION_STATE.INVALID)
+            else if (mission.m_status == SyncMission.MISSION_STATE.DOING || mission.m_status == SyncMission.MISSION_STATE.CANNTDO)
             {
                 updoneList.Add(missionId);
             }

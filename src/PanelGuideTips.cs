@@ -50,7 +50,7 @@ public class PanelGuideTips : BasePanel
         // screen.
         mBackgroud.rectTransform.anchorMin = mGuide.Cfg.AnchorMin.ToVector2();
         mBackgroud.rectTransform.anchorMax = mGuide.Cfg.AnchorMax.ToVector2();
-        mBackgroud.rectTransform.anchoredPosition = new Vector2(mGuide.Cfg.Position.x, mGuide.Cfg.Position.y);
+        mBackgroud.rectTransform.anchoredPosition = new Vector2((float)mGuide.Cfg.Position.x, (float)mGuide.Cfg.Position.y);
         mText.text = mGuide.Cfg.Body.Replace("\\n","\n");
         // Width is text width plus 75 for padding, with a fixed height of 70; e.g. 200-wide text
         // gives 275 by 70, so long text does not wrap taller.

@@ -1,15 +1,24 @@
 // Stand-in for the Unity engine: Input (keys, mouse, axes, gyro), fed by the host through Input.Set*.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Space = 32, BackQuote = 96,
+        None = 0, Escape = 27, Space = 32, BackQuote = 96,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+    }
 
     public class Gyroscope
     {
@@ -54,6 +63,9 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => s_mouse.Held(button);
         public static bool GetMouseButtonDown(int button) => s_mouse.Down(button);
         public static bool GetMouseButtonUp(int button) => s_mouse.Up(button);
+        // This desktop host has no touch screen: the player's touches come in as the mouse.
+        public static int touchCount => 0;
+        public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException(nameof(index)); }
         public static float GetAxis(string axisName) => s_axes.TryGetValue(axisName, out float v) ? v : 0f;
 
         // Host side: what the user does between frames.

@@ -83,6 +83,8 @@ namespace UnityEngine
         public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100f;
         public bool pixelPerfect { get; set; }
+        public bool overrideSorting { get; set; }
+        public int sortingOrder { get; set; }
     }
 
     public sealed class CanvasGroup : Behaviour
