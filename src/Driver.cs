@@ -44,6 +44,7 @@ public class Driver : MonoBehaviour
     private int mFpsFrames;
     private float mFpsStartTime;
     private int mPauseCount;
+    private bool mStarted;
 
     void Awake()
     {
@@ -86,6 +87,7 @@ public class Driver : MonoBehaviour
                 PopMenu.Init();
                 Singleton<GuideManager>.Instance.Init();
                 NetLayer.AddAllHandler();
+                mStarted = true;
 
                 ShowHall(PanelHall.LoginType.Normal);
             });
@@ -119,8 +121,10 @@ public class Driver : MonoBehaviour
 
     void Update()
     {
-        NetLayer.Update();
         ResourceManager.Update();
+        if (!mStarted)
+            return;
+        NetLayer.Update();
         UIManager.Update();
         UISystem.Update();
         AudioManager.Update();

@@ -1,0 +1,169 @@
+// Stand-in for the engine's player: opens the boot scene (a GameObject with the game's Driver
+// component), runs the frame loop paced at Application.targetFrameRate against the real clock,
+// shows the screen as text and takes the user's input as commands, one a line, from a script file
+// or stdin: wait S, frames N, screen, click PATH, type PATH TEXT, drag PATH DX DY, key NAME,
+// keyup NAME, touch X Y, quit.
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Internal;
+using UnityEngine.UI;
+
+static class Player
+{
+    static readonly Stopwatch sClock = Stopwatch.StartNew();
+    static double sGameTime;
+
+    static int Main(string[] args)
+    {
+        Console.OutputEncoding = Encoding.UTF8;
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        new GameObject("Driver").AddComponent<Driver>();
+        Frame();
+
+        TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+        string line;
+        while (!Application.quitRequested && (line = input.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+                continue;
+            Console.WriteLine("> " + line);
+            try
+            {
+                if (!Run(line))
+                    break;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + e.Message);
+            }
+        }
+        return 0;
+    }
+
+    static float FrameTime => 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
+
+    // One frame of game time, paced so that game time does not run ahead of the real clock.
+    static void Frame()
+    {
+        float dt = FrameTime;
+        sGameTime += dt;
+        int ahead = (int)((sGameTime - sClock.Elapsed.TotalSeconds) * 1000);
+        if (ahead > 0)
+            Thread.Sleep(ahead);
+        PlayerLoop.RunFrame(dt);
+    }
+
+    static bool Run(string line)
+    {
+        string[] a = line.Split(new[] { ' ' }, 2);
+        string arg = a.Length > 1 ? a[1].Trim() : "";
+        switch (a[0])
+        {
+            case "wait":
+                for (int n = (int)Math.Ceiling(float.Parse(arg) / FrameTime); n > 0 && !Application.quitRequested; n--)
+                    Frame();
+                Console.WriteLine("waited " + arg + " s");
+                break;
+            case "frames":
+                for (int n = int.Parse(arg); n > 0 && !Application.quitRequested; n--)
+                    Frame();
+                Console.WriteLine("ran " + arg + " frames");
+                break;
+            case "screen":
+                Screen();
+                break;
+            case "click":
+                EventSystem.SimulateClick(Find(arg));
+                Frame();
+                Console.WriteLine("clicked " + arg);
+                break;
+            case "type":
+            {
+                string[] p = arg.Split(new[] { ' ' }, 2);
+                Find(p[0]).GetComponent<InputField>().SimulateTyping(p.Length > 1 ? p[1] : "");
+                Frame();
+                Console.WriteLine("typed into " + p[0]);
+                break;
+            }
+            case "drag":
+            {
+                string[] p = arg.Split(' ');
+                EventSystem.SimulateDrag(Find(p[0]), new Vector2(float.Parse(p[1]), float.Parse(p[2])));
+                Frame();
+                Console.WriteLine("dragged " + p[0]);
+                break;
+            }
+            case "key":
+            case "keyup":
+                Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true), a[0] == "key");
+                Frame();
+                Console.WriteLine((a[0] == "key" ? "holding " : "released ") + arg);
+                break;
+            case "touch":
+            {
+                string[] p = arg.Split(' ');
+                Input.SetMousePosition(new Vector3(float.Parse(p[0]), float.Parse(p[1]), 0));
+                Input.SetMouseButton(0, true);
+                Frame();
+                Input.SetMouseButton(0, false);
+                Frame();
+                Console.WriteLine("touched " + arg);
+                break;
+            }
+            case "quit":
+                Application.Quit();
+                return false;
+            default:
+                Console.WriteLine("unknown command: " + a[0]);
+                break;
+        }
+        return true;
+    }
+
+    static GameObject Find(string path)
+    {
+        GameObject go = GameObject.Find(path.StartsWith("/") ? path : "/" + path);
+        if (go == null)
+            throw new Exception("no active object at " + path);
+        return go;
+    }
+
+    // The active UI tree: every active object under a canvas, by path, with what it shows.
+    static void Screen()
+    {
+        var roots = UnityEngine.Object.FindObjectsOfType<Canvas>()
+            .Select(c => c.transform.root).Distinct().Where(t => t.gameObject.activeInHierarchy);
+        foreach (Transform root in roots)
+            Print(root, root.name);
+    }
+
+    static void Print(Transform t, string path)
+    {
+        var sb = new StringBuilder(path);
+        var text = t.GetComponents<Text>().FirstOrDefault();
+        var field = t.GetComponents<InputField>().FirstOrDefault();
+        var toggle = t.GetComponents<Toggle>().FirstOrDefault();
+        var slider = t.GetComponents<Slider>().FirstOrDefault();
+        if (field != null) sb.Append(" [input: \"" + field.text + "\"]");
+        else if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
+        if (toggle != null) sb.Append(toggle.isOn ? " [on]" : " [off]");
+        if (slider != null) sb.Append(" [" + slider.value.ToString("0.##") + "]");
+        if (t.GetComponents<Button>().Any()) sb.Append(" [button]");
+        Console.WriteLine(sb.ToString());
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform child = t.GetChild(i);
+            if (child.gameObject.activeSelf)
+                Print(child, path + "/" + child.name);
+        }
+    }
+}
