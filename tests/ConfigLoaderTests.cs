@@ -1,10 +1,22 @@
 using System;
+using System.Collections.Generic;
 using Logic;
 using Xunit;
 
-public class ConfigLoaderTests
+public class ConfigLoaderTests : IDisposable
 {
+    readonly Dictionary<string, string> mTables = new Dictionary<string, string>(LogicUtil.TxtCfg);
+
     public ConfigLoaderTests() { ConfigMgr.UnloadAllCfg(); }
+
+    // The tables of a running client stay as they were loaded.
+    public void Dispose()
+    {
+        LogicUtil.TxtCfg.Clear();
+        foreach (var table in mTables)
+            LogicUtil.TxtCfg[table.Key] = table.Value;
+        ConfigMgr.UnloadAllCfg();
+    }
 
     [Fact]
     public void TableTextLoadsThroughConfigMgrIntoTypedRows()
