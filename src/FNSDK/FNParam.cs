@@ -43,16 +43,18 @@ namespace FNSDK
 				PropertyInfo prop = GetProperty(key);
 				return ToText(prop != null ? prop.GetValue(this, null) : mValues.Get(key, null));
 			}
-			set
-			{
-				PropertyInfo prop = GetProperty(key);
-				if (prop != null)
-					prop.SetValue(this, ToPropertyValue(value, prop.PropertyType), null);
-				else if (value == null)
-					mValues.Remove(key);
-				else
-					mValues[key] = value;
-			}
+			set { Set(key, value); }
+		}
+
+		void Set(string key, object value)
+		{
+			PropertyInfo prop = GetProperty(key);
+			if (prop != null)
+				prop.SetValue(this, ToPropertyValue(value, prop.PropertyType), null);
+			else if (value == null)
+				mValues.Remove(key);
+			else
+				mValues[key] = value;
 		}
 
 		public string get(string key)
@@ -91,13 +93,7 @@ namespace FNSDK
 		/// </summary>
 		public void putObj(string key, FNParam value)
 		{
-			PropertyInfo prop = GetProperty(key);
-			if (prop != null)
-				prop.SetValue(this, ToPropertyValue(value, prop.PropertyType), null);
-			else if (value == null)
-				mValues.Remove(key);
-			else
-				mValues[key] = value;
+			Set(key, value);
 		}
 
 		/// <summary>
