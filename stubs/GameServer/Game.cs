@@ -1,0 +1,250 @@
+// Stands in for the game server: the accounts and roles it keeps in memory, and the requests of
+// the login path (verify, name, create, enter, player data, switches, and what login_success asks
+// for: bag, abilities, buffs, mail, friends, missions, chat; the heartbeat and client values),
+// each answered from that state and from the request.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+public class Account
+{
+    public string Name;
+    public readonly List<Role> Roles = new List<Role>();
+}
+
+public class Role
+{
+    public long Id;
+    public RoleData Data;
+    public int LogoutTime;
+    public readonly List<ItemBag> Items = new List<ItemBag>();
+    public readonly List<HeroData> Heroes = new List<HeroData>();
+    public readonly List<int> Abilities = new List<int>();
+    public readonly List<buff> Buffs = new List<buff>();
+    public readonly List<Mail> Mails = new List<Mail>();
+    /// <summary>Ids of the roles this role follows; two roles following each other are friends.</summary>
+    public readonly List<long> Follows = new List<long>();
+    public int DailyGiftsSent, DailyGiftsReceived;
+    public readonly List<p_mission_data_toc> Missions = new List<p_mission_data_toc>();
+    public readonly List<int> FinishedMissions = new List<int>();
+    public readonly List<p_player_event> Events = new List<p_player_event>();
+    /// <summary>Chat messages kept for the role while it was away.</summary>
+    internal readonly List<toc_player_offline_chat_msg.OfflineMsg> OfflineChat = new List<toc_player_offline_chat_msg.OfflineMsg>();
+    /// <summary>What the client saves with tos_player_client_value_update (guide progress).</summary>
+    public readonly CDict ClientValue = new CDict();
+}
+
+public class Game
+{
+    /// <summary>Lists go out in pages of this size (the client's ConfigMisc *_page_size).</summary>
+    public const int PageSize = 20;
+    /// <summary>The longest role name, as PanelCreateRole counts it.</summary>
+    public const int MaxNameLength = 12;
+    /// <summary>A new role starts at level 1 with this much coin.</summary>
+    public const int StartCoin = 1000;
+
+    public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
+    /// <summary>The feature switches (GlobalConfig.TSwitch names), 1 = on.</summary>
+    public readonly CDict Switches = new CDict
+    {
+        { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
+    };
+    readonly GameServer mServer;
+    long mNextRoleId = 10001;
+
+    internal Game(GameServer server)
+    {
+        mServer = server;
+    }
+
+    public IEnumerable<Role> Roles => Accounts.Values.SelectMany(a => a.Roles);
+
+    static int Now => (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+    bool Online(Role role) => mServer.Sessions.Any(s => s.Role == role && s.Socket != null);
+
+    internal void Left(Session s)
+    {
+        if (s.Role != null)
+            s.Role.LogoutTime = Now;
+    }
+
+    static void Error(Session s, string type, string key, string msg, int code)
+    {
+        s.Send(new toc_player_err_msg { proto_type = type, proto_key = key, err_msg = msg, err_code = code });
+    }
+
+    internal void Handle(Session s, tos_base request)
+    {
+        switch (request)
+        {
+            case tos_player_ping m:
+                s.Send(new toc_player_ping { clientTime = m.clientTime, serverTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
+                return;
+            case tos_login_verify m:
+                Verify(s, m);
+                return;
+        }
+        if (s.Account == null)
+        {
+            GameServer.Log("not verified, dropped " + request.GetType().Name);
+            return;
+        }
+        switch (request)
+        {
+            case tos_login_get_name _:
+                s.Send(new toc_login_get_name { name = SuggestName() });
+                return;
+            case tos_login_create m:
+                Create(s, m.name);
+                return;
+            case tos_login_enter_game m:
+                Enter(s, m.id);
+                return;
+        }
+        Role r = s.Role;
+        if (r == null)
+        {
+            GameServer.Log("no role entered, dropped " + request.GetType().Name);
+            return;
+        }
+        switch (request)
+        {
+            case tos_player_player_data _:
+                s.Send(new toc_player_player_data { data = r.Data });
+                break;
+            case tos_player_system_open_state _:
+                s.Send(new toc_player_system_open_state { dict = Switches });
+                break;
+            case tos_player_item_data _:
+                s.Send(new toc_player_item_data { item_bag = r.Items.ToArray() });
+                break;
+            case tos_player_ability_info _:
+                s.Send(new toc_player_ability_info { abilitys = r.Abilities.ToArray() });
+                break;
+            case tos_player_buff_list _:
+                s.Send(new toc_player_buff_list { list = r.Buffs.ToArray() });
+                break;
+            case tos_player_mail_list m:
+                s.Send(new toc_player_mail_list { page = m.page, total_number = r.Mails.Count, list = Page(r.Mails, m.page) });
+                break;
+            case tos_friend_follow_list m:
+            {
+                var list = Roles.Where(o => r.Follows.Contains(o.Id)).ToList();
+                s.Send(new toc_friend_follow_list { page = m.page, total_number = list.Count, follow_list = Page(list, m.page).Select(o => Friend(r, o)).ToArray() });
+                break;
+            }
+            case tos_friend_fans_list m:
+            {
+                var list = Roles.Where(o => o.Follows.Contains(r.Id)).ToList();
+                s.Send(new toc_friend_fans_list { page = m.page, total_number = list.Count, fans_list = Page(list, m.page).Select(o => Friend(r, o)).ToArray() });
+                break;
+            }
+            case tos_friend_recommend_list m:
+            {
+                var list = Roles.Where(o => o != r && !r.Follows.Contains(o.Id)).ToList();
+                s.Send(new toc_friend_recommend_list { page = m.page, total_number = list.Count, recommend_list = Page(list, m.page).Select(o => Friend(r, o)).ToArray() });
+                break;
+            }
+            case tos_friend_daily_gift_info _:
+                s.Send(new toc_friend_daily_gift_info { daily_receive = r.DailyGiftsReceived, daily_send = r.DailyGiftsSent });
+                break;
+            case tos_player_mission_data _:
+                s.Send(new toc_player_mission_data { missions = r.Missions.ToArray(), finished_missions = r.FinishedMissions.ToArray() });
+                break;
+            case tos_player_view_chat_msg_cache _:
+                s.Send(new toc_player_offline_chat_msg { list = r.OfflineChat.ToArray() });
+                break;
+            case tos_player_client_value_update m:
+                foreach (var kv in m.dict)
+                    r.ClientValue[kv.Key] = kv.Value;
+                break;
+            default:
+                GameServer.Log("not handled: " + request.GetType().Name);
+                break;
+        }
+    }
+
+    static T[] Page<T>(List<T> list, int page) => list.Skip((page - 1) * PageSize).Take(PageSize).ToArray();
+
+    FriendData Friend(Role viewer, Role other) => new FriendData
+    {
+        playerId = other.Id, name = other.Data.name, level = other.Data.level, icon = other.Data.icon,
+        logout_time = other.LogoutTime, handle = Online(other) ? 1 : 0,
+        isFriend = viewer.Follows.Contains(other.Id) && other.Follows.Contains(viewer.Id),
+    };
+
+    /// <summary>The account's roles; an account seen for the first time is made with none. The
+    /// account's other sessions are kicked out.</summary>
+    void Verify(Session s, tos_login_verify m)
+    {
+        if (string.IsNullOrEmpty(m.account))
+        {
+            Error(s, "login", "verify", "账号不能为空", 1);
+            return;
+        }
+        Account account;
+        if (!Accounts.TryGetValue(m.account, out account))
+            Accounts[m.account] = account = new Account { Name = m.account };
+        foreach (Session other in mServer.Sessions.Where(o => o != s && o.Account == account).ToList())
+        {
+            other.Send(new toc_player_kickout { msg = "您的账号已在别处登录" });
+            Left(other);
+            mServer.End(other);
+        }
+        s.Account = account;
+        s.Role = null;
+        s.Send(new toc_login_verify
+        {
+            uid = account.Name,
+            list = account.Roles.Select(r => new toc_login_verify.RoleInfo { id = r.Id, name = r.Data.name }).ToArray(),
+            sdk_ret = "",
+        });
+    }
+
+    string SuggestName()
+    {
+        for (long n = mNextRoleId; ; n++)
+        {
+            string name = "玩家" + n;
+            if (!Roles.Any(r => r.Data.name == name))
+                return name;
+        }
+    }
+
+    void Create(Session s, string name)
+    {
+        name = (name ?? "").Trim();
+        string refusal = name.Length == 0 ? "名字不能为空"
+            : name.Length > MaxNameLength ? "名字不能多于12个字"
+            : Roles.Any(r => r.Data.name == name) ? "名字已被使用"
+            : s.Account.Roles.Count > 0 ? "已有角色" : null;
+        if (refusal != null)
+        {
+            Error(s, "login", "create", refusal, 1);
+            return;
+        }
+        var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = StartCoin } };
+        s.Account.Roles.Add(role);
+        GameServer.Log("role created: " + s.Account.Name + "/" + name + " id " + role.Id);
+        s.Send(new toc_login_create { id = role.Id, name = name });
+    }
+
+    /// <summary>Enters the game with one of the account's roles; what the client keeps about the
+    /// role (client values, heroes, events) follows at once.</summary>
+    void Enter(Session s, long roleId)
+    {
+        Role role = s.Account.Roles.FirstOrDefault(r => r.Id == roleId);
+        if (role == null)
+        {
+            Error(s, "login", "enter_game", "角色不存在", 2);
+            return;
+        }
+        s.Role = role;
+        s.Send(new toc_login_enter_game { playerid = role.Id, server_time = Now });
+        s.Send(new toc_player_client_value { dict = role.ClientValue });
+        s.Send(new toc_player_hero_data { list = role.Heroes.ToArray() });
+        s.Send(new toc_player_event_list { list = role.Events.ToArray() });
+        GameServer.Log("entered: " + s);
+    }
+}
