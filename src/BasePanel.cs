@@ -366,7 +366,8 @@ public abstract class BasePanel
         maskTran.SetParent(m_tran.parent, false);
         maskTran.anchoredPosition = Vector2.zero;
         // Right under the panel, over everything shown before it.
-        maskTran.SetSiblingIndex(m_tran.GetSiblingIndex());
+        maskTran.SetAsLastSibling();
+        m_tran.SetAsLastSibling();
         m_mask.GetComponent<Image>().color = new Color(0, 0, 0, alpha);
         m_mask.SetActive(true);
     }
