@@ -5,7 +5,8 @@ using Xunit;
 public class LoadingTimerTests
 {
     // The map's table loads through its bundle path as Driver loads it (the text, then its bytes
-    // from the cache); a copy downloaded under the writable root's res/ comes before the shipped one.
+    // from the cache); a copy downloaded under the writable root's res/ comes before the shipped one,
+    // and a missing one is reported.
     [Fact]
     public void MapTableLoadsThroughItsBundlePathDownloadedCopyFirst()
     {
@@ -31,6 +32,11 @@ public class LoadingTimerTests
         {
             File.Delete(downloaded);
         }
+
+        // A table that does not ship is reported to the caller as no lines.
+        string[] lines = new string[0];
+        ResourceManager.LoadTextLine("Text/Nowhere", l => lines = l);
+        Assert.True(Client.RunUntil(() => lines == null));
     }
 
     // A timeout fires once, on the first frame past its delay; one removed before then never
