@@ -79,6 +79,8 @@ public class Driver : MonoBehaviour
                 LogicUtil.mWriteLog = WriteLogicLog;
                 LogicUtil.mGetKeyCode = name => (int)(KeyCode)Enum.Parse(typeof(KeyCode), name);
                 LogicUtil.Init();
+                // The battle views take these materials from the cache (MatManager.Init).
+                ResourceManager.LoadMulti(new[] { StringMapping.GetMaterialPath("mat_XRay"), StringMapping.GetMaterialPath("mat_RongJie"), StringMapping.GetMaterialPath("mat_Stealth") }, null, null);
 
                 AudioManager.Init();
                 WordFiterManager.Init();
