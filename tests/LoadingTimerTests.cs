@@ -15,6 +15,8 @@ public class LoadingTimerTests
         byte[] Load()
         {
             byte[] bytes = null;
+            ResourceManager.Clear(EResType.Scene);
+            ResourceManager.Clear(EResType.Text);
             ResourceManager.LoadText(path, text => bytes = ResourceManager.LoadBytes(path));
             Assert.True(Client.RunUntil(() => bytes != null));
             return bytes;
