@@ -88,11 +88,12 @@ internal static class PlayerSystem
 
     /// <summary>
     /// Replaces the whole RoleData object, so references held to the previous instance no longer
-    /// see updates.
+    /// see updates; the views showing the role refresh, also when login_success reached them first.
     /// </summary>
     static void HandleProto(toc_player_player_data proto)
     {
         roleData = proto.data;
+        GameDispatcher.Dispatch("role_info_update");
     }
 
     /// <summary>
