@@ -81,6 +81,8 @@ public class Driver : MonoBehaviour
                 LogicUtil.Init();
                 // The battle views take these materials from the cache (MatManager.Init).
                 ResourceManager.LoadMulti(new[] { StringMapping.GetMaterialPath("mat_XRay"), StringMapping.GetMaterialPath("mat_RongJie"), StringMapping.GetMaterialPath("mat_Stealth") }, null, null);
+                // Tips take the font from the cache.
+                ResourceManager.LoadFont("Normal", font => { });
 
                 AudioManager.Init();
                 WordFiterManager.Init();
@@ -89,6 +91,11 @@ public class Driver : MonoBehaviour
                 PopMenu.Init();
                 Singleton<GuideManager>.Instance.Init();
                 NetLayer.AddAllHandler();
+                // The models whose static handlers read their singleton are made before any
+                // server message can arrive.
+                new PlayerMissionData();
+                new AchievementDataMananger();
+                new NetworkManager();
                 mStarted = true;
 
                 ShowHall(PanelHall.LoginType.Normal);
@@ -133,6 +140,7 @@ public class Driver : MonoBehaviour
         SoundManager.Instance.Update();
         Singleton<GuideManager>.Instance.Update();
         VoiceRecord.Update();
+        NetworkManager.singleton.Update();
         if (mViewGame != null)
             mViewGame.Update();
 

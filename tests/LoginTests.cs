@@ -19,29 +19,14 @@ public class LoginTests : IDisposable
     const string CreateRole = "tipLayer/PanelCreateRole/";
     const string Head = "contentLayer/PanelMain/UnChange/top/Head/";
     readonly GameServer mServer = new GameServer(0);
-    readonly bool mSdkOn;
 
     public LoginTests()
     {
         mServer.Start();
         Client.Start();
-        // Start-up duties that Driver does not do yet: the mission model exists before the server's
-        // messages arrive, and the tips' font is loaded.
-        if (PlayerMissionData.singleton == null)
-            new PlayerMissionData();
-        ResourceManager.LoadFont("Normal", font => { });
         WriteServerList(mServer);
-        // A typed account logs in while the platform SDK is off (SdkManager.mEnable); the login
-        // screen reopens with the account box.
-        mSdkOn = FNSDK.SdkManager.Instance.Enable;
-        SdkEnabled(false);
         Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
         Until(() => Client.Find(Login + "inputAccount") != null);
-    }
-
-    static void SdkEnabled(bool on)
-    {
-        typeof(FNSDK.SdkManager).GetField("mEnable", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(FNSDK.SdkManager.Instance, on);
     }
 
     /// <summary>The client's server list names these servers, with ids from 1.</summary>
@@ -52,12 +37,11 @@ public class LoginTests : IDisposable
                 "\",\"host\":\"127.0.0.1\",\"port\":" + s.Port + ",\"open\":true,\"icon\":\"Normal\",\"recommend\":true}")) + "]}");
     }
 
-    /// <summary>The client goes back to the login screen as the other tests expect it: the SDK as it
-    /// was, the shipped server list, no recent server.</summary>
+    /// <summary>The client goes back to the login screen as the other tests expect it: the shipped
+    /// server list, no recent server.</summary>
     public void Dispose()
     {
         mServer.Stop();
-        SdkEnabled(mSdkOn);
         File.Copy(Path.Combine(Battle.Assets, "serverlist.txt"), Path.Combine(Client.Data, "serverlist.txt"), true);
         PlayerPrefs.SetString("recentServerIdList", "");
         GlobalConfig.recentServerIdList = new string[0];

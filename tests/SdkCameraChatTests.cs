@@ -2,37 +2,39 @@ using System.Linq;
 using System.Reflection;
 using FNSDK;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class SdkCameraChatTests
 {
-    const string Login = "rootLayer/PanelHall/UnChange/simulateLogin/btnLogin", Tip = "tipLayer/PanelTip/bg/";
-
-    // Login with the SDK not logged in goes to the SDK first (FNSDKApi, the editor client); its
-    // answer reaches the login-state callback SdkManager registered at start, which keeps the user's
-    // data and resumes the login up to the server (none runs here). The callback stays registered:
-    // after a logout clears the login, the next login goes through it again.
+    // This desktop build runs with the platform SDK off (typed accounts); the SDK layer itself still
+    // works through FNSDKApi and the editor client: a login reaches the login-state callback saved
+    // before it, with the user's data, and the callback stays saved for the next login.
     [Fact]
-    public void LoginGoesThroughTheSdkAndResumesWithItsUser()
+    public void SdkLoginReachesTheSavedLoginStateCallbackWithTheUser()
     {
-        Client.Start();
-        SdkManager sdk = SdkManager.Instance;
-        for (int i = 0; i < 2; i++)
+        Assert.False(SdkManager.Instance.Enable);
+        var results = new System.Collections.Generic.List<FNParam>();
+        FNSDKApi<FNSDKClient>.invoke("setCallbackLoginState", new FNParam(), (code, msg, data) =>
         {
-            sdk.ClearLogin();
-            EventSystem.SimulateClick(Client.Find(Login));
-            Assert.True(Client.RunUntil(() => Client.Find("tipLayer/PanelTip") != null));
-            Assert.Equal("连接服务器失败", Client.Text(Tip + "tipDesc/txtContent"));
-            EventSystem.SimulateClick(Client.Find(Tip + "btnGroup/btnOK"));
-
-            Assert.True(sdk.IsFnLogin());
-            Assert.Equal("u_001", sdk.FnParam["uid"]);
-            FNParam ext = sdk.FnParam["ext"];
-            Assert.Equal("u_001", ext["uid"]);
-            Assert.Equal(sdk.PlatformInfo.fngid, ext["fngid"]);
-            Assert.Equal(32, ext["token"].Length);
+            Assert.Equal(1, code);
+            var user = new FNParam();
+            user.fromJson(data);
+            results.Add(user);
+        });
+        foreach (string uid in new[] { "alice", "" })
+        {
+            var login = new FNParam();
+            login.put("uid", uid);
+            login.put("name", "Alice");
+            FNSDKApi<FNSDKClient>.invoke("login", login);
         }
+        Assert.Equal(2, results.Count);
+        Assert.Equal("alice", results[0]["uid"]);
+        Assert.Equal("Alice", results[0]["name"]);
+        var ext = new FNParam();
+        ext.fromJson(results[0]["ext"]);
+        Assert.Equal(32, ext["token"].Length);
+        Assert.Equal("u_001", results[1]["uid"]);
     }
 
     // An offline battle as the killer: the entrance is shot in third person, the camera FollowRadius
@@ -64,7 +66,7 @@ public class SdkCameraChatTests
         finally
         {
             Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
-            Client.RunUntil(() => Client.Find(Login) != null);
+            Client.RunUntil(() => Client.Find("rootLayer/PanelHall/UnChange/simulateLogin/btnLogin") != null);
         }
     }
 

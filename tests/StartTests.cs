@@ -23,6 +23,7 @@ public class StartTests
             EventSystem.SimulateClick(Client.Find("tipLayer/PanelTip/bg/btnGroup/btnOK"));
         }
         Assert.True(Client.RunUntil(() => Client.Text(Login + "btnServer/serverItem/txtName") == "Local"));
+        Assert.NotNull(Client.Find(Login + "inputAccount"));
         Assert.NotNull(Client.Find(Login + "btnLogin"));
         Assert.NotNull(Client.Find(Login + "btnNotice"));
     }
