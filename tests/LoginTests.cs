@@ -179,7 +179,7 @@ public class LoginTests : IDisposable
     }
 
     [Fact]
-    public void EmptyOrTakenRoleNameIsRefused()
+    public void EmptyFilteredOrTakenRoleNameIsRefused()
     {
         CreateRoleAndEnter("carol", "Carol");
         Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
@@ -191,6 +191,10 @@ public class LoginTests : IDisposable
         Client.Find(CreateRole + "inputWindow/InputField").GetComponent<InputField>().text = "";
         EventSystem.SimulateClick(Client.Find(CreateRole + "btn_confirm"));
         Assert.True(Until(() => TipShown("名字不能为空")));
+        // A name with a word of the shipped word filter is refused the same way.
+        Client.Find(CreateRole + "inputWindow/InputField").GetComponent<InputField>().text = "TheGM";
+        EventSystem.SimulateClick(Client.Find(CreateRole + "btn_confirm"));
+        Assert.True(Until(() => TipShown("昵称包含敏感词")));
 
         // The server refuses a name in use with toc_player_err_msg, whose tip shows.
         Client.Find(CreateRole + "inputWindow/InputField").GetComponent<InputField>().SimulateTyping("Carol");
