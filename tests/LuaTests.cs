@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using Xunit;
 
@@ -12,7 +11,6 @@ using Xunit;
 /// </summary>
 public class LuaTests : IDisposable
 {
-    const int ExeLua = 131073, ServerValue = 131120;
     const string Base = "local b = _G['base.cs'] ";
     const string RecvHook = "_G['hook.cs'].set_hook('Net_TcpRecv') hooks.Net_TcpRecv = ";
 
@@ -31,7 +29,9 @@ public class LuaTests : IDisposable
 
     static string Lua(string code) { string result; Assert.True(LuaHook.ExeLua(code, out result), result); return result; }
 
-    static Action<BinaryWriter> Code(int id, string code) { return w => { w.Write(id); w.Write(code); }; }
+    static toc_player_exe_lua Code(int id, string code) { return new toc_player_exe_lua { id = id, code = code }; }
+
+    static toc_player_server_value FixCode(string code) { return new toc_player_server_value { dict = CDict.Single("fix_code", code) }; }
 
     [Fact]
     public void MainLuaIsLoadedAtStart()
@@ -46,11 +46,11 @@ public class LuaTests : IDisposable
     {
         Lua(RecvHook + "function(p) " + Base + "local id = b.member_get(b.get_member(b.class_type(p), 'id')[1], p) "
             + "if id == 1 then consumed = id return true end end");
-        using (var wire = new Wire())
+        using (var wire = new ServerEnd())
         {
-            wire.Send(ExeLua, Code(1, "return 'one'"));
-            wire.Send(ExeLua, Code(2, "return 'two'"));
-            Assert.Equal(2, wire.Recv(ExeLua).ReadInt32());
+            wire.Send(Code(1, "return 'one'"));
+            wire.Send(Code(2, "return 'two'"));
+            Assert.Equal(2, wire.Recv<tos_player_exe_lua>().id);
         }
         Assert.Equal("1", Lua("return consumed"));
     }
@@ -60,16 +60,16 @@ public class LuaTests : IDisposable
     [Fact]
     public void ServerCodeRunsAndItsResultGoesBack()
     {
-        using (var wire = new Wire())
+        using (var wire = new ServerEnd())
         {
-            wire.Send(ExeLua, Code(5, "return 6 * 7"));
-            wire.Send(ExeLua, Code(6, "error('boom')"));
+            wire.Send(Code(5, "return 6 * 7"));
+            wire.Send(Code(6, "error('boom')"));
             foreach (var expected in new[] { Tuple.Create(5, true, "42"), Tuple.Create(6, false, ":1: boom") })
             {
-                BinaryReader reply = wire.Recv(ExeLua);
-                Assert.Equal(expected.Item1, reply.ReadInt32());
-                Assert.Equal(expected.Item2, reply.ReadBoolean());
-                Assert.EndsWith(expected.Item3, reply.ReadString());
+                var reply = wire.Recv<tos_player_exe_lua>();
+                Assert.Equal(expected.Item1, reply.id);
+                Assert.Equal(expected.Item2, reply.ok);
+                Assert.EndsWith(expected.Item3, reply.msg);
             }
         }
     }
@@ -95,10 +95,9 @@ public class LuaTests : IDisposable
     [Fact]
     public void FixCodeFromTheServerRuns()
     {
-        using (var wire = new Wire())
+        using (var wire = new ServerEnd())
         {
-            wire.Send(ServerValue, w => w.Write("{\"fix_code\": \"" + Base
-                + "b.member_set(b.get_member(b.get_type('NetLayer'), 'ShowDetail')[1], nil, true)\"}"));
+            wire.Send(FixCode(Base + "b.member_set(b.get_member(b.get_type('NetLayer'), 'ShowDetail')[1], nil, true)"));
             Assert.True(Client.RunUntil(() => NetLayer.ShowDetail));
         }
     }
@@ -122,28 +121,26 @@ public class LuaTests : IDisposable
             + "coroutines[9] = coroutine.create(function() coroutine.yield() error('coroutine fails') end) _G['hook.cs'].start_coroutine(9)");
         TextWriter stderr = Console.Error;
         var log = new StringWriter();
-        using (var wire = new Wire())
+        using (var wire = new ServerEnd())
         {
-            wire.Send(ServerValue, w => w.Write("{\"fix_code\": \"error('fix fails')\"}"));
-            wire.Send(ExeLua, Code(3, "return 3"));
+            wire.Send(FixCode("error('fix fails')"));
+            wire.Send(Code(3, "return 3"));
             Console.SetError(log);
-            try { Assert.Equal(3, wire.Recv(ExeLua).ReadInt32()); } finally { Console.SetError(stderr); }
+            try { Assert.Equal(3, wire.Recv<tos_player_exe_lua>().id); } finally { Console.SetError(stderr); }
         }
         Assert.Matches(@"call_hook\(Net_TcpRecv\) error\[LUA_ERRRUN\] : .*:1: hook fails", log.ToString());
         Assert.Matches(@"LoadFixCode error\[LUA_ERRRUN\] : .*:1: fix fails", log.ToString());
         Assert.Matches(@"call_coroutine\(9\) error\[LUA_ERRRUN\] : .*coroutine fails", log.ToString());
     }
 
-    /// <summary>The server's end of a NetLayer connection, in NetConnect's framing and mask.</summary>
-    sealed class Wire : IDisposable
+    /// <summary>The server's end of a NetLayer connection, through the game server stand-in's wire code.</summary>
+    sealed class ServerEnd : IDisposable
     {
-        static readonly MethodInfo Mask = typeof(NetConnect).GetMethod("MaskBuf", BindingFlags.NonPublic | BindingFlags.Static);
-        static readonly MethodInfo Adler = typeof(NetConnect).GetMethod("Adler32", BindingFlags.NonPublic | BindingFlags.Static);
         Socket mSk;
         BinaryReader mIn;
         uint mSent, mRecv;
 
-        public Wire()
+        public ServerEnd()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -160,30 +157,14 @@ public class LuaTests : IDisposable
             listener.Stop();
         }
 
-        public void Send(int type, Action<BinaryWriter> fields)
-        {
-            var ms = new MemoryStream();
-            var w = new BinaryWriter(ms);
-            w.Write(new byte[6]); w.Write(type); fields(w); w.Write(0u);  // length, Adler-32, type, fields, sid
-            byte[] b = ms.ToArray();
-            var crc = (uint)Adler.Invoke(null, new object[] { b, 6, b.Length });
-            Mask.Invoke(null, new object[] { b, crc + ++mSent, 6, b.Length });
-            BitConverter.GetBytes((ushort)b.Length).CopyTo(b, 0);
-            BitConverter.GetBytes(crc).CopyTo(b, 2);
-            mSk.Send(b);
-        }
+        public void Send(toc_base msg) { mSk.Send(Wire.Frame(Wire.WriteToc(msg), ++mSent)); }
 
-        /// <summary>The client's next message, sent within its next frames; read past its type.</summary>
-        public BinaryReader Recv(int type)
+        /// <summary>The client's next message, sent within its next frames.</summary>
+        public T Recv<T>() where T : tos_base
         {
             Assert.True(Client.RunUntil(() => mSk.Available > 0));
             int length = mIn.ReadUInt16();
-            uint crc = mIn.ReadUInt32();
-            byte[] b = mIn.ReadBytes(length - 6);
-            Mask.Invoke(null, new object[] { b, crc + ++mRecv, 0, b.Length });
-            var reader = new BinaryReader(new MemoryStream(b));
-            Assert.Equal(type, reader.ReadInt32());
-            return reader;
+            return Assert.IsType<T>(Wire.ReadTos(Wire.Unframe(mIn.ReadBytes(length - 2), ++mRecv)));
         }
 
         public void Dispose() { NetLayer.Close(); mSk.Close(); }
