@@ -86,7 +86,8 @@ public class Driver : MonoBehaviour
 
                 AudioManager.Init();
                 WordFiterManager.Init();
-                ImageReferManager.Init();
+                // ImageReferManager reads its table from the cache.
+                ResourceManager.LoadText("Text/ImageRefer", text => ImageReferManager.Init());
                 UIManager.Init();
                 PopMenu.Init();
                 Singleton<GuideManager>.Instance.Init();
