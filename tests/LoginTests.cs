@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using FNSDK;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -26,7 +27,7 @@ public class LoginTests : IDisposable
         Client.Start();
         WriteServerList(mServer);
         Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
-        Until(() => Client.Find(Login + "inputAccount") != null);
+        Until(() => Client.Find(Login + "btnLogin") != null);
     }
 
     /// <summary>The client's server list names these servers, with ids from 1.</summary>
@@ -84,10 +85,11 @@ public class LoginTests : IDisposable
         return text.ToString().Split('\n').Where(line => line.StartsWith("Error")).ToArray();
     }
 
+    /// <summary>The user logs in to the platform SDK as account (the editor client's login takes
+    /// the uid); the SDK's login callback resumes the client's login.</summary>
     static void LogIn(string account)
     {
-        Client.Find(Login + "inputAccount").GetComponent<InputField>().SimulateTyping(account);
-        EventSystem.SimulateClick(Client.Find(Login + "btnLogin"));
+        FNSDKApi<FNSDKClient>.invoke("login", new FNParam { ["uid"] = account });
     }
 
     static bool TipShown(string text)
@@ -131,6 +133,41 @@ public class LoginTests : IDisposable
     }
 
     [Fact]
+    public void SdkLoginFromTheLoginButtonReachesTheHall()
+    {
+        // Logged out of the SDK (login-state code 5), the login button starts the SDK's login.
+        SdkManager.Instance.Logout();
+        Assert.True(Until(() => Client.Find(Login + "btnLogin") != null));
+        Assert.False(SdkManager.Instance.IsFnLogin());
+        Assert.Null(Client.Find(Login + "inputAccount"));
+
+        EventSystem.SimulateClick(Client.Find(Login + "btnLogin"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelCreateRole>()), "the SDK's user is verified");
+        Assert.True(SdkManager.Instance.IsFnLoginVerify(), "the server's sdk_ret reaches DoOauthResult");
+        Assert.Equal("u_001", SdkManager.Instance.FnUser.uid);
+        Client.Find(CreateRole + "inputWindow/InputField").GetComponent<InputField>().SimulateTyping("Una");
+        EventSystem.SimulateClick(Client.Find(CreateRole + "btn_confirm"));
+        AssertHall();
+        lock (mServer.Sync)
+            Assert.Equal("Una", mServer.Game.Accounts["u_001"].Roles.Single().Data.name);
+    }
+
+    [Fact]
+    public void SwitchingUserBringsBackTheLoginScreenAndLogsInAsTheOther()
+    {
+        CreateRoleAndEnter("u_001", "Una");
+        SdkManager.Instance.SwitchUser();
+        Assert.True(Until(() => Client.Find(Login + "btnLogin") != null), "the login screen is back");
+        Assert.False(UIManager.IsOpen<PanelMain>());
+
+        EventSystem.SimulateClick(Client.Find(Login + "btnLogin"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelCreateRole>()), "the other user has no role yet");
+        Assert.Equal("u_002", SdkManager.Instance.FnUser.uid);
+        lock (mServer.Sync)
+            Assert.Empty(mServer.Game.Accounts["u_002"].Roles);
+    }
+
+    [Fact]
     public void ServerListSwitchesServers()
     {
         var second = new GameServer(0);
@@ -164,7 +201,7 @@ public class LoginTests : IDisposable
     {
         Role role = CreateRoleAndEnter("bob", "Bob");
         Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
-        Assert.True(Until(() => Client.Find(Login + "inputAccount") != null));
+        Assert.True(Until(() => Client.Find(Login + "btnLogin") != null));
         lock (mServer.Sync)
             role.Data.coin = 4321;
 
@@ -183,7 +220,7 @@ public class LoginTests : IDisposable
     {
         CreateRoleAndEnter("carol", "Carol");
         Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
-        Assert.True(Until(() => Client.Find(Login + "inputAccount") != null));
+        Assert.True(Until(() => Client.Find(Login + "btnLogin") != null));
 
         LogIn("dave");
         Assert.True(Until(() => (Client.Text(CreateRole + "inputWindow/InputField") ?? "").StartsWith("玩家")));

@@ -6,37 +6,6 @@ using Xunit;
 
 public class SdkCameraChatTests
 {
-    // This desktop build runs with the platform SDK off (typed accounts); the SDK layer itself still
-    // works through FNSDKApi and the editor client: a login reaches the login-state callback saved
-    // before it, with the user's data, and the callback stays saved for the next login.
-    [Fact]
-    public void SdkLoginReachesTheSavedLoginStateCallbackWithTheUser()
-    {
-        Assert.False(SdkManager.Instance.Enable);
-        var results = new System.Collections.Generic.List<FNParam>();
-        FNSDKApi<FNSDKClient>.invoke("setCallbackLoginState", new FNParam(), (code, msg, data) =>
-        {
-            Assert.Equal(1, code);
-            var user = new FNParam();
-            user.fromJson(data);
-            results.Add(user);
-        });
-        foreach (string uid in new[] { "alice", "" })
-        {
-            var login = new FNParam();
-            login.put("uid", uid);
-            login.put("name", "Alice");
-            FNSDKApi<FNSDKClient>.invoke("login", login);
-        }
-        Assert.Equal(2, results.Count);
-        Assert.Equal("alice", results[0]["uid"]);
-        Assert.Equal("Alice", results[0]["name"]);
-        var ext = new FNParam();
-        ext.fromJson(results[0]["ext"]);
-        Assert.Equal(32, ext["token"].Length);
-        Assert.Equal("u_001", results[1]["uid"]);
-    }
-
     // An offline battle as the killer: the entrance is shot in third person, the camera FollowRadius
     // behind the slot over the body; then ViewGame switches to first person over 0.3 s: the arm draws
     // in step by step, and once in, the actor is in first person with the FP camera on.

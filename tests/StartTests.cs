@@ -23,7 +23,8 @@ public class StartTests
             EventSystem.SimulateClick(Client.Find("tipLayer/PanelTip/bg/btnGroup/btnOK"));
         }
         Assert.True(Client.RunUntil(() => Client.Text(Login + "btnServer/serverItem/txtName") == "Local"));
-        Assert.NotNull(Client.Find(Login + "inputAccount"));
+        // The platform SDK is on: its login takes the account, so the screen has no account box.
+        Assert.Null(Client.Find(Login + "inputAccount"));
         Assert.NotNull(Client.Find(Login + "btnLogin"));
         Assert.NotNull(Client.Find(Login + "btnNotice"));
     }

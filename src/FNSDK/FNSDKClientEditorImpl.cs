@@ -157,10 +157,15 @@ namespace FNSDK
 		}
 
 		/// <summary>
-		/// token is the MD5 of uid + name. A null name adds nothing to the concatenation.
+		/// token is the MD5 of uid + name. An empty name defaults to the uid, as the game takes the
+		/// account from the name.
 		/// </summary>
 		private FNParam getLoginUserData(string uid, string name)
 		{
+			if(name == null || name == "")
+			{
+				name = uid;
+			}
 			FNParam param = new FNParam();
 			param["uid"] = uid;
 			param["name"] = name;

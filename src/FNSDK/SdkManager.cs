@@ -14,9 +14,7 @@ namespace FNSDK
     public class SdkManager : SingletonMonoBehaviour<SdkManager>
     {
         // 当sdk与配置不匹配 或 sdk被陷阱注入攻击时， 取消蜂鸟sdk的逻辑
-        // This desktop build has no platform SDK (the editor client only simulates one), so it is
-        // off and the player logs in with a typed account.
-        private bool mEnable = false;
+        private bool mEnable = true;
 
         private bool mDebug = true;                                                 // SDK调试打印
         private static bool mInit = false;

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Thrift.Protocol;
 
 public class Account
 {
@@ -183,6 +184,22 @@ public class Game
             Error(s, "login", "verify", "账号不能为空", 1);
             return;
         }
+        // A platform SDK login ("fn") is checked as the SDK's login server would: the user data
+        // that the SDK signed (its token is the MD5 of uid and name) names this uid and account.
+        string sdkRet = "";
+        if (m.sdkplat == "fn")
+        {
+            CDict ext = CJsonHelper.Load(m.ext_info ?? "") as CDict;
+            bool valid = ext != null && ext.Str("uid") == m.plat_uid && ext.Str("name") == m.account && ext.Str("token") == Md5(m.plat_uid + m.account);
+            sdkRet = CJsonHelper.Save(valid
+                ? new CDict { { "code", 1 }, { "msg", "succ" }, { "content", new CDict { { "uid", m.plat_uid }, { "name", m.account } } } }
+                : new CDict { { "code", -1 }, { "msg", "invalid login" } });
+            if (!valid)
+            {
+                s.Send(new toc_login_verify { uid = "", list = new toc_login_verify.RoleInfo[0], sdk_ret = sdkRet });
+                return;
+            }
+        }
         Account account;
         if (!Accounts.TryGetValue(m.account, out account))
             Accounts[m.account] = account = new Account { Name = m.account };
@@ -198,9 +215,11 @@ public class Game
         {
             uid = account.Name,
             list = account.Roles.Select(r => new toc_login_verify.RoleInfo { id = r.Id, name = r.Data.name }).ToArray(),
-            sdk_ret = "",
+            sdk_ret = sdkRet,
         });
     }
+
+    static string Md5(string text) => string.Concat(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.ASCII.GetBytes(text)).Select(b => b.ToString("x2")));
 
     string SuggestName()
     {
