@@ -1,9 +1,5 @@
 using System;
-using System.IO;
-using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using FNSDK;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -12,116 +8,10 @@ using Xunit;
 
 /// <summary>
 /// The login path through the client's own code (Driver, PanelHall, NetLayer) against the game
-/// server stand-in, started for each test on a free loopback port that the server list names.
+/// server stand-in.
 /// </summary>
-public class LoginTests : IDisposable
+public class LoginTests : ServerTests
 {
-    const string Login = "rootLayer/PanelHall/UnChange/simulateLogin/";
-    const string CreateRole = "tipLayer/PanelCreateRole/";
-    const string Head = "contentLayer/PanelMain/UnChange/top/Head/";
-    readonly GameServer mServer = new GameServer(0);
-
-    public LoginTests()
-    {
-        mServer.Start();
-        Client.Start();
-        WriteServerList(mServer);
-        Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
-        Until(() => Client.Find(Login + "btnLogin") != null);
-    }
-
-    /// <summary>The client's server list names these servers, with ids from 1.</summary>
-    static void WriteServerList(params GameServer[] servers)
-    {
-        File.WriteAllText(Path.Combine(Client.Data, "serverlist.txt"), "{\"defalutMsg\":\"closed\",\"defalutId\":[1],\"servers\":[" +
-            string.Join(",", servers.Select((s, i) => "{\"id\":" + (i + 1) + ",\"name\":\"" + (i == 0 ? "Local" : "Local " + (i + 1)) +
-                "\",\"host\":\"127.0.0.1\",\"port\":" + s.Port + ",\"open\":true,\"icon\":\"Normal\",\"recommend\":true}")) + "]}");
-    }
-
-    /// <summary>The client goes back to the login screen as the other tests expect it: the shipped
-    /// server list, no recent server.</summary>
-    public void Dispose()
-    {
-        mServer.Stop();
-        File.Copy(Path.Combine(Battle.Assets, "serverlist.txt"), Path.Combine(Client.Data, "serverlist.txt"), true);
-        PlayerPrefs.SetString("recentServerIdList", "");
-        GlobalConfig.recentServerIdList = new string[0];
-        Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
-        Until(() => Client.Find(Login + "btnLogin") != null);
-    }
-
-    /// <summary>Runs frames until the condition holds, giving the server time to answer; at most ten
-    /// seconds.</summary>
-    static bool Until(Func<bool> done)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!done() && clock.Elapsed.TotalSeconds < 10)
-        {
-            Client.Frames(1);
-            Thread.Sleep(2);
-        }
-        return done();
-    }
-
-    /// <summary>The errors that the client logs while run runs, with its log switched on.</summary>
-    static string[] Errors(Action run)
-    {
-        var text = new StringWriter();
-        TextWriter output = TextWriter.Synchronized(text), stdout = Console.Out, stderr = Console.Error;
-        bool showLog = Logger.IsShowLog;
-        Logger.IsShowLog = true;
-        Console.SetOut(output);
-        Console.SetError(output);
-        try
-        {
-            run();
-        }
-        finally
-        {
-            Logger.IsShowLog = showLog;
-            Console.SetOut(stdout);
-            Console.SetError(stderr);
-        }
-        return text.ToString().Split('\n').Where(line => line.StartsWith("Error")).ToArray();
-    }
-
-    /// <summary>The user logs in to the platform SDK as account (the editor client's login takes
-    /// the uid); the SDK's login callback resumes the client's login.</summary>
-    static void LogIn(string account)
-    {
-        FNSDKApi<FNSDKClient>.invoke("login", new FNParam { ["uid"] = account });
-    }
-
-    static bool TipShown(string text)
-    {
-        GameObject tips = Client.Find("tipLayer/TipsManager");
-        return tips != null && tips.GetComponentsInChildren<Text>().Any(t => t.text == text);
-    }
-
-    Role CreateRoleAndEnter(string account, string name)
-    {
-        LogIn(account);
-        Assert.True(Until(() => (Client.Text(CreateRole + "inputWindow/InputField") ?? "").StartsWith("玩家")), "a name is suggested");
-        Client.Find(CreateRole + "inputWindow/InputField").GetComponent<InputField>().SimulateTyping(name);
-        EventSystem.SimulateClick(Client.Find(CreateRole + "btn_confirm"));
-        AssertHall();
-        lock (mServer.Sync)
-            return mServer.Game.Accounts[account].Roles.Single();
-    }
-
-    void AssertHall()
-    {
-        Assert.True(Until(() => UIManager.IsOpen<PanelMain>() && Client.Find(Head + "name") != null), "the hall opens");
-        Client.Frames(10);
-        Role role;
-        lock (mServer.Sync)
-            role = mServer.Game.Roles.Single(r => r.Id == PlayerSystem.roleId);
-        Assert.Equal(role.Data.name, Client.Text(Head + "name"));
-        Assert.Equal(role.Data.level.ToString(), Client.Text(Head + "LevelIcon/levelbg/Text"));
-        Assert.Equal(role.Data.coin.ToString(), Client.Text("rootLayer/PanelHall/UnChange/gridGo/moneyGroup/Coin/Num"));
-        Assert.Null(Client.Find(Login + "btnLogin"));
-    }
-
     [Fact]
     public void NewAccountCreatesARoleAndReachesTheHall()
     {

@@ -13,7 +13,7 @@ public class Account
     public readonly List<Role> Roles = new List<Role>();
 }
 
-public class Role
+public partial class Role
 {
     public long Id;
     public RoleData Data;
@@ -35,7 +35,7 @@ public class Role
     public readonly CDict ClientValue = new CDict();
 }
 
-public class Game
+public partial class Game
 {
     /// <summary>Lists go out in pages of this size (the client's ConfigMisc *_page_size).</summary>
     public const int PageSize = 20;
