@@ -41,15 +41,8 @@ public partial class Game
     public const int PageSize = 20;
     /// <summary>The longest role name, as PanelCreateRole counts it.</summary>
     public const int MaxNameLength = 12;
-    /// <summary>A new role starts at level 1 with this much coin.</summary>
-    public const int StartCoin = 1000;
 
     public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
-    /// <summary>The feature switches (GlobalConfig.TSwitch names), 1 = on.</summary>
-    public readonly CDict Switches = new CDict
-    {
-        { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
-    };
     readonly GameServer mServer;
     long mNextRoleId = 10001;
 
@@ -115,7 +108,7 @@ public partial class Game
                 s.Send(new toc_player_player_data { data = r.Data });
                 break;
             case tos_player_system_open_state _:
-                s.Send(new toc_player_system_open_state { dict = Switches });
+                s.Send(new toc_player_system_open_state { dict = ServerData.Switches });
                 break;
             case tos_player_item_data _:
                 s.Send(new toc_player_item_data { item_bag = r.Items.ToArray() });
@@ -243,7 +236,7 @@ public partial class Game
             Error(s, "login", "create", refusal, 1);
             return;
         }
-        var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = StartCoin } };
+        var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = ServerData.StartCoin } };
         s.Account.Roles.Add(role);
         GameServer.Log("role created: " + s.Account.Name + "/" + name + " id " + role.Id);
         s.Send(new toc_login_create { id = role.Id, name = name });

@@ -1,0 +1,16 @@
+// Stands in for the game server's own data: what a new role starts with and what an operator sets
+// (feature switches, and so on). Every job's starting and operator data stands here, in one place;
+// the requests read it from here.
+using Thrift.Protocol;
+
+public static class ServerData
+{
+    /// <summary>A new role starts at level 1 with this much coin.</summary>
+    public const int StartCoin = 1000;
+
+    /// <summary>The feature switches (GlobalConfig.TSwitch names), 1 = on.</summary>
+    public static readonly CDict Switches = new CDict
+    {
+        { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
+    };
+}
