@@ -153,6 +153,34 @@ public partial class Game
                 foreach (var kv in m.dict)
                     r.ClientValue[kv.Key] = kv.Value;
                 break;
+            case tos_player_get_recommand_camp m: RecommendCamp(s, m); break;
+            case tos_player_invite m: TeamInvite(s, r, m); break;
+            case tos_player_reply_invite m: TeamReplyInvite(s, r, m); break;
+            case tos_player_apply_enter_team m: TeamApply(s, r, m); break;
+            case tos_player_reply_apply m: TeamReplyApply(s, r, m); break;
+            case tos_player_leave_team _: LeaveTeam(r); break;
+            case tos_player_remove_teammate m: TeamRemove(s, r, m); break;
+            case tos_player_transfer_leader m: TeamTransferLeader(s, r, m); break;
+            case tos_player_change_camp m: TeamChangeCamp(s, r, m); break;
+            case tos_player_start_match m: StartMatch(s, r, m); break;
+            case tos_player_cancel_match _: CancelMatch(r); break;
+            case tos_player_match_confirm m: MatchConfirm(r, m); break;
+            case tos_player_choose_hero m: ChooseHero(s, r, m); break;
+            case tos_player_choose_skin m: ChooseSkin(r, m); break;
+            case tos_player_get_ready m: GetReady(r, m.roomid, true); break;
+            case tos_player_cancel_ready m: GetReady(r, m.roomid, false); break;
+            case tos_player_loading_finish m: LoadingFinish(r, m); break;
+            case tos_player_fight_reconnect m: FightReconnect(r, m); break;
+            case tos_player_check_fight _: CheckFight(s, r); break;
+            case tos_player_create_room m: CreateRoom(s, r, m); break;
+            case tos_player_room_invite m: RoomInvite(s, r, m); break;
+            case tos_player_room_reply_invite m: RoomReplyInvite(s, r, m); break;
+            case tos_player_room_add_ai m: RoomAddAi(s, r, m.camp); break;
+            case tos_player_room_all_ai _: RoomAllAi(s, r); break;
+            case tos_player_room_choose_gamerule m: RoomChooseRule(s, r, m); break;
+            case tos_player_room_change_camp m: RoomChangeCamp(s, r, m); break;
+            case tos_player_remove_room_player m: RoomRemove(s, r, m); break;
+            case tos_player_leave_room _: LeaveRoom(r); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -166,6 +194,7 @@ public partial class Game
         playerId = other.Id, name = other.Data.name, level = other.Data.level, icon = other.Data.icon,
         logout_time = other.LogoutTime, handle = Online(other) ? 1 : 0,
         isFriend = viewer.Follows.Contains(other.Id) && other.Follows.Contains(viewer.Id),
+        team_id = other.Team != null ? other.Team.Id : other.Room != null ? -other.Room.Id : 0, fight = other.Match != null,
     };
 
     /// <summary>The account's roles; an account seen for the first time is made with none. The
@@ -257,6 +286,7 @@ public partial class Game
         s.Send(new toc_player_client_value { dict = role.ClientValue });
         s.Send(new toc_player_hero_data { list = role.Heroes.ToArray() });
         s.Send(new toc_player_event_list { list = role.Events.ToArray() });
+        OfferRejoin(s, role);
         GameServer.Log("entered: " + s);
     }
 }

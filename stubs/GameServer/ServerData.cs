@@ -1,6 +1,7 @@
 // Stands in for the game server's own data: what a new role starts with and what an operator sets
 // (feature switches, and so on). Every job's starting and operator data stands here, in one place;
 // the requests read it from here.
+using System.Collections.Generic;
 using Thrift.Protocol;
 
 public static class ServerData
@@ -13,4 +14,36 @@ public static class ServerData
     {
         { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
     };
+
+    /// <summary>The matchmaker: a public match waits this long for players before AIs fill its
+    /// places, gives this long to confirm it, this long to pick heroes, and counts down this long
+    /// once the picks are locked (seconds).</summary>
+    public const double MatchFillSeconds = 3;
+    public const int ConfirmSeconds = 15, ReadySeconds = 30, LockSeconds = 3;
+
+    /// <summary>A public match's places: killers (camp 1) and survivors (camp 2).</summary>
+    public const int Killers = 2, Survivors = 6;
+
+    /// <summary>The game rule of each public match type.</summary>
+    public static readonly Dictionary<string, string> MatchRules = new Dictionary<string, string>
+    {
+        { "2v6", "Classic_1" }, { "rank", "Classic_1" }, { "leisure", "Hide_1" },
+    };
+
+    /// <summary>The maps of each game rule; a custom room names one by its index here.</summary>
+    public static readonly Dictionary<string, string[]> Maps = new Dictionary<string, string[]>
+    {
+        { "Classic_1", new[] { "1001" } }, { "Hide_1", new[] { "1001" } },
+    };
+
+    /// <summary>A custom room's seats under each rule: killers, survivors (ConfigCustomRoom's
+    /// PlayerMax), and how many may watch.</summary>
+    public static readonly Dictionary<string, int[]> RoomPlaces = new Dictionary<string, int[]>
+    {
+        { "Classic_1", new[] { 2, 6 } }, { "Hide_1", new[] { 4, 4 } },
+    };
+    public const int RoomSpectators = 10;
+
+    /// <summary>The hero an AI, or a role without a hero of the camp, plays in each camp.</summary>
+    public static readonly Dictionary<int, int> CampHero = new Dictionary<int, int> { { 1, 1002 }, { 2, 2001 } };
 }
