@@ -754,7 +754,8 @@ public static class UIManager
         // Panels flagged DontDestroyOnLoad, such as the loading panels, survive a full clear. They
         // are re-registered in both the map and the update loop list.
         List<KeyValuePair<string, BasePanel>> dontDestroy = new List<KeyValuePair<string, BasePanel>>();
-        foreach (var item in m_panelDic)
+        // A panel's OnHide may register another panel (the mini tip), so a copy is walked.
+        foreach (var item in new List<KeyValuePair<string, BasePanel>>(m_panelDic))
         {
             if (!item.Value.DontDestroyOnLoad)
             {

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Matching: teams and the public queue, custom rooms, the hero pick and loading, and
+/// the rejoin, with the client and other players that speak the wire format.</summary>
+public class MatchTests : ServerTests
+{
+    const string Room = "popLayer/PanelMatchRoom/";
+    const string Invite = "popLayer/PanelInviteInfo/Right/memberList/content";
+    const string Quick = "tvLayer/PanelQuickMatch/bg/";
+    const string Custom = "contentLayer/PanelCustomRoom/";
+
+    /// <summary>Another player: logs in with its own role and keeps every message it receives.</summary>
+    sealed class WireClient : IDisposable
+    {
+        static readonly Dictionary<int, Func<BinaryReader, toc_base>> Readers = (Dictionary<int, Func<BinaryReader, toc_base>>)
+            typeof(NetConnect).GetField("msReader", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        readonly Socket mSk = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        readonly List<toc_base> mGot = new List<toc_base>();
+        uint mSent, mRecv;
+        public readonly long Id;
+
+        public WireClient(GameServer server, string account, string name)
+        {
+            mSk.Connect(IPAddress.Loopback, server.Port);
+            var input = new BinaryReader(new NetworkStream(mSk));
+            mSk.Send(new byte[] { 2, 0 });
+            input.ReadBytes(10);
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var body = new BinaryReader(new MemoryStream(Wire.Unframe(input.ReadBytes(input.ReadUInt16() - 2), ++mRecv)));
+                        toc_base msg = Readers[body.ReadInt32()](body);
+                        lock (mGot)
+                            mGot.Add(msg);
+                    }
+                }
+                catch (IOException) { }
+                catch (ObjectDisposedException) { }
+            }) { IsBackground = true }.Start();
+            var verify = (tos_login_verify)Wire.Blank(typeof(tos_login_verify));
+            verify.account = account;
+            Send(verify);
+            Get<toc_login_verify>();
+            Send(new tos_login_create { name = name });
+            Id = Get<toc_login_create>().id;
+            Send(new tos_login_enter_game { id = Id });
+            Get<toc_login_enter_game>();
+        }
+
+        public void Send(tos_base msg) => mSk.Send(Wire.Frame(Wire.WriteTos(msg), ++mSent));
+
+        /// <summary>The last message of the type received, waited for while the client runs.</summary>
+        public T Get<T>() where T : toc_base
+        {
+            Until(() => { lock (mGot) return mGot.OfType<T>().Any(); });
+            lock (mGot)
+                return mGot.OfType<T>().LastOrDefault();
+        }
+
+        public void Dispose() => mSk.Close();
+    }
+
+    static void Click(string path)
+    {
+        Assert.True(Until(() => Client.Find(path) != null), path);
+        EventSystem.SimulateClick(Client.Find(path));
+    }
+
+    /// <summary>The invite list's row of the friend with this name.</summary>
+    static Transform FriendRow(string name)
+    {
+        Transform row = null;
+        Until(() => (row = Client.Find(Invite)?.transform.Cast<Transform>().FirstOrDefault(t => t.gameObject.activeInHierarchy && t.Find("txtName").GetComponent<Text>().text == name)) != null);
+        return row;
+    }
+
+    /// <summary>The two follow each other; the client asks for its follow list again.</summary>
+    void Befriend(Role a, long b)
+    {
+        lock (mServer.Sync)
+        {
+            Role other = mServer.Game.Roles.Single(r => r.Id == b);
+            a.Follows.Add(b);
+            other.Follows.Add(a.Id);
+        }
+        FriendModel.RequestFollowList(true);
+    }
+
+    /// <summary>The client opens the team room of a camp from the hall's battle button.</summary>
+    static void OpenMatchRoom(string campButton)
+    {
+        Click("contentLayer/PanelMain/mid/Battle");
+        Click("popLayer/PanelSelectCamp/UnChange/" + campButton);
+        Assert.True(Until(() => UIManager.IsOpen<PanelMatchRoom>() && UIManager.IsOpen<PanelInviteInfo>()));
+    }
+
+    /// <summary>Leaves the team the client is in, so that the next test starts without one.</summary>
+    static void LeaveTeam()
+    {
+        if (TeamModel.Instance.IsInTeam())
+            TeamModel.Instance.LeaveTeam();
+        Assert.True(Until(() => !TeamModel.Instance.IsInTeam()));
+    }
+
+    [Fact]
+    public void TwoPlayersInATeamStartAMatchAndBothPickHeroesWithAisInTheRest()
+    {
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        {
+            Befriend(alice, bob.Id);
+            OpenMatchRoom("btnSurvivor");
+            EventSystem.SimulateClick(FriendRow("Bob").Find("btnInvite").gameObject);
+            toc_player_be_invited invited = bob.Get<toc_player_be_invited>();
+            Assert.Equal("Alice", invited.player.name);
+            bob.Send(new tos_player_reply_invite { camp = invited.camp, host_id = alice.Id, ret = 1 });
+            Assert.True(Until(() => Client.Text(Room + "bg/TeammateList/content/teammateItem(Clone)/Text") == "Bob"));
+            Assert.Equal(2, bob.Get<toc_player_team_info>().players.Length);
+
+            Click(Room + "bg/btnStartMatch");
+            Assert.NotNull(bob.Get<toc_player_start_match>());
+            Assert.True(Until(() => Client.Find(Quick + "Success/btnConfirm") != null), "the match is found");
+            toc_player_response_match found = bob.Get<toc_player_response_match>();
+            Assert.Equal(6, found.players.Count(p => p.playerid < 0));
+            Click(Quick + "Success/btnConfirm");
+            bob.Send(new tos_player_match_confirm { playerid = bob.Id, roomid = found.roomid });
+
+            Assert.True(Until(() => UIManager.IsOpen<PanelBattleRoom>()));
+            toc_player_enter_ready ready = bob.Get<toc_player_enter_ready>();
+            Assert.Equal(new[] { alice.Id, bob.Id }, ready.players.Where(p => p.playerid > 0).Select(p => p.playerid).OrderBy(id => id));
+            Assert.Equal(6, ready.players.Count(p => p.camp == 2));
+            Assert.Equal("AI" + -ready.players.First(p => p.camp == 1).playerid, Client.Text("tvLayer/PanelBattleRoom/bg/Killer/killerList/killerItem(Clone)/bg/txtName"));
+            LeaveTeam();
+        }
+    }
+
+    [Fact]
+    public void OnlyTheLeaderStartsAndNeitherAFullTeamNorAnOfflineFriendTakesAnInvite()
+    {
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        using (var carol = new WireClient(mServer, "m_carol", "Carol"))
+        {
+            var dave = new WireClient(mServer, "m_dave", "Dave");
+            foreach (long id in new[] { bob.Id, carol.Id, dave.Id })
+                Befriend(alice, id);
+            OpenMatchRoom("btnKiller");
+            Transform daveRow = FriendRow("Dave");
+            dave.Dispose();
+            Until(() => { lock (mServer.Sync) return !mServer.Sessions.Any(s => s.Role?.Id == dave.Id && s.Socket != null); });
+            EventSystem.SimulateClick(daveRow.Find("btnInvite").gameObject);
+            Assert.True(Until(() => TipShown("对方不在线")));
+
+            EventSystem.SimulateClick(FriendRow("Bob").Find("btnInvite").gameObject);
+            Assert.Equal(1, bob.Get<toc_player_be_invited>().camp);
+            bob.Send(new tos_player_reply_invite { camp = 1, host_id = alice.Id, ret = 1 });
+            Assert.True(Until(() => TeamModel.IsFull()), "two killers make a full team");
+            Assert.False(FriendRow("Carol").Find("btnInvite").gameObject.activeSelf);
+            carol.Send(new tos_player_apply_enter_team { team_id = TeamModel.Instance.TeamId, playerid = alice.Id, game_rule = "2v6" });
+            Assert.Equal("队伍已满", carol.Get<toc_player_err_msg>().err_msg);
+
+            bob.Send(new tos_player_start_match { match_type = "2v6", camp = 1 });
+            Assert.Equal("只有队长可以开始匹配", bob.Get<toc_player_err_msg>().err_msg);
+            lock (mServer.Sync)
+                Assert.Null(alice.Match);
+            LeaveTeam();
+        }
+    }
+}
