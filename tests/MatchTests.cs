@@ -180,4 +180,40 @@ public class MatchTests : ServerTests
             LeaveTeam();
         }
     }
+
+    [Fact]
+    public void ACustomRoomTakesAnInvitedFriendChangesItsRuleFillsWithAisAndStarts()
+    {
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        {
+            Befriend(alice, bob.Id);
+            Click("contentLayer/PanelMain/mid/Battle");
+            Click("popLayer/PanelSelectCamp/UnChange/btnCustom");
+            Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem0/Text") == "Alice"));
+            EventSystem.SimulateClick(FriendRow("Bob").Find("btnInvite").gameObject);
+            Assert.Equal(alice.Id, bob.Get<toc_player_room_be_invited>().player.playerid);
+            bob.Send(new tos_player_room_reply_invite { host_id = alice.Id, ret = 1 });
+            Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem1/Text") == "Bob"));
+
+            Click(Custom + "bg/modelBtn/btnModel");
+            if (Client.Find(Custom + "bg/model/content/item(Clone)") == null)
+                Click(Custom + "bg/modelBtn/btnModel");
+            EventSystem.SimulateClick(Client.Find(Custom + "bg/model/content").transform.GetChild(2).gameObject);
+            Assert.True(Until(() => Client.Text(Custom + "bg/modelBtn/btnModel/Text") == "躲猫猫" && Client.Find(Custom + "bg/KillerList/content/teammateItem3") != null));
+            Assert.Equal("Hide_1", bob.Get<toc_player_room_info>().gamerule);
+
+            Click(Custom + "bg/iconAddAI");
+            if (Client.Find(Custom + "bg/addAIButton/btnAddAll") == null)
+                Click(Custom + "bg/iconAddAI");
+            Click(Custom + "bg/addAIButton/btnAddAll");
+            Assert.True(Until(() => Client.Text(Custom + "bg/KillerList/content/teammateItem3/Text")?.StartsWith("AI") == true));
+            Click(Custom + "bg/btnStartMatch");
+            Assert.True(Until(() => UIManager.IsOpen<PanelBattleRoom>()));
+            toc_player_enter_ready ready = bob.Get<toc_player_enter_ready>();
+            Assert.Equal("custom", ready.room_type);
+            Assert.Equal(new[] { 4, 4 }, new[] { ready.players.Count(p => p.camp == 1), ready.players.Count(p => p.camp == 2) });
+            Assert.Equal(6, ready.players.Count(p => p.playerid < 0));
+        }
+    }
 }

@@ -18,7 +18,7 @@ public static class ServerData
     /// <summary>The matchmaker: a public match waits this long for players before AIs fill its
     /// places, gives this long to confirm it, this long to pick heroes, and counts down this long
     /// once the picks are locked (seconds).</summary>
-    public const double MatchFillSeconds = 3;
+    public const double MatchFillSeconds = 5;
     public const int ConfirmSeconds = 15, ReadySeconds = 30, LockSeconds = 3;
 
     /// <summary>A public match's places: killers (camp 1) and survivors (camp 2).</summary>
