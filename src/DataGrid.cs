@@ -330,7 +330,8 @@ public class DataGrid : MonoBehaviour
             return pooled;
         }
         GameObject go = Instantiate(m_template);
-        go.transform.SetParent(m_template.transform.parent, false);
+        // A template loaded as a prefab has no parent: its copies go under the grid.
+        go.transform.SetParent(m_template.transform.parent != null ? m_template.transform.parent : transform, false);
         go.SetActive(true);
         ItemRender render = go.AddComponent(m_renderType) as ItemRender;
         render.m_owner = this;

@@ -153,6 +153,11 @@ public partial class Game
                 foreach (var kv in m.dict)
                     r.ClientValue[kv.Key] = kv.Value;
                 break;
+            case tos_player_read_mail m: ReadMail(s, r, m.mail_id); break;
+            case tos_player_take_mail m: TakeMail(s, r, m.mail_id); break;
+            case tos_player_take_all_mail m: TakeAllMail(s, r, m.mail_type); break;
+            case tos_player_del_mail m: DeleteMail(s, r, m.mail_id); break;
+            case tos_player_del_all_mail m: DeleteAllMail(r, m.mail_type); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -238,6 +243,7 @@ public partial class Game
         }
         var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = ServerData.StartCoin } };
         s.Account.Roles.Add(role);
+        SendMail(role, ServerData.WelcomeMail());
         GameServer.Log("role created: " + s.Account.Name + "/" + name + " id " + role.Id);
         s.Send(new toc_login_create { id = role.Id, name = name });
     }

@@ -13,4 +13,15 @@ public static class ServerData
     {
         { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
     };
+
+    /// <summary>The item id that grants skill points (the client names coin, diamond and vounch in
+    /// EnumMoneyType, 6001-6003, and no item for skill points: this is the stand-in's).</summary>
+    public const int SkillPointItemId = 6004;
+
+    /// <summary>The mail a new role finds in its mailbox, with its attachment.</summary>
+    public static Mail WelcomeMail() => new Mail
+    {
+        from_name = "系统", title = "欢迎来到游戏", content = "欢迎！请收下新手礼物。", reason = 1,
+        attachment = new[] { new Attachment { item_id = 6001, item_cnt = 500 }, new Attachment { item_id = 7001, item_cnt = 2 } },
+    };
 }
