@@ -57,8 +57,8 @@ public class ExpandToggle : MonoBehaviour
         m_tgGroup = m_Parent.GetComponent<ToggleGroup>();
         // The header itself is collected here, so m_tgArr always holds at least one element and
         // ShowTab(0) may select the header.
-        m_tgArr = m_Parent.GetComponentsInChildren<Toggle>(true);
         m_tgFirst = transform.GetComponent<Toggle>();
+        m_tgArr = m_Parent.GetComponentsInChildren<Toggle>(true);
         m_layoutElement = transform.GetComponentInParent<LayoutElement>();
 
         m_rectTrans = new RectTransform[m_tgArr.Length];

@@ -158,6 +158,12 @@ public partial class Game
             case tos_player_take_all_mail m: TakeAllMail(s, r, m.mail_type); break;
             case tos_player_del_mail m: DeleteMail(s, r, m.mail_id); break;
             case tos_player_del_all_mail m: DeleteAllMail(r, m.mail_type); break;
+            case tos_player_choose_skin m: ChooseSkin(s, r, m); break;
+            case tos_player_hero_upskill m: UpSkill(s, r, m); break;
+            case tos_player_choose_ability m: ChooseAbility(s, r, m); break;
+            case tos_player_hero_equip_inherit m: EquipInherit(s, r, m); break;
+            case tos_player_mall_buy_item m: MallBuy(s, r, m); break;
+            case tos_player_mall_send m: MallSend(s, r, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -244,6 +250,7 @@ public partial class Game
         var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = ServerData.StartCoin } };
         s.Account.Roles.Add(role);
         SendMail(role, ServerData.WelcomeMail());
+        StartHeroes(role);
         GameServer.Log("role created: " + s.Account.Name + "/" + name + " id " + role.Id);
         s.Send(new toc_login_create { id = role.Id, name = name });
     }
@@ -262,6 +269,7 @@ public partial class Game
         s.Send(new toc_login_enter_game { playerid = role.Id, server_time = Now });
         s.Send(new toc_player_client_value { dict = role.ClientValue });
         s.Send(new toc_player_hero_data { list = role.Heroes.ToArray() });
+        s.Send(new toc_player_mall_record { list = role.MallRecords.ToArray() });
         s.Send(new toc_player_event_list { list = role.Events.ToArray() });
         GameServer.Log("entered: " + s);
     }

@@ -114,10 +114,13 @@ public partial class Game
         Push(r, new toc_player_player_attribute { key = key, val = total });
     }
 
-    /// <summary>A hero as a new role gets it: level 1, in the camp and skin of its ConfigActor row.</summary>
+    /// <summary>A hero as a new role gets it: level 1, in the camp and skin of its ConfigActor row,
+    /// with its skills of ServerData.</summary>
     static HeroData NewHero(int heroId)
     {
         ConfigActorLine actor = ConfigMgr.GetTextCfg<ConfigActor>()[heroId];
-        return new HeroData { heroid = heroId, camp = actor.Camp, level = 1, skin_id = actor.SkinId, skill_list = new HeroSkill[0] };
+        int[] skills;
+        return new HeroData { heroid = heroId, camp = actor.Camp, level = 1, skin_id = actor.SkinId,
+            skill_list = ServerData.HeroSkills.TryGetValue(heroId, out skills) ? skills.Select((id, i) => NewSkill(i, id)).ToArray() : new HeroSkill[0] };
     }
 }

@@ -1,6 +1,7 @@
 // Stands in for the game server's own data: what a new role starts with and what an operator sets
 // (feature switches, and so on). Every job's starting and operator data stands here, in one place;
 // the requests read it from here.
+using System.Collections.Generic;
 using Thrift.Protocol;
 
 public static class ServerData
@@ -24,4 +25,18 @@ public static class ServerData
         from_name = "系统", title = "欢迎来到游戏", content = "欢迎！请收下新手礼物。", reason = 1,
         attachment = new[] { new Attachment { item_id = 6001, item_cnt = 500 }, new Attachment { item_id = 7001, item_cnt = 2 } },
     };
+
+    /// <summary>The heroes, each with its skills (ConfigActorSkill ids at level 1, in slot order).
+    /// Every hero's data goes to a new role, owned or not, as the hero screens read it.</summary>
+    public static readonly Dictionary<int, int[]> HeroSkills = new Dictionary<int, int[]>
+    {
+        { 1002, new[] { 10021, 10031 } }, { 2001, new[] { 20011, 20021 } }, { 2003, new[] { 20031 } },
+    };
+
+    /// <summary>What a new role owns for good: the two survivors' hero cards and default skins (the
+    /// killer is for sale in the mall).</summary>
+    public static readonly int[] StartItems = { 3002, 2001, 3003, 2003 };
+
+    /// <summary>A new role's skill points and vounch.</summary>
+    public const int StartSkillPoint = 3, StartVounch = 20;
 }
