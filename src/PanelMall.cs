@@ -60,6 +60,8 @@ public class PanelMall : BasePanel
         m_tgGroup = m_tran.Find("bg/ToggleList/content").GetComponent<ToggleGroup>();
         // Starts with every tab off so that only the tab chosen in OnShow is turned on.
         m_tgGroup.SetAllTogglesOff();
+        foreach (string tab in viewDic.Keys)
+            m_tgGroup.transform.Find(tab);
         int cntTab = m_tgGroup.transform.childCount;
         m_tabs = new Toggle[cntTab];
         for(int i=0; i<cntTab; i++)

@@ -8,7 +8,8 @@ using Logic;
 public partial class Game
 {
     /// <summary>A new role's heroes: every hero's data, the cards and skins it owns, its skill
-    /// points and vounch, and the abilities its level unlocks.</summary>
+    /// points and vounch, and the abilities its level unlocks; each hero starts with the first
+    /// unlocked ability of its camp.</summary>
     void StartHeroes(Role r)
     {
         r.Data.skill_point = ServerData.StartSkillPoint;
@@ -16,6 +17,8 @@ public partial class Game
         r.Heroes.AddRange(ServerData.HeroSkills.Keys.Select(NewHero));
         Grant(r, ServerData.StartItems.Select(id => new Attachment { item_id = id, item_cnt = 1 }).ToList(), false);
         r.Abilities.AddRange(ConfigMgr.GetTextCfg<ConfigAbility>().All.Where(a => a.UnlockLevel <= r.Data.level).Select(a => a.Id));
+        foreach (HeroData hero in r.Heroes)
+            hero.ability_id = ConfigMgr.GetTextCfg<ConfigAbility>().All.FirstOrDefault(a => (int)a.Camp == hero.camp && r.Abilities.Contains(a.Id))?.Id ?? 0;
     }
 
     /// <summary>A skill in its hero's slot, at the level of its ConfigActorSkill row.</summary>
