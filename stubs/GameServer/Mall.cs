@@ -1,6 +1,7 @@
 // Stands in for the game server's mall: a purchase of a ConfigMall row in the money the buyer
 // chose (a shortfall made up in vounch at ConfigMisc vounch_exchange, as PanelConfirmTip offers it),
 // a gift of a mall row to a friend (it arrives as a mall-gift mail), and the role's purchase record.
+// A refusal is an err_msg of key buy_item, the one the client shows as a tip.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +17,7 @@ public partial class Game
 {
     /// <summary>The row on sale, or null after refusing it: unknown, not for sale now, a count below
     /// one, a hero or skin bought more than once, a skin whose hero the buyer lacks.</summary>
-    ConfigMallLine OnSale(Session s, Role owner, int mallId, int cnt, string key)
+    ConfigMallLine OnSale(Session s, Role owner, int mallId, int cnt)
     {
         ConfigMallLine line;
         string refusal = !ConfigMgr.GetTextCfg<ConfigMall>().TryGet(mallId, out line) || line.isNonSale || !PanelMall.IsSale(line) || cnt < 1 ? "商品不存在" : null;
@@ -25,7 +26,7 @@ public partial class Game
             refusal = cnt > 1 || owner.Items.Any(i => i.item_id == item.Id && i.time_limit == 0) ? "已拥有该商品"
                 : item is ConfigItemHeroSkinLine skin && !Owns(owner, ItemDataManager.GetHeroItemId(skin.HeroId)) ? "需要先获得英雄" : null;
         if (refusal != null)
-            Error(s, "player", key, refusal, 1);
+            Error(s, "player", "buy_item", refusal, 1);
         return refusal == null ? line : null;
     }
 
@@ -50,21 +51,21 @@ public partial class Game
 
     void MallBuy(Session s, Role r, tos_player_mall_buy_item m)
     {
-        ConfigMallLine line = OnSale(s, r, m.mall_id, m.cnt, "mall_buy_item");
+        ConfigMallLine line = OnSale(s, r, m.mall_id, m.cnt);
         if (line == null)
             return;
         EnumMoneyType type;
         ItemMallPrice price = Enum.TryParse(m.money_type, out type) ? PriceIn(line, type) : null;
         if (price == null)
         {
-            Error(s, "player", "mall_buy_item", "不能用该货币购买", 1);
+            Error(s, "player", "buy_item", "不能用该货币购买", 1);
             return;
         }
         int total = price.price * m.cnt, held = MoneyOf(r, type);
         int vounch = held >= total ? 0 : (int)Math.Ceiling((double)(total - held) / PlayerSystem.GetExchangeRatio(type));
         if (vounch > 0 && (type == EnumMoneyType.vounch || r.Data.vounch < vounch))
         {
-            Error(s, "player", "mall_buy_item", string.Format("您的{0}和可替代支付的点券不足", PlayerSystem.GetMoneyName(type)), 1);
+            Error(s, "player", "buy_item", string.Format("您的{0}和可替代支付的点券不足", PlayerSystem.GetMoneyName(type)), 1);
             return;
         }
         AddMoney(r, type.ToString(), -Math.Min(total, held));
@@ -86,21 +87,21 @@ public partial class Game
         Role friend = Roles.FirstOrDefault(o => o.Id == m.friend_id && o != r && o.Follows.Contains(r.Id) && r.Follows.Contains(o.Id));
         if (friend == null)
         {
-            Error(s, "player", "mall_send", "只能赠送给好友", 1);
+            Error(s, "player", "buy_item", "只能赠送给好友", 1);
             return;
         }
-        ConfigMallLine line = OnSale(s, friend, m.mall_id, m.cnt, "mall_send");
+        ConfigMallLine line = OnSale(s, friend, m.mall_id, m.cnt);
         if (line == null)
             return;
         if (!line.CanSend)
         {
-            Error(s, "player", "mall_send", "该商品不能赠送", 1);
+            Error(s, "player", "buy_item", "该商品不能赠送", 1);
             return;
         }
         ItemMallPrice price = PriceIn(line, line.Price[0].moneyType);
         if (MoneyOf(r, price.moneyType) < price.price * m.cnt)
         {
-            Error(s, "player", "mall_send", string.Format("您的{0}不足", PlayerSystem.GetMoneyName(price.moneyType)), 1);
+            Error(s, "player", "buy_item", string.Format("您的{0}不足", PlayerSystem.GetMoneyName(price.moneyType)), 1);
             return;
         }
         AddMoney(r, price.moneyType.ToString(), -price.price * m.cnt);

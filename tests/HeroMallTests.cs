@@ -1,0 +1,101 @@
+using System.Linq;
+using UnityEngine.EventSystems;
+using Xunit;
+
+/// <summary>
+/// The hero screens and the mall from the hall's buttons against the game server stand-in: a skill
+/// upgrade paid in skill points, a skin bought in the mall, and what the client and the stand-in
+/// refuse (an upgrade without points, a purchase that vounch cannot make up).
+/// </summary>
+public class HeroMallTests : ServerTests
+{
+    const string Bar = "rootLayer/PanelHall/UnChange/gridGo/moneyGroup/";
+    const string HeroList = "contentLayer/PanelHeroList/bg/heroList/content/heroItem(Clone)";
+    const string Info = "popLayer/PanelHeroInfo/bg/Right/viewHeroInfo/heroSkill/skillList/content/";
+    const string Skill = "popLayer/PanelHeroSkill/bg/";
+    const string Mall = "contentLayer/PanelMall/bg/";
+    const string Confirm = "popLayer/PanelConfirmTip/bg/";
+
+    static void Click(string path) => EventSystem.SimulateClick(Client.Find(path));
+
+    [Fact]
+    public void UpgradingASkillTakesItsPointsAndRaisesItsLevelAndWithoutPointsIsRefused()
+    {
+        Role role = CreateRoleAndEnter("hana", "Hana");
+        Click("contentLayer/PanelMain/bottom/bg/btnGroup/btnHero");
+        Assert.True(Until(() => Client.Text(HeroList + "/scaleGo/btnBuy/Text") == "逃生者"));
+        Click(HeroList);
+        Assert.True(Until(() => Client.Text(Info + "skillItem_0/bg/levelbg/Text") == "1/3"));
+        Click(Info + "skillItem_0");
+        Assert.True(Until(() => Client.Text(Skill + "Right/Title/txtLevel") == "等级：1/3"));
+
+        Click(Skill + "Right/imgUpgrade");
+        Assert.True(Until(() => Client.Text(Skill + "Right/Title/txtLevel") == "等级：2/3"), "the skill goes up a level");
+        Assert.Equal((ServerData.StartSkillPoint - 1).ToString(), Client.Text(Bar + "SkillPoint/Num"));
+        Assert.Equal((ServerData.StartCoin - 100).ToString(), Client.Text(Bar + "Coin/Num"));
+        lock (mServer.Sync)
+            Assert.Equal(20012, role.Heroes.Single(h => h.heroid == 2001).skill_list[0].skillid);
+
+        // The next level costs the last 2 points; then the other skill's point is missing.
+        Click(Skill + "Right/imgUpgrade");
+        Assert.True(Until(() => Client.Text(Skill + "Right/Title/txtLevel") == "等级：3/3"));
+        Assert.Equal("0", Client.Text(Bar + "SkillPoint/Num"));
+        Click(Skill + "skillList/content/skillInfo_1");
+        Assert.True(Until(() => Client.Text(Skill + "Right/Title/txtName") == "坚韧"));
+        Click(Skill + "Right/imgUpgrade");
+        Assert.True(Until(() => TipShown("消耗资源不足")), "the client refuses the upgrade");
+        Client.Frames(10);
+        Assert.Equal("等级：1/2", Client.Text(Skill + "Right/Title/txtLevel"));
+        lock (mServer.Sync)
+            Assert.Equal(1, role.Heroes.Single(h => h.heroid == 2001).skill_list[1].cur_level);
+
+        Click("popLayer/PanelHeroSkill/UnChange/btnBack");
+        Click("popLayer/PanelHeroInfo/UnChange/btnBack");
+        Click("contentLayer/PanelHeroList/UnChange/btnBack");
+        Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
+    }
+
+    [Fact]
+    public void ABoughtSkinTakesItsPriceAndShowsOwnedAndVounchThatCannotMakeUpTheShortfallIsRefused()
+    {
+        Role role = CreateRoleAndEnter("sven", "Sven");
+        Click("contentLayer/PanelMain/right/btnMall");
+        Assert.True(Until(() => Client.Find(Mall + "ToggleList/content/tabSkin") != null));
+        Click(Mall + "ToggleList/content/tabSkin");
+        string skin = Mall + "viewMallSkin/skinList/content/ItemMallHeroRender(Clone)/scaleGo/";
+        Assert.True(Until(() => Client.Text(skin + "Top/Price/moneyGrid/money1/Num") == "200"));
+        Click(skin + "Buttom/btnBuy");
+        Assert.True(Until(() => Client.Find("popLayer/PanelBuySkin/bg/btnGroup/btnCash") != null));
+        Click("popLayer/PanelBuySkin/bg/btnGroup/btnCash");
+        Assert.True(Until(() => (Client.Text(Confirm + "txtNormal") ?? "").Contains("夜行-夜行者")));
+        Click(Confirm + "btnGroup/btnOK");
+
+        Assert.True(Until(() => Client.Find(Confirm) == null && Client.Text(Bar + "Coin/Num") == (ServerData.StartCoin - 200).ToString()), "the price is taken");
+        Assert.True(Until(() => UIManager.IsOpen<PanelRewardHeroTip>()), "the skin card shows");
+        Click("tipLayer/PanelRewardHeroTip/bg/btnGroup/btnOK");
+        Click(Mall + "viewMallSkin/skinFilter");
+        Assert.True(Until(() => Client.Find(skin + "Buttom/Have") != null), "the skin shows as owned");
+        lock (mServer.Sync)
+        {
+            Assert.Contains(role.Items, i => i.item_id == 2002 && i.time_limit == 0);
+            Assert.Equal(1, role.MallRecords.Single(r => r.mall_id == 203).buy_cnt);
+        }
+        // A skin is bought once: the stand-in refuses a second purchase and takes nothing.
+        NetLayer.Send(new tos_player_mall_buy_item { mall_id = 203, cnt = 1, money_type = "coin" });
+        Assert.True(Until(() => TipShown("已拥有该商品")));
+        lock (mServer.Sync)
+            Assert.Equal(ServerData.StartCoin - 200, role.Data.coin);
+
+        // The killer costs 30 diamonds: with none, 20 vounch cannot make up 30.
+        Click(Mall + "ToggleList/content/tabHero");
+        string hero = Mall + "viewMallHero/heroList/content/ItemMallHeroRender(Clone)/scaleGo/";
+        Assert.True(Until(() => Client.Text(hero + "Top/Price/moneyGrid/money2/Num") == "30"));
+        Click(hero + "Buttom/btnBuy");
+        Assert.True(Until(() => Client.Find("popLayer/PanelBuyHero/bg/btnGroup/btnCash") != null));
+        Click("popLayer/PanelBuyHero/bg/btnGroup/btnCash");
+        Assert.True(Until(() => TipShown("您的钻石和可替代支付的点券不足")));
+        Assert.Null(Client.Find(Confirm));
+        Click("contentLayer/PanelMall/UnChange/btnBack");
+        Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
+    }
+}
