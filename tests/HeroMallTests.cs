@@ -98,4 +98,75 @@ public class HeroMallTests : ServerTests
         Click("contentLayer/PanelMall/UnChange/btnBack");
         Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
     }
+
+    [Fact]
+    public void AShortfallIsMadeUpInVounchAtTheExchangeRatio()
+    {
+        Role role = CreateRoleAndEnter("vera", "Vera");
+        Click("contentLayer/PanelMain/right/btnMall");
+        Assert.True(Until(() => Client.Find(Mall + "ToggleList/content/tabPref") != null));
+        Click(Mall + "ToggleList/content/tabPref");
+        string card = Mall + "viewMallPref/prefList/content/ItemMallWareRender(Clone)/scaleGo/btnBuy";
+        Assert.True(Until(() => Client.Text(card + "/money") == "50"));
+        Click(card);
+        Assert.True(Until(() => Client.Find("tvLayer/PanelItemInfo/bg/CntSlider/Slider") != null));
+        // 21 rename cards cost 1050 coin: the missing 50 is 5 vounch at coin#10.
+        Client.Find("tvLayer/PanelItemInfo/bg/CntSlider/Slider").GetComponent<UnityEngine.UI.Slider>().value = 21;
+        Click("tvLayer/PanelItemInfo/bg/btnBuy");
+        Assert.True(Until(() => (Client.Text(Confirm + "txtReplace") ?? "").Contains(">5<")), "the confirm offers 5 vounch");
+        Click(Confirm + "btnGroup/btnOK");
+
+        Assert.True(Until(() => Client.Text(Bar + "Vounch/Num") == (ServerData.StartVounch - 5).ToString() && Client.Text(Bar + "Coin/Num") == "0"));
+        Assert.True(Until(() => BagModel.Bag.Any(i => i.item_id == 7001 && i.item_cnt == 21)));
+        lock (mServer.Sync)
+            Assert.Equal(ServerData.StartVounch - 5, role.Data.vounch);
+        Assert.True(Until(() => UIManager.IsOpen<PanelRewardItemTip>()));
+        Click("tipLayer/PanelRewardItemTip/bg/btnOK");
+        Click("contentLayer/PanelMall/UnChange/btnBack");
+        Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
+    }
+
+    [Fact]
+    public void ASkinSentToAFriendIsPaidByTheSenderAndArrivesInTheFriendsMail()
+    {
+        Role sender = CreateRoleAndEnter("ada", "Ada");
+        Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
+        Assert.True(Until(() => Client.Find(Login + "btnLogin") != null));
+        Role friend = CreateRoleAndEnter("gus", "Gus");
+        Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
+        Assert.True(Until(() => Client.Find(Login + "btnLogin") != null));
+        lock (mServer.Sync)
+        {
+            sender.Follows.Add(friend.Id);
+            friend.Follows.Add(sender.Id);
+        }
+        LogIn("ada");
+        AssertHall();
+
+        Click("contentLayer/PanelMain/right/btnMall");
+        Assert.True(Until(() => Client.Find(Mall + "ToggleList/content/tabSkin") != null));
+        Click(Mall + "ToggleList/content/tabSkin");
+        string skin = Mall + "viewMallSkin/skinList/content/ItemMallHeroRender(Clone)/scaleGo/Buttom/btnBuy";
+        Assert.True(Until(() => Client.Find(skin) != null));
+        Click(skin);
+        Assert.True(Until(() => Client.Find("popLayer/PanelBuySkin/bg/btnGroup/btnGift") != null));
+        Click("popLayer/PanelBuySkin/bg/btnGroup/btnGift");
+        string row = "popLayer/PanelSendSkin/bg/friendList/content/friendItem(Clone)/";
+        Assert.True(Until(() => Client.Text(row + "txtName") == "Gus"));
+        Click(row + "btnSend");
+        Assert.True(Until(() => (Client.Text("tvLayer/PanelConfirmTip/bg/txtNormal") ?? "").Contains("购买并赠送")));
+        Click("tvLayer/PanelConfirmTip/bg/btnGroup/btnOK");
+
+        Assert.True(Until(() => Client.Text(Bar + "Coin/Num") == (ServerData.StartCoin - 200).ToString()), "the sender pays");
+        Assert.True(Until(() => Client.Find("tvLayer/PanelConfirmTip") == null));
+        lock (mServer.Sync)
+        {
+            Mail gift = friend.Mails.Single(m => m.reason == MailManager.MallGift);
+            Assert.Equal(sender.Id, gift.from_id);
+            Assert.Equal(2002, gift.attachment.Single().item_id);
+            Assert.DoesNotContain(sender.Items, i => i.item_id == 2002);
+        }
+        Click("contentLayer/PanelMall/UnChange/btnBack");
+        Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
+    }
 }
