@@ -72,6 +72,8 @@ public class HeroMallTests : ServerTests
 
         Assert.True(Until(() => Client.Find(Confirm) == null && Client.Text(Bar + "Coin/Num") == (ServerData.StartCoin - 200).ToString()), "the price is taken");
         Assert.True(Until(() => UIManager.IsOpen<PanelRewardHeroTip>()), "the skin card shows");
+        Click("tipLayer/PanelRewardHeroTip/bg/btnGroup/btnEquip");
+        Assert.True(Until(() => PlayerSystem.heroData[2001].skin_id == 2002), "the card equips the skin");
         Click("tipLayer/PanelRewardHeroTip/bg/btnGroup/btnOK");
         Click(Mall + "viewMallSkin/skinFilter");
         Assert.True(Until(() => Client.Find(skin + "Buttom/Have") != null), "the skin shows as owned");
@@ -79,6 +81,7 @@ public class HeroMallTests : ServerTests
         {
             Assert.Contains(role.Items, i => i.item_id == 2002 && i.time_limit == 0);
             Assert.Equal(1, role.MallRecords.Single(r => r.mall_id == 203).buy_cnt);
+            Assert.Equal(2002, role.Heroes.Single(h => h.heroid == 2001).skin_id);
         }
         // A skin is bought once: the stand-in refuses a second purchase and takes nothing.
         NetLayer.Send(new tos_player_mall_buy_item { mall_id = 203, cnt = 1, money_type = "coin" });
