@@ -172,4 +172,50 @@ public class HeroMallTests : ServerTests
         Click("contentLayer/PanelMall/UnChange/btnBack");
         Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
     }
+
+    [Fact]
+    public void AHeroInheritsAnotherOwnedHerosSkillAndChoosesOnlyUnlockedAbilities()
+    {
+        Role role = CreateRoleAndEnter("ines", "Ines");
+        Click("contentLayer/PanelMain/bottom/bg/btnGroup/btnHero");
+        Assert.True(Until(() => Client.Find(HeroList) != null));
+        Click(HeroList);
+        string tabs = "popLayer/PanelHeroInfo/bg/tabbar/";
+        Assert.True(Until(() => Client.Find(tabs + "heroAbility/bg/imgSkill") != null), "the hero starts with an ability");
+
+        // The inherit list puts the other survivor's skill first; its own one is forbidden.
+        Click(tabs + "heroInherit");
+        Assert.True(Until(() => Client.Text("popLayer/PanelHeroInherit/bg/Right/txtSource") == "技能来源：侦察兵"));
+        Click("popLayer/PanelHeroInherit/bg/Right/btnOK");
+        Assert.True(Until(() => Client.Find("popLayer/PanelHeroInherit") == null && Client.Find(tabs + "heroInherit/bg/imgSkill") != null));
+        lock (mServer.Sync)
+            Assert.Equal(20031, role.Heroes.Single(h => h.heroid == 2001).inherit_skill);
+
+        Click(tabs + "heroAbility");
+        string panel = "popLayer/PanelHeroAbility/bg/";
+        Assert.True(Until(() => Client.Text(panel + "Right/txtName") == "冲刺"));
+        DataGrid abilities = Client.Find(panel + "skillList/content").GetComponent<DataGrid>();
+        abilities.Select(2);
+        Assert.Equal("5级解锁", Client.Text(panel + "Right/txtStatus"));
+        Assert.Null(Client.Find(panel + "Right/btnOK"));
+        abilities.Select(1);
+        Click(panel + "Right/btnOK");
+        Assert.True(Until(() => Client.Find("popLayer/PanelHeroAbility") == null), "the choice closes the panel");
+        Assert.Equal(2, PlayerSystem.heroData[2001].ability_id);
+
+        // The stand-in refuses what the client does not offer: a locked ability, the hero's own
+        // inherit skill; a later request shows that both were handled and changed nothing.
+        NetLayer.Send(new tos_player_choose_ability { hero_id = 2001, ability_id = 3 });
+        NetLayer.Send(new tos_player_hero_equip_inherit { heroid = 2001, skillid = 20021 });
+        NetLayer.Send(new tos_player_choose_ability { hero_id = 2003, ability_id = 2 });
+        Assert.True(Until(() => PlayerSystem.heroData[2003].ability_id == 2));
+        lock (mServer.Sync)
+        {
+            Assert.Equal(2, role.Heroes.Single(h => h.heroid == 2001).ability_id);
+            Assert.Equal(20031, role.Heroes.Single(h => h.heroid == 2001).inherit_skill);
+        }
+        Click("popLayer/PanelHeroInfo/UnChange/btnBack");
+        Click("contentLayer/PanelHeroList/UnChange/btnBack");
+        Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
+    }
 }
