@@ -166,7 +166,6 @@ public partial class Game
             case tos_player_cancel_match _: CancelMatch(r); break;
             case tos_player_match_confirm m: MatchConfirm(r, m); break;
             case tos_player_choose_hero m: ChooseHero(s, r, m); break;
-            case tos_player_choose_skin m: ChooseSkin(r, m); break;
             case tos_player_get_ready m: GetReady(r, m.roomid, true); break;
             case tos_player_cancel_ready m: GetReady(r, m.roomid, false); break;
             case tos_player_loading_finish m: LoadingFinish(r, m); break;
@@ -181,6 +180,17 @@ public partial class Game
             case tos_player_room_change_camp m: RoomChangeCamp(s, r, m); break;
             case tos_player_remove_room_player m: RoomRemove(s, r, m); break;
             case tos_player_leave_room _: LeaveRoom(r); break;
+            case tos_player_read_mail m: ReadMail(s, r, m.mail_id); break;
+            case tos_player_take_mail m: TakeMail(s, r, m.mail_id); break;
+            case tos_player_take_all_mail m: TakeAllMail(s, r, m.mail_type); break;
+            case tos_player_del_mail m: DeleteMail(s, r, m.mail_id); break;
+            case tos_player_del_all_mail m: DeleteAllMail(r, m.mail_type); break;
+            case tos_player_choose_skin m: ChooseSkin(s, r, m); break;
+            case tos_player_hero_upskill m: UpSkill(s, r, m); break;
+            case tos_player_choose_ability m: ChooseAbility(s, r, m); break;
+            case tos_player_hero_equip_inherit m: EquipInherit(s, r, m); break;
+            case tos_player_mall_buy_item m: MallBuy(s, r, m); break;
+            case tos_player_mall_send m: MallSend(s, r, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -267,6 +277,8 @@ public partial class Game
         }
         var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = ServerData.StartCoin } };
         s.Account.Roles.Add(role);
+        SendMail(role, ServerData.WelcomeMail());
+        StartHeroes(role);
         GameServer.Log("role created: " + s.Account.Name + "/" + name + " id " + role.Id);
         s.Send(new toc_login_create { id = role.Id, name = name });
     }
@@ -285,6 +297,7 @@ public partial class Game
         s.Send(new toc_login_enter_game { playerid = role.Id, server_time = Now });
         s.Send(new toc_player_client_value { dict = role.ClientValue });
         s.Send(new toc_player_hero_data { list = role.Heroes.ToArray() });
+        s.Send(new toc_player_mall_record { list = role.MallRecords.ToArray() });
         s.Send(new toc_player_event_list { list = role.Events.ToArray() });
         OfferRejoin(s, role);
         GameServer.Log("entered: " + s);

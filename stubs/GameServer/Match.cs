@@ -438,15 +438,6 @@ public partial class Game
         SendAll(r.Match.Humans, new toc_player_choose_hero { player_id = r.Id, hero_id = m.hero_id, skin_id = seat.Player.skin_id });
     }
 
-    void ChooseSkin(Role r, tos_player_choose_skin m)
-    {
-        HeroData hero = r.Heroes.FirstOrDefault(h => h.heroid == m.hero_id);
-        if (hero == null)
-            return;
-        hero.skin_id = m.skin_id;
-        SendTo(r, new toc_player_choose_skin { hero_id = m.hero_id, skin_id = m.skin_id });
-    }
-
     void GetReady(Role r, int roomId, bool ready)
     {
         Seat seat = PickSeat(r, roomId);
