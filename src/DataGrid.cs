@@ -334,6 +334,10 @@ public class DataGrid : MonoBehaviour
         go.transform.SetParent(m_template.transform.parent != null ? m_template.transform.parent : transform, false);
         go.SetActive(true);
         ItemRender render = go.AddComponent(m_renderType) as ItemRender;
+        // Under a hidden grid (the battle room's skin tab) the engine wakes the render only when it
+        // shows; it is woken now so that it takes its data (renders' Awake may run twice).
+        if (!go.activeInHierarchy)
+            render.Awake();
         render.m_owner = this;
         UGUIClickHandler.Get(go).onPointerClick += OnRenderClick;
         return render;

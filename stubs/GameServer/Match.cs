@@ -355,11 +355,11 @@ public partial class Game
         After(ServerData.ConfirmSeconds, () => ConfirmTimeOut(match));
     }
 
-    /// <summary>A role's place in a match: its own data, with the first hero it has of the camp
+    /// <summary>A role's place in a match: its own data, with the first hero it owns of the camp
     /// (or the camp's hero) in the skin it chose.</summary>
     static Player MatchPlayer(Role r, int camp)
     {
-        HeroData hero = r.Heroes.FirstOrDefault(h => h.camp == camp);
+        HeroData hero = r.Heroes.FirstOrDefault(h => h.camp == camp && Owns(r, ItemDataManager.GetHeroItemId(h.heroid)));
         int heroId = hero != null ? hero.heroid : ServerData.CampHero[camp];
         return new Player { playerid = r.Id, camp = camp, hero_id = heroId, skin_id = hero != null && hero.skin_id != 0 ? hero.skin_id : heroId, name = r.Data.name, level = r.Data.level, icon = r.Data.icon };
     }
@@ -428,7 +428,7 @@ public partial class Game
         HeroData hero = r.Heroes.FirstOrDefault(h => h.heroid == m.hero_id);
         if (seat == null || seat.Ready)
             return;
-        if (hero == null || hero.camp != seat.Player.camp)
+        if (hero == null || hero.camp != seat.Player.camp || !Owns(r, ItemDataManager.GetHeroItemId(m.hero_id)) || (m.skin_id != 0 && !Owns(r, m.skin_id)))
         {
             MatchError(s, "choose_hero", "未拥有该英雄");
             return;
@@ -488,6 +488,7 @@ public partial class Game
         else if (match.Seats.All(o => o.Loaded))
         {
             match.Stage = MatchStage.Battle;
+            GameServer.Log("match " + match.Id + " loaded, the battle starts");
             foreach (Role human in match.Humans)
                 EnterBattle(match, human);
         }
