@@ -71,6 +71,12 @@ public class MatchTests : ServerTests
                 return mGot.OfType<T>().LastOrDefault();
         }
 
+        public T[] All<T>() where T : toc_base
+        {
+            lock (mGot)
+                return mGot.OfType<T>().ToArray();
+        }
+
         public void Dispose() => mSk.Close();
     }
 
@@ -216,4 +222,78 @@ public class MatchTests : ServerTests
             Assert.Equal(6, ready.players.Count(p => p.playerid < 0));
         }
     }
+
+    /// <summary>The client and the other player, each alone, queue for the same public match and
+    /// confirm it: the hero pick opens.</summary>
+    static int EnterBattleRoom(WireClient bob)
+    {
+        bob.Send(new tos_player_start_match { match_type = "2v6", camp = 2 });
+        OpenMatchRoom("btnSurvivor");
+        Click(Room + "bg/btnStartMatch");
+        Assert.True(Until(() => Client.Find(Quick + "Success/btnConfirm") != null), "the match is found");
+        toc_player_response_match found = bob.Get<toc_player_response_match>();
+        Click(Quick + "Success/btnConfirm");
+        bob.Send(new tos_player_match_confirm { playerid = bob.Id, roomid = found.roomid });
+        Assert.True(Until(() => UIManager.IsOpen<PanelBattleRoom>()));
+        return found.roomid;
+    }
+
+    /// <summary>Both get ready; the picks lock, both load, and the other player finishes.</summary>
+    void LoadBattle(Role alice, WireClient bob, int room)
+    {
+        Click("tvLayer/PanelBattleRoom/bg/Right/btnReady");
+        Assert.Equal(alice.Id, bob.Get<toc_player_get_ready>().playerid);
+        bob.Send(new tos_player_get_ready { playerid = bob.Id, roomid = room });
+        Assert.True(Until(() => bob.Get<toc_player_sync_time>().typ == 3), "the picks lock");
+        Assert.True(Until(() => bob.Get<toc_player_loading_finish>()?.playerid == alice.Id), "the client loads and tells the others");
+        lock (mServer.Sync)
+            Assert.Equal(MatchStage.Loading, alice.Match.Stage);
+        bob.Send(new tos_player_loading_finish { playerid = bob.Id, roomid = room });
+        Assert.True(Until(() => { lock (mServer.Sync) return alice.Match.Stage == MatchStage.Battle; }), "every player has loaded: the battle starts");
+    }
+
+    [Fact]
+    public void HeroesArePickedFromTheOwnedOnesAndEveryPlayersLoadingStartsTheBattle()
+    {
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        {
+            int room = EnterBattleRoom(bob);
+            ItemRender scout = Client.Find("tvLayer/PanelBattleRoom/bg/Right/heroList/content").GetComponentsInChildren<ItemRender>()
+                .Single(r => (r.m_renderData as ConfigActorLine)?.Id == 2003);
+            EventSystem.SimulateClick(scout.gameObject);
+            Assert.True(Until(() => bob.Get<toc_player_choose_hero>()?.hero_id == 2003));
+            bob.Send(new tos_player_choose_hero { room_id = room, hero_id = 1002, skin_id = 1002 });
+            Assert.Equal("未拥有该英雄", bob.Get<toc_player_err_msg>().err_msg);
+
+            LoadBattle(alice, bob, room);
+            toc_player_start_loading loading = bob.Get<toc_player_start_loading>();
+            Assert.Equal(new[] { "1001", "Classic_1" }, new[] { loading.map_id, loading.game_rule });
+            Assert.Equal(2003, loading.players.Single(p => p.playerid == alice.Id).hero_id);
+            Assert.Equal(1, Client.Find("loadingLayer/PanelLoadingWithProBar/Slider").GetComponent<Slider>().value);
+        }
+    }
+
+    [Fact]
+    public void ARunningMatchIsRejoinedAtLoginAndLeftWhenTheCheckIsRefused()
+    {
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        {
+            LoadBattle(alice, bob, EnterBattleRoom(bob));
+            Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
+            Assert.True(Until(() => Client.Find(Login + "btnLogin") != null));
+            LogIn("m_alice");
+            Assert.True(Until(() => Client.Text("tipLayer/PanelTip/bg/btnGroup/btnOK/Text") == "重新连接"), "the hall offers to rejoin");
+            Click("tipLayer/PanelTip/bg/btnGroup/btnOK");
+            Assert.True(Until(() => BobSawLoaded(bob, alice) == 2), "the client loads the match again");
+
+            NetLayer.Send(new tos_player_check_fight());
+            Assert.True(Until(() => Client.Text("tipLayer/PanelTip/bg/btnGroup/btnCancel/Text") == "放弃比赛"), "a lost battle asks again");
+            Click("tipLayer/PanelTip/bg/btnGroup/btnCancel");
+            Assert.True(Until(() => { lock (mServer.Sync) return alice.Match == null; }), "giving up leaves the match");
+        }
+    }
+
+    static int BobSawLoaded(WireClient bob, Role alice) => bob.All<toc_player_loading_finish>().Count(m => m.playerid == alice.Id);
 }
