@@ -141,7 +141,7 @@ public partial class Game
                 break;
             }
             case tos_friend_daily_gift_info _:
-                s.Send(new toc_friend_daily_gift_info { daily_receive = r.DailyGiftsReceived, daily_send = r.DailyGiftsSent });
+                DailyGiftInfo(s, r);
                 break;
             case tos_player_mission_data _:
                 s.Send(new toc_player_mission_data { missions = r.Missions.ToArray(), finished_missions = r.FinishedMissions.ToArray() });
@@ -158,6 +158,12 @@ public partial class Game
             case tos_player_take_all_mail m: TakeAllMail(s, r, m.mail_type); break;
             case tos_player_del_mail m: DeleteMail(s, r, m.mail_id); break;
             case tos_player_del_all_mail m: DeleteAllMail(r, m.mail_type); break;
+            case tos_friend_follow_player m: FollowPlayer(s, r, m.playerId); break;
+            case tos_friend_unfollow_player m: UnfollowPlayer(s, r, m.playerId); break;
+            case tos_friend_send_daily_gift m: SendDailyGift(s, r, m.playerId); break;
+            case tos_player_view_player m: ViewPlayer(s, m.playerid); break;
+            case tos_player_set_icon m: SetIcon(s, r, m.icon); break;
+            case tos_player_rename m: Rename(s, r, m.name); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -171,6 +177,7 @@ public partial class Game
         playerId = other.Id, name = other.Data.name, level = other.Data.level, icon = other.Data.icon,
         logout_time = other.LogoutTime, handle = Online(other) ? 1 : 0,
         isFriend = viewer.Follows.Contains(other.Id) && other.Follows.Contains(viewer.Id),
+        isSend = viewer.GiftDay == Today && viewer.GiftedToday.Contains(other.Id),
     };
 
     /// <summary>The account's roles; an account seen for the first time is made with none. The
@@ -241,8 +248,9 @@ public partial class Game
             Error(s, "login", "create", refusal, 1);
             return;
         }
-        var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = ServerData.StartCoin } };
+        var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = ServerData.StartCoin, icon = ServerData.StartIcon } };
         s.Account.Roles.Add(role);
+        Grant(role, ServerData.StartItems(), false);
         SendMail(role, ServerData.WelcomeMail());
         GameServer.Log("role created: " + s.Account.Name + "/" + name + " id " + role.Id);
         s.Send(new toc_login_create { id = role.Id, name = name });

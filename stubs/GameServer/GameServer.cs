@@ -89,6 +89,8 @@ public class GameServer
         }
         catch (SocketException) { }
         catch (ObjectDisposedException) { }
+        // Stopped before the thread first waited.
+        catch (InvalidOperationException) { }
     }
 
     void Serve(Socket socket)

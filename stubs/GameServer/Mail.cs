@@ -58,6 +58,7 @@ public partial class Game
             return;
         }
         mail.is_read = mail.is_take = true;
+        CountGift(r, mail);
         s.Send(new toc_player_take_mail { mail = mail });
     }
 
@@ -72,7 +73,10 @@ public partial class Game
             return;
         }
         foreach (Mail m in mails)
+        {
             m.is_read = m.is_take = true;
+            CountGift(r, m);
+        }
         s.Send(new toc_player_take_all_mail());
     }
 

@@ -24,4 +24,12 @@ public static class ServerData
         from_name = "系统", title = "欢迎来到游戏", content = "欢迎！请收下新手礼物。", reason = 1,
         attachment = new[] { new Attachment { item_id = 6001, item_cnt = 500 }, new Attachment { item_id = 7001, item_cnt = 2 } },
     };
+
+    /// <summary>The coin in a friend's daily gift mail.</summary>
+    public const int DailyGiftCoin = 100;
+
+    /// <summary>A new role starts with the icon of ConfigRoleIcon 1 and holds the items of the
+    /// icons 1 and 2 for good.</summary>
+    public const int StartIcon = 1;
+    public static Attachment[] StartItems() => new[] { new Attachment { item_id = 7101, item_cnt = 1 }, new Attachment { item_id = 7102, item_cnt = 1 } };
 }
