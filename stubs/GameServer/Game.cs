@@ -164,6 +164,8 @@ public partial class Game
             case tos_player_view_player m: ViewPlayer(s, m.playerid); break;
             case tos_player_set_icon m: SetIcon(s, r, m.icon); break;
             case tos_player_rename m: Rename(s, r, m.name); break;
+            case tos_player_chat m: Chat(s, r, m); break;
+            case tos_player_comfirm_offline_msg m: ConfirmOfflineMsg(r, m.send_id); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;

@@ -225,7 +225,9 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public OnValidateInput onValidateInput { get; set; }
         public int characterLimit { get; set; }
-        public Graphic placeholder { get; set; }
+        // The prefab's placeholder: the field's child "Placeholder" with its Text, as Unity's default InputField has it.
+        Graphic m_Placeholder;
+        public Graphic placeholder { get => m_Placeholder ?? (m_Placeholder = transform.Find("Placeholder").GetComponent<Text>()); set => m_Placeholder = value; }
 
         // Setting text keeps characterLimit and raises onValueChanged on a change (as Unity does).
         public string text
