@@ -166,6 +166,7 @@ public partial class Game
             case tos_player_rename m: Rename(s, r, m.name); break;
             case tos_player_chat m: Chat(s, r, m); break;
             case tos_player_comfirm_offline_msg m: ConfirmOfflineMsg(r, m.send_id); break;
+            case tos_player_complain m: Complain(r, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
