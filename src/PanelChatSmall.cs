@@ -121,6 +121,8 @@ public class PanelChatSmall : BasePanel
         // filtered again in SendChatMsg.
         m_smallInputField.onValidateInput += Util.OnValidateEmojiInput;      // 限制输入法输入emoji.
         m_smallInputFieldPlaceHolder = m_smallInputField.placeholder.GetComponent<Text>();
+        // The field's limit, which its prefab set; OnSelectedMotion adds an emote only within it.
+        m_smallInputField.characterLimit = 50;
 
         // 综合.
         m_toggleWorld = m_tran.Find("frame_small/grid/ToggleWorld").GetComponent<Toggle>();
