@@ -83,4 +83,51 @@ public class FriendTests : ServerTests
         EventSystem.SimulateClick(Client.Find("popLayer/PanelPlayerInfo/bg/btnClose"));
         Assert.True(Until(() => !UIManager.IsOpen<PanelPlayerInfo>()));
     }
+
+    [Fact]
+    public void TheDailyGiftGoesAsAGiftMailAndStopsAtTheDailyLimit()
+    {
+        var bob = OtherPlayer(mServer, "bob", "Bob");
+        try
+        {
+            Role gus = CreateRoleAndEnter("gus", "Gus");
+            Role bobRole;
+            lock (mServer.Sync)
+                bobRole = mServer.Game.Roles.Single(r => r.Data.name == "Bob");
+            EventSystem.SimulateClick(Client.Find("rootLayer/PanelHall/UnChange/gridGo/btnGroup/btnFriend"));
+            EventSystem.SimulateClick(Client.Find(Friend + "tabGroup/tabRcmnd"));
+            Assert.True(Until(() => Client.Text(Friend + "viewRcmnd/rcmndList/content/rcmndItem(Clone)/txtName") == "Bob"));
+            EventSystem.SimulateClick(Client.Find(Friend + "viewRcmnd/rcmndList/content/rcmndItem(Clone)/btnFollow"));
+            Assert.True(Until(() => FriendModel.IsFollow(bobRole.Id)));
+            EventSystem.SimulateClick(Client.Find(Friend + "tabGroup/tabFollow"));
+            string daily = Friend + "viewFriend/friendList/content/friendItem(Clone)/btnGroup/btnDaily";
+            Assert.True(Until(() => Client.Find(daily) != null));
+            EventSystem.SimulateClick(Client.Find(daily));
+            Assert.True(Until(() => TipShown("成功向好友赠送金币")));
+            lock (mServer.Sync)
+            {
+                Mail gift = bobRole.Mails.Single(m => MailManager.isDailyGift(m));
+                Assert.Equal(gus.Id, gift.from_id);
+                Assert.Equal(ServerData.DailyGiftCoin, gift.attachment.Single(a => a.item_id == 6001).item_cnt);
+            }
+            Assert.True(Until(() => FriendModel.SedDailyGift == 1));
+
+            // At the day's limit the client sends no more.
+            lock (mServer.Sync)
+                gus.DailyGiftsSent = FriendModel.SedDailyGiftLimit;
+            FriendModel.RequestDailyGiftInfo();
+            Assert.True(Until(() => !FriendModel.CanSendDailyGift()));
+            FriendModel.SendDailyGift(bobRole.Id);
+            Assert.True(Until(() => TipShown("金币赠送数量超过限制")));
+            Client.Frames(30);
+            lock (mServer.Sync)
+                Assert.Single(bobRole.Mails, m => MailManager.isDailyGift(m));
+            EventSystem.SimulateClick(Client.Find("contentLayer/PanelFriend/UnChange/btnBack"));
+            Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
+        }
+        finally
+        {
+            bob.Close();
+        }
+    }
 }
