@@ -43,4 +43,34 @@ public class FeedbackTests : ServerTests
         EventSystem.SimulateClick(Client.Find("contentLayer/PanelFriend/UnChange/btnBack"));
         Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
     }
+
+    [Fact]
+    public void AReportTakesOneOrTwoReasonsAndDispatchesBattleReport()
+    {
+        long reported = 0;
+        EventCallback<long> onReport = id => reported = id;
+        GameDispatcher.AddEventListener<long>("battle_report", onReport);
+        try
+        {
+            // As a row of the match's results opens it.
+            UIManager.PopPanel<PanelReport>(new object[] { 10042L });
+            Assert.True(Until(() => UIManager.IsOpen<PanelReport>()));
+            string bg = "popLayer/PanelReport/bg/";
+            EventSystem.SimulateClick(Client.Find(bg + "btnSubmit"));
+            Client.Frames(5);
+            Assert.Equal(0, reported);
+            EventSystem.SimulateClick(Client.Find(bg + "item1"));
+            EventSystem.SimulateClick(Client.Find(bg + "item2"));
+            Assert.False(Client.Find(bg + "item3").GetComponent<Toggle>().interactable);
+            EventSystem.SimulateClick(Client.Find(bg + "btnSubmit"));
+            Assert.Equal(10042L, reported);
+            Assert.Equal("您的举报已经成功发送", Client.Text("tipLayer/PanelTip/bg/tipDesc/txtContent"));
+            Assert.False(UIManager.IsOpen<PanelReport>());
+            EventSystem.SimulateClick(Client.Find("tipLayer/PanelTip/bg/btnGroup/btnOK"));
+        }
+        finally
+        {
+            GameDispatcher.RemoveEventListener<long>("battle_report", onReport);
+        }
+    }
 }
