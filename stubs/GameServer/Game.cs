@@ -141,7 +141,7 @@ public partial class Game
                 break;
             }
             case tos_friend_daily_gift_info _:
-                s.Send(new toc_friend_daily_gift_info { daily_receive = r.DailyGiftsReceived, daily_send = r.DailyGiftsSent });
+                DailyGiftInfo(s, r);
                 break;
             case tos_player_mission_data _:
                 s.Send(new toc_player_mission_data { missions = r.Missions.ToArray(), finished_missions = r.FinishedMissions.ToArray() });
@@ -164,6 +164,15 @@ public partial class Game
             case tos_player_hero_equip_inherit m: EquipInherit(s, r, m); break;
             case tos_player_mall_buy_item m: MallBuy(s, r, m); break;
             case tos_player_mall_send m: MallSend(s, r, m); break;
+            case tos_friend_follow_player m: FollowPlayer(s, r, m.playerId); break;
+            case tos_friend_unfollow_player m: UnfollowPlayer(s, r, m.playerId); break;
+            case tos_friend_send_daily_gift m: SendDailyGift(s, r, m.playerId); break;
+            case tos_player_view_player m: ViewPlayer(s, m.playerid); break;
+            case tos_player_set_icon m: SetIcon(s, r, m.icon); break;
+            case tos_player_rename m: Rename(s, r, m.name); break;
+            case tos_player_chat m: Chat(s, r, m); break;
+            case tos_player_comfirm_offline_msg m: ConfirmOfflineMsg(r, m.send_id); break;
+            case tos_player_complain m: Complain(r, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -177,6 +186,7 @@ public partial class Game
         playerId = other.Id, name = other.Data.name, level = other.Data.level, icon = other.Data.icon,
         logout_time = other.LogoutTime, handle = Online(other) ? 1 : 0,
         isFriend = viewer.Follows.Contains(other.Id) && other.Follows.Contains(viewer.Id),
+        isSend = viewer.GiftDay == Today && viewer.GiftedToday.Contains(other.Id),
     };
 
     /// <summary>The account's roles; an account seen for the first time is made with none. The
@@ -247,7 +257,7 @@ public partial class Game
             Error(s, "login", "create", refusal, 1);
             return;
         }
-        var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = ServerData.StartCoin } };
+        var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = ServerData.StartCoin, icon = ServerData.StartIcon } };
         s.Account.Roles.Add(role);
         SendMail(role, ServerData.WelcomeMail());
         StartHeroes(role);

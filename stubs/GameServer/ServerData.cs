@@ -34,9 +34,14 @@ public static class ServerData
     };
 
     /// <summary>What a new role owns for good: the two survivors' hero cards and default skins (the
-    /// killer is for sale in the mall).</summary>
-    public static readonly int[] StartItems = { 3002, 2001, 3003, 2003 };
+    /// killer is for sale in the mall), and the items of the role icons 1 and 2.</summary>
+    public static readonly int[] StartItems = { 3002, 2001, 3003, 2003, 7101, 7102 };
 
     /// <summary>A new role's skill points and vounch.</summary>
     public const int StartSkillPoint = 3, StartVounch = 20;
+    /// <summary>The coin in a friend's daily gift mail.</summary>
+    public const int DailyGiftCoin = 100;
+
+    /// <summary>A new role starts with the icon of ConfigRoleIcon 1.</summary>
+    public const int StartIcon = 1;
 }
