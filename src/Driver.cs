@@ -23,7 +23,8 @@ public class Driver : MonoBehaviour
     public static EnumPlatform m_platform = EnumPlatform.pc;
     public static bool isMobilePlatform;
     /// <summary>
-    /// The server list ships with the app's data (serverlist.txt), so it is read from there.
+    /// The server list ships with the app's data (serverlist.txt) and is read from there, unless
+    /// the launcher names an update host (Global.Dic["UpdateUrl"]), which then serves it.
     /// </summary>
     public static bool m_hasInnerServerlist = true;
     public static int LastFps;
@@ -49,6 +50,7 @@ public class Driver : MonoBehaviour
     void Awake()
     {
         singleton = this;
+        m_hasInnerServerlist = !Global.Dic.ContainsKey("UpdateUrl");
         isMobilePlatform = m_platform == EnumPlatform.android || m_platform == EnumPlatform.ios;
         DontDestroyOnLoad(gameObject);
         Application.targetFrameRate = 30;

@@ -23,6 +23,9 @@ static class Client
         PlayerLoop.Reset();
         Application.streamingAssetsPath = Data;
         Application.persistentDataPath = Data + "-persistent";
+        // The launcher's file lists, empty: no update host (UpdateTests names one).
+        foreach (string list in new[] { "ServerVersionDic", "LocalVersionDic", "OutsideDic" })
+            Global.Dic[list] = new System.Collections.Generic.Dictionary<string, string>();
         new GameObject("Driver").AddComponent<Driver>();
         RunUntil(() => UIManager.IsOpen<PanelHall>());
     }

@@ -25,6 +25,7 @@ static class Player
         Console.OutputEncoding = Encoding.UTF8;
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        Launcher.Run();
         new GameObject("Driver").AddComponent<Driver>();
         Frame();
 
