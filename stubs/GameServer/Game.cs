@@ -153,6 +153,7 @@ public partial class Game
                 foreach (var kv in m.dict)
                     r.ClientValue[kv.Key] = kv.Value;
                 break;
+            case tos_player_exe_lua m: LuaAnswer(s, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -255,6 +256,7 @@ public partial class Game
         s.Role = role;
         s.Send(new toc_login_enter_game { playerid = role.Id, server_time = Now });
         s.Send(new toc_player_client_value { dict = role.ClientValue });
+        s.Send(ServerValue());
         s.Send(new toc_player_hero_data { list = role.Heroes.ToArray() });
         s.Send(new toc_player_event_list { list = role.Events.ToArray() });
         GameServer.Log("entered: " + s);

@@ -32,6 +32,11 @@ public class GameServer
         var server = new GameServer(args.Length > 0 ? int.Parse(args[0]) : DefaultPort);
         server.Start();
         Console.WriteLine("game server stand-in listening on 127.0.0.1:" + server.Port);
+        // The operator's console (Game.Command), one command a line.
+        string line;
+        while ((line = Console.ReadLine()) != null)
+            lock (server.Sync)
+                server.Game.Command(line);
         Thread.Sleep(Timeout.Infinite);
     }
 

@@ -13,4 +13,7 @@ public static class ServerData
     {
         { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
     };
+
+    /// <summary>The operator's Lua fix code, run by every client as it enters (the console's "fix" sets it).</summary>
+    public static string FixCode = "";
 }
