@@ -94,6 +94,8 @@ public class Driver : MonoBehaviour
                 PopMenu.Init();
                 Singleton<GuideManager>.Instance.Init();
                 NetLayer.AddAllHandler();
+                // The voice service's token comes before any speech-to-text request.
+                StartCoroutine(BaiduVoiceProxy.Instance.GetAccessToken());
                 // The models whose static handlers read their singleton are made before any
                 // server message can arrive.
                 new PlayerMissionData();
@@ -143,6 +145,7 @@ public class Driver : MonoBehaviour
         SoundManager.Instance.Update();
         Singleton<GuideManager>.Instance.Update();
         VoiceRecord.Update();
+        BaiduVoiceProxy.Instance.Update();
         NetworkManager.singleton.Update();
         if (mViewGame != null)
             mViewGame.Update();

@@ -169,14 +169,26 @@ namespace UnityEngine
         public static void Vibrate() { }
     }
 
-    // No microphone on this machine: there are no devices and nothing is recorded.
+    // The machine's microphone: one device that records silence. A recording is a clip of the asked
+    // length; the device hands over its samples in buffers of a tenth of a second, the first as it
+    // starts, and stops at the clip's end (or loops over it).
     public static class Microphone
     {
-        public static string[] devices => new string[0];
-        public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency) => null;
-        public static void End(string deviceName) { }
-        public static bool IsRecording(string deviceName) => false;
-        public static int GetPosition(string deviceName) => 0;
+        static AudioClip s_clip;
+        static bool s_loop;
+        static float s_start;
+        public static string[] devices => new[] { "Microphone" };
+        public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
+        {
+            s_clip = new AudioClip(lengthSec * frequency, frequency);
+            s_loop = loop;
+            s_start = Time.realtimeSinceStartup;
+            return s_clip;
+        }
+        public static void End(string deviceName) { s_clip = null; }
+        public static bool IsRecording(string deviceName) => s_clip != null && (s_loop || Recorded < s_clip.samples);
+        static int Recorded => ((int)((Time.realtimeSinceStartup - s_start) * 10) + 1) * (s_clip.frequency / 10);
+        public static int GetPosition(string deviceName) => s_clip == null ? 0 : s_loop ? Recorded % s_clip.samples : Math.Min(Recorded, s_clip.samples);
     }
 
     public static class Profiler
