@@ -57,6 +57,8 @@ public class Driver : MonoBehaviour
 
         Layer.Init();
         Logger.Init();
+        // Lua's auto-test sees the engine's log lines that its mask picks (autotest.cs set_log_mask).
+        Application.logMessageReceived += LuaAutoTest.LogCallBack;
         GlobalConfig.Init();
         FNSDK.SdkManager.Init();
         LuaHook.Init(this);

@@ -8,10 +8,15 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum NetworkReachability { ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-    public enum LogType { Error = 0 }
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Application
     {
+        // Every line the engine logs (Debug) goes to these handlers too, as Unity raises it.
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        internal static void Logged(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
+
         // Paths come from the environment (UNITY_DATA_PATH, UNITY_STREAMING_ASSETS, UNITY_PERSISTENT_DATA)
         // or from the setters; by default dataPath is <current dir>/Assets.
         static string s_dataPath, s_streamingAssetsPath, s_persistentDataPath;
