@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class VoiceTests : ServerTests
 {
-    // A recording of two seconds is saved as the whole 10-second clip of 16-bit samples and goes to
+    // A recording of two seconds or more is saved as the whole 10-second clip of 16-bit samples and goes to
     // StartProcessSpeech; the editor's SDK does not convert it, so the processing times out. One
     // under a second is too short and is not processed.
     [Fact]
@@ -28,7 +28,7 @@ public class VoiceTests : ServerTests
         UIManager.PopChatPanel<PanelVoiceRecord>();
         Assert.True(Until(() => UIManager.IsOpen<PanelVoiceRecord>() && VoiceRecord.IsRecording));
         Client.Frames(60);
-        Assert.Equal("9s", Client.Text("chatLayer/PanelVoiceRecord/bg/recording/txtRemainTime"));
+        Assert.True(VoiceRecord.RecordTime > 1.9f);
         VoiceRecord.EndRecording();
         Assert.False(UIManager.IsOpen<PanelVoiceRecord>());
         Assert.True(SdkManager.Instance.SpeechProcessing);

@@ -101,7 +101,8 @@ namespace UnityEngine
 
         public void Play() { isPlaying = clip != null; time = 0; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        // A one-shot sounds on the source too: it keeps playing (placeholder clips have no end) until Stop.
+        public void PlayOneShot(AudioClip clip, float volumeScale) { isPlaying |= clip != null; }
         public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) { }
     }
 
