@@ -39,4 +39,25 @@ public class VoiceTests : ServerTests
         Assert.True(Client.RunUntil(() => !SdkManager.Instance.SpeechProcessing) || Client.RunUntil(() => !SdkManager.Instance.SpeechProcessing));
         Assert.True(TipShown("语音处理流程超时(15s)"));
     }
+
+    // A voice code plays its cached recording at once, the music muted until it ends (its length
+    // and half a second); a code that names a path outside the cache is refused.
+    [Fact]
+    public void AVoiceCodePlaysItsCachedRecording()
+    {
+        Directory.CreateDirectory(UpdateWorker.SdRootPath + "Speech");
+        File.WriteAllBytes(UpdateWorker.SdRootPath + "Speech/v1.amr", new byte[8]);
+        bool? began = null;
+        bool ended = false;
+        Assert.False(SdkManager.Instance.LoadAndPlaySpeech("v1", ok => began = ok, 1f, () => ended = true));
+        Assert.True(began);
+        Assert.True(AudioManager.MusicMute);
+        Client.Frames(30);
+        Assert.False(ended);
+        Assert.True(Client.RunUntil(() => ended));
+        Assert.False(AudioManager.MusicMute);
+
+        Assert.False(SdkManager.Instance.LoadAndPlaySpeech("../v1", ok => began = ok, 1f, null));
+        Assert.False(began);
+    }
 }
