@@ -36,7 +36,8 @@ public class GameServer
         string line;
         while ((line = Console.ReadLine()) != null)
             lock (server.Sync)
-                server.Game.Command(line);
+                if (!server.Game.Command(line))
+                    Log("commands: lua CODE, fix CODE");
         Thread.Sleep(Timeout.Infinite);
     }
 
@@ -91,6 +92,8 @@ public class GameServer
         }
         catch (SocketException) { }
         catch (ObjectDisposedException) { }
+        // Stopped before the thread first waited.
+        catch (InvalidOperationException) { }
     }
 
     void Serve(Socket socket)

@@ -19,8 +19,8 @@ public partial class Game
     static toc_player_server_value ServerValue() => new toc_player_server_value { dict = CDict.Single("fix_code", ServerData.FixCode) };
 
     /// <summary>An operator's console line: "lua CODE" runs CODE on every client online, "fix CODE"
-    /// makes CODE the fix code and sends it to them.</summary>
-    public void Command(string line)
+    /// makes CODE the fix code and sends it to them; false for any other line.</summary>
+    public bool Command(string line)
     {
         string[] a = line.Trim().Split(new[] { ' ' }, 2);
         string arg = a.Length > 1 ? a[1] : "";
@@ -40,9 +40,9 @@ public partial class Game
                 GameServer.Log("fix code sent to " + online.Count + " role(s)");
                 break;
             default:
-                GameServer.Log("commands: lua CODE, fix CODE");
-                break;
+                return false;
         }
+        return true;
     }
 
     void LuaAnswer(Session s, tos_player_exe_lua m)
