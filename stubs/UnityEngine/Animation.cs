@@ -101,8 +101,7 @@ namespace UnityEngine
 
         public void Play() { isPlaying = clip != null; time = 0; }
         public void Stop() { isPlaying = false; }
-        // A one-shot sounds on the source too: it keeps playing (placeholder clips have no end) until Stop.
-        public void PlayOneShot(AudioClip clip, float volumeScale) { isPlaying |= clip != null; }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
         public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) { }
     }
 
