@@ -173,6 +173,7 @@ public partial class Game
             case tos_player_chat m: Chat(s, r, m); break;
             case tos_player_comfirm_offline_msg m: ConfirmOfflineMsg(r, m.send_id); break;
             case tos_player_complain m: Complain(r, m); break;
+            case tos_player_exe_lua m: LuaAnswer(s, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -278,6 +279,7 @@ public partial class Game
         s.Role = role;
         s.Send(new toc_login_enter_game { playerid = role.Id, server_time = Now });
         s.Send(new toc_player_client_value { dict = role.ClientValue });
+        s.Send(ServerValue());
         s.Send(new toc_player_hero_data { list = role.Heroes.ToArray() });
         s.Send(new toc_player_mall_record { list = role.MallRecords.ToArray() });
         s.Send(new toc_player_event_list { list = role.Events.ToArray() });

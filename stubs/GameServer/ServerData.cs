@@ -44,4 +44,6 @@ public static class ServerData
 
     /// <summary>A new role starts with the icon of ConfigRoleIcon 1.</summary>
     public const int StartIcon = 1;
+    /// <summary>The operator's Lua fix code, run by every client as it enters (the console's "fix" sets it).</summary>
+    public static string FixCode = "";
 }
