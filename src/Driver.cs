@@ -23,7 +23,8 @@ public class Driver : MonoBehaviour
     public static EnumPlatform m_platform = EnumPlatform.pc;
     public static bool isMobilePlatform;
     /// <summary>
-    /// The server list ships with the app's data (serverlist.txt), so it is read from there.
+    /// The server list ships with the app's data (serverlist.txt) and is read from there, unless
+    /// the launcher names an update host (Global.Dic["UpdateUrl"]), which then serves it.
     /// </summary>
     public static bool m_hasInnerServerlist = true;
     public static int LastFps;
@@ -49,12 +50,15 @@ public class Driver : MonoBehaviour
     void Awake()
     {
         singleton = this;
+        m_hasInnerServerlist = !Global.Dic.ContainsKey("UpdateUrl");
         isMobilePlatform = m_platform == EnumPlatform.android || m_platform == EnumPlatform.ios;
         DontDestroyOnLoad(gameObject);
         Application.targetFrameRate = 30;
 
         Layer.Init();
         Logger.Init();
+        // Lua's auto-test sees the engine's log lines that its mask picks (autotest.cs set_log_mask).
+        Application.logMessageReceived += LuaAutoTest.LogCallBack;
         GlobalConfig.Init();
         FNSDK.SdkManager.Init();
         LuaHook.Init(this);
@@ -92,6 +96,8 @@ public class Driver : MonoBehaviour
                 PopMenu.Init();
                 Singleton<GuideManager>.Instance.Init();
                 NetLayer.AddAllHandler();
+                // The voice service's token comes before any speech-to-text request.
+                StartCoroutine(BaiduVoiceProxy.Instance.GetAccessToken());
                 // The models whose static handlers read their singleton are made before any
                 // server message can arrive.
                 new PlayerMissionData();
@@ -141,6 +147,7 @@ public class Driver : MonoBehaviour
         SoundManager.Instance.Update();
         Singleton<GuideManager>.Instance.Update();
         VoiceRecord.Update();
+        BaiduVoiceProxy.Instance.Update();
         NetworkManager.singleton.Update();
         if (mViewGame != null)
             mViewGame.Update();

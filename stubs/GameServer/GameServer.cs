@@ -35,6 +35,12 @@ public class GameServer
             Logic.LogicUtil.TxtCfg[Path.GetFileNameWithoutExtension(file)] = File.ReadAllText(file);
         server.Start();
         Console.WriteLine("game server stand-in listening on 127.0.0.1:" + server.Port);
+        // The operator's console (Game.Command), one command a line.
+        string line;
+        while ((line = Console.ReadLine()) != null)
+            lock (server.Sync)
+                if (!server.Game.Command(line))
+                    Log("commands: lua CODE, fix CODE");
         Thread.Sleep(Timeout.Infinite);
     }
 
@@ -89,6 +95,8 @@ public class GameServer
         }
         catch (SocketException) { }
         catch (ObjectDisposedException) { }
+        // Stopped before the thread first waited.
+        catch (InvalidOperationException) { }
     }
 
     void Serve(Socket socket)

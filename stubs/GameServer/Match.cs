@@ -498,6 +498,31 @@ public partial class Game
     /// battle's part.</summary>
     partial void EnterBattle(Match match, Role r);
 
+    /// <summary>Chat: the team (or, in a custom room, whose chat is the team's, the room), the
+    /// hero pick's room (or the custom room), the match, and a camp of the match.</summary>
+    partial void ChannelRoles(Role r, CHAT_CHANNEL channel, List<Role> roles)
+    {
+        IEnumerable<Role> room = r.Room?.Roles.Values ?? Enumerable.Empty<Role>();
+        switch (channel)
+        {
+            case CHAT_CHANNEL.CC_TEAM:
+                roles.AddRange(r.Team?.Members ?? room);
+                break;
+            case CHAT_CHANNEL.CC_ROOM:
+                roles.AddRange(r.Match?.Humans ?? room);
+                break;
+            case CHAT_CHANNEL.CC_FIGHT:
+                roles.AddRange(r.Match?.Humans ?? Enumerable.Empty<Role>());
+                break;
+            case CHAT_CHANNEL.CC_FIGHT_KILLER:
+            case CHAT_CHANNEL.CC_FIGHT_SURVIVOR:
+                int camp = channel == CHAT_CHANNEL.CC_FIGHT_KILLER ? 1 : 2;
+                if (r.Match != null)
+                    roles.AddRange(r.Match.Seats.Where(o => o.Role != null && o.Player.camp == camp).Select(o => o.Role));
+                break;
+        }
+    }
+
     // ---------------------------------------------------------------- rejoin
 
     /// <summary>At login a role whose match still runs is asked to rejoin.</summary>
