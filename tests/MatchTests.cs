@@ -155,6 +155,44 @@ public class MatchTests : ServerTests
     }
 
     [Fact]
+    public void TheInviteeAnswersInPanelTeamInviteAndTheLeaderHandsOverSwitchesKicksTakesAnApplicationAndLeaves()
+    {
+        const string Invite = "tipLayer/PanelTeamInvite/bg/";
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        {
+            Befriend(alice, bob.Id);
+            bob.Send(new tos_player_invite { camp = 2, guest_id = alice.Id, game_rule = "2v6" });
+            Assert.True(Until(() => Client.Text(Invite + "name") == "Bob"));
+            Click(Invite + "btnGroup/btnCancel");
+            Assert.Equal(2, bob.Get<toc_player_reply_invite>().ret);
+            bob.Send(new tos_player_invite { camp = 2, guest_id = alice.Id, game_rule = "2v6" });
+            Assert.True(Until(() => UIManager.IsOpen<PanelTeamInvite>()));
+            Click(Invite + "btnGroup/btnOK");
+            Assert.True(Until(() => UIManager.IsOpen<PanelMatchRoom>() && Client.Text(Room + "bg/TeammateList/content/teammateItem(Clone)/Text") == "Bob"));
+            Assert.Null(Client.Find(Room + "bg/btnStartMatch"));
+
+            int team = bob.Get<toc_player_join_team>().team_id;
+            bob.Send(new tos_player_transfer_leader { team_id = team, to_id = alice.Id });
+            Assert.True(Until(() => Client.Find(Room + "bg/btnStartMatch") != null && Client.Find(Room + "bg/teammateItem/headPortrait/isLeader") != null));
+            Click(Room + "bg/btnSwitchCamp");
+            Assert.True(Until(() => bob.Get<toc_player_change_camp>()?.new_camp == 1 && TeamModel.Instance.Camp == 1));
+
+            TeamModel.Instance.RemoveTeamMate(bob.Id);
+            Assert.Equal(bob.Id, bob.Get<toc_player_leave_team>().playerid);
+            Assert.True(Until(() => TeamModel.Instance.TeamMateList.Count == 1));
+            bob.Send(new tos_player_apply_enter_team { team_id = team, playerid = alice.Id, game_rule = "2v6" });
+            Assert.True(Until(() => Client.Text(Invite + "name") == "Bob"));
+            Click(Invite + "btnGroup/btnOK");
+            Assert.True(Until(() => TeamModel.Instance.TeamMateList.Count == 2));
+            Assert.Equal(1, bob.Get<toc_player_reply_apply>().camp);
+
+            Click(Room + "UnChange/btnBack");
+            Assert.True(Until(() => bob.Get<toc_player_transfer_leader>()?.to_id == bob.Id && !TeamModel.Instance.IsInTeam()));
+        }
+    }
+
+    [Fact]
     public void OnlyTheLeaderStartsAndNeitherAFullTeamNorAnOfflineFriendTakesAnInvite()
     {
         Role alice = CreateRoleAndEnter("m_alice", "Alice");

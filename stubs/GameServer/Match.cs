@@ -120,6 +120,10 @@ public partial class Game
 
     static RoomPlayer RoomPlayer(Role r, int camp, int pos) => new RoomPlayer { playerid = r.Id, name = r.Data.name, icon = r.Data.icon, level = r.Data.level, camp = camp, pos = pos };
 
+    /// <summary>Invites and applications go between friends only, whom the invite list shows and
+    /// whose friend data the answer reads.</summary>
+    static bool Friends(Role a, Role b) => a.Follows.Contains(b.Id) && b.Follows.Contains(a.Id);
+
     /// <summary>A role is busy when it is in a team, a room or a match already.</summary>
     static bool Busy(Role r) => r.Team != null || r.Room != null || r.Match != null;
 
@@ -139,7 +143,9 @@ public partial class Game
     void TeamInvite(Session s, Role r, tos_player_invite m)
     {
         Role guest = RoleById(m.guest_id);
-        if (guest == null || !Online(guest))
+        if (guest == null || !Friends(r, guest))
+            MatchError(s, "invite", "对方不是您的好友");
+        else if (!Online(guest))
             MatchError(s, "invite", "对方不在线");
         else if (Busy(guest))
             MatchError(s, "invite", "对方已在队伍中");
@@ -207,6 +213,8 @@ public partial class Game
             MatchError(s, "apply_enter_team", "当前已经有队伍");
         else if (team.Members.Count >= team.Max)
             MatchError(s, "apply_enter_team", "队伍已满");
+        else if (!Friends(r, RoleById(team.LeaderId)))
+            MatchError(s, "apply_enter_team", "对方不是您的好友");
         else
             SendTo(RoleById(team.LeaderId), new toc_player_apply_enter_team { player = TeamPlayer(r) });
     }
@@ -620,7 +628,9 @@ public partial class Game
         Role guest = RoleById(m.guest_id);
         if (r.Room == null)
             return;
-        if (guest == null || !Online(guest))
+        if (guest == null || !Friends(r, guest))
+            MatchError(s, "room_invite", "对方不是您的好友");
+        else if (!Online(guest))
             MatchError(s, "room_invite", "对方不在线");
         else if (Busy(guest))
             MatchError(s, "room_invite", "对方已在队伍中");
