@@ -261,6 +261,31 @@ public class MatchTests : ServerTests
         }
     }
 
+    [Fact]
+    public void OnlyTheRoomsLeaderAddsAisAndItsLeavingDismissesTheRoom()
+    {
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        {
+            Befriend(alice, bob.Id);
+            Click("contentLayer/PanelMain/mid/Battle");
+            Click("popLayer/PanelSelectCamp/UnChange/btnCustom");
+            EventSystem.SimulateClick(FriendRow("Bob").Find("btnInvite").gameObject);
+            bob.Get<toc_player_room_be_invited>();
+            bob.Send(new tos_player_room_reply_invite { host_id = alice.Id, ret = 1 });
+            Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem1/Text") == "Bob"));
+            int room = bob.Get<toc_player_room_join_player>().room_id;
+            bob.Send(new tos_player_room_all_ai { room_id = room });
+            Assert.Equal("只有房主可以操作", bob.Get<toc_player_err_msg>().err_msg);
+
+            Click(Custom + "UnChange/btnBack");
+            Assert.Equal(room, bob.Get<toc_player_dismiss_room>().room_id);
+            Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
+            lock (mServer.Sync)
+                Assert.True(alice.Room == null && mServer.Game.Roles.Single(r => r.Id == bob.Id).Room == null);
+        }
+    }
+
     /// <summary>The client and the other player, each alone, queue for the same public match and
     /// confirm it: the hero pick opens.</summary>
     static int EnterBattleRoom(WireClient bob)
