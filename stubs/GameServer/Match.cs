@@ -83,6 +83,7 @@ public partial class Game
     readonly HashSet<Timer> mTimers = new HashSet<Timer>();
     int mNextTeamId = 1, mNextRoomId = 1, mNextMatchId = 1;
     long mNextAiId = -1;
+    readonly Random mRandom = new Random();
 
     Role RoleById(long id) => Roles.FirstOrDefault(o => o.Id == id);
 
@@ -341,8 +342,8 @@ public partial class Game
         match.MapId = ServerData.Maps[match.GameRule][0];
         foreach (Queued q in mQueue.Where(o => o.MatchType == first.MatchType).ToList())
         {
-            // A leisure match deals its camps out: each role takes the camp with more places left.
-            int camp = q.Camp != 0 ? q.Camp : places[1] >= q.Roles.Count && places[1] * ServerData.Survivors >= places[2] * ServerData.Killers ? 1 : 2;
+            // A leisure match deals its camps out at random, by the places each has left.
+            int camp = q.Camp != 0 ? q.Camp : places[1] >= q.Roles.Count && mRandom.Next(places[1] + places[2]) < places[1] ? 1 : 2;
             if (places[camp] < q.Roles.Count)
                 continue;
             places[camp] -= q.Roles.Count;
