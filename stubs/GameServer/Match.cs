@@ -494,13 +494,18 @@ public partial class Game
         SendAll(match.Humans, new toc_player_loading_finish { playerid = r.Id });
         if (match.Stage == MatchStage.Battle)
             EnterBattle(match, r);
-        else if (match.Seats.All(o => o.Loaded))
-        {
-            match.Stage = MatchStage.Battle;
-            GameServer.Log("match " + match.Id + " loaded, the battle starts");
-            foreach (Role human in match.Humans)
-                EnterBattle(match, human);
-        }
+        else
+            StartBattleWhenLoaded(match);
+    }
+
+    void StartBattleWhenLoaded(Match match)
+    {
+        if (match.Stage != MatchStage.Loading || !match.Seats.All(o => o.Loaded))
+            return;
+        match.Stage = MatchStage.Battle;
+        GameServer.Log("match " + match.Id + " loaded, the battle starts");
+        foreach (Role human in match.Humans)
+            EnterBattle(match, human);
     }
 
     /// <summary>The battle of the match starts for the role (toc_player_enter_battle): the online
@@ -560,8 +565,13 @@ public partial class Game
             match.Spectators.Remove(r);
             Seat seat = match.SeatOf(r);
             if (seat != null)
+            {
+                // The place no longer waits for its player's loading.
                 seat.Role = null;
+                seat.Loaded = true;
+            }
             r.Match = null;
+            StartBattleWhenLoaded(match);
         }
     }
 
