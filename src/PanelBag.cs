@@ -50,6 +50,12 @@ internal class PanelBag : BasePanel
 	{
 		mToggleList = m_tran.Find("bg/ToggleList/content").GetComponent<RectTransform>();
 		// All toggles start off; ShowBag switches on the one matching the current filter.
+		// The filter toggles are the content's children named after FilterType, as the prefab
+		// holds them; looked up by name here.
+		foreach (string filterName in Enum.GetNames(typeof(FilterType)))
+		{
+			mToggleList.Find(filterName);
+		}
 		mToggleList.GetComponent<ToggleGroup>().SetAllTogglesOff();
 		mBagDataGrid = m_tran.Find("bg/ItemList/content").gameObject.AddComponent<DataGrid>();
 		mBagDataGrid.SetItemRender(m_tran.Find("bg/ItemList/content/ItemGoods").gameObject, typeof(ItemBagRender));

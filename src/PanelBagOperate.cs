@@ -73,12 +73,14 @@ internal class PanelBagOperate : BasePanel
     }
 
     /// <summary>
-    /// Shows the chosen count over the owned count, e.g. "3/10"; this needs mItem, so it only works
+    /// Shows the chosen count over the owned count, e.g. "3/10", and the confirm button for it; this
+    /// needs mItem, so it only works
     /// after OnShow has set it.
     /// </summary>
     void OnSliderValueChange(float value)
     {
         mOperateCnt.text = value + "/" + mItem.item_cnt;
+        SetConfirmBtn();
     }
 
     void BagSellPanelOpen(int itemId, int cnt) { }

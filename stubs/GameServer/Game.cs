@@ -158,6 +158,8 @@ public partial class Game
             case tos_player_take_all_mail m: TakeAllMail(s, r, m.mail_type); break;
             case tos_player_del_mail m: DeleteMail(s, r, m.mail_id); break;
             case tos_player_del_all_mail m: DeleteAllMail(r, m.mail_type); break;
+            case tos_player_sell_item m: SellItem(s, r, m.item_uid, m.item_cnt); break;
+            case tos_player_use_item m: UseItem(s, r, m.item_uid, m.item_cnt); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;

@@ -1,0 +1,45 @@
+using System.Linq;
+using UnityEngine.EventSystems;
+using Xunit;
+
+/// <summary>
+/// The bag from the hall's bag button against the game server stand-in: an item sold through
+/// PanelBagOperate and the confirm tip, and a sale of more than is held.
+/// </summary>
+public class BagTests : ServerTests
+{
+    const string Bag = "contentLayer/PanelBag/bg/";
+
+    [Fact]
+    public void SellingAStackRaisesTheCoinsByItsPriceAndEmptiesTheEntry()
+    {
+        Role role = CreateRoleAndEnter("bea", "Bea");
+        lock (mServer.Sync)
+            mServer.Game.Grant(role, new[] { new Attachment { item_id = 7001, item_cnt = 2 }, new Attachment { item_id = 7101, item_cnt = 1 } }, false);
+        Assert.True(Until(() => BagModel.Bag.Count == 2));
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/bottom/bg/btnGroup/btnBag"));
+        Assert.True(Until(() => Client.Text(Bag + "ItemInfo/Name") == "改名卡"), "the first item is selected");
+        Assert.Equal("50", Client.Text(Bag + "ItemInfo/Sell/Val"));
+
+        EventSystem.SimulateClick(Client.Find(Bag + "ItemInfo/BtnSell"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelBagOperate>()));
+        EventSystem.SimulateClick(Client.Find("tvLayer/PanelBagOperate/CntSlider/btnInc"));
+        Assert.Equal("100", Client.Text("tvLayer/PanelBagOperate/btnConfirm/Text"));
+        EventSystem.SimulateClick(Client.Find("tvLayer/PanelBagOperate/btnConfirm"));
+        Assert.True(Until(() => Client.Find("tipLayer/PanelTip/bg/btnGroup/btnOK") != null));
+        EventSystem.SimulateClick(Client.Find("tipLayer/PanelTip/bg/btnGroup/btnOK"));
+
+        Assert.True(Until(() => PlayerSystem.roleData.coin == ServerData.StartCoin + 100), "the coins go up by 2 x 50");
+        Assert.DoesNotContain(BagModel.Bag, i => i.item_id == 7001);
+        Assert.True(Until(() => Client.Text(Bag + "ItemInfo/Name") == "新手礼包"), "the next item is selected");
+
+        // Selling more than is held is refused and changes nothing.
+        BagModel.SellItem(BagModel.Bag.Single().item_uid, 2);
+        Assert.True(Until(() => TipShown("道具数量不足")));
+        Assert.Equal(1, BagModel.Bag.Single().item_cnt);
+        lock (mServer.Sync)
+            Assert.Equal(ServerData.StartCoin + 100, role.Data.coin);
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelBag/UnChange/btnBack"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
+    }
+}
