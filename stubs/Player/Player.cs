@@ -46,6 +46,7 @@ static class Player
                 Console.WriteLine("error: " + e.Message);
             }
         }
+        PlayerLoop.Quit();
         return 0;
     }
 

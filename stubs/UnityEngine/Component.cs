@@ -115,12 +115,12 @@ namespace UnityEngine
         // The message methods a script declares, found by name like Unity does (any visibility, no parameters).
         internal sealed class Messages
         {
-            public readonly Action Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy;
+            public readonly Action Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit;
             public Messages(MonoBehaviour target)
             {
                 Awake = Find(target, "Awake"); OnEnable = Find(target, "OnEnable"); Start = Find(target, "Start");
                 Update = Find(target, "Update"); LateUpdate = Find(target, "LateUpdate");
-                OnDisable = Find(target, "OnDisable"); OnDestroy = Find(target, "OnDestroy");
+                OnDisable = Find(target, "OnDisable"); OnDestroy = Find(target, "OnDestroy"); OnApplicationQuit = Find(target, "OnApplicationQuit");
             }
             static Action Find(MonoBehaviour target, string name)
             {

@@ -56,6 +56,13 @@ namespace UnityEngine.Internal
                 }
         }
 
+        // The application quits: every script gets OnApplicationQuit and PlayerPrefs go to disk, as Unity does on exit.
+        public static void Quit()
+        {
+            foreach (MonoBehaviour b in s_behaviours.ToArray()) MonoBehaviour.Call(b.messages.OnApplicationQuit);
+            PlayerPrefs.Save();
+        }
+
         // Forgets every object, coroutine and setting, for a fresh start (tests).
         public static void Reset()
         {

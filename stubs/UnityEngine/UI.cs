@@ -185,7 +185,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IDragHandler
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
@@ -211,6 +211,13 @@ namespace UnityEngine.UI
             if (m_Value == v) return;
             m_Value = v;
             onValueChanged.Invoke(v);
+        }
+
+        // A drag moves the handle with the pointer: the value by the drag's share of the slider's width.
+        public void OnDrag(PointerEventData eventData)
+        {
+            float width = transform is RectTransform rt ? rt.rect.width : 0;
+            if (width > 0) normalizedValue += eventData.delta.x / width;
         }
     }
 
