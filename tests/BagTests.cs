@@ -15,8 +15,8 @@ public class BagTests : ServerTests
     {
         Role role = CreateRoleAndEnter("bea", "Bea");
         lock (mServer.Sync)
-            mServer.Game.Grant(role, new[] { new Attachment { item_id = 7001, item_cnt = 2 }, new Attachment { item_id = 7101, item_cnt = 1 } }, false);
-        Assert.True(Until(() => BagModel.Bag.Any(i => i.item_id == 7101)));
+            mServer.Game.Grant(role, new[] { new Attachment { item_id = 7001, item_cnt = 2 }, new Attachment { item_id = 8001, item_cnt = 1 } }, false);
+        Assert.True(Until(() => BagModel.Bag.Any(i => i.item_id == 8001)));
         EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/bottom/bg/btnGroup/btnBag"));
         Assert.True(Until(() => Client.Text(Bag + "ItemInfo/Name") == "改名卡"), "the first item is selected");
         Assert.Equal("50", Client.Text(Bag + "ItemInfo/Sell/Val"));
@@ -31,10 +31,10 @@ public class BagTests : ServerTests
 
         Assert.True(Until(() => PlayerSystem.roleData.coin == ServerData.StartCoin + 100), "the coins go up by 2 x 50");
         Assert.DoesNotContain(BagModel.Bag, i => i.item_id == 7001);
-        Assert.True(Until(() => Client.Text(Bag + "ItemInfo/Name") == "新手礼包"), "the next item is selected");
+        Assert.True(Until(() => Client.Text(Bag + "ItemInfo/Name") == "金币礼包"), "the next item is selected");
 
         // Selling more than is held is refused and changes nothing.
-        ItemBag gift = BagModel.Bag.Single(i => i.item_id == 7101);
+        ItemBag gift = BagModel.Bag.Single(i => i.item_id == 8001);
         BagModel.SellItem(gift.item_uid, 2);
         Assert.True(Until(() => TipShown("道具数量不足")));
         Assert.Equal(1, gift.item_cnt);

@@ -22,6 +22,6 @@ public static class ServerData
     public static Mail WelcomeMail() => new Mail
     {
         from_name = "系统", title = "欢迎来到游戏", content = "欢迎！请收下新手礼物。", reason = 1,
-        attachment = new[] { new Attachment { item_id = 6001, item_cnt = 500 }, new Attachment { item_id = 7001, item_cnt = 2 }, new Attachment { item_id = 7101, item_cnt = 2 } },
+        attachment = new[] { new Attachment { item_id = 6001, item_cnt = 500 }, new Attachment { item_id = 7001, item_cnt = 2 }, new Attachment { item_id = 8001, item_cnt = 2 } },
     };
 }
