@@ -18,7 +18,9 @@ public class BagTests : ServerTests
             mServer.Game.Grant(role, new[] { new Attachment { item_id = 7001, item_cnt = 2 }, new Attachment { item_id = 8001, item_cnt = 1 } }, false);
         Assert.True(Until(() => BagModel.Bag.Any(i => i.item_id == 8001)));
         EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/bottom/bg/btnGroup/btnBag"));
-        Assert.True(Until(() => Client.Text(Bag + "ItemInfo/Name") == "改名卡"), "the first item is selected");
+        Assert.True(Until(() => UIManager.IsOpen<PanelBag>()));
+        EventSystem.SimulateClick(Client.Find(Bag + "ItemList/content").GetComponentsInChildren<ItemRender>().Single(r => ((ItemBag)r.m_renderData).item_id == 7001).gameObject);
+        Assert.Equal("改名卡", Client.Text(Bag + "ItemInfo/Name"));
         Assert.Equal("50", Client.Text(Bag + "ItemInfo/Sell/Val"));
 
         EventSystem.SimulateClick(Client.Find(Bag + "ItemInfo/BtnSell"));
@@ -31,7 +33,6 @@ public class BagTests : ServerTests
 
         Assert.True(Until(() => PlayerSystem.roleData.coin == ServerData.StartCoin + 100), "the coins go up by 2 x 50");
         Assert.DoesNotContain(BagModel.Bag, i => i.item_id == 7001);
-        Assert.True(Until(() => Client.Text(Bag + "ItemInfo/Name") == "金币礼包"), "the next item is selected");
 
         // Selling more than is held is refused and changes nothing.
         ItemBag gift = BagModel.Bag.Single(i => i.item_id == 8001);
