@@ -35,8 +35,9 @@ public class GameServer
             Logic.LogicUtil.TxtCfg[Path.GetFileNameWithoutExtension(file)] = File.ReadAllText(file);
         server.Start();
         Console.WriteLine("game server stand-in listening on 127.0.0.1:" + server.Port);
-        // The operator's console: a command a line on stdin.
-        for (string line; (line = Console.ReadLine()) != null;)
+        // The operator's console: a command a line on stdin, when stdin is a pipe or a file (a
+        // background job that reads the terminal is stopped by it).
+        for (string line; Console.IsInputRedirected && (line = Console.ReadLine()) != null;)
             lock (server.Sync)
                 try { server.Game.Operate(line); } catch (FormatException) { Log("not a number in: " + line); }
         Thread.Sleep(Timeout.Infinite);
