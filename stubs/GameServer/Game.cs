@@ -174,6 +174,8 @@ public partial class Game
             case tos_player_comfirm_offline_msg m: ConfirmOfflineMsg(r, m.send_id); break;
             case tos_player_complain m: Complain(r, m); break;
             case tos_player_exe_lua m: LuaAnswer(s, m); break;
+            case tos_player_sell_item m: SellItem(s, r, m.item_uid, m.item_cnt); break;
+            case tos_player_use_item m: UseItem(s, r, m.item_uid, m.item_cnt); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;

@@ -47,6 +47,7 @@ static class Player
                 Console.WriteLine("error: " + e.Message);
             }
         }
+        PlayerLoop.Quit();
         return 0;
     }
 
