@@ -153,6 +153,9 @@ public partial class Game
                 foreach (var kv in m.dict)
                     r.ClientValue[kv.Key] = kv.Value;
                 break;
+            case tos_player_signin_data _: SignInData(s, r); break;
+            case tos_rank_last_result _: RankLastResult(s, r); break;
+            case tos_player_daily_mission_activity _: DailyActivity(s, r); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;

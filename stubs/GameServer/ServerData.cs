@@ -13,4 +13,7 @@ public static class ServerData
     {
         { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
     };
+
+    /// <summary>How many days a role's newbie sign-in stays open, from its first sign-in request.</summary>
+    public const int NewbieSignInWindowDays = 14;
 }
