@@ -156,6 +156,8 @@ public partial class Game
             case tos_player_signin_data _: SignInData(s, r); break;
             case tos_rank_last_result _: RankLastResult(s, r); break;
             case tos_player_daily_mission_activity _: DailyActivity(s, r); break;
+            case tos_ranklist_get_list m: RanklistPage(s, r, m); break;
+            case tos_ranklist_get_player_rank m: RanklistPlayerRank(s, r, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;

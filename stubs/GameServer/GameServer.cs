@@ -30,6 +30,9 @@ public class GameServer
     public static void Main(string[] args)
     {
         var server = new GameServer(args.Length > 0 ? int.Parse(args[0]) : DefaultPort);
+        // The client's tables, which tell the rewards' kinds and prices, as the client ships them.
+        foreach (string file in Directory.GetFiles(Path.Combine(UnityEngine.Application.streamingAssetsPath, "Config.assetbundle"), "*.txt"))
+            Logic.LogicUtil.TxtCfg[Path.GetFileNameWithoutExtension(file)] = File.ReadAllText(file);
         server.Start();
         Console.WriteLine("game server stand-in listening on 127.0.0.1:" + server.Port);
         Thread.Sleep(Timeout.Infinite);

@@ -1,5 +1,6 @@
 // Stands in for the game server's ranked play: each role's ranked results that its client has not
 // read yet (toc_rank_last_result), kept until tos_rank_read_last_result names them.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -12,4 +13,51 @@ public partial class Role
 public partial class Game
 {
     void RankLastResult(Session s, Role r) => s.Send(new toc_rank_last_result { list = r.UnreadRankResults.ToArray() });
+}
+
+public partial class Game
+{
+    /// <summary>A role's value on a leaderboard (ConfigRanklist Name, "_friend" taken off): its level,
+    /// or its survivor or killer grade.</summary>
+    static int BoardValue(string board, Role o) =>
+        board == "level" ? o.Data.level : board == "rank_survivor" ? o.Data.grade_survivor : board == "rank_killer" ? o.Data.grade_killer : 0;
+
+    /// <summary>The board's rows, best first (a tie goes to the older role), at most the table's Max;
+    /// a "_friend" board holds the role and its friends only. Null for a board the table lacks.</summary>
+    List<p_ranklist_data> Board(string name, Role r)
+    {
+        bool friends = name.EndsWith("_friend");
+        string board = friends ? name.Substring(0, name.Length - "_friend".Length) : name;
+        ConfigRanklistLine line = Logic.ConfigMgr.GetTextCfg<ConfigRanklist>().GetLine(name);
+        if (line == null)
+            return null;
+        return Roles.Where(o => !friends || o == r || (r.Follows.Contains(o.Id) && o.Follows.Contains(r.Id)))
+            .OrderByDescending(o => BoardValue(board, o)).ThenBy(o => o.Id).Take(line.Max)
+            .Select((o, i) => new p_ranklist_data
+            {
+                rank = (uint)i + 1, val = BoardValue(board, o), id = o.Id, name = o.Data.name, icon = o.Data.icon,
+                rank_killer_king = (uint)o.Data.rank_killer_king, rank_survivor_king = (uint)o.Data.rank_survivor_king,
+            }).ToList();
+    }
+
+    void RanklistPage(Session s, Role r, tos_ranklist_get_list m)
+    {
+        List<p_ranklist_data> board = Board(m.name ?? "", r);
+        if (board == null)
+        {
+            Error(s, "ranklist", "get_list", "排行榜不存在", 1);
+            return;
+        }
+        int size = Logic.ConfigMgr.GetTextCfg<ConfigRanklist>().GetLine(m.name).PageSize;
+        uint page = Math.Max(1, m.page);
+        s.Send(new toc_ranklist_get_list { name = m.name, page = page, total = (uint)board.Count, list = board.Skip((int)(page - 1) * size).Take(size).ToArray() });
+    }
+
+    void RanklistPlayerRank(Session s, Role r, tos_ranklist_get_player_rank m)
+    {
+        List<p_ranklist_data> board = Board(m.name ?? "", r);
+        p_ranklist_data own = board?.FirstOrDefault(d => d.id == r.Id);
+        string name = m.name ?? "";
+        s.Send(new toc_ranklist_get_player_rank { name = m.name, rank = own?.rank ?? 0, val = BoardValue(name.EndsWith("_friend") ? name.Substring(0, name.Length - 7) : name, r) });
+    }
 }
