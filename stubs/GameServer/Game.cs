@@ -158,6 +158,11 @@ public partial class Game
             case tos_player_daily_mission_activity _: DailyActivity(s, r); break;
             case tos_ranklist_get_list m: RanklistPage(s, r, m); break;
             case tos_ranklist_get_player_rank m: RanklistPlayerRank(s, r, m); break;
+            case tos_player_read_mail m: ReadMail(s, r, m.mail_id); break;
+            case tos_player_take_mail m: TakeMail(s, r, m.mail_id); break;
+            case tos_player_take_all_mail m: TakeAllMail(s, r, m.mail_type); break;
+            case tos_player_del_mail m: DeleteMail(s, r, m.mail_id); break;
+            case tos_player_del_all_mail m: DeleteAllMail(r, m.mail_type); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -243,6 +248,7 @@ public partial class Game
         }
         var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = ServerData.StartCoin } };
         s.Account.Roles.Add(role);
+        SendMail(role, ServerData.WelcomeMail());
         GameServer.Log("role created: " + s.Account.Name + "/" + name + " id " + role.Id);
         s.Send(new toc_login_create { id = role.Id, name = name });
     }

@@ -16,4 +16,14 @@ public static class ServerData
 
     /// <summary>How many days a role's newbie sign-in stays open, from its first sign-in request.</summary>
     public const int NewbieSignInWindowDays = 14;
+    /// <summary>The item id that grants skill points (the client names coin, diamond and vounch in
+    /// EnumMoneyType, 6001-6003, and no item for skill points: this is the stand-in's).</summary>
+    public const int SkillPointItemId = 6004;
+
+    /// <summary>The mail a new role finds in its mailbox, with its attachment.</summary>
+    public static Mail WelcomeMail() => new Mail
+    {
+        from_name = "系统", title = "欢迎来到游戏", content = "欢迎！请收下新手礼物。", reason = 1,
+        attachment = new[] { new Attachment { item_id = 6001, item_cnt = 500 }, new Attachment { item_id = 7001, item_cnt = 2 } },
+    };
 }
