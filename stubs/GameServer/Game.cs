@@ -163,6 +163,9 @@ public partial class Game
             case tos_player_take_all_mail m: TakeAllMail(s, r, m.mail_type); break;
             case tos_player_del_mail m: DeleteMail(s, r, m.mail_id); break;
             case tos_player_del_all_mail m: DeleteAllMail(r, m.mail_type); break;
+            case tos_player_newbie_signin m: NewbieSignIn(s, r, m.index); break;
+            case tos_player_daily_signin m: DailySignIn(s, r, m); break;
+            case tos_player_daily_signin_reward m: MonthSignInReward(s, r, m.index); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;

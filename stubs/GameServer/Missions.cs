@@ -2,6 +2,7 @@
 // claimed daily missions add, ConfigMission ActivityAdd), counted from the start of the day and of
 // the week.
 using System;
+using System.Linq;
 
 public partial class Role
 {
@@ -33,4 +34,15 @@ public partial class Game
         RollActivity(r);
         s.Send(new toc_player_daily_mission_activity { daily_activity = r.DailyActivity });
     }
+
+    /// <summary>Grants the items of a ConfigReward row (with the reward pop-up).</summary>
+    void GrantReward(Role r, string rewardId)
+    {
+        ConfigRewardLine reward = Logic.ConfigMgr.GetTextCfg<ConfigReward>().GetLine(rewardId);
+        Grant(r, reward.ItemList.Select(i => new Attachment { item_id = i.ID, item_cnt = i.cnt, days = (int)i.day }).ToList());
+    }
+
+    /// <summary>A role's money by its player_attribute key.</summary>
+    static int Money(Role r, string key) =>
+        key == "coin" ? r.Data.coin : key == "diamond" ? r.Data.diamond : key == "vounch" ? r.Data.vounch : r.Data.skill_point;
 }
