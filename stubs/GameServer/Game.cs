@@ -166,6 +166,8 @@ public partial class Game
             case tos_player_newbie_signin m: NewbieSignIn(s, r, m.index); break;
             case tos_player_daily_signin m: DailySignIn(s, r, m); break;
             case tos_player_daily_signin_reward m: MonthSignInReward(s, r, m.index); break;
+            case tos_player_take_event_reward m: TakeEventReward(s, r, m.event_id); break;
+            case tos_player_use_exchange_code m: UseExchangeCode(s, r, m.exchange_code); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -270,6 +272,7 @@ public partial class Game
         s.Send(new toc_login_enter_game { playerid = role.Id, server_time = Now });
         s.Send(new toc_player_client_value { dict = role.ClientValue });
         s.Send(new toc_player_hero_data { list = role.Heroes.ToArray() });
+        CountLogin(role);
         s.Send(new toc_player_event_list { list = role.Events.ToArray() });
         GameServer.Log("entered: " + s);
     }

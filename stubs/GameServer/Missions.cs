@@ -36,11 +36,11 @@ public partial class Game
     }
 
     /// <summary>Grants the items of a ConfigReward row (with the reward pop-up).</summary>
-    void GrantReward(Role r, string rewardId)
-    {
-        ConfigRewardLine reward = Logic.ConfigMgr.GetTextCfg<ConfigReward>().GetLine(rewardId);
-        Grant(r, reward.ItemList.Select(i => new Attachment { item_id = i.ID, item_cnt = i.cnt, days = (int)i.day }).ToList());
-    }
+    void GrantReward(Role r, string rewardId) => Grant(r, RewardItems(rewardId));
+
+    /// <summary>The items of a ConfigReward row.</summary>
+    static Attachment[] RewardItems(string rewardId) =>
+        Logic.ConfigMgr.GetTextCfg<ConfigReward>().GetLine(rewardId).ItemList.Select(i => new Attachment { item_id = i.ID, item_cnt = i.cnt, days = (int)i.day }).ToArray();
 
     /// <summary>A role's money by its player_attribute key.</summary>
     static int Money(Role r, string key) =>

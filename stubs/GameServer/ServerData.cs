@@ -26,4 +26,11 @@ public static class ServerData
         from_name = "系统", title = "欢迎来到游戏", content = "欢迎！请收下新手礼物。", reason = 1,
         attachment = new[] { new Attachment { item_id = 6001, item_cnt = 500 }, new Attachment { item_id = 7001, item_cnt = 2 } },
     };
+
+    /// <summary>The redeem codes an operator handed out, each with the gift it sends by mail.</summary>
+    public static readonly System.Collections.Generic.Dictionary<string, Attachment[]> RedeemCodes = new System.Collections.Generic.Dictionary<string, Attachment[]>
+    {
+        { "WELCOME", new[] { new Attachment { item_id = 6002, item_cnt = 50 } } },
+        { "COIN500", new[] { new Attachment { item_id = 6001, item_cnt = 500 } } },
+    };
 }
