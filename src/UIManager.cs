@@ -754,7 +754,9 @@ public static class UIManager
         // Panels flagged DontDestroyOnLoad, such as the loading panels, survive a full clear. They
         // are re-registered in both the map and the update loop list.
         List<KeyValuePair<string, BasePanel>> dontDestroy = new List<KeyValuePair<string, BasePanel>>();
-        foreach (var item in m_panelDic)
+        // A copy is walked, because a panel's OnHide may register another panel (PanelMission's
+        // OnHide shows the mini tip panel).
+        foreach (var item in new List<KeyValuePair<string, BasePanel>>(m_panelDic))
         {
             if (!item.Value.DontDestroyOnLoad)
             {

@@ -144,7 +144,7 @@ public partial class Game
                 s.Send(new toc_friend_daily_gift_info { daily_receive = r.DailyGiftsReceived, daily_send = r.DailyGiftsSent });
                 break;
             case tos_player_mission_data _:
-                s.Send(new toc_player_mission_data { missions = r.Missions.ToArray(), finished_missions = r.FinishedMissions.ToArray() });
+                MissionData(s, r);
                 break;
             case tos_player_view_chat_msg_cache _:
                 s.Send(new toc_player_offline_chat_msg { list = r.OfflineChat.ToArray() });
@@ -168,6 +168,8 @@ public partial class Game
             case tos_player_daily_signin_reward m: MonthSignInReward(s, r, m.index); break;
             case tos_player_take_event_reward m: TakeEventReward(s, r, m.event_id); break;
             case tos_player_use_exchange_code m: UseExchangeCode(s, r, m.exchange_code); break;
+            case tos_player_weekly_mission_activity _: WeeklyActivity(s, r); break;
+            case tos_player_get_mission_reward m: MissionReward(s, r, m.mission_id); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
