@@ -170,6 +170,9 @@ public partial class Game
             case tos_player_use_exchange_code m: UseExchangeCode(s, r, m.exchange_code); break;
             case tos_player_weekly_mission_activity _: WeeklyActivity(s, r); break;
             case tos_player_get_mission_reward m: MissionReward(s, r, m.mission_id); break;
+            case tos_player_achievement_data _: AchievementData(s, r); break;
+            case tos_player_achievement_point_status m: AchievementPointStatus(s, r, m.group_id); break;
+            case tos_player_achievement_point_reward m: AchievementPointReward(s, r, (int)m.id); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;

@@ -120,6 +120,8 @@ public partial class Game
         GrantReward(r, line.RewardId);
         Push(r, new toc_player_modify_mission { type = PlayerMissionData.DEALTYPE_ADD, mission = m });
         s.Send(new toc_player_get_mission_reward { mission_id = id });
+        if (line.Type == (int)Type.ACHIEVEMENT)
+            AddAchievementPoints(r, line);
         if (line.Type == (int)Type.DAILY && line.ActivityAdd > 0)
         {
             r.DailyActivity += line.ActivityAdd;
