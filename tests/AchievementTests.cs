@@ -38,7 +38,13 @@ public class AchievementTests : ServerTests
         Role role = CreateRoleAndEnter("abe", "Abe");
         lock (mServer.Sync)
             mServer.Game.MissionProgress(role, "finish_match", 1);
-        Assert.True(Until(() => UIManager.IsOpen<PanelAchievementGet>()), "the achievement pop-up opens");
+        // A reward pop-up still queued goes first; the user closes it.
+        Assert.True(Until(() =>
+        {
+            if (UIManager.IsOpen<PanelRewardItemTip>())
+                EventSystem.SimulateClick(Client.Find("tipLayer/PanelRewardItemTip/bg/btnOK"));
+            return UIManager.IsOpen<PanelAchievementGet>();
+        }), "the achievement pop-up opens");
         Assert.NotNull(FindText("初次逃脱", "初次狩猎"));
     }
 

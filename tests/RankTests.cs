@@ -30,4 +30,37 @@ public class RankTests : ServerTests
         var names = Client.Find(Rank + "ScrollView/Viewport/Content").GetComponentsInChildren<RankItem>().Select(item => item.transform.Find("name").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(new[] { "R2", "R1", "Lena" }, names);
     }
+
+    [Fact]
+    public void TheRankedButtonOpensTheMatchingScreenOnlyInASeasonAndTheSeasonIsAnnouncedOnce()
+    {
+        CreateRoleAndEnter("rita", "Rita");
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/mid/Ranking/btnRanking"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelMatching>() && UIManager.IsOpen<PanelRankSeason>()), "the season in force is announced");
+        Assert.Equal("青铜1", Client.Text("contentLayer/PanelMatching/mainView/middleObj/iconObj/txtMatchTitle"));
+        Assert.Equal("开始匹配", Client.Text("contentLayer/PanelMatching/mainView/bottomObj/btnStartMatch/Text"));
+        UIManager.HidePanel<PanelRankSeason>();
+        UIManager.ShowPanel<PanelMain>();
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/mid/Ranking/btnRanking"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelMatching>()));
+        Client.Frames(30);
+        Assert.False(UIManager.IsOpen<PanelRankSeason>(), "a season already announced is not announced again");
+
+        // Outside every season the button only shows the code's tip.
+        string seasons = Logic.LogicUtil.TxtCfg["ConfigRankSeason"];
+        try
+        {
+            Logic.LogicUtil.TxtCfg["ConfigRankSeason"] = "Season\tStartTime\tEndTime\n1\t0\t1000\n";
+            Logic.ConfigMgr.UnloadCfg("ConfigRankSeason");
+            UIManager.ShowPanel<PanelMain>();
+            EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/mid/Ranking/btnRanking"));
+            Assert.True(Until(() => TipShown("不在赛季时间")));
+            Assert.False(UIManager.IsOpen<PanelMatching>());
+        }
+        finally
+        {
+            Logic.LogicUtil.TxtCfg["ConfigRankSeason"] = seasons;
+            Logic.ConfigMgr.UnloadCfg("ConfigRankSeason");
+        }
+    }
 }

@@ -173,6 +173,8 @@ public partial class Game
             case tos_player_achievement_data _: AchievementData(s, r); break;
             case tos_player_achievement_point_status m: AchievementPointStatus(s, r, m.group_id); break;
             case tos_player_achievement_point_reward m: AchievementPointReward(s, r, (int)m.id); break;
+            case tos_rank_season _: RankSeason(s, r); break;
+            case tos_rank_upgrade_data_query m: RankUpgradeData(s, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;

@@ -1,5 +1,7 @@
-// Stands in for the game server's ranked play: each role's ranked results that its client has not
-// read yet (toc_rank_last_result), kept until tos_rank_read_last_result names them.
+// Stands in for the game server's ranked play and leaderboards: each role's ranked results that its
+// client has not read yet (toc_rank_last_result); the season of ConfigRankSeason in force, announced
+// once to each role (toc_rank_season); the promotion series (none until ranked results make one);
+// and the leaderboards of ConfigRanklist, ordered from the stand-in's roles.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,11 +10,33 @@ public partial class Role
 {
     /// <summary>Ranked match results not yet read by the role's client, oldest first.</summary>
     internal readonly List<toc_rank_result> UnreadRankResults = new List<toc_rank_result>();
+    /// <summary>The last season announced to the role (0: none).</summary>
+    public int SeenSeason;
 }
 
 public partial class Game
 {
     void RankLastResult(Session s, Role r) => s.Send(new toc_rank_last_result { list = r.UnreadRankResults.ToArray() });
+
+    /// <summary>Announces the season in force to a role that has not seen it (the client shows it in
+    /// PanelRankSeason); a role that played no earlier season has no last scores (-1).</summary>
+    void RankSeason(Session s, Role r)
+    {
+        ConfigRankSeasonLine season = MatchRankModel.GetNowSeason(Logic.ConfigMgr.GetTextCfg<ConfigRankSeason>().All);
+        if (season == null || r.SeenSeason == season.Season)
+            return;
+        bool played = r.SeenSeason != 0;
+        r.SeenSeason = season.Season;
+        s.Send(new toc_rank_season
+        {
+            cur_season = (uint)season.Season, cur_score_killer = (uint)r.Data.grade_killer, cur_score_survivor = (uint)r.Data.grade_survivor,
+            last_score_killer = played ? r.Data.grade_killer : -1, last_score_survivor = played ? r.Data.grade_survivor : -1,
+        });
+    }
+
+    /// <summary>The camp's promotion series: none (id 0) until ranked results start one.</summary>
+    void RankUpgradeData(Session s, tos_rank_upgrade_data_query m) =>
+        s.Send(new toc_rank_upgrade_data_query { camp = m.camp, id = 0, result = new uint[0] });
 }
 
 public partial class Game
