@@ -175,6 +175,7 @@ public partial class Game
             case tos_player_achievement_point_reward m: AchievementPointReward(s, r, (int)m.id); break;
             case tos_rank_season _: RankSeason(s, r); break;
             case tos_rank_upgrade_data_query m: RankUpgradeData(s, m); break;
+            case tos_rank_read_last_result m: RankReadLastResult(r, m.fight_id); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;

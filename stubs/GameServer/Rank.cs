@@ -18,6 +18,9 @@ public partial class Game
 {
     void RankLastResult(Session s, Role r) => s.Send(new toc_rank_last_result { list = r.UnreadRankResults.ToArray() });
 
+    /// <summary>The client has shown a ranked result (PanelRankMatchScore): it is no longer unread.</summary>
+    void RankReadLastResult(Role r, uint fightId) => r.UnreadRankResults.RemoveAll(x => x.fight_id == fightId);
+
     /// <summary>Announces the season in force to a role that has not seen it (the client shows it in
     /// PanelRankSeason); a role that played no earlier season has no last scores (-1).</summary>
     void RankSeason(Session s, Role r)
