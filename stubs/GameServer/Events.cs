@@ -19,7 +19,7 @@ public partial class Game
     /// as the role enters, before its events go out).</summary>
     static void CountLogin(Role r)
     {
-        r.LoginDays.Add(Today);
+        r.LoginDays.Add(LocalToday);
         foreach (ConfigEventListLine line in Logic.ConfigMgr.GetTextCfg<ConfigEventList>().All.Where(l => l.EventType == "task" && l.Target == "login"))
         {
             p_player_event e = r.Events.FirstOrDefault(o => o.id == line.Id);

@@ -24,7 +24,7 @@ public partial class Game
     /// ones in a new week (weeks start on Monday).</summary>
     static void RollActivity(Role r)
     {
-        DateTime today = Today, week = today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
+        DateTime today = LocalToday, week = today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
         if (r.ActivityDay != today)
         {
             r.ActivityDay = today;

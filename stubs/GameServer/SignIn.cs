@@ -22,19 +22,20 @@ public partial class Role
 
 public partial class Game
 {
-    static DateTime Today => TimeUtil.GetTime(Now).Date;
+    /// <summary>Today's date in local time, as the client's TimeUtil dates days.</summary>
+    static DateTime LocalToday => TimeUtil.GetTime(Now).Date;
 
     void SignInData(Session s, Role r)
     {
         if (r.NewbieStart == 0)
-            r.NewbieStart = TimeUtil.GetTimeStamp(Today);
+            r.NewbieStart = TimeUtil.GetTimeStamp(LocalToday);
         s.Send(new toc_player_signin_data { newbie_signin = NewbieData(r), daily_signin = MonthData(r), month_reward = r.MonthRewardsTaken.ToArray() });
     }
 
     SigninData NewbieData(Role r)
     {
         int end = r.NewbieStart + ServerData.NewbieSignInWindowDays * 86400 - 1;
-        bool signedToday = r.NewbieLastSign != 0 && TimeUtil.GetTime(r.NewbieLastSign).Date == Today;
+        bool signedToday = r.NewbieLastSign != 0 && TimeUtil.GetTime(r.NewbieLastSign).Date == LocalToday;
         return new SigninData
         {
             days = r.NewbieDays.ToArray(), curDay = r.NewbieDays.Count + (signedToday ? 0 : 1), startTime = r.NewbieStart, endTime = end,
@@ -44,7 +45,7 @@ public partial class Game
 
     SigninData MonthData(Role r)
     {
-        DateTime today = Today;
+        DateTime today = LocalToday;
         if (r.SignMonth != today.Year * 100 + today.Month)
         {
             r.SignMonth = today.Year * 100 + today.Month;
@@ -66,7 +67,7 @@ public partial class Game
     void NewbieSignIn(Session s, Role r, int index)
     {
         if (r.NewbieStart == 0)
-            r.NewbieStart = TimeUtil.GetTimeStamp(Today);
+            r.NewbieStart = TimeUtil.GetTimeStamp(LocalToday);
         SigninData data = NewbieData(r);
         ConfigSignInLine line = SignInLine(SignInManager.NEWBIE, index);
         string refusal = !data.canSignin ? "今天已签到" : index != r.NewbieDays.Count + 1 || line == null ? "签到天数不对" : null;
