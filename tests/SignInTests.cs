@@ -49,6 +49,8 @@ public class SignInTests : ServerTests
         Assert.Equal("1", Client.Text(Month + "Right/month_total/Text"));
         NetLayer.Send(new tos_player_daily_signin { index = today });
         Assert.True(Until(() => TipShown("这一天已签到")));
+        SignInManager.MonthSignIn(7);
+        Assert.True(Until(() => TipShown("签到天数不足")), "the 7-day total is not reached");
 
         // An earlier day is re-signed for its price (10 diamonds): refused without them, taken with them.
         int earlier = today == 1 ? 0 : today - 1;
