@@ -64,7 +64,7 @@ public class FeedbackTests : ServerTests
             Assert.False(Client.Find(bg + "item3").GetComponent<Toggle>().interactable);
             EventSystem.SimulateClick(Client.Find(bg + "btnSubmit"));
             Assert.Equal(10042L, reported);
-            Assert.Equal("您的举报已经成功发送", Client.Text("tipLayer/PanelTip/bg/tipDesc/txtContent"));
+            Assert.True(Until(() => Client.Text("tipLayer/PanelTip/bg/tipDesc/txtContent") == "您的举报已经成功发送"));
             Assert.False(UIManager.IsOpen<PanelReport>());
             EventSystem.SimulateClick(Client.Find("tipLayer/PanelTip/bg/btnGroup/btnOK"));
         }

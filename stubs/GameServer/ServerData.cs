@@ -15,6 +15,8 @@ public static class ServerData
         { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
     };
 
+    /// <summary>How many days a role's newbie sign-in stays open, from its first sign-in request.</summary>
+    public const int NewbieSignInWindowDays = 14;
     /// <summary>The item id that grants skill points (the client names coin, diamond and vounch in
     /// EnumMoneyType, 6001-6003, and no item for skill points: this is the stand-in's).</summary>
     public const int SkillPointItemId = 6004;
@@ -46,4 +48,10 @@ public static class ServerData
     public const int StartIcon = 1;
     /// <summary>The operator's Lua fix code, run by every client as it enters (the console's "fix" sets it).</summary>
     public static string FixCode = "";
+    /// <summary>The redeem codes an operator handed out, each with the gift it sends by mail.</summary>
+    public static readonly System.Collections.Generic.Dictionary<string, Attachment[]> RedeemCodes = new System.Collections.Generic.Dictionary<string, Attachment[]>
+    {
+        { "WELCOME", new[] { new Attachment { item_id = 6002, item_cnt = 50 } } },
+        { "COIN500", new[] { new Attachment { item_id = 6001, item_cnt = 500 } } },
+    };
 }
