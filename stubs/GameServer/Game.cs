@@ -144,7 +144,7 @@ public partial class Game
                 DailyGiftInfo(s, r);
                 break;
             case tos_player_mission_data _:
-                s.Send(new toc_player_mission_data { missions = r.Missions.ToArray(), finished_missions = r.FinishedMissions.ToArray() });
+                MissionData(s, r);
                 break;
             case tos_player_view_chat_msg_cache _:
                 s.Send(new toc_player_offline_chat_msg { list = r.OfflineChat.ToArray() });
@@ -180,6 +180,11 @@ public partial class Game
             case tos_player_room_change_camp m: RoomChangeCamp(s, r, m); break;
             case tos_player_remove_room_player m: RoomRemove(s, r, m); break;
             case tos_player_leave_room _: LeaveRoom(r); break;
+            case tos_player_signin_data _: SignInData(s, r); break;
+            case tos_rank_last_result _: RankLastResult(s, r); break;
+            case tos_player_daily_mission_activity _: DailyActivity(s, r); break;
+            case tos_ranklist_get_list m: RanklistPage(s, r, m); break;
+            case tos_ranklist_get_player_rank m: RanklistPlayerRank(s, r, m); break;
             case tos_player_read_mail m: ReadMail(s, r, m.mail_id); break;
             case tos_player_take_mail m: TakeMail(s, r, m.mail_id); break;
             case tos_player_take_all_mail m: TakeAllMail(s, r, m.mail_type); break;
@@ -201,6 +206,21 @@ public partial class Game
             case tos_player_comfirm_offline_msg m: ConfirmOfflineMsg(r, m.send_id); break;
             case tos_player_complain m: Complain(r, m); break;
             case tos_player_exe_lua m: LuaAnswer(s, m); break;
+            case tos_player_sell_item m: SellItem(s, r, m.item_uid, m.item_cnt); break;
+            case tos_player_use_item m: UseItem(s, r, m.item_uid, m.item_cnt); break;
+            case tos_player_newbie_signin m: NewbieSignIn(s, r, m.index); break;
+            case tos_player_daily_signin m: DailySignIn(s, r, m); break;
+            case tos_player_daily_signin_reward m: MonthSignInReward(s, r, m.index); break;
+            case tos_player_take_event_reward m: TakeEventReward(s, r, m.event_id); break;
+            case tos_player_use_exchange_code m: UseExchangeCode(s, r, m.exchange_code); break;
+            case tos_player_weekly_mission_activity _: WeeklyActivity(s, r); break;
+            case tos_player_get_mission_reward m: MissionReward(s, r, m.mission_id); break;
+            case tos_player_achievement_data _: AchievementData(s, r); break;
+            case tos_player_achievement_point_status m: AchievementPointStatus(s, r, m.group_id); break;
+            case tos_player_achievement_point_reward m: AchievementPointReward(s, r, (int)m.id); break;
+            case tos_rank_season _: RankSeason(s, r); break;
+            case tos_rank_upgrade_data_query m: RankUpgradeData(s, m); break;
+            case tos_rank_read_last_result m: RankReadLastResult(r, m.fight_id); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -310,6 +330,7 @@ public partial class Game
         s.Send(ServerValue());
         s.Send(new toc_player_hero_data { list = role.Heroes.ToArray() });
         s.Send(new toc_player_mall_record { list = role.MallRecords.ToArray() });
+        CountLogin(role);
         s.Send(new toc_player_event_list { list = role.Events.ToArray() });
         OfferRejoin(s, role);
         GameServer.Log("entered: " + s);

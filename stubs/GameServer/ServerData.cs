@@ -46,6 +46,8 @@ public static class ServerData
 
     /// <summary>The hero an AI, or a role without a hero of the camp, plays in each camp.</summary>
     public static readonly Dictionary<int, int> CampHero = new Dictionary<int, int> { { 1, 1002 }, { 2, 2001 } };
+    /// <summary>How many days a role's newbie sign-in stays open, from its first sign-in request.</summary>
+    public const int NewbieSignInWindowDays = 14;
     /// <summary>The item id that grants skill points (the client names coin, diamond and vounch in
     /// EnumMoneyType, 6001-6003, and no item for skill points: this is the stand-in's).</summary>
     public const int SkillPointItemId = 6004;
@@ -54,7 +56,7 @@ public static class ServerData
     public static Mail WelcomeMail() => new Mail
     {
         from_name = "系统", title = "欢迎来到游戏", content = "欢迎！请收下新手礼物。", reason = 1,
-        attachment = new[] { new Attachment { item_id = 6001, item_cnt = 500 }, new Attachment { item_id = 7001, item_cnt = 2 } },
+        attachment = new[] { new Attachment { item_id = 6001, item_cnt = 500 }, new Attachment { item_id = 7001, item_cnt = 2 }, new Attachment { item_id = 8001, item_cnt = 2 } },
     };
 
     /// <summary>The heroes, each with its skills (ConfigActorSkill ids at level 1, in slot order).
@@ -77,4 +79,10 @@ public static class ServerData
     public const int StartIcon = 1;
     /// <summary>The operator's Lua fix code, run by every client as it enters (the console's "fix" sets it).</summary>
     public static string FixCode = "";
+    /// <summary>The redeem codes an operator handed out, each with the gift it sends by mail.</summary>
+    public static readonly System.Collections.Generic.Dictionary<string, Attachment[]> RedeemCodes = new System.Collections.Generic.Dictionary<string, Attachment[]>
+    {
+        { "WELCOME", new[] { new Attachment { item_id = 6002, item_cnt = 50 } } },
+        { "COIN500", new[] { new Attachment { item_id = 6001, item_cnt = 500 } } },
+    };
 }

@@ -1,0 +1,66 @@
+using System.Linq;
+using UnityEngine.EventSystems;
+using Xunit;
+
+/// <summary>
+/// Leaderboards (PanelRank) and ranked play against the game server stand-in.
+/// </summary>
+public class RankTests : ServerTests
+{
+    const string Rank = "contentLayer/PanelRank/rightView/";
+
+    [Fact]
+    public void TheLevelBoardListsTheRolesByLevelPageByPageWithTheRolesOwnRank()
+    {
+        lock (mServer.Sync)
+        {
+            var others = new Account { Name = "others" };
+            for (int i = 1; i <= 12; i++)
+                others.Roles.Add(new Role { Id = 20000 + i, Data = new RoleData { name = "R" + i, level = i + 1 } });
+            mServer.Game.Accounts[others.Name] = others;
+        }
+        CreateRoleAndEnter("lena", "Lena");
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/left/btnRank"));
+        Assert.True(Until(() => Client.Text(Rank + "myRank") == "我的排名：13"), "the role's own rank, below the twelve");
+        Assert.Equal("1/2", Client.Text(Rank + "page/pageNum"));
+        Assert.Equal(new[] { "R12", "R11", "R10" }, new[] { 1, 2, 3 }.Select(i => Client.Text(Rank + "ScrollView/Viewport/top/rank" + i + "/name")));
+
+        EventSystem.SimulateClick(Client.Find(Rank + "page/btnNext"));
+        Assert.True(Until(() => Client.Text(Rank + "page/pageNum") == "2/2"));
+        var names = Client.Find(Rank + "ScrollView/Viewport/Content").GetComponentsInChildren<RankItem>().Select(item => item.transform.Find("name").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(new[] { "R2", "R1", "Lena" }, names);
+    }
+
+    [Fact]
+    public void TheRankedButtonOpensTheMatchingScreenOnlyInASeasonAndTheSeasonIsAnnouncedOnce()
+    {
+        CreateRoleAndEnter("rita", "Rita");
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/mid/Ranking/btnRanking"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelMatching>() && UIManager.IsOpen<PanelRankSeason>()), "the season in force is announced");
+        Assert.Equal("青铜1", Client.Text("contentLayer/PanelMatching/mainView/middleObj/iconObj/txtMatchTitle"));
+        Assert.Equal("开始匹配", Client.Text("contentLayer/PanelMatching/mainView/bottomObj/btnStartMatch/Text"));
+        UIManager.HidePanel<PanelRankSeason>();
+        UIManager.ShowPanel<PanelMain>();
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/mid/Ranking/btnRanking"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelMatching>()));
+        Client.Frames(30);
+        Assert.False(UIManager.IsOpen<PanelRankSeason>(), "a season already announced is not announced again");
+
+        // Outside every season the button only shows the code's tip.
+        string seasons = Logic.LogicUtil.TxtCfg["ConfigRankSeason"];
+        try
+        {
+            Logic.LogicUtil.TxtCfg["ConfigRankSeason"] = "Season\tStartTime\tEndTime\n1\t0\t1000\n";
+            Logic.ConfigMgr.UnloadCfg("ConfigRankSeason");
+            UIManager.ShowPanel<PanelMain>();
+            EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/mid/Ranking/btnRanking"));
+            Assert.True(Until(() => TipShown("不在赛季时间")));
+            Assert.False(UIManager.IsOpen<PanelMatching>());
+        }
+        finally
+        {
+            Logic.LogicUtil.TxtCfg["ConfigRankSeason"] = seasons;
+            Logic.ConfigMgr.UnloadCfg("ConfigRankSeason");
+        }
+    }
+}
