@@ -153,6 +153,7 @@ public partial class Game
                 foreach (var kv in m.dict)
                     r.ClientValue[kv.Key] = kv.Value;
                 break;
+            case tos_player_gm m: Gm(s, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -257,6 +258,7 @@ public partial class Game
         s.Send(new toc_player_client_value { dict = role.ClientValue });
         s.Send(new toc_player_hero_data { list = role.Heroes.ToArray() });
         s.Send(new toc_player_event_list { list = role.Events.ToArray() });
+        SendGmList(s);
         GameServer.Log("entered: " + s);
     }
 }

@@ -13,4 +13,7 @@ public static class ServerData
     {
         { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
     };
+
+    /// <summary>The accounts that the GM panel opens for (toc_player_gm when their role enters).</summary>
+    public static readonly string[] GmAccounts = { "u_001" };
 }

@@ -1,6 +1,6 @@
 // Stand-in for the engine's player: opens the boot scene (a GameObject with the game's Driver
 // component), runs the frame loop paced at Application.targetFrameRate against the real clock,
-// shows the screen as text and takes the user's input as commands, one a line, from a script file
+// shows the screen (the UI tree, then the immediate-mode GUI's controls under GUI/) as text and takes the user's input as commands, one a line, from a script file
 // or stdin: wait S, frames N, screen, click PATH, type PATH TEXT, drag PATH DX DY, key NAME,
 // keyup NAME, touch X Y, quit.
 using System;
@@ -82,16 +82,22 @@ static class Player
                 Screen();
                 break;
             case "click":
-                EventSystem.SimulateClick(Find(arg));
+                if (arg.StartsWith("GUI/"))
+                    IMGUI.Click(arg);
+                else
+                    EventSystem.SimulateClick(Find(arg));
                 Frame();
                 Console.WriteLine("clicked " + arg);
                 break;
             case "type":
             {
                 string[] p = arg.Split(new[] { ' ' }, 2);
-                Find(p[0]).GetComponent<InputField>().SimulateTyping(p.Length > 1 ? p[1] : "");
+                if (arg.StartsWith("GUI/"))
+                    IMGUI.Type(arg);
+                else
+                    Find(p[0]).GetComponent<InputField>().SimulateTyping(p.Length > 1 ? p[1] : "");
                 Frame();
-                Console.WriteLine("typed into " + p[0]);
+                Console.WriteLine("typed into " + (arg.StartsWith("GUI/") ? arg : p[0]));
                 break;
             }
             case "drag":
@@ -144,6 +150,8 @@ static class Player
             .Select(c => c.transform.root).Distinct().Where(t => t.gameObject.activeInHierarchy);
         foreach (Transform root in roots)
             Print(root, root.name);
+        foreach (string line in IMGUI.Lines)
+            Console.WriteLine(line);
     }
 
     static void Print(Transform t, string path)

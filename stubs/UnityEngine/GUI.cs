@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: immediate-mode GUI, Gizmos and text layout; nothing is drawn, calls return defaults.
+// Stand-in for the Unity engine: immediate-mode GUI, Gizmos and text layout; nothing is drawn: an OnGUI pass
+// lists its controls by path for the host, and a click or typing the host hands in reaches its control on the next pass.
 using System;
 using System.Collections.Generic;
 
@@ -79,7 +80,7 @@ namespace UnityEngine
         public static bool enabled { get; set; } = true;
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static void Box(Rect position, string text) { }
-        public static bool Button(Rect position, string text) => false;
+        public static bool Button(Rect position, string text) => Internal.IMGUI.Button(text);
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void DragWindow(Rect position) { }
     }
@@ -96,13 +97,17 @@ namespace UnityEngine
         public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) => scrollPosition;
         public static void EndScrollView() { }
         public static void Space(float pixels) { }
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) => false;
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => false;
-        public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) => text;
-        public static int SelectionGrid(int selected, string[] texts, int xCount, GUIStyle style, params GUILayoutOption[] options) => selected;
-        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) => screenRect;
+        public static void Label(string text, params GUILayoutOption[] options) { Internal.IMGUI.Label(text); }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { Internal.IMGUI.Label(text); }
+        public static bool Button(string text, params GUILayoutOption[] options) => Internal.IMGUI.Button(text);
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => Internal.IMGUI.Button(text);
+        public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) => Internal.IMGUI.TextField(text);
+        public static int SelectionGrid(int selected, string[] texts, int xCount, GUIStyle style, params GUILayoutOption[] options) => Internal.IMGUI.SelectionGrid(selected, texts);
+        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options)
+        {
+            Internal.IMGUI.Window(id, func, text);
+            return screenRect;
+        }
     }
 
     public static class Gizmos
@@ -194,6 +199,92 @@ namespace UnityEngine
         {
             Populate(str, settings);
             return m_lines.Count * m_lines[0].height;
+        }
+    }
+}
+
+namespace UnityEngine.Internal
+{
+    // The host's side of the immediate-mode GUI. Each frame's OnGUI pass lists the controls it draws
+    // by path ("GUI/<window title>/<text>"; a text field is named by the button and label before it);
+    // a click or typing the host hands in goes to the control of that path in the next pass.
+    public static class IMGUI
+    {
+        static List<KeyValuePair<string, string>> s_drawn = new List<KeyValuePair<string, string>>(), s_drawing;
+        static string s_prefix = "GUI/", s_lastButton = "", s_lastLabel = "", s_click, s_typePath, s_typeText;
+
+        // What the last pass drew, one line a control: its path and what it shows.
+        public static IEnumerable<string> Lines { get { foreach (var c in s_drawn) yield return c.Value; } }
+        public static bool Has(string path) => s_drawn.Exists(c => c.Key == path);
+
+        public static void Click(string path)
+        {
+            if (!Has(path)) throw new Exception("no control at " + path);
+            s_click = path;
+        }
+
+        // "PATH TEXT": the text field whose path begins the line gets the rest.
+        public static void Type(string pathAndText)
+        {
+            string path = null;
+            foreach (var c in s_drawn)
+                if ((pathAndText.StartsWith(c.Key + " ") || pathAndText == c.Key) && (path == null || c.Key.Length > path.Length))
+                    path = c.Key;
+            if (path == null) throw new Exception("no control at " + pathAndText);
+            s_typePath = path;
+            s_typeText = pathAndText.Length > path.Length ? pathAndText.Substring(path.Length + 1) : "";
+        }
+
+        internal static void BeginPass() { s_drawing = new List<KeyValuePair<string, string>>(); s_prefix = "GUI/"; s_lastButton = s_lastLabel = ""; }
+        internal static void EndPass() { s_drawn = s_drawing; s_drawing = null; s_click = s_typePath = null; }
+
+        static bool Draw(string path, string shown)
+        {
+            if (s_drawing == null) return false;
+            s_drawing.Add(new KeyValuePair<string, string>(path, path + shown));
+            return true;
+        }
+
+        internal static bool Button(string text)
+        {
+            string path = s_prefix + text;
+            s_lastButton = text;
+            if (!Draw(path, GUI.enabled ? " [button]" : " [button off]") || !GUI.enabled || s_click != path) return false;
+            s_click = null;
+            return true;
+        }
+
+        internal static void Label(string text)
+        {
+            s_lastLabel = text;
+            Draw(s_prefix + text, "");
+        }
+
+        internal static string TextField(string text)
+        {
+            string path = s_prefix + s_lastButton + "/" + s_lastLabel;
+            if (!Draw(path, " [input: \"" + text + "\"]") || s_typePath != path) return text;
+            s_typePath = null;
+            return s_typeText;
+        }
+
+        internal static int SelectionGrid(int selected, string[] texts)
+        {
+            int chosen = selected;
+            for (int i = 0; i < texts.Length; i++)
+            {
+                string path = s_prefix + texts[i];
+                if (Draw(path, i == selected ? " [on]" : " [off]") && s_click == path) { s_click = null; chosen = i; }
+            }
+            return chosen;
+        }
+
+        internal static void Window(int id, GUI.WindowFunction func, string title)
+        {
+            string outer = s_prefix;
+            s_prefix = outer + title + "/";
+            try { func(id); }
+            finally { s_prefix = outer; }
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the frame loop (Start/Update/coroutines/LateUpdate/destruction), Time and coroutine yield instructions.
+// Stand-in for the Unity engine: the frame loop (Start/Update/coroutines/LateUpdate/OnGUI/destruction), Time and coroutine yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,6 +47,11 @@ namespace UnityEngine.Internal
 
             foreach (MonoBehaviour b in behaviours)
                 if (b.m_started && b.isActiveAndEnabled) MonoBehaviour.Call(b.messages.LateUpdate);
+
+            IMGUI.BeginPass();
+            foreach (MonoBehaviour b in behaviours)
+                if (b.m_started && b.isActiveAndEnabled && b.messages.OnGUI != null) MonoBehaviour.Call(b.messages.OnGUI);
+            IMGUI.EndPass();
 
             foreach (var d in s_toDestroy.ToArray())
                 if (d.Value <= Time.time)

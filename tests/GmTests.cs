@@ -1,0 +1,83 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Internal;
+using Xunit;
+
+/// <summary>
+/// The GM panel (the immediate-mode GUI on the Driver) as a GM account reaches it, and what it runs.
+/// </summary>
+public class GmTests : ServerTests, IDisposable
+{
+    const string Win = "GM 面板/";
+
+    /// <summary>Clicks the GM panel's control at path and draws the next frame.</summary>
+    static void Gui(string path)
+    {
+        IMGUI.Click("GUI/" + path);
+        Client.Frames(2);
+    }
+
+    /// <summary>The panel goes with the test: the next account gets its own, and the UI its input.</summary>
+    public new void Dispose()
+    {
+        if (GMPanel.singletion != null)
+            UnityEngine.Object.Destroy(GMPanel.singletion);
+        Client.Frames(1);
+        GameObject.Find("EventSystem").GetComponent<EventSystem>().enabled = true;
+        Time.timeScale = 1;
+        base.Dispose();
+    }
+
+    // A GM account's single game: the classic rule on the test map, as the killer, sped up, to the
+    // result screen, and its return button back to the hall.
+    [Fact]
+    public void GmSingleGameRunsToTheResultAndReturnsToTheHall()
+    {
+        CreateRoleAndEnter("u_001", "Alice");
+        Assert.True(Until(() => IMGUI.Has("GUI/GM")), "the server's GM list puts up the GM button");
+        Gui("GM");
+        Gui(Win + "GM/...");
+        Gui(Win + "单人模式/...");
+        Gui(Win + "\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000开始战斗");
+        Assert.True(Client.RunUntil(() => Driver.singleton.InBattle() && UIManager.IsOpen<PanelBattle>()));
+        Assert.Equal("1001", Driver.singleton.mViewGame.MapId);
+        Gui("GM");
+        Gui(Win + "向上");
+        Gui(Win + "向上");
+        Gui(Win + "录像/...");
+        Gui(Win + "16倍速");
+        Gui(Win + "X");
+
+        for (int i = 0; i < 3000 && !UIManager.IsOpen<PanelBalance>(); i++)
+            Client.Frames(1);
+        Assert.False(Driver.singleton.mViewGame.Game.IsRunning);
+        Assert.True(UIManager.IsOpen<PanelBalance>(), "the result shows");
+        EventSystem.SimulateClick(Client.Find("popLayer/PanelBalance/Top/btnReturn"));
+        AssertHall();
+        Assert.False(Driver.singleton.InBattle());
+    }
+
+    // Ten clicks in settings put up the GM panel's keypad for an account the server does not name;
+    // a wrong password leaves the keypad up and the panel shut.
+    [Fact]
+    public void WrongGmPasswordKeepsThePanelShut()
+    {
+        CreateRoleAndEnter("bob", "Bob");
+        EventSystem.SimulateClick(Client.Find("rootLayer/PanelHall/UnChange/gridGo/btnGroup/btnSetting"));
+        Assert.True(Until(() => Client.Find("popLayer/PanelSetting/bg/GM") != null));
+        for (int i = 0; i < 9; i++)
+            EventSystem.SimulateClick(Client.Find("popLayer/PanelSetting/bg/GM"));
+        Client.Frames(2);
+        Assert.False(IMGUI.Has("GUI/Enter"));
+        EventSystem.SimulateClick(Client.Find("popLayer/PanelSetting/bg/GM"));
+        Client.Frames(2);
+        Assert.True(IMGUI.Has("GUI/Enter"), "the keypad shows");
+
+        foreach (string key in new[] { "1", "2", "3", "Enter" })
+            Gui(key);
+        Assert.True(IMGUI.Has("GUI/Enter"));
+        Assert.False(IMGUI.Has("GUI/GM"));
+        Assert.False(IMGUI.Has("GUI/" + Win + "X"));
+    }
+}
