@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using Logic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Internal;
@@ -79,5 +82,55 @@ public class GmTests : ServerTests, IDisposable
         Assert.True(IMGUI.Has("GUI/Enter"));
         Assert.False(IMGUI.Has("GUI/GM"));
         Assert.False(IMGUI.Has("GUI/" + Win + "X"));
+    }
+
+    const string StartSingle = Win + "\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000开始战斗";
+
+    // The GM's record of a single game (saved under the persistent folder's Rec/) plays back to its
+    // last recorded frame with the same state: the killer walked forward and stopped, and the
+    // replay walks him to the same place; a damaged record is refused with the code's error.
+    [Fact]
+    public void RecordedGameReplaysToTheSameFinalState()
+    {
+        CreateRoleAndEnter("u_001", "Alice");
+        Assert.True(Until(() => IMGUI.Has("GUI/GM")));
+        Gui("GM");
+        Gui(Win + "GM/...");
+        Gui(Win + "单人模式/...");
+        Gui(StartSingle);
+        Assert.True(Client.RunUntil(() => Driver.singleton.mViewGame?.MyViewActor?.Body != null));
+        V3 born = Driver.singleton.mViewGame.MyViewActor.Actor.Pos;
+        Input.SetKey(KeyCode.W, true);
+        Client.Frames(30);
+        Input.SetKey(KeyCode.W, false);
+        Client.Frames(30);
+        IActor me = Driver.singleton.mViewGame.MyViewActor.Actor;
+        V3 stop = me.Pos;
+        Assert.True((stop - born).Magnitude() > 1, "the killer walked");
+
+        string rec = Path.Combine(Application.persistentDataPath, "Rec");
+        if (Directory.Exists(rec))
+            Directory.Delete(rec, true);
+        Gui("GM");
+        Gui(Win + "向上");
+        Gui(Win + "向上");
+        Gui(Win + "录像/...");
+        Gui(Win + "保存录像");
+        Assert.True(Client.RunUntil(() => Directory.Exists(rec) && Directory.GetFiles(rec, "*.rec").Length == 1));
+        string file = Directory.GetFiles(rec, "*.rec").Single();
+        Client.Frames(2);
+
+        Gui(Win + Path.GetFileNameWithoutExtension(file));
+        Assert.True(Client.RunUntil(() => Driver.singleton.mViewGame?.IsRecord == true));
+        ViewGame replay = Driver.singleton.mViewGame;
+        for (int i = 0; i < 3000 && replay.IsRecord; i++)
+            Client.Frames(1);
+        Assert.False(replay.IsRecord, "the replay reaches its last command");
+        Assert.Equal(stop, replay.MyViewActor.Actor.Pos);
+
+        // A damaged record: its first command's length runs past the file.
+        File.WriteAllBytes(file, File.ReadAllBytes(file).Take(9).ToArray());
+        Assert.Contains(Errors(() => Gui(Win + Path.GetFileNameWithoutExtension(file))), e => e.Contains("Exception"));
+        Assert.Same(replay, Driver.singleton.mViewGame);
     }
 }
