@@ -133,4 +133,36 @@ public class GmTests : ServerTests, IDisposable
         Assert.Contains(Errors(() => Gui(Win + Path.GetFileNameWithoutExtension(file))), e => e.Contains("Exception"));
         Assert.Same(replay, Driver.singleton.mViewGame);
     }
+
+    // The GM's logic debugger finds the live-config tool on loopback; the tool reads the tables and
+    // sends one back, and the logic reads the new one.
+    [Fact]
+    public void LiveConfigToolReplacesATable()
+    {
+        var tool = new LogicConfigTool();
+        tool.Start();
+        try
+        {
+            CreateRoleAndEnter("u_001", "Alice");
+            Assert.True(Until(() => IMGUI.Has("GUI/GM")));
+            Gui("GM");
+            Gui(Win + "测试/...");
+            IMGUI.Type("GUI/" + Win + "连接逻辑调试/IP地址 127.0.0.1");
+            Client.Frames(1);
+            Gui(Win + "连接逻辑调试");
+            Assert.Contains(IMGUI.Lines, l => l.EndsWith("成功连接调试！"));
+            Assert.True(tool.WaitConnected(5000));
+
+            string skills = tool.GetCfg()["ConfigSkillCast"];
+            Assert.False(ConfigMgr.GetTextCfg<ConfigSkillCast>().Has(9));
+            tool.SetCfg("ConfigSkillCast", skills + "9\tCastSelfBuff\tSkill\n");
+            Assert.True(Until(() => ConfigMgr.GetTextCfg<ConfigSkillCast>().Has(9)), "the table is reloaded");
+            tool.SetCfg("ConfigSkillCast", skills);
+            Assert.True(Until(() => !ConfigMgr.GetTextCfg<ConfigSkillCast>().Has(9)));
+        }
+        finally
+        {
+            tool.Stop();
+        }
+    }
 }
