@@ -199,9 +199,13 @@ public class Driver : MonoBehaviour
         var model = ConfigMgr.GetTextCfg<ConfigMapList>()[mapId].Model;
         LogicUtil.BinCfg[StringMapping.GetSceneCfgName(model)] = ResourceManager.LoadBytes(StringMapping.GetSceneConfigPath(model));
         LogicUtil.BinCfg[StringMapping.GetSceneTiledMapName(model)] = ResourceManager.LoadBytes(StringMapping.GetSceneTileMapPath(model));
-        mViewGame = new ViewGame();
+        // The hall's panels close before the battle view exists: a panel that closes reads it.
         UIManager.DestroyAllPanel();
+        mViewGame = new ViewGame();
         UIManager.ShowPanel<PanelBattle>();
+        // A guide waiting to enter this map's battle goes on, and the map's own chapter starts.
+        Singleton<GuideManager>.Instance.CheckEnterBattle(mapId);
+        Singleton<GuideManager>.Instance.AutoTriggerMap(mapId);
     }
 
     public void StopGame()
@@ -271,6 +275,8 @@ public class Driver : MonoBehaviour
 
     public void ReturnToHall()
     {
+        if (mViewGame != null)
+            Singleton<GuideManager>.Instance.DestoryGuidingWhenLeaveBattle(mViewGame.MapId);
         StopGame();
         UIManager.DestroyAllPanel();
         UIManager.PopRootPanel<PanelHall>();

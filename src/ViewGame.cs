@@ -252,7 +252,8 @@ class ViewGame : IDisposable
         // 生成玩家
         var cfgActors = ConfigMgr.GetTextCfg<ConfigActor>();
         var cfgActor = cfgActors[actorId];
-        Dbg_AddPlayer("我的角色", 1, mMyCtrlId, actorId, skillList ?? cfgActor.Skill);
+        // The player id is passed as a long so that this is the one-player call, not the guide's AIs.
+        Dbg_AddPlayer("我的角色", 1, (long)mMyCtrlId, actorId, skillList ?? cfgActor.Skill);
         mType = RunType.Alone;
 
         mPlayerOp = new PlayerOperationAlone(mLogicGame, 1);
@@ -401,6 +402,21 @@ class ViewGame : IDisposable
             cmd.bytes = ms.ToArray();
         }
         mLogicGame.DoCmd(cmd);
+    }
+
+    /// <summary>
+    /// A guide's AI players: count bots of the camp, named after the chapter, with ctrl ids from
+    /// index on and their actors taken in turn from actorIds.
+    /// </summary>
+    public void Dbg_AddPlayer(string chapter, int camp, int index, int count, int[] actorIds)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            int ctrlId = index + i;
+            int actorId = actorIds[i % actorIds.Length];
+            // A negative player id makes the player a bot (its camp's behaviour tree).
+            Dbg_AddPlayer(chapter + "_" + camp + "_" + ctrlId, ctrlId, (long)-ctrlId, actorId, ConfigMgr.GetTextCfg<ConfigActor>()[actorId].Skill);
+        }
     }
 
     public void Dbg_SkillButton(int skillId, bool down)

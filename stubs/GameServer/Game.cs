@@ -154,6 +154,7 @@ public partial class Game
                     r.ClientValue[kv.Key] = kv.Value;
                 break;
             case tos_player_gm m: Gm(s, m); break;
+            case tos_player_log_event m: LogEvent(s, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;

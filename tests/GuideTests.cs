@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using Thrift.Protocol;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Internal;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The tutorial's chapters as a new role meets them.
+/// </summary>
+public class GuideTests : ServerTests, IDisposable
+{
+    /// <summary>The GM panel that the GM account got goes with the test, and the UI gets its input back.</summary>
+    public new void Dispose()
+    {
+        if (GMPanel.singletion != null)
+            UnityEngine.Object.Destroy(GMPanel.singletion);
+        Client.Frames(1);
+        GameObject.Find("EventSystem").GetComponent<EventSystem>().enabled = true;
+        Time.timeScale = 1;
+        base.Dispose();
+    }
+
+    // A new role's first chapter: the welcome panel, a tip, the tutorial battle behind the loading
+    // screen with a killer bot, and back to the hall when the battle ends; each step is reported and
+    // the chapter is saved, so the next login goes straight to the hall.
+    [Fact]
+    public void NewRolesFirstChapterPlaysTheTutorialBattleAndIsSaved()
+    {
+        LogIn("u_001");
+        Assert.True(Until(() => (Client.Text(CreateRole + "inputWindow/InputField") ?? "").StartsWith("玩家")));
+        Client.Find(CreateRole + "inputWindow/InputField").GetComponent<InputField>().SimulateTyping("Alice");
+        EventSystem.SimulateClick(Client.Find(CreateRole + "btn_confirm"));
+        Assert.True(Until(() => Client.Text("popLayer/PanelGuide/background/txtContent") == "欢迎来到训练场！点击继续。"), "the welcome panel");
+        Client.Frames(1);
+        EventSystem.SimulateClick(Client.Find("popLayer/PanelGuide/background"));
+        Assert.True(Until(() => Client.Text("popLayer/PanelGuideTips/background/txtContent") == "修好烟花机，从大门逃出去，小心馆长！"), "the tip");
+        Assert.True(Until(() => Driver.singleton.InBattle() && Driver.singleton.mViewGame.Game.Killers.Count == 1), "the battle starts and the bot joins");
+        Assert.Equal(2001, Driver.singleton.mViewGame.MyViewActor.Actor.Cfg.Id);
+        Assert.True(Driver.singleton.mViewGame.Game.Killers[0].Player.IsAI);
+
+        IMGUI.Click("GUI/GM");
+        Client.Frames(2);
+        IMGUI.Click("GUI/GM 面板/录像/...");
+        Client.Frames(2);
+        IMGUI.Click("GUI/GM 面板/16倍速");
+        Client.Frames(2);
+        IMGUI.Click("GUI/GM 面板/X");
+        for (int i = 0; i < 3000 && Driver.singleton.InBattle(); i++)
+            Client.Frames(1);
+        AssertHall();
+        Role role;
+        lock (mServer.Sync)
+            role = mServer.Game.Accounts["u_001"].Roles.Single();
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, role.LogEvents);
+        Assert.True(((CDict)role.ClientValue["finishedChapter"]).ContainsKey("chapter1-1"));
+
+        Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
+        Assert.True(Until(() => Client.Find(Login + "btnLogin") != null));
+        LogIn("u_001");
+        AssertHall();
+        Assert.False(UIManager.IsOpen<PanelGuide>());
+    }
+}
