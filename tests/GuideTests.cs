@@ -63,4 +63,31 @@ public class GuideTests : ServerTests, IDisposable
         AssertHall();
         Assert.False(UIManager.IsOpen<PanelGuide>());
     }
+
+    // A level's chapter starts when the role reaches the level (here by the GM's server command),
+    // and a panel's chapter the first time that panel shows, not again once it is saved.
+    [Fact]
+    public void LevelAndPanelChaptersStartOnTheirTriggerOnce()
+    {
+        CreateRoleAndEnter("u_001", "Alice");
+        Assert.True(Until(() => IMGUI.Has("GUI/GM")));
+        foreach (string item in new[] { "GM", "GM 面板/服务器/...", "GM 面板/role/...", "GM 面板/level_up", "GM 面板/X" })
+        {
+            IMGUI.Click("GUI/" + item);
+            Client.Frames(2);
+        }
+        Assert.True(Until(() => Client.Text("popLayer/PanelGuideTips/background/txtContent") == "升到2级了！去试试排位赛吧。"));
+        Assert.Equal(2, PlayerSystem.roleData.level);
+        Assert.True(Until(() => !UIManager.IsOpen<PanelGuideTips>()), "the tip goes after its time");
+
+        UIManager.ShowRuleIntro("行为分", "说明");
+        Assert.True(Until(() => Client.Text("popLayer/PanelGuideTips/background/txtContent") == "这里是玩法说明，看完点关闭。"));
+        Assert.True(Until(() => !UIManager.IsOpen<PanelGuideTips>()));
+        EventSystem.SimulateClick(Client.Find("tipLayer/PanelRuleIntro/bg/btnClose"));
+        UIManager.ShowRuleIntro("行为分", "说明");
+        Client.Frames(5);
+        Assert.False(UIManager.IsOpen<PanelGuideTips>());
+        lock (mServer.Sync)
+            Assert.Equal(new[] { 7, 8 }, mServer.Game.Accounts["u_001"].Roles.Single().LogEvents);
+    }
 }
