@@ -115,13 +115,15 @@ namespace UnityEngine
         // The message methods a script declares, found by name like Unity does (any visibility, no parameters).
         internal sealed class Messages
         {
-            public readonly Action Awake, OnEnable, Start, Update, LateUpdate, OnGUI, OnDisable, OnDestroy;
+            public readonly Action Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy;
             public Messages(MonoBehaviour target)
             {
                 Awake = Find(target, "Awake"); OnEnable = Find(target, "OnEnable"); Start = Find(target, "Start");
-                Update = Find(target, "Update"); LateUpdate = Find(target, "LateUpdate"); OnGUI = Find(target, "OnGUI");
+                OnGUI = Find(target, "OnGUI");
+                Update = Find(target, "Update"); LateUpdate = Find(target, "LateUpdate");
                 OnDisable = Find(target, "OnDisable"); OnDestroy = Find(target, "OnDestroy");
             }
+            public readonly Action OnGUI;
             static Action Find(MonoBehaviour target, string name)
             {
                 for (Type t = target.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
