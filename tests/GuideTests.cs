@@ -71,13 +71,13 @@ public class GuideTests : ServerTests, IDisposable
     {
         CreateRoleAndEnter("u_001", "Alice");
         Assert.True(Until(() => IMGUI.Has("GUI/GM")));
-        foreach (string item in new[] { "GM", "GM 面板/服务器/...", "GM 面板/role/...", "GM 面板/level_up", "GM 面板/X" })
+        foreach (string item in new[] { "GM", "GM 面板/服务器/...", "GM 面板/role/...", "GM 面板/level_up", "GM 面板/level_up", "GM 面板/X" })
         {
             IMGUI.Click("GUI/" + item);
             Client.Frames(2);
         }
-        Assert.True(Until(() => Client.Text("popLayer/PanelGuideTips/background/txtContent") == "升到2级了！去试试排位赛吧。"));
-        Assert.Equal(2, PlayerSystem.roleData.level);
+        Assert.True(Until(() => Client.Text("popLayer/PanelGuideTips/background/txtContent") == "升到3级了！去试试排位赛吧。"));
+        Assert.Equal(3, PlayerSystem.roleData.level);
         Assert.True(Until(() => !UIManager.IsOpen<PanelGuideTips>()), "the tip goes after its time");
 
         UIManager.ShowRuleIntro("行为分", "说明");
