@@ -221,6 +221,8 @@ public partial class Game
             case tos_rank_season _: RankSeason(s, r); break;
             case tos_rank_upgrade_data_query m: RankUpgradeData(s, m); break;
             case tos_rank_read_last_result m: RankReadLastResult(r, m.fight_id); break;
+            case tos_player_gm m: Gm(s, m); break;
+            case tos_player_log_event m: LogEvent(s, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -333,6 +335,7 @@ public partial class Game
         CountLogin(role);
         s.Send(new toc_player_event_list { list = role.Events.ToArray() });
         OfferRejoin(s, role);
+        SendGmList(s);
         GameServer.Log("entered: " + s);
     }
 }

@@ -85,4 +85,6 @@ public static class ServerData
         { "WELCOME", new[] { new Attachment { item_id = 6002, item_cnt = 50 } } },
         { "COIN500", new[] { new Attachment { item_id = 6001, item_cnt = 500 } } },
     };
+    /// <summary>The accounts that the GM panel opens for (toc_player_gm when their role enters).</summary>
+    public static readonly string[] GmAccounts = { "u_001" };
 }

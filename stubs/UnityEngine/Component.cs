@@ -119,9 +119,11 @@ namespace UnityEngine
             public Messages(MonoBehaviour target)
             {
                 Awake = Find(target, "Awake"); OnEnable = Find(target, "OnEnable"); Start = Find(target, "Start");
+                OnGUI = Find(target, "OnGUI");
                 Update = Find(target, "Update"); LateUpdate = Find(target, "LateUpdate");
                 OnDisable = Find(target, "OnDisable"); OnDestroy = Find(target, "OnDestroy"); OnApplicationQuit = Find(target, "OnApplicationQuit");
             }
+            public readonly Action OnGUI;
             static Action Find(MonoBehaviour target, string name)
             {
                 for (Type t = target.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
