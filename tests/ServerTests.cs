@@ -26,7 +26,17 @@ public abstract class ServerTests : IDisposable
         mServer.Start();
         Client.Start();
         WriteServerList(mServer);
+        ReturnToLogin();
+    }
+
+    /// <summary>Back at the login screen with no pop-up still queued from the test before (UISystem
+    /// shows one, e.g. an achievement, on the login screen, and it holds up the next test's).</summary>
+    static void ReturnToLogin()
+    {
         Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
+        ((System.Collections.Generic.Queue<System.Collections.Generic.KeyValuePair<EnumPanelType, object[]>>)typeof(UISystem)
+            .GetField("PanelQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        AchievementDataMananger.singleton.doneList.Clear();
         Until(() => Client.Find(Login + "btnLogin") != null);
     }
 
@@ -46,8 +56,7 @@ public abstract class ServerTests : IDisposable
         File.Copy(Path.Combine(Battle.Assets, "serverlist.txt"), Path.Combine(Client.Data, "serverlist.txt"), true);
         PlayerPrefs.SetString("recentServerIdList", "");
         GlobalConfig.recentServerIdList = new string[0];
-        Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
-        Until(() => Client.Find(Login + "btnLogin") != null);
+        ReturnToLogin();
     }
 
     /// <summary>Runs frames until the condition holds, giving the server time to answer; at most ten
