@@ -17,6 +17,11 @@ static class Client
     {
         if (Driver.singleton != null)
             return;
+        // Afresh: a process before with the same id (ids wrap at 32768) left its copy, PlayerPrefs
+        // (recent server, account) and downloads here.
+        foreach (string dir in new[] { Data, Data + "-persistent" })
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
         Copy(Battle.Assets, Data);
         if (!withServerList)
             File.Delete(Path.Combine(Data, "serverlist.txt"));
