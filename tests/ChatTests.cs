@@ -33,6 +33,8 @@ public class ChatTests : ServerTests
             Role cara = CreateRoleAndEnter("cara", "Cara");
             Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
             Assert.True(Until(() => Client.Find(Login + "btnLogin") != null));
+            // The stand-in sees the closed connection on its own thread.
+            Assert.True(Until(() => { lock (mServer.Sync) return !mServer.Sessions.Any(s => s.Role == cara && s.Socket != null); }));
             bob.Send(new tos_friend_follow_player { playerId = cara.Id });
             bob.Send(new tos_player_chat { channel = (int)CHAT_CHANNEL.CC_FRIEND, playerid = cara.Id, msg = "see you", other_info = new ChatOtherInfo { vcode = "" } });
             Assert.True(Until(() => { lock (mServer.Sync) return cara.OfflineChat.Count == 1; }), "the message is kept");
@@ -40,7 +42,7 @@ public class ChatTests : ServerTests
             LogIn("cara");
             AssertHall();
             OpenChat();
-            Assert.Equal("1", Client.Text(Small + "grid/ToggleFriend/bubble/Text"));
+            Assert.True(Until(() => Client.Text(Small + "grid/ToggleFriend/bubble/Text") == "1"), "the friend tab counts the message");
             EventSystem.SimulateClick(Client.Find(Small + "grid/ToggleFriend"));
             string item = Small + "chat/player/ScrollDataPlayer/content/ItemPlayerInfo(Clone)";
             Assert.True(Until(() => Client.Text(item + "/txt_name") == "Bob"));
