@@ -239,12 +239,16 @@ public class Driver : MonoBehaviour
     }
 
     /// <summary>
-    /// A GM test of a networked battle; an empty host and port 0 leave the battle server's
-    /// address to the view.
+    /// A GM test of a networked battle; an empty host and port 0 mean the battle server at the
+    /// game server's address (the server list's entry), on UDP.
     /// </summary>
     public void StartNetGame(string mapId, string gm, string host, int port)
     {
         StopGame();
+        if (string.IsNullOrEmpty(host))
+            host = NetLayer.ServerHost;
+        if (port == 0)
+            port = NetLayer.ServerPort;
         ResourceManager.LoadMap(mapId, () =>
         {
             StartGameCommon(mapId);

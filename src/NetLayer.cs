@@ -154,6 +154,8 @@ internal static class NetLayer
     private static int msServerPort;
     private static NetConnect.ErrorType msLastConnectError;
     public static bool Connected { get { return msNet != null && msNet.Connected; } }
+    public static string ServerHost { get { return msServerHost; } }
+    public static int ServerPort { get { return msServerPort; } }
     public static NetConnect.ErrorType LastConnectError { get { return msLastConnectError; } }
 
     public static bool Connect(string host, int port)

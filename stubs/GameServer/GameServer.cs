@@ -15,6 +15,8 @@ public class GameServer
     public const int DefaultPort = 9000;
 
     public readonly Game Game;
+    /// <summary>The battle server, on UDP at the same port number.</summary>
+    public BattleRelay Relay { get; private set; }
     public int Port { get; private set; }
     internal readonly object Sync = new object();
     readonly Dictionary<long, Session> mSessions = new Dictionary<long, Session>();
@@ -29,6 +31,8 @@ public class GameServer
 
     public static void Main(string[] args)
     {
+        foreach (string table in Directory.GetFiles(ServerData.Tables, "*.txt"))
+            Logic.LogicUtil.TxtCfg[Path.GetFileNameWithoutExtension(table)] = File.ReadAllText(table);
         var server = new GameServer(args.Length > 0 ? int.Parse(args[0]) : DefaultPort);
         server.Start();
         Console.WriteLine("game server stand-in listening on 127.0.0.1:" + server.Port);
@@ -39,12 +43,15 @@ public class GameServer
     {
         mListener.Start();
         Port = ((IPEndPoint)mListener.LocalEndpoint).Port;
+        Relay = new BattleRelay(Port);
+        Relay.Start();
         new Thread(Accept) { IsBackground = true, Name = "GameServer" }.Start();
     }
 
     public void Stop()
     {
         mListener.Stop();
+        Relay.Stop();
         lock (Sync)
         {
             foreach (Session s in mSessions.Values)

@@ -13,4 +13,11 @@ public static class ServerData
     {
         { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
     };
+
+    /// <summary>The rule of the GM's net test game (the GM's offline game plays it too).</summary>
+    public const string GmFightRule = "Classic_1";
+
+    /// <summary>The game's tables, as the client ships them; the battle server reads the actors'
+    /// skills from them.</summary>
+    public const string Tables = "Assets/StreamingAssets/Config.assetbundle";
 }

@@ -1,0 +1,127 @@
+using System;
+using System.Linq;
+using Logic;
+using UnityEngine;
+using Xunit;
+
+public class OnlineBattleTests : ServerTests
+{
+    static ViewGame View => Driver.singleton.mViewGame;
+
+    void Leave()
+    {
+        Input.SetKey(KeyCode.W, false);
+        if (GMPanel.IsActive)
+            UnityEngine.Object.Destroy(GMPanel.singletion);
+        Driver.singleton.ReturnToHall();
+        Client.Frames(2);
+    }
+
+    // The GM's net test game with host "" and port 0 reaches the battle server at the server
+    // list's address; the relay starts the room's fight, the views and the first person camera come
+    // up, and W moves the killer through the relayed commands.
+    [Fact]
+    public void GmNetGamePlaysOnTheRelayAndTheKillerMovesWithKeys()
+    {
+        CreateRoleAndEnter("u_net", "Net");
+        Driver.singleton.StartNetGame("1001", "fight:1,1002,Net", "", 0);
+        try
+        {
+            Assert.True(Until(() => View?.MyViewActor?.Body != null && View.FrameCount > 5), "the fight runs");
+            Assert.Equal(RunType.Net, View.GameType);
+            Assert.True(View.MyViewActor.IsKiller);
+            Assert.True(UIManager.IsOpen<PanelBattle>());
+            Fight fight = mServer.Relay.Fights.Single();
+            Assert.InRange(View.FrameCount, fight.Frame - 3, fight.Frame);
+
+            // The keyboard plays while the GM panel is on (granted, then closed).
+            GMPanel.Show(Driver.singleton.gameObject);
+            GMPanel.Hide();
+            V3 start = View.MyViewActor.Actor.Pos;
+            Input.SetKey(KeyCode.W, true);
+            Assert.True(Until(() => (View.MyViewActor.Actor.Pos - start).Magnitude() > 1), "the killer walks");
+        }
+        finally
+        {
+            Leave();
+        }
+    }
+
+    /// <summary>A wire-level player: LogicNet and its own LogicGame, run as ViewGame runs a net
+    /// game, up to a frame.</summary>
+    class NetPlayer
+    {
+        public readonly LogicNet Net = new LogicNet();
+        public readonly LogicGame Game = (LogicGame)LogicGame.CreateGame();
+        public readonly PlayerOperationNet Op;
+        CtrlCmd mPending;
+
+        public NetPlayer(int port, Fighter f)
+        {
+            Game.SetMyCtrlId(f.CtrlId);
+            Assert.True(Net.Connect("127.0.0.1", port, f.Token));
+            Op = new PlayerOperationNet(Net);
+        }
+
+        public void Run(int upTo)
+        {
+            while (true)
+            {
+                CtrlCmd cmd = mPending ?? Net.RecvCmd();
+                mPending = null;
+                Net.TrySendReqCmd();
+                while (Game.IsRunning && Game.FrameCount < Math.Min(Net.RecvFrame, upTo))
+                {
+                    Game.Update();
+                    Op.SendCmd();
+                }
+                if (cmd == null)
+                    return;
+                if (cmd.frame > Game.FrameCount)
+                {
+                    mPending = cmd;
+                    return;
+                }
+                Game.DoCmd(cmd);
+            }
+        }
+
+        public string State => string.Join(" ", Game.Actors.Select(a => a.Player.PlayerName + ":" + a.Pos.x.ToString("R") + "," + a.Pos.z.ToString("R")))
+            + " " + string.Join(" ", Game.FireworksList.Select(m => m.RepairRatio.ToString("R")));
+    }
+
+    // Two players on the relay with two AIs: the same InitGame and joins reach both, each one's
+    // moves reach the other through the frames, the AIs run from their trees on both, and after 60
+    // frames the two logic games agree to the last bit.
+    [Fact]
+    public void TwoPlayersGetTheSameFramesAndTheirGamesAgree()
+    {
+        Fight fight = mServer.Relay.Start("1001", "Classic_1", new[]
+        {
+            new Fighter { PlayerId = 1, Name = "K", ActorId = 1002, Skills = BattleRelay.ActorSkills(1002) },
+            new Fighter { PlayerId = 2, Name = "S", ActorId = 2001, Skills = BattleRelay.ActorSkills(2001) },
+            new Fighter { PlayerId = -3, Name = "AI3", ActorId = 2001, Skills = BattleRelay.ActorSkills(2001) },
+            new Fighter { PlayerId = -4, Name = "AI4", ActorId = 2001, Skills = BattleRelay.ActorSkills(2001) },
+        });
+        var a = new NetPlayer(mServer.Port, fight.Fighters[0]);
+        var b = new NetPlayer(mServer.Port, fight.Fighters[1]);
+        try
+        {
+            Assert.True(Until(() => { a.Run(1); b.Run(1); return a.Game.FrameCount == 1 && b.Game.FrameCount == 1; }));
+            V3 killer = a.Game.Killers[0].Pos, survivor = a.Game.Survivors[0].Pos;
+            a.Op.SetMove(1, 0);
+            b.Op.SetMove(0, 1);
+            Assert.True(Until(() => { a.Run(60); b.Run(60); return a.Game.FrameCount == 60 && b.Game.FrameCount == 60; }), "both run 60 frames");
+            Assert.Equal(4, a.Game.Actors.Count);
+            Assert.Equal(a.State, b.State);
+            Assert.True(b.Game.Killers[0].Pos.x - killer.x > 3, "the killer's move reached the other game: " + a.State);
+            Assert.True(a.Game.Survivors[0].Pos.z - survivor.z > 3, "the survivor's move reached the other game: " + b.State);
+        }
+        finally
+        {
+            a.Net.Close();
+            b.Net.Close();
+            mServer.Relay.End(fight);
+        }
+    }
+}
