@@ -31,10 +31,9 @@ public class GameServer
 
     public static void Main(string[] args)
     {
-        foreach (string table in Directory.GetFiles(ServerData.Tables, "*.txt"))
-            Logic.LogicUtil.TxtCfg[Path.GetFileNameWithoutExtension(table)] = File.ReadAllText(table);
         var server = new GameServer(args.Length > 0 ? int.Parse(args[0]) : DefaultPort);
-        // The client's tables, which tell the rewards' kinds and prices, as the client ships them.
+        // The client's tables, which tell the rewards' kinds and prices and the actors' skills, as the
+        // client ships them.
         foreach (string file in Directory.GetFiles(Path.Combine(UnityEngine.Application.streamingAssetsPath, "Config.assetbundle"), "*.txt"))
             Logic.LogicUtil.TxtCfg[Path.GetFileNameWithoutExtension(file)] = File.ReadAllText(file);
         server.Start();

@@ -17,9 +17,6 @@ public static class ServerData
     /// <summary>The rule of the GM's net test game (the GM's offline game plays it too).</summary>
     public const string GmFightRule = "Classic_1";
 
-    /// <summary>The game's tables, as the client ships them; the battle server reads the actors'
-    /// skills from them.</summary>
-    public const string Tables = "Assets/StreamingAssets/Config.assetbundle";
     /// <summary>The item id that grants skill points (the client names coin, diamond and vounch in
     /// EnumMoneyType, 6001-6003, and no item for skill points: this is the stand-in's).</summary>
     public const int SkillPointItemId = 6004;
