@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Logic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class OnlineBattleTests : ServerTests
@@ -40,6 +41,59 @@ public class OnlineBattleTests : ServerTests
             V3 start = View.MyViewActor.Actor.Pos;
             Input.SetKey(KeyCode.W, true);
             Assert.True(Until(() => (View.MyViewActor.Actor.Pos - start).Magnitude() > 1), "the killer walks");
+        }
+        finally
+        {
+            Leave();
+        }
+    }
+
+    // A matched fight: the server sends the role in (enter_battle), the client plays it on the
+    // relay with the AIs; when its actor's match ends the result panel opens and the settle goes
+    // out once; its coins and experience reach the role, the panel and, after Return, the hall's
+    // bar; a settle sent again is not paid.
+    [Fact]
+    public void ASettlesRewardsReachTheRoleOnce()
+    {
+        Role role = CreateRoleAndEnter("u_settle", "Settle");
+        int coin = role.Data.coin;
+        // The map is loaded, as the matching's loading screen does before the server sends the
+        // role in.
+        bool loaded = false;
+        ResourceManager.LoadMap("1001", () => loaded = true);
+        Assert.True(Until(() => loaded));
+        lock (mServer.Sync)
+        {
+            Fight fight = mServer.Relay.Start("1001", "Classic_1", new[]
+            {
+                new Fighter { PlayerId = role.Id, Name = "Settle", ActorId = 2001, Skills = BattleRelay.ActorSkills(2001) },
+                new Fighter { PlayerId = -2, Name = "AI", ActorId = 1002, Skills = BattleRelay.ActorSkills(1002) },
+            });
+            mServer.Game.EnterBattle(role, fight);
+        }
+        try
+        {
+            Assert.True(Until(() => View?.MyViewActor?.Body != null && View.FrameCount > 5), "the fight runs");
+            Assert.Equal(2, View.Game.Actors.Count);
+            View.ShowGameResult(View.MyViewActor);
+            Assert.True(Until(() => ViewGame.SettleData != null && UIManager.IsOpen<PanelBalance>()), "the result comes back");
+            Client.Frames(2);
+            Assert.Equal(ServerData.SettleLoseCoin.ToString(), Client.Text("popLayer/PanelBalance/Center/PersonDataView/rewardView/Gold/Num"));
+            lock (mServer.Sync)
+            {
+                Assert.Equal(coin + ServerData.SettleLoseCoin, role.Data.coin);
+                Assert.Equal(ServerData.SettleLoseExp, role.Data.exp);
+                Assert.Null(role.Fight);
+            }
+            Assert.Empty(mServer.Relay.Fights);
+
+            View.RequestSettle();
+            Assert.True(Until(() => TipShown("没有要结算的战斗")), "a second settle is refused");
+            lock (mServer.Sync)
+                Assert.Equal(coin + ServerData.SettleLoseCoin, role.Data.coin);
+
+            EventSystem.SimulateClick(Client.Find("popLayer/PanelBalance/Top/btnReturn"));
+            AssertHall();
         }
         finally
         {

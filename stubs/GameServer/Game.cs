@@ -158,6 +158,9 @@ public partial class Game
             case tos_player_take_all_mail m: TakeAllMail(s, r, m.mail_type); break;
             case tos_player_del_mail m: DeleteMail(s, r, m.mail_id); break;
             case tos_player_del_all_mail m: DeleteAllMail(r, m.mail_type); break;
+            case tos_fight_settle m: Settle(s, r, m); break;
+            case tos_player_check_fight _: CheckFight(s, r); break;
+            case tos_fight_frame_rate m: r.FightFrameRate = m.frame_rate; break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;

@@ -14,6 +14,9 @@ public static class ServerData
         { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
     };
 
+    /// <summary>What a match's result pays: coins and experience for a win and for a loss.</summary>
+    public const int SettleWinCoin = 100, SettleLoseCoin = 40, SettleWinExp = 60, SettleLoseExp = 30;
+
     /// <summary>The rule of the GM's net test game (the GM's offline game plays it too).</summary>
     public const string GmFightRule = "Classic_1";
 
