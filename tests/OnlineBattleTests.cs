@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Logic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -48,6 +49,27 @@ public class OnlineBattleTests : ServerTests
         }
     }
 
+    /// <summary>A matched fight of the role (a survivor) and an AI killer: the map is loaded, as
+    /// the matching's loading screen does, then the server sends the role in.</summary>
+    Fight EnterFight(Role role)
+    {
+        bool loaded = false;
+        ResourceManager.LoadMap("1001", () => loaded = true);
+        Assert.True(Until(() => loaded));
+        Fight fight;
+        lock (mServer.Sync)
+        {
+            fight = mServer.Relay.Start("1001", "Classic_1", new[]
+            {
+                new Fighter { PlayerId = role.Id, Name = role.Data.name, ActorId = 2001, Skills = BattleRelay.ActorSkills(2001) },
+                new Fighter { PlayerId = -2, Name = "AI", ActorId = 1002, Skills = BattleRelay.ActorSkills(1002) },
+            });
+            mServer.Game.EnterBattle(role, fight);
+        }
+        Assert.True(Until(() => View?.MyViewActor?.Body != null && View.FrameCount > 5), "the fight runs");
+        return fight;
+    }
+
     // A matched fight: the server sends the role in (enter_battle), the client plays it on the
     // relay with the AIs; when its actor's match ends the result panel opens and the settle goes
     // out once; its coins and experience reach the role, the panel and, after Return, the hall's
@@ -57,23 +79,9 @@ public class OnlineBattleTests : ServerTests
     {
         Role role = CreateRoleAndEnter("u_settle", "Settle");
         int coin = role.Data.coin;
-        // The map is loaded, as the matching's loading screen does before the server sends the
-        // role in.
-        bool loaded = false;
-        ResourceManager.LoadMap("1001", () => loaded = true);
-        Assert.True(Until(() => loaded));
-        lock (mServer.Sync)
-        {
-            Fight fight = mServer.Relay.Start("1001", "Classic_1", new[]
-            {
-                new Fighter { PlayerId = role.Id, Name = "Settle", ActorId = 2001, Skills = BattleRelay.ActorSkills(2001) },
-                new Fighter { PlayerId = -2, Name = "AI", ActorId = 1002, Skills = BattleRelay.ActorSkills(1002) },
-            });
-            mServer.Game.EnterBattle(role, fight);
-        }
+        EnterFight(role);
         try
         {
-            Assert.True(Until(() => View?.MyViewActor?.Body != null && View.FrameCount > 5), "the fight runs");
             Assert.Equal(2, View.Game.Actors.Count);
             View.ShowGameResult(View.MyViewActor);
             Assert.True(Until(() => ViewGame.SettleData != null && UIManager.IsOpen<PanelBalance>()), "the result comes back");
@@ -94,6 +102,43 @@ public class OnlineBattleTests : ServerTests
 
             EventSystem.SimulateClick(Client.Find("popLayer/PanelBalance/Top/btnReturn"));
             AssertHall();
+        }
+        finally
+        {
+            Leave();
+        }
+    }
+
+    // The client hears nothing on UDP for 10 s (its receiver stalls while the relay's frames and
+    // its own moves go by): it reconnects with its token, gets the commands it lacks and runs on
+    // to the relay's frame with its move in them.
+    [Fact]
+    public void TenSecondsWithoutUdpReconnectsAndGetsTheMissedCommands()
+    {
+        Role role = CreateRoleAndEnter("u_udp", "Udp");
+        Fight fight = EnterFight(role);
+        try
+        {
+            LogicNet net = View.Net;
+            const BindingFlags Field = BindingFlags.NonPublic | BindingFlags.Instance;
+            object socket = typeof(LogicNet).GetField("mSk", Field).GetValue(net);
+            net.mSimulateUdpDelayTime = 60000;
+            V3 start = View.MyViewActor.Actor.Pos;
+            GMPanel.Show(Driver.singleton.gameObject);
+            GMPanel.Hide();
+            Input.SetKey(KeyCode.W, true);
+            int frame = fight.Frame;
+            Assert.True(Until(() => fight.Frame > frame + 20 && fight.Commands.Count > 2 + 1));
+            int stalled = View.FrameCount;
+            Assert.True(stalled < frame + 5, "no frames reach the client");
+            Input.SetKey(KeyCode.W, false);
+
+            net.mSimulateUdpDelayTime = 0;
+            typeof(LogicNet).GetField("mLastSocketRecvTime", Field).SetValue(net, DateTime.Now.AddSeconds(-11));
+            Client.Frames(1);
+            Assert.NotSame(socket, typeof(LogicNet).GetField("mSk", Field).GetValue(net));
+            Assert.True(Until(() => View.FrameCount >= fight.Frame - 2), "the client catches up");
+            Assert.True((View.MyViewActor.Actor.Pos - start).Magnitude() > 2, "the missed move is played");
         }
         finally
         {
