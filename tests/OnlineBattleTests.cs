@@ -93,7 +93,6 @@ public class OnlineBattleTests : ServerTests
                 Assert.Equal(ServerData.SettleLoseExp, role.Data.exp);
                 Assert.Null(role.Fight);
             }
-            Assert.Empty(mServer.Relay.Fights);
 
             View.RequestSettle();
             Assert.True(Until(() => TipShown("没有要结算的战斗")), "a second settle is refused");

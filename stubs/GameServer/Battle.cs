@@ -32,6 +32,8 @@ public class Fighter
     /// of the last one relayed as a command.</summary>
     internal int StateId, RelayedStateId;
     internal byte[] State;
+    /// <summary>When a packet of the fighter's last came (the fight's start before the first).</summary>
+    internal DateTime LastHeard = DateTime.Now;
 }
 
 public class Fight
@@ -67,11 +69,15 @@ public class BattleRelay
     readonly List<Fight> mFights = new List<Fight>();
     readonly Dictionary<string, Fight> mGmRooms = new Dictionary<string, Fight>();
     readonly Random mRandom = new Random();
+    readonly Action<Fight> mEnded;
     volatile bool mStopped;
 
-    public BattleRelay(int port)
+    /// <summary>ended hears of each fight that ends because none of its players is heard from any
+    /// more (ServerData.FightIdleSeconds).</summary>
+    public BattleRelay(int port, Action<Fight> ended)
     {
         mSocket.Bind(new IPEndPoint(IPAddress.Loopback, port));
+        mEnded = ended;
     }
 
     public void Start()
@@ -248,6 +254,7 @@ public class BattleRelay
                     continue;
                 }
                 f.Address = from;
+                f.LastHeard = DateTime.Now;
                 if (pt == LogicNet.Proto.CmdReq && len >= 21)
                 {
                     int first = Math.Max(1, BitConverter.ToInt32(buf, 13)), last = Math.Min(fight.Commands.Count, BitConverter.ToInt32(buf, 17));
@@ -298,8 +305,15 @@ public class BattleRelay
             long wait = next - clock.ElapsedMilliseconds;
             if (wait > 0)
                 Thread.Sleep((int)wait);
+            List<Fight> ended;
             lock (mSync)
             {
+                ended = mFights.Where(fight => fight.Fighters.Where(f => f.PlayerId > 0).All(f => (DateTime.Now - f.LastHeard).TotalSeconds > ServerData.FightIdleSeconds)).ToList();
+                foreach (Fight fight in ended)
+                {
+                    GameServer.Log("fight ended on map " + fight.Map + ": no player left");
+                    End(fight);
+                }
                 foreach (Fight fight in mFights)
                 {
                     int sent = fight.Commands.Count;
@@ -316,6 +330,8 @@ public class BattleRelay
                             Send(f.Address, fight.Commands.Skip(sent).Concat(new[] { FramePack(fight, f) }));
                 }
             }
+            foreach (Fight fight in ended)
+                mEnded(fight);
         }
     }
 }

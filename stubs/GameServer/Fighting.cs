@@ -1,7 +1,9 @@
-// Stands in for the game server's side of a match on the battle server: it sends a role into its
-// fight (toc_player_enter_battle with the relay's address and the role's token), takes the frame
-// rate the client reports, answers whether the fight is over, and pays a match's result once when
-// the client settles it (coins and experience by win or loss, applied to the role).
+// Stands in for the game server's side of a match on the battle server: when a match's players
+// have loaded it starts the match's fight on the relay and sends each role in
+// (toc_player_enter_battle with the relay's address and the role's token), takes the frame rate
+// the client reports, pays a match's result once when the client settles it (coins and experience
+// by win or loss, applied to the role), and ends the match when the relay ends its fight.
+using System.Collections.Generic;
 using System.Linq;
 using Logic;
 
@@ -24,14 +26,44 @@ public partial class Game
         Push(r, new toc_player_enter_battle { ip = "127.0.0.1", port = mServer.Port, token = f.Token });
     }
 
-    void CheckFight(Session s, Role r)
+    /// <summary>The fight of each match in battle.</summary>
+    readonly Dictionary<Match, Fight> mMatchFights = new Dictionary<Match, Fight>();
+
+    /// <summary>The match's battle: its fight starts on the relay when the first of its players
+    /// enters (every seat a fighter in seat order, an AI by its negative id, each with its hero's
+    /// table skills); a player who rejoins enters the running fight.</summary>
+    partial void EnterBattle(Match match, Role r)
     {
-        s.Send(new toc_player_check_fight { fight_over = r.Fight == null || r.Fight.Ended });
+        Fight fight;
+        if (!mMatchFights.TryGetValue(match, out fight))
+            mMatchFights[match] = fight = mServer.Relay.Start(match.MapId, match.GameRule, match.Players.Select(p => new Fighter
+            {
+                PlayerId = p.playerid, Name = p.name, ActorId = p.hero_id, Skills = BattleRelay.ActorSkills(p.hero_id),
+                PlayerLevel = p.level, RoleIcon = p.icon,
+                HeroLevel = RoleById(p.playerid)?.Heroes.FirstOrDefault(h => h.heroid == p.hero_id)?.level ?? 1,
+            }));
+        EnterBattle(r, fight);
+    }
+
+    /// <summary>The relay has ended a fight (no player heard from for a while): its match is over
+    /// for its players.</summary>
+    internal void FightEnded(Fight fight)
+    {
+        lock (mServer.Sync)
+        {
+            foreach (Match match in mMatchFights.Where(kv => kv.Value == fight).Select(kv => kv.Key).ToList())
+            {
+                mMatchFights.Remove(match);
+                foreach (Role r in match.Humans.Where(o => o.Match == match).ToList())
+                    r.Match = null;
+            }
+            foreach (Role r in Roles.Where(o => o.Fight == fight))
+                r.Fight = null;
+        }
     }
 
     /// <summary>The client's result of its match, paid once: coins and experience by win or loss
-    /// (ServerData), levels by ConfigRoleLevel's NeedExp; the fight ends when its last player has
-    /// settled.</summary>
+    /// (ServerData), levels by ConfigRoleLevel's NeedExp.</summary>
     void Settle(Session s, Role r, tos_fight_settle m)
     {
         Fight fight = r.Fight;
@@ -65,7 +97,5 @@ public partial class Game
         reply.new_exp = r.Data.exp;
         s.Send(reply);
         GameServer.Log("settled " + r.Data.name + ": " + (win ? "win" : "loss") + ", coin " + reply.coin + ", exp " + reply.exp);
-        if (!Roles.Any(o => o.Fight == fight))
-            mServer.Relay.End(fight);
     }
 }

@@ -45,7 +45,7 @@ public class GameServer
     {
         mListener.Start();
         Port = ((IPEndPoint)mListener.LocalEndpoint).Port;
-        Relay = new BattleRelay(Port);
+        Relay = new BattleRelay(Port, Game.FightEnded);
         Relay.Start();
         new Thread(Accept) { IsBackground = true, Name = "GameServer" }.Start();
     }
