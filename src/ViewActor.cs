@@ -265,7 +265,9 @@ internal class ViewActor : ViewObject
         if (mSkin != null)
         {
             Transform value = null;
-            mSkin.mBipDic.TryGetValue(bipName, out value);
+            // A bone the model's hierarchy did not list is looked up under the body by name.
+            if (!mSkin.mBipDic.TryGetValue(bipName, out value) && mSkin.mBody != null)
+                value = mSkin.mBody.Find(bipName);
             return value;
         }
         return null;
