@@ -99,6 +99,18 @@ public class OnlineBattleTests : ServerTests
             lock (mServer.Sync)
                 Assert.Equal(coin + ServerData.SettleLoseCoin, role.Data.coin);
 
+            // The overall tab lists both players; the other one is reported from its row.
+            const string Overall = "popLayer/PanelBalance/Center/OverallDataView/";
+            EventSystem.SimulateClick(Client.Find("popLayer/PanelBalance/Center/TabGroup/tabOverall"));
+            Assert.True(Until(() => Client.Find(Overall + "playerList/content") != null), "the overall tab shows");
+            Assert.Equal(2, Client.Find(Overall + "playerList/content").transform.Cast<Transform>().Count(t => t.gameObject.activeSelf && t.name != "playerItem"));
+            EventSystem.SimulateClick(Client.Find(Overall + "btnReport"));
+            Client.Frames(2);
+            EventSystem.SimulateClick(Client.Find(Overall + "playerList/content").transform.Cast<Transform>()
+                .Select(t => t.Find("btnGroupReport/btnReport").gameObject).Single(b => b.activeInHierarchy));
+            Assert.True(Until(() => UIManager.IsOpen<PanelReport>()));
+            UIManager.HidePanel<PanelReport>();
+
             EventSystem.SimulateClick(Client.Find("popLayer/PanelBalance/Top/btnReturn"));
             AssertHall();
         }
