@@ -70,6 +70,44 @@ public class OnlineBattleTests : ServerTests
         return fight;
     }
 
+    static void Click(string path)
+    {
+        Assert.True(Until(() => Client.Find(path) != null), path);
+        EventSystem.SimulateClick(Client.Find(path));
+    }
+
+    // A public match from the hall's battle button: once the player is ready and everyone has
+    // loaded, the match's fight starts on the relay with the player and seven AIs (negative ids),
+    // and the client plays it with its views and HUD.
+    [Fact]
+    public void AMatchFromTheHallPlaysOnTheRelayWithAis()
+    {
+        Role role = CreateRoleAndEnter("u_match", "Match");
+        try
+        {
+            Click("contentLayer/PanelMain/mid/Battle");
+            Click("popLayer/PanelSelectCamp/UnChange/btnSurvivor");
+            Click("popLayer/PanelMatchRoom/bg/btnStartMatch");
+            Click("tvLayer/PanelQuickMatch/bg/Success/btnConfirm");
+            Click("tvLayer/PanelBattleRoom/bg/Right/btnReady");
+            Assert.True(Until(() => View?.MyViewActor?.Body != null && View.FrameCount > 5), "the fight runs");
+            Fight fight = mServer.Relay.Fights.Single();
+            Assert.Equal(new[] { role.Id }, fight.Fighters.Where(f => f.PlayerId > 0).Select(f => f.PlayerId));
+            Assert.Equal(7, fight.Fighters.Count(f => f.PlayerId < 0));
+            Assert.Equal(8, View.Game.Actors.Count);
+            Assert.Equal(role.Id, View.MyViewActor.Actor.Player.PlayerId);
+            Assert.True(UIManager.IsOpen<PanelBattle>());
+            Assert.Equal("Match", Client.Text("contentLayer/PanelBattle/Players/player(Clone)/Text"));
+        }
+        finally
+        {
+            Leave();
+            if (TeamModel.Instance.IsInTeam())
+                TeamModel.Instance.LeaveTeam();
+            Until(() => !TeamModel.Instance.IsInTeam());
+        }
+    }
+
     // A matched fight: the server sends the role in (enter_battle), the client plays it on the
     // relay with the AIs; when its actor's match ends the result panel opens and the settle goes
     // out once; its coins and experience reach the role, the panel and, after Return, the hall's
