@@ -111,12 +111,18 @@ public class OnlineBattleTests : ServerTests
     // A matched fight: the server sends the role in (enter_battle), the client plays it on the
     // relay with the AIs; when its actor's match ends the result panel opens and the settle goes
     // out once; its coins and experience reach the role, the panel and, after Return, the hall's
-    // bar; a settle sent again is not paid.
+    // bar; a settle sent again is not paid. The match is ranked: the loss takes from the
+    // survivor grade, and Return first shows the rank score.
     [Fact]
     public void ASettlesRewardsReachTheRoleOnce()
     {
         Role role = CreateRoleAndEnter("u_settle", "Settle");
         int coin = role.Data.coin;
+        lock (mServer.Sync)
+        {
+            role.Match = new Match { Id = 9, MatchType = "rank" };
+            role.Data.grade_survivor = 50;
+        }
         EnterFight(role);
         try
         {
@@ -149,6 +155,10 @@ public class OnlineBattleTests : ServerTests
             Assert.True(Until(() => UIManager.IsOpen<PanelReport>()));
             UIManager.HidePanel<PanelReport>();
 
+            Assert.Equal(50 - ServerData.RankLoseScore, PlayerSystem.roleData.grade_survivor);
+            EventSystem.SimulateClick(Client.Find("popLayer/PanelBalance/Top/btnReturn"));
+            Assert.True(Until(() => UIManager.IsOpen<PanelRankMatchScore>()), "the rank score shows first");
+            Assert.Equal("-" + ServerData.RankLoseScore, Client.Text("tipLayer/PanelRankMatchScore/scoreObj/allScoreTxt"));
             EventSystem.SimulateClick(Client.Find("popLayer/PanelBalance/Top/btnReturn"));
             AssertHall();
         }

@@ -2,7 +2,8 @@
 // have loaded it starts the match's fight on the relay and sends each role in
 // (toc_player_enter_battle with the relay's address and the role's token), takes the frame rate
 // the client reports, pays a match's result once when the client settles it (coins and experience
-// by win or loss, applied to the role), and ends the match when the relay ends its fight.
+// by win or loss, applied to the role; a ranked match's grade through toc_rank_result), and ends
+// the match when the relay ends its fight.
 using System.Collections.Generic;
 using System.Linq;
 using Logic;
@@ -96,6 +97,23 @@ public partial class Game
         reply.new_level = r.Data.level;
         reply.new_exp = r.Data.exp;
         s.Send(reply);
+        if (r.Match != null && r.Match.MatchType == "rank")
+            RankScore(r, r.Match, m.heroid, win);
         GameServer.Log("settled " + r.Data.name + ": " + (win ? "win" : "loss") + ", coin " + reply.coin + ", exp " + reply.exp);
+    }
+
+    /// <summary>A ranked match moves the role's grade of the camp it played (a win adds, a loss
+    /// takes, not below 0): the new grade as player_attribute, then the match's rank result.</summary>
+    void RankScore(Role r, Match match, int heroId, bool win)
+    {
+        bool killer = ConfigMgr.GetTextCfg<ConfigActor>()[heroId].Camp == 1;
+        int old = killer ? r.Data.grade_killer : r.Data.grade_survivor;
+        int grade = System.Math.Max(0, old + (win ? ServerData.RankWinScore : -ServerData.RankLoseScore));
+        if (killer)
+            r.Data.grade_killer = grade;
+        else
+            r.Data.grade_survivor = grade;
+        Push(r, new toc_player_player_attribute { key = killer ? "grade_killer" : "grade_survivor", val = grade });
+        Push(r, new toc_rank_result { score_old = (uint)old, score_add = grade - old, list = new p_result_data[0], fight_id = (uint)match.Id });
     }
 }

@@ -18,6 +18,10 @@ public static class ServerData
     /// <summary>What a match's result pays: coins and experience for a win and for a loss.</summary>
     public const int SettleWinCoin = 100, SettleLoseCoin = 40, SettleWinExp = 60, SettleLoseExp = 30;
 
+    /// <summary>What a ranked match adds to the grade of the camp played for a win, and takes for a
+    /// loss.</summary>
+    public const int RankWinScore = 20, RankLoseScore = 10;
+
     /// <summary>A fight none of whose players the battle server has heard from for this long has
     /// ended (a client in a fight sends its input at least every 10 s).</summary>
     public const int FightIdleSeconds = 30;
