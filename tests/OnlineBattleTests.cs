@@ -127,8 +127,13 @@ public class OnlineBattleTests : ServerTests
         try
         {
             Assert.Equal(2, View.Game.Actors.Count);
-            View.ShowGameResult(View.MyViewActor);
-            Assert.True(Until(() => ViewGame.SettleData != null && UIManager.IsOpen<PanelBalance>()), "the result comes back");
+            // The result panel is open before the server answers (its first load takes frames).
+            lock (mServer.Sync)
+            {
+                View.ShowGameResult(View.MyViewActor);
+                Assert.True(Until(() => UIManager.IsOpen<PanelBalance>()));
+            }
+            Assert.True(Until(() => ViewGame.SettleData != null), "the result comes back");
             Client.Frames(2);
             Assert.Equal(ServerData.SettleLoseCoin.ToString(), Client.Text("popLayer/PanelBalance/Center/PersonDataView/rewardView/Gold/Num"));
             lock (mServer.Sync)
