@@ -23,7 +23,8 @@ public class Driver : MonoBehaviour
     public static EnumPlatform m_platform = EnumPlatform.pc;
     public static bool isMobilePlatform;
     /// <summary>
-    /// The server list ships with the app's data (serverlist.txt), so it is read from there.
+    /// The server list ships with the app's data (serverlist.txt) and is read from there, unless
+    /// the launcher names an update host (Global.Dic["UpdateUrl"]), which then serves it.
     /// </summary>
     public static bool m_hasInnerServerlist = true;
     public static int LastFps;
@@ -49,12 +50,15 @@ public class Driver : MonoBehaviour
     void Awake()
     {
         singleton = this;
+        m_hasInnerServerlist = !Global.Dic.ContainsKey("UpdateUrl");
         isMobilePlatform = m_platform == EnumPlatform.android || m_platform == EnumPlatform.ios;
         DontDestroyOnLoad(gameObject);
         Application.targetFrameRate = 30;
 
         Layer.Init();
         Logger.Init();
+        // Lua's auto-test sees the engine's log lines that its mask picks (autotest.cs set_log_mask).
+        Application.logMessageReceived += LuaAutoTest.LogCallBack;
         GlobalConfig.Init();
         FNSDK.SdkManager.Init();
         LuaHook.Init(this);
@@ -92,6 +96,8 @@ public class Driver : MonoBehaviour
                 PopMenu.Init();
                 Singleton<GuideManager>.Instance.Init();
                 NetLayer.AddAllHandler();
+                // The voice service's token comes before any speech-to-text request.
+                StartCoroutine(BaiduVoiceProxy.Instance.GetAccessToken());
                 // The models whose static handlers read their singleton are made before any
                 // server message can arrive.
                 new PlayerMissionData();
@@ -141,6 +147,7 @@ public class Driver : MonoBehaviour
         SoundManager.Instance.Update();
         Singleton<GuideManager>.Instance.Update();
         VoiceRecord.Update();
+        BaiduVoiceProxy.Instance.Update();
         NetworkManager.singleton.Update();
         if (mViewGame != null)
             mViewGame.Update();
@@ -199,9 +206,13 @@ public class Driver : MonoBehaviour
         var model = ConfigMgr.GetTextCfg<ConfigMapList>()[mapId].Model;
         LogicUtil.BinCfg[StringMapping.GetSceneCfgName(model)] = ResourceManager.LoadBytes(StringMapping.GetSceneConfigPath(model));
         LogicUtil.BinCfg[StringMapping.GetSceneTiledMapName(model)] = ResourceManager.LoadBytes(StringMapping.GetSceneTileMapPath(model));
-        mViewGame = new ViewGame();
+        // The hall's panels close before the battle view exists: a panel that closes reads it.
         UIManager.DestroyAllPanel();
+        mViewGame = new ViewGame();
         UIManager.ShowPanel<PanelBattle>();
+        // A guide waiting to enter this map's battle goes on, and the map's own chapter starts.
+        Singleton<GuideManager>.Instance.CheckEnterBattle(mapId);
+        Singleton<GuideManager>.Instance.AutoTriggerMap(mapId);
     }
 
     public void StopGame()
@@ -275,6 +286,8 @@ public class Driver : MonoBehaviour
 
     public void ReturnToHall()
     {
+        if (mViewGame != null)
+            Singleton<GuideManager>.Instance.DestoryGuidingWhenLeaveBattle(mViewGame.MapId);
         StopGame();
         UIManager.DestroyAllPanel();
         UIManager.PopRootPanel<PanelHall>();

@@ -71,6 +71,12 @@ public class MatchTests : ServerTests
                 return mGot.OfType<T>().LastOrDefault();
         }
 
+        public T[] All<T>() where T : toc_base
+        {
+            lock (mGot)
+                return mGot.OfType<T>().ToArray();
+        }
+
         public void Dispose() => mSk.Close();
     }
 
@@ -149,6 +155,44 @@ public class MatchTests : ServerTests
     }
 
     [Fact]
+    public void TheInviteeAnswersInPanelTeamInviteAndTheLeaderHandsOverSwitchesKicksTakesAnApplicationAndLeaves()
+    {
+        const string Invite = "tipLayer/PanelTeamInvite/bg/";
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        {
+            Befriend(alice, bob.Id);
+            bob.Send(new tos_player_invite { camp = 2, guest_id = alice.Id, game_rule = "2v6" });
+            Assert.True(Until(() => Client.Text(Invite + "name") == "Bob"));
+            Click(Invite + "btnGroup/btnCancel");
+            Assert.Equal(2, bob.Get<toc_player_reply_invite>().ret);
+            bob.Send(new tos_player_invite { camp = 2, guest_id = alice.Id, game_rule = "2v6" });
+            Assert.True(Until(() => UIManager.IsOpen<PanelTeamInvite>()));
+            Click(Invite + "btnGroup/btnOK");
+            Assert.True(Until(() => UIManager.IsOpen<PanelMatchRoom>() && Client.Text(Room + "bg/TeammateList/content/teammateItem(Clone)/Text") == "Bob"));
+            Assert.Null(Client.Find(Room + "bg/btnStartMatch"));
+
+            int team = bob.Get<toc_player_join_team>().team_id;
+            bob.Send(new tos_player_transfer_leader { team_id = team, to_id = alice.Id });
+            Assert.True(Until(() => Client.Find(Room + "bg/btnStartMatch") != null && Client.Find(Room + "bg/teammateItem/headPortrait/isLeader") != null));
+            Click(Room + "bg/btnSwitchCamp");
+            Assert.True(Until(() => bob.Get<toc_player_change_camp>()?.new_camp == 1 && TeamModel.Instance.Camp == 1));
+
+            TeamModel.Instance.RemoveTeamMate(bob.Id);
+            Assert.Equal(bob.Id, bob.Get<toc_player_leave_team>().playerid);
+            Assert.True(Until(() => TeamModel.Instance.TeamMateList.Count == 1));
+            bob.Send(new tos_player_apply_enter_team { team_id = team, playerid = alice.Id, game_rule = "2v6" });
+            Assert.True(Until(() => Client.Text(Invite + "name") == "Bob"));
+            Click(Invite + "btnGroup/btnOK");
+            Assert.True(Until(() => TeamModel.Instance.TeamMateList.Count == 2));
+            Assert.Equal(1, bob.Get<toc_player_reply_apply>().camp);
+
+            Click(Room + "UnChange/btnBack");
+            Assert.True(Until(() => bob.Get<toc_player_transfer_leader>()?.to_id == bob.Id && !TeamModel.Instance.IsInTeam()));
+        }
+    }
+
+    [Fact]
     public void OnlyTheLeaderStartsAndNeitherAFullTeamNorAnOfflineFriendTakesAnInvite()
     {
         Role alice = CreateRoleAndEnter("m_alice", "Alice");
@@ -216,4 +260,103 @@ public class MatchTests : ServerTests
             Assert.Equal(6, ready.players.Count(p => p.playerid < 0));
         }
     }
+
+    [Fact]
+    public void OnlyTheRoomsLeaderAddsAisAndItsLeavingDismissesTheRoom()
+    {
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        {
+            Befriend(alice, bob.Id);
+            Click("contentLayer/PanelMain/mid/Battle");
+            Click("popLayer/PanelSelectCamp/UnChange/btnCustom");
+            EventSystem.SimulateClick(FriendRow("Bob").Find("btnInvite").gameObject);
+            bob.Get<toc_player_room_be_invited>();
+            bob.Send(new tos_player_room_reply_invite { host_id = alice.Id, ret = 1 });
+            Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem1/Text") == "Bob"));
+            int room = bob.Get<toc_player_room_join_player>().room_id;
+            bob.Send(new tos_player_room_all_ai { room_id = room });
+            Assert.Equal("只有房主可以操作", bob.Get<toc_player_err_msg>().err_msg);
+
+            Click(Custom + "UnChange/btnBack");
+            Assert.Equal(room, bob.Get<toc_player_dismiss_room>().room_id);
+            Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
+            lock (mServer.Sync)
+                Assert.True(alice.Room == null && mServer.Game.Roles.Single(r => r.Id == bob.Id).Room == null);
+        }
+    }
+
+    /// <summary>The client and the other player, each alone, queue for the same public match and
+    /// confirm it: the hero pick opens.</summary>
+    static int EnterBattleRoom(WireClient bob)
+    {
+        bob.Send(new tos_player_start_match { match_type = "2v6", camp = 2 });
+        OpenMatchRoom("btnSurvivor");
+        Click(Room + "bg/btnStartMatch");
+        Assert.True(Until(() => Client.Find(Quick + "Success/btnConfirm") != null), "the match is found");
+        toc_player_response_match found = bob.Get<toc_player_response_match>();
+        Click(Quick + "Success/btnConfirm");
+        bob.Send(new tos_player_match_confirm { playerid = bob.Id, roomid = found.roomid });
+        Assert.True(Until(() => UIManager.IsOpen<PanelBattleRoom>()));
+        return found.roomid;
+    }
+
+    /// <summary>Both get ready; the picks lock, both load, and the other player finishes.</summary>
+    void LoadBattle(Role alice, WireClient bob, int room)
+    {
+        Click("tvLayer/PanelBattleRoom/bg/Right/btnReady");
+        Assert.Equal(alice.Id, bob.Get<toc_player_get_ready>().playerid);
+        bob.Send(new tos_player_get_ready { playerid = bob.Id, roomid = room });
+        Assert.True(Until(() => bob.Get<toc_player_sync_time>().typ == 3), "the picks lock");
+        Assert.True(Until(() => bob.Get<toc_player_loading_finish>()?.playerid == alice.Id), "the client loads and tells the others");
+        lock (mServer.Sync)
+            Assert.Equal(MatchStage.Loading, alice.Match.Stage);
+        bob.Send(new tos_player_loading_finish { playerid = bob.Id, roomid = room });
+        Assert.True(Until(() => { lock (mServer.Sync) return alice.Match.Stage == MatchStage.Battle; }), "every player has loaded: the battle starts");
+    }
+
+    [Fact]
+    public void HeroesArePickedFromTheOwnedOnesAndEveryPlayersLoadingStartsTheBattle()
+    {
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        {
+            int room = EnterBattleRoom(bob);
+            ItemRender scout = Client.Find("tvLayer/PanelBattleRoom/bg/Right/heroList/content").GetComponentsInChildren<ItemRender>()
+                .Single(r => (r.m_renderData as ConfigActorLine)?.Id == 2003);
+            EventSystem.SimulateClick(scout.gameObject);
+            Assert.True(Until(() => bob.Get<toc_player_choose_hero>()?.hero_id == 2003));
+            bob.Send(new tos_player_choose_hero { room_id = room, hero_id = 1002, skin_id = 1002 });
+            Assert.Equal("未拥有该英雄", bob.Get<toc_player_err_msg>().err_msg);
+
+            LoadBattle(alice, bob, room);
+            toc_player_start_loading loading = bob.Get<toc_player_start_loading>();
+            Assert.Equal(new[] { "1001", "Classic_1" }, new[] { loading.map_id, loading.game_rule });
+            Assert.Equal(2003, loading.players.Single(p => p.playerid == alice.Id).hero_id);
+            Assert.Equal(1, Client.Find("loadingLayer/PanelLoadingWithProBar/Slider").GetComponent<Slider>().value);
+        }
+    }
+
+    [Fact]
+    public void ARunningMatchIsRejoinedAtLoginAndLeftWhenTheCheckIsRefused()
+    {
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        {
+            LoadBattle(alice, bob, EnterBattleRoom(bob));
+            Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
+            Assert.True(Until(() => Client.Find(Login + "btnLogin") != null));
+            LogIn("m_alice");
+            Assert.True(Until(() => Client.Text("tipLayer/PanelTip/bg/btnGroup/btnOK/Text") == "重新连接"), "the hall offers to rejoin");
+            Click("tipLayer/PanelTip/bg/btnGroup/btnOK");
+            Assert.True(Until(() => BobSawLoaded(bob, alice) == 2), "the client loads the match again");
+
+            NetLayer.Send(new tos_player_check_fight());
+            Assert.True(Until(() => Client.Text("tipLayer/PanelTip/bg/btnGroup/btnCancel/Text") == "放弃比赛"), "a lost battle asks again");
+            Click("tipLayer/PanelTip/bg/btnGroup/btnCancel");
+            Assert.True(Until(() => { lock (mServer.Sync) return alice.Match == null; }), "giving up leaves the match");
+        }
+    }
+
+    static int BobSawLoaded(WireClient bob, Role alice) => bob.All<toc_player_loading_finish>().Count(m => m.playerid == alice.Id);
 }

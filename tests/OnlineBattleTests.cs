@@ -4,41 +4,54 @@ using System.Reflection;
 using Logic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Internal;
 using Xunit;
 
 public class OnlineBattleTests : ServerTests
 {
     static ViewGame View => Driver.singleton.mViewGame;
 
+    /// <summary>Back to the hall; the GM panel goes with the test, and the UI gets its input back.</summary>
     void Leave()
     {
         Input.SetKey(KeyCode.W, false);
-        if (GMPanel.IsActive)
-            UnityEngine.Object.Destroy(GMPanel.singletion);
         Driver.singleton.ReturnToHall();
+        if (GMPanel.singletion != null)
+            UnityEngine.Object.Destroy(GMPanel.singletion);
+        Client.Frames(2);
+        GameObject.Find("EventSystem").GetComponent<EventSystem>().enabled = true;
+    }
+
+    static void Gui(string path)
+    {
+        IMGUI.Click("GUI/" + path);
         Client.Frames(2);
     }
 
-    // The GM's net test game with host "" and port 0 reaches the battle server at the server
-    // list's address; the relay starts the room's fight, the views and the first person camera come
-    // up, and W moves the killer through the relayed commands.
+    // A GM account's net test game from the GM panel (host "" and port 0) reaches the battle
+    // server at the server list's address; the relay starts the room's fight, the views and the
+    // first person camera come up, and W (the keyboard plays while the GM panel is on) moves the
+    // killer through the relayed commands.
     [Fact]
     public void GmNetGamePlaysOnTheRelayAndTheKillerMovesWithKeys()
     {
-        CreateRoleAndEnter("u_net", "Net");
-        Driver.singleton.StartNetGame("1001", "fight:1,1002,Net", "", 0);
+        CreateRoleAndEnter("u_001", "Alice");
         try
         {
+            Assert.True(Until(() => IMGUI.Has("GUI/GM")), "the GM panel is granted");
+            Gui("GM");
+            Gui("GM 面板/GM/...");
+            Gui("GM 面板/网络模式/...");
+            Gui("GM 面板/\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000开始战斗");
             Assert.True(Until(() => View?.MyViewActor?.Body != null && View.FrameCount > 5), "the fight runs");
             Assert.Equal(RunType.Net, View.GameType);
             Assert.True(View.MyViewActor.IsKiller);
+            Assert.Equal(PersionView.FP, View.MyViewActor.CurPv);
             Assert.True(UIManager.IsOpen<PanelBattle>());
             Fight fight = mServer.Relay.Fights.Single();
+            Assert.Equal(1002, fight.Fighters.Single().ActorId);
             Assert.InRange(View.FrameCount, fight.Frame - 3, fight.Frame);
 
-            // The keyboard plays while the GM panel is on (granted, then closed).
-            GMPanel.Show(Driver.singleton.gameObject);
-            GMPanel.Hide();
             V3 start = View.MyViewActor.Actor.Pos;
             Input.SetKey(KeyCode.W, true);
             Assert.True(Until(() => (View.MyViewActor.Actor.Pos - start).Magnitude() > 1), "the killer walks");
@@ -179,7 +192,7 @@ public class OnlineBattleTests : ServerTests
     [Fact]
     public void TenSecondsWithoutUdpReconnectsAndGetsTheMissedCommands()
     {
-        Role role = CreateRoleAndEnter("u_udp", "Udp");
+        Role role = CreateRoleAndEnter("u_001", "Udp");
         Fight fight = EnterFight(role);
         try
         {
@@ -188,8 +201,6 @@ public class OnlineBattleTests : ServerTests
             object socket = typeof(LogicNet).GetField("mSk", Field).GetValue(net);
             net.mSimulateUdpDelayTime = 60000;
             V3 start = View.MyViewActor.Actor.Pos;
-            GMPanel.Show(Driver.singleton.gameObject);
-            GMPanel.Hide();
             Input.SetKey(KeyCode.W, true);
             int frame = fight.Frame;
             Assert.True(Until(() => fight.Frame > frame + 20 && fight.Commands.Count > 2 + 1));

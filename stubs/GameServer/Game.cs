@@ -141,10 +141,10 @@ public partial class Game
                 break;
             }
             case tos_friend_daily_gift_info _:
-                s.Send(new toc_friend_daily_gift_info { daily_receive = r.DailyGiftsReceived, daily_send = r.DailyGiftsSent });
+                DailyGiftInfo(s, r);
                 break;
             case tos_player_mission_data _:
-                s.Send(new toc_player_mission_data { missions = r.Missions.ToArray(), finished_missions = r.FinishedMissions.ToArray() });
+                MissionData(s, r);
                 break;
             case tos_player_view_chat_msg_cache _:
                 s.Send(new toc_player_offline_chat_msg { list = r.OfflineChat.ToArray() });
@@ -153,11 +153,6 @@ public partial class Game
                 foreach (var kv in m.dict)
                     r.ClientValue[kv.Key] = kv.Value;
                 break;
-            case tos_player_read_mail m: ReadMail(s, r, m.mail_id); break;
-            case tos_player_take_mail m: TakeMail(s, r, m.mail_id); break;
-            case tos_player_take_all_mail m: TakeAllMail(s, r, m.mail_type); break;
-            case tos_player_del_mail m: DeleteMail(s, r, m.mail_id); break;
-            case tos_player_del_all_mail m: DeleteAllMail(r, m.mail_type); break;
             case tos_fight_settle m: Settle(s, r, m); break;
             case tos_fight_frame_rate m: r.FightFrameRate = m.frame_rate; break;
             case tos_player_get_recommand_camp m: RecommendCamp(s, m); break;
@@ -173,7 +168,6 @@ public partial class Game
             case tos_player_cancel_match _: CancelMatch(r); break;
             case tos_player_match_confirm m: MatchConfirm(r, m); break;
             case tos_player_choose_hero m: ChooseHero(s, r, m); break;
-            case tos_player_choose_skin m: ChooseSkin(r, m); break;
             case tos_player_get_ready m: GetReady(r, m.roomid, true); break;
             case tos_player_cancel_ready m: GetReady(r, m.roomid, false); break;
             case tos_player_loading_finish m: LoadingFinish(r, m); break;
@@ -188,6 +182,49 @@ public partial class Game
             case tos_player_room_change_camp m: RoomChangeCamp(s, r, m); break;
             case tos_player_remove_room_player m: RoomRemove(s, r, m); break;
             case tos_player_leave_room _: LeaveRoom(r); break;
+            case tos_player_signin_data _: SignInData(s, r); break;
+            case tos_rank_last_result _: RankLastResult(s, r); break;
+            case tos_player_daily_mission_activity _: DailyActivity(s, r); break;
+            case tos_ranklist_get_list m: RanklistPage(s, r, m); break;
+            case tos_ranklist_get_player_rank m: RanklistPlayerRank(s, r, m); break;
+            case tos_player_read_mail m: ReadMail(s, r, m.mail_id); break;
+            case tos_player_take_mail m: TakeMail(s, r, m.mail_id); break;
+            case tos_player_take_all_mail m: TakeAllMail(s, r, m.mail_type); break;
+            case tos_player_del_mail m: DeleteMail(s, r, m.mail_id); break;
+            case tos_player_del_all_mail m: DeleteAllMail(r, m.mail_type); break;
+            case tos_player_choose_skin m: ChooseSkin(s, r, m); break;
+            case tos_player_hero_upskill m: UpSkill(s, r, m); break;
+            case tos_player_choose_ability m: ChooseAbility(s, r, m); break;
+            case tos_player_hero_equip_inherit m: EquipInherit(s, r, m); break;
+            case tos_player_mall_buy_item m: MallBuy(s, r, m); break;
+            case tos_player_mall_send m: MallSend(s, r, m); break;
+            case tos_friend_follow_player m: FollowPlayer(s, r, m.playerId); break;
+            case tos_friend_unfollow_player m: UnfollowPlayer(s, r, m.playerId); break;
+            case tos_friend_send_daily_gift m: SendDailyGift(s, r, m.playerId); break;
+            case tos_player_view_player m: ViewPlayer(s, m.playerid); break;
+            case tos_player_set_icon m: SetIcon(s, r, m.icon); break;
+            case tos_player_rename m: Rename(s, r, m.name); break;
+            case tos_player_chat m: Chat(s, r, m); break;
+            case tos_player_comfirm_offline_msg m: ConfirmOfflineMsg(r, m.send_id); break;
+            case tos_player_complain m: Complain(r, m); break;
+            case tos_player_exe_lua m: LuaAnswer(s, m); break;
+            case tos_player_sell_item m: SellItem(s, r, m.item_uid, m.item_cnt); break;
+            case tos_player_use_item m: UseItem(s, r, m.item_uid, m.item_cnt); break;
+            case tos_player_newbie_signin m: NewbieSignIn(s, r, m.index); break;
+            case tos_player_daily_signin m: DailySignIn(s, r, m); break;
+            case tos_player_daily_signin_reward m: MonthSignInReward(s, r, m.index); break;
+            case tos_player_take_event_reward m: TakeEventReward(s, r, m.event_id); break;
+            case tos_player_use_exchange_code m: UseExchangeCode(s, r, m.exchange_code); break;
+            case tos_player_weekly_mission_activity _: WeeklyActivity(s, r); break;
+            case tos_player_get_mission_reward m: MissionReward(s, r, m.mission_id); break;
+            case tos_player_achievement_data _: AchievementData(s, r); break;
+            case tos_player_achievement_point_status m: AchievementPointStatus(s, r, m.group_id); break;
+            case tos_player_achievement_point_reward m: AchievementPointReward(s, r, (int)m.id); break;
+            case tos_rank_season _: RankSeason(s, r); break;
+            case tos_rank_upgrade_data_query m: RankUpgradeData(s, m); break;
+            case tos_rank_read_last_result m: RankReadLastResult(r, m.fight_id); break;
+            case tos_player_gm m: Gm(s, m); break;
+            case tos_player_log_event m: LogEvent(s, m); break;
             default:
                 GameServer.Log("not handled: " + request.GetType().Name);
                 break;
@@ -202,6 +239,7 @@ public partial class Game
         logout_time = other.LogoutTime, handle = Online(other) ? 1 : 0,
         isFriend = viewer.Follows.Contains(other.Id) && other.Follows.Contains(viewer.Id),
         team_id = other.Team != null ? other.Team.Id : other.Room != null ? -other.Room.Id : 0, fight = other.Match != null,
+        isSend = viewer.GiftDay == Today && viewer.GiftedToday.Contains(other.Id),
     };
 
     /// <summary>The account's roles; an account seen for the first time is made with none. The
@@ -272,9 +310,10 @@ public partial class Game
             Error(s, "login", "create", refusal, 1);
             return;
         }
-        var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = ServerData.StartCoin } };
+        var role = new Role { Id = mNextRoleId++, Data = new RoleData { name = name, level = 1, coin = ServerData.StartCoin, icon = ServerData.StartIcon } };
         s.Account.Roles.Add(role);
         SendMail(role, ServerData.WelcomeMail());
+        StartHeroes(role);
         GameServer.Log("role created: " + s.Account.Name + "/" + name + " id " + role.Id);
         s.Send(new toc_login_create { id = role.Id, name = name });
     }
@@ -292,9 +331,13 @@ public partial class Game
         s.Role = role;
         s.Send(new toc_login_enter_game { playerid = role.Id, server_time = Now });
         s.Send(new toc_player_client_value { dict = role.ClientValue });
+        s.Send(ServerValue());
         s.Send(new toc_player_hero_data { list = role.Heroes.ToArray() });
+        s.Send(new toc_player_mall_record { list = role.MallRecords.ToArray() });
+        CountLogin(role);
         s.Send(new toc_player_event_list { list = role.Events.ToArray() });
         OfferRejoin(s, role);
+        SendGmList(s);
         GameServer.Log("entered: " + s);
     }
 }

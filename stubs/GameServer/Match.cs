@@ -83,6 +83,7 @@ public partial class Game
     readonly HashSet<Timer> mTimers = new HashSet<Timer>();
     int mNextTeamId = 1, mNextRoomId = 1, mNextMatchId = 1;
     long mNextAiId = -1;
+    readonly Random mRandom = new Random();
 
     Role RoleById(long id) => Roles.FirstOrDefault(o => o.Id == id);
 
@@ -120,6 +121,10 @@ public partial class Game
 
     static RoomPlayer RoomPlayer(Role r, int camp, int pos) => new RoomPlayer { playerid = r.Id, name = r.Data.name, icon = r.Data.icon, level = r.Data.level, camp = camp, pos = pos };
 
+    /// <summary>Invites and applications go between friends only, whom the invite list shows and
+    /// whose friend data the answer reads.</summary>
+    static bool Friends(Role a, Role b) => a.Follows.Contains(b.Id) && b.Follows.Contains(a.Id);
+
     /// <summary>A role is busy when it is in a team, a room or a match already.</summary>
     static bool Busy(Role r) => r.Team != null || r.Room != null || r.Match != null;
 
@@ -139,7 +144,9 @@ public partial class Game
     void TeamInvite(Session s, Role r, tos_player_invite m)
     {
         Role guest = RoleById(m.guest_id);
-        if (guest == null || !Online(guest))
+        if (guest == null || !Friends(r, guest))
+            MatchError(s, "invite", "对方不是您的好友");
+        else if (!Online(guest))
             MatchError(s, "invite", "对方不在线");
         else if (Busy(guest))
             MatchError(s, "invite", "对方已在队伍中");
@@ -207,6 +214,8 @@ public partial class Game
             MatchError(s, "apply_enter_team", "当前已经有队伍");
         else if (team.Members.Count >= team.Max)
             MatchError(s, "apply_enter_team", "队伍已满");
+        else if (!Friends(r, RoleById(team.LeaderId)))
+            MatchError(s, "apply_enter_team", "对方不是您的好友");
         else
             SendTo(RoleById(team.LeaderId), new toc_player_apply_enter_team { player = TeamPlayer(r) });
     }
@@ -333,8 +342,8 @@ public partial class Game
         match.MapId = ServerData.Maps[match.GameRule][0];
         foreach (Queued q in mQueue.Where(o => o.MatchType == first.MatchType).ToList())
         {
-            // A leisure match deals its camps out: each role takes the camp with more places left.
-            int camp = q.Camp != 0 ? q.Camp : places[1] >= q.Roles.Count && places[1] * ServerData.Survivors >= places[2] * ServerData.Killers ? 1 : 2;
+            // A leisure match deals its camps out at random, by the places each has left.
+            int camp = q.Camp != 0 ? q.Camp : places[1] >= q.Roles.Count && mRandom.Next(places[1] + places[2]) < places[1] ? 1 : 2;
             if (places[camp] < q.Roles.Count)
                 continue;
             places[camp] -= q.Roles.Count;
@@ -355,11 +364,11 @@ public partial class Game
         After(ServerData.ConfirmSeconds, () => ConfirmTimeOut(match));
     }
 
-    /// <summary>A role's place in a match: its own data, with the first hero it has of the camp
+    /// <summary>A role's place in a match: its own data, with the first hero it owns of the camp
     /// (or the camp's hero) in the skin it chose.</summary>
     static Player MatchPlayer(Role r, int camp)
     {
-        HeroData hero = r.Heroes.FirstOrDefault(h => h.camp == camp);
+        HeroData hero = r.Heroes.FirstOrDefault(h => h.camp == camp && Owns(r, ItemDataManager.GetHeroItemId(h.heroid)));
         int heroId = hero != null ? hero.heroid : ServerData.CampHero[camp];
         return new Player { playerid = r.Id, camp = camp, hero_id = heroId, skin_id = hero != null && hero.skin_id != 0 ? hero.skin_id : heroId, name = r.Data.name, level = r.Data.level, icon = r.Data.icon };
     }
@@ -428,7 +437,7 @@ public partial class Game
         HeroData hero = r.Heroes.FirstOrDefault(h => h.heroid == m.hero_id);
         if (seat == null || seat.Ready)
             return;
-        if (hero == null || hero.camp != seat.Player.camp)
+        if (hero == null || hero.camp != seat.Player.camp || !Owns(r, ItemDataManager.GetHeroItemId(m.hero_id)) || (m.skin_id != 0 && !Owns(r, m.skin_id)))
         {
             MatchError(s, "choose_hero", "未拥有该英雄");
             return;
@@ -436,15 +445,6 @@ public partial class Game
         seat.Player.hero_id = m.hero_id;
         seat.Player.skin_id = m.skin_id != 0 ? m.skin_id : m.hero_id;
         SendAll(r.Match.Humans, new toc_player_choose_hero { player_id = r.Id, hero_id = m.hero_id, skin_id = seat.Player.skin_id });
-    }
-
-    void ChooseSkin(Role r, tos_player_choose_skin m)
-    {
-        HeroData hero = r.Heroes.FirstOrDefault(h => h.heroid == m.hero_id);
-        if (hero == null)
-            return;
-        hero.skin_id = m.skin_id;
-        SendTo(r, new toc_player_choose_skin { hero_id = m.hero_id, skin_id = m.skin_id });
     }
 
     void GetReady(Role r, int roomId, bool ready)
@@ -494,17 +494,48 @@ public partial class Game
         SendAll(match.Humans, new toc_player_loading_finish { playerid = r.Id });
         if (match.Stage == MatchStage.Battle)
             EnterBattle(match, r);
-        else if (match.Seats.All(o => o.Loaded))
-        {
-            match.Stage = MatchStage.Battle;
-            foreach (Role human in match.Humans)
-                EnterBattle(match, human);
-        }
+        else
+            StartBattleWhenLoaded(match);
+    }
+
+    void StartBattleWhenLoaded(Match match)
+    {
+        if (match.Stage != MatchStage.Loading || !match.Seats.All(o => o.Loaded))
+            return;
+        match.Stage = MatchStage.Battle;
+        GameServer.Log("match " + match.Id + " loaded, the battle starts");
+        foreach (Role human in match.Humans)
+            EnterBattle(match, human);
     }
 
     /// <summary>The battle of the match starts for the role (toc_player_enter_battle): the online
     /// battle's part.</summary>
     partial void EnterBattle(Match match, Role r);
+
+    /// <summary>Chat: the team (or, in a custom room, whose chat is the team's, the room), the
+    /// hero pick's room (or the custom room), the match, and a camp of the match.</summary>
+    partial void ChannelRoles(Role r, CHAT_CHANNEL channel, List<Role> roles)
+    {
+        IEnumerable<Role> room = r.Room?.Roles.Values ?? Enumerable.Empty<Role>();
+        switch (channel)
+        {
+            case CHAT_CHANNEL.CC_TEAM:
+                roles.AddRange(r.Team?.Members ?? room);
+                break;
+            case CHAT_CHANNEL.CC_ROOM:
+                roles.AddRange(r.Match?.Humans ?? room);
+                break;
+            case CHAT_CHANNEL.CC_FIGHT:
+                roles.AddRange(r.Match?.Humans ?? Enumerable.Empty<Role>());
+                break;
+            case CHAT_CHANNEL.CC_FIGHT_KILLER:
+            case CHAT_CHANNEL.CC_FIGHT_SURVIVOR:
+                int camp = channel == CHAT_CHANNEL.CC_FIGHT_KILLER ? 1 : 2;
+                if (r.Match != null)
+                    roles.AddRange(r.Match.Seats.Where(o => o.Role != null && o.Player.camp == camp).Select(o => o.Role));
+                break;
+        }
+    }
 
     // ---------------------------------------------------------------- rejoin
 
@@ -534,8 +565,13 @@ public partial class Game
             match.Spectators.Remove(r);
             Seat seat = match.SeatOf(r);
             if (seat != null)
+            {
+                // The place no longer waits for its player's loading.
                 seat.Role = null;
+                seat.Loaded = true;
+            }
             r.Match = null;
+            StartBattleWhenLoaded(match);
         }
     }
 
@@ -603,7 +639,9 @@ public partial class Game
         Role guest = RoleById(m.guest_id);
         if (r.Room == null)
             return;
-        if (guest == null || !Online(guest))
+        if (guest == null || !Friends(r, guest))
+            MatchError(s, "room_invite", "对方不是您的好友");
+        else if (!Online(guest))
             MatchError(s, "room_invite", "对方不在线");
         else if (Busy(guest))
             MatchError(s, "room_invite", "对方已在队伍中");

@@ -29,16 +29,6 @@ public static class ServerData
     /// <summary>The rule of the GM's net test game (the GM's offline game plays it too).</summary>
     public const string GmFightRule = "Classic_1";
 
-    /// <summary>The item id that grants skill points (the client names coin, diamond and vounch in
-    /// EnumMoneyType, 6001-6003, and no item for skill points: this is the stand-in's).</summary>
-    public const int SkillPointItemId = 6004;
-
-    /// <summary>The mail a new role finds in its mailbox, with its attachment.</summary>
-    public static Mail WelcomeMail() => new Mail
-    {
-        from_name = "系统", title = "欢迎来到游戏", content = "欢迎！请收下新手礼物。", reason = 1,
-        attachment = new[] { new Attachment { item_id = 6001, item_cnt = 500 }, new Attachment { item_id = 7001, item_cnt = 2 } },
-    };
     /// <summary>The matchmaker: a public match waits this long for players before AIs fill its
     /// places, gives this long to confirm it, this long to pick heroes, and counts down this long
     /// once the picks are locked (seconds).</summary>
@@ -70,4 +60,45 @@ public static class ServerData
 
     /// <summary>The hero an AI, or a role without a hero of the camp, plays in each camp.</summary>
     public static readonly Dictionary<int, int> CampHero = new Dictionary<int, int> { { 1, 1002 }, { 2, 2001 } };
+    /// <summary>How many days a role's newbie sign-in stays open, from its first sign-in request.</summary>
+    public const int NewbieSignInWindowDays = 14;
+    /// <summary>The item id that grants skill points (the client names coin, diamond and vounch in
+    /// EnumMoneyType, 6001-6003, and no item for skill points: this is the stand-in's).</summary>
+    public const int SkillPointItemId = 6004;
+
+    /// <summary>The mail a new role finds in its mailbox, with its attachment.</summary>
+    public static Mail WelcomeMail() => new Mail
+    {
+        from_name = "系统", title = "欢迎来到游戏", content = "欢迎！请收下新手礼物。", reason = 1,
+        attachment = new[] { new Attachment { item_id = 6001, item_cnt = 500 }, new Attachment { item_id = 7001, item_cnt = 2 }, new Attachment { item_id = 8001, item_cnt = 2 } },
+    };
+
+    /// <summary>The heroes, each with its skills (ConfigActorSkill ids at level 1, in slot order).
+    /// Every hero's data goes to a new role, owned or not, as the hero screens read it.</summary>
+    public static readonly Dictionary<int, int[]> HeroSkills = new Dictionary<int, int[]>
+    {
+        { 1002, new[] { 10021, 10031 } }, { 2001, new[] { 20011, 20021 } }, { 2003, new[] { 20031 } },
+    };
+
+    /// <summary>What a new role owns for good: the two survivors' hero cards and default skins (the
+    /// killer is for sale in the mall), and the items of the role icons 1 and 2.</summary>
+    public static readonly int[] StartItems = { 3002, 2001, 3003, 2003, 7101, 7102 };
+
+    /// <summary>A new role's skill points and vounch.</summary>
+    public const int StartSkillPoint = 3, StartVounch = 20;
+    /// <summary>The coin in a friend's daily gift mail.</summary>
+    public const int DailyGiftCoin = 100;
+
+    /// <summary>A new role starts with the icon of ConfigRoleIcon 1.</summary>
+    public const int StartIcon = 1;
+    /// <summary>The operator's Lua fix code, run by every client as it enters (the console's "fix" sets it).</summary>
+    public static string FixCode = "";
+    /// <summary>The redeem codes an operator handed out, each with the gift it sends by mail.</summary>
+    public static readonly System.Collections.Generic.Dictionary<string, Attachment[]> RedeemCodes = new System.Collections.Generic.Dictionary<string, Attachment[]>
+    {
+        { "WELCOME", new[] { new Attachment { item_id = 6002, item_cnt = 50 } } },
+        { "COIN500", new[] { new Attachment { item_id = 6001, item_cnt = 500 } } },
+    };
+    /// <summary>The accounts that the GM panel opens for (toc_player_gm when their role enters).</summary>
+    public static readonly string[] GmAccounts = { "u_001" };
 }

@@ -185,7 +185,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IDragHandler
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
@@ -212,6 +212,13 @@ namespace UnityEngine.UI
             m_Value = v;
             onValueChanged.Invoke(v);
         }
+
+        // A drag moves the handle with the pointer: the value by the drag's share of the slider's width.
+        public void OnDrag(PointerEventData eventData)
+        {
+            float width = transform is RectTransform rt ? rt.rect.width : 0;
+            if (width > 0) normalizedValue += eventData.delta.x / width;
+        }
     }
 
     public class InputField : Selectable
@@ -225,7 +232,9 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public OnValidateInput onValidateInput { get; set; }
         public int characterLimit { get; set; }
-        public Graphic placeholder { get; set; }
+        // The prefab's placeholder: the field's child "Placeholder" with its Text, as Unity's default InputField has it.
+        Graphic m_Placeholder;
+        public Graphic placeholder { get => m_Placeholder ?? (m_Placeholder = transform.Find("Placeholder").GetComponent<Text>()); set => m_Placeholder = value; }
 
         // Setting text keeps characterLimit and raises onValueChanged on a change (as Unity does).
         public string text
