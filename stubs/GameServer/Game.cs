@@ -153,6 +153,8 @@ public partial class Game
                 foreach (var kv in m.dict)
                     r.ClientValue[kv.Key] = kv.Value;
                 break;
+            case tos_fight_settle m: Settle(s, r, m); break;
+            case tos_fight_frame_rate m: r.FightFrameRate = m.frame_rate; break;
             case tos_player_get_recommand_camp m: RecommendCamp(s, m); break;
             case tos_player_invite m: TeamInvite(s, r, m); break;
             case tos_player_reply_invite m: TeamReplyInvite(s, r, m); break;

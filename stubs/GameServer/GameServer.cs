@@ -15,6 +15,8 @@ public class GameServer
     public const int DefaultPort = 9000;
 
     public readonly Game Game;
+    /// <summary>The battle server, on UDP at the same port number.</summary>
+    public BattleRelay Relay { get; private set; }
     public int Port { get; private set; }
     internal readonly object Sync = new object();
     readonly Dictionary<long, Session> mSessions = new Dictionary<long, Session>();
@@ -30,7 +32,8 @@ public class GameServer
     public static void Main(string[] args)
     {
         var server = new GameServer(args.Length > 0 ? int.Parse(args[0]) : DefaultPort);
-        // The client's tables, which tell the rewards' kinds and prices, as the client ships them.
+        // The client's tables, which tell the rewards' kinds and prices and the actors' skills, as the
+        // client ships them.
         foreach (string file in Directory.GetFiles(Path.Combine(UnityEngine.Application.streamingAssetsPath, "Config.assetbundle"), "*.txt"))
             Logic.LogicUtil.TxtCfg[Path.GetFileNameWithoutExtension(file)] = File.ReadAllText(file);
         server.Start();
@@ -47,12 +50,15 @@ public class GameServer
     {
         mListener.Start();
         Port = ((IPEndPoint)mListener.LocalEndpoint).Port;
+        Relay = new BattleRelay(Port, Game.FightEnded);
+        Relay.Start();
         new Thread(Accept) { IsBackground = true, Name = "GameServer" }.Start();
     }
 
     public void Stop()
     {
         mListener.Stop();
+        Relay.Stop();
         lock (Sync)
         {
             foreach (Session s in mSessions.Values)

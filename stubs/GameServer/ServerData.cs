@@ -15,6 +15,20 @@ public static class ServerData
         { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
     };
 
+    /// <summary>What a match's result pays: coins and experience for a win and for a loss.</summary>
+    public const int SettleWinCoin = 100, SettleLoseCoin = 40, SettleWinExp = 60, SettleLoseExp = 30;
+
+    /// <summary>What a ranked match adds to the grade of the camp played for a win, and takes for a
+    /// loss.</summary>
+    public const int RankWinScore = 20, RankLoseScore = 10;
+
+    /// <summary>A fight none of whose players the battle server has heard from for this long has
+    /// ended (a client in a fight sends its input at least every 10 s).</summary>
+    public const int FightIdleSeconds = 30;
+
+    /// <summary>The rule of the GM's net test game (the GM's offline game plays it too).</summary>
+    public const string GmFightRule = "Classic_1";
+
     /// <summary>The matchmaker: a public match waits this long for players before AIs fill its
     /// places, gives this long to confirm it, this long to pick heroes, and counts down this long
     /// once the picks are locked (seconds).</summary>

@@ -1,0 +1,119 @@
+// Stands in for the game server's side of a match on the battle server: when a match's players
+// have loaded it starts the match's fight on the relay and sends each role in
+// (toc_player_enter_battle with the relay's address and the role's token), takes the frame rate
+// the client reports, pays a match's result once when the client settles it (coins and experience
+// by win or loss, applied to the role; a ranked match's grade through toc_rank_result), and ends
+// the match when the relay ends its fight.
+using System.Collections.Generic;
+using System.Linq;
+using Logic;
+
+public partial class Role
+{
+    /// <summary>The fight the role plays and has not settled yet, or null.</summary>
+    internal Fight Fight;
+    /// <summary>The frame rate the client last reported in a fight.</summary>
+    public int FightFrameRate;
+}
+
+public partial class Game
+{
+    /// <summary>Sends the role into the fight where it plays (its fighter's PlayerId is the role's
+    /// id), at the battle server on this machine.</summary>
+    internal void EnterBattle(Role r, Fight fight)
+    {
+        Fighter f = fight.Fighters.Single(p => p.PlayerId == r.Id);
+        r.Fight = fight;
+        Push(r, new toc_player_enter_battle { ip = "127.0.0.1", port = mServer.Port, token = f.Token });
+    }
+
+    /// <summary>The fight of each match in battle.</summary>
+    readonly Dictionary<Match, Fight> mMatchFights = new Dictionary<Match, Fight>();
+
+    /// <summary>The match's battle: its fight starts on the relay when the first of its players
+    /// enters (every seat a fighter in seat order, an AI by its negative id, each with its hero's
+    /// table skills); a player who rejoins enters the running fight.</summary>
+    partial void EnterBattle(Match match, Role r)
+    {
+        Fight fight;
+        if (!mMatchFights.TryGetValue(match, out fight))
+            mMatchFights[match] = fight = mServer.Relay.Start(match.MapId, match.GameRule, match.Players.Select(p => new Fighter
+            {
+                PlayerId = p.playerid, Name = p.name, ActorId = p.hero_id, Skills = BattleRelay.ActorSkills(p.hero_id),
+                PlayerLevel = p.level, RoleIcon = p.icon,
+                HeroLevel = RoleById(p.playerid)?.Heroes.FirstOrDefault(h => h.heroid == p.hero_id)?.level ?? 1,
+            }));
+        EnterBattle(r, fight);
+    }
+
+    /// <summary>The relay has ended a fight (no player heard from for a while): its match is over
+    /// for its players.</summary>
+    internal void FightEnded(Fight fight)
+    {
+        lock (mServer.Sync)
+        {
+            foreach (Match match in mMatchFights.Where(kv => kv.Value == fight).Select(kv => kv.Key).ToList())
+            {
+                mMatchFights.Remove(match);
+                foreach (Role r in match.Humans.Where(o => o.Match == match).ToList())
+                    r.Match = null;
+            }
+            foreach (Role r in Roles.Where(o => o.Fight == fight))
+                r.Fight = null;
+        }
+    }
+
+    /// <summary>The client's result of its match, paid once: coins and experience by win or loss
+    /// (ServerData), levels by ConfigRoleLevel's NeedExp.</summary>
+    void Settle(Session s, Role r, tos_fight_settle m)
+    {
+        Fight fight = r.Fight;
+        if (fight == null)
+        {
+            Error(s, "fight", "settle", "没有要结算的战斗", 1);
+            return;
+        }
+        r.Fight = null;
+        bool win = m.win_lose == 1;
+        HeroData hero = r.Heroes.FirstOrDefault(h => h.heroid == m.heroid);
+        var reply = new toc_fight_settle
+        {
+            playerid = r.Id, heroid = m.heroid,
+            coin = win ? ServerData.SettleWinCoin : ServerData.SettleLoseCoin,
+            exp = win ? ServerData.SettleWinExp : ServerData.SettleLoseExp,
+            old_level = r.Data.level, old_exp = r.Data.exp,
+            hero_old_level = hero?.level ?? 0, hero_new_level = hero?.level ?? 0,
+        };
+        Grant(r, new[] { new Attachment { item_id = (int)EnumMoneyType.coin, item_cnt = reply.coin } }, false);
+        r.Data.exp += reply.exp;
+        var levels = ConfigMgr.GetTextCfg<ConfigRoleLevel>();
+        while (levels.Has(r.Data.level) && levels.Has(r.Data.level + 1) && r.Data.exp >= levels[r.Data.level].NeedExp)
+        {
+            r.Data.exp -= levels[r.Data.level].NeedExp;
+            r.Data.level++;
+            Push(r, new toc_player_player_attribute { key = "level_up", val = r.Data.level });
+        }
+        Push(r, new toc_player_player_attribute { key = "add_exp", val = r.Data.exp });
+        reply.new_level = r.Data.level;
+        reply.new_exp = r.Data.exp;
+        s.Send(reply);
+        if (r.Match != null && r.Match.MatchType == "rank")
+            RankScore(r, r.Match, m.heroid, win);
+        GameServer.Log("settled " + r.Data.name + ": " + (win ? "win" : "loss") + ", coin " + reply.coin + ", exp " + reply.exp);
+    }
+
+    /// <summary>A ranked match moves the role's grade of the camp it played (a win adds, a loss
+    /// takes, not below 0): the new grade as player_attribute, then the match's rank result.</summary>
+    void RankScore(Role r, Match match, int heroId, bool win)
+    {
+        bool killer = ConfigMgr.GetTextCfg<ConfigActor>()[heroId].Camp == 1;
+        int old = killer ? r.Data.grade_killer : r.Data.grade_survivor;
+        int grade = System.Math.Max(0, old + (win ? ServerData.RankWinScore : -ServerData.RankLoseScore));
+        if (killer)
+            r.Data.grade_killer = grade;
+        else
+            r.Data.grade_survivor = grade;
+        Push(r, new toc_player_player_attribute { key = killer ? "grade_killer" : "grade_survivor", val = grade });
+        Push(r, new toc_rank_result { score_old = (uint)old, score_add = grade - old, list = new p_result_data[0], fight_id = (uint)match.Id });
+    }
+}
