@@ -40,6 +40,10 @@ public class GuideTests : ServerTests, IDisposable
         Assert.True(Until(() => Driver.singleton.InBattle() && Driver.singleton.mViewGame.Game.Killers.Count == 1), "the battle starts and the bot joins");
         Assert.Equal(2001, Driver.singleton.mViewGame.MyViewActor.Actor.Cfg.Id);
         Assert.True(Driver.singleton.mViewGame.Game.Killers[0].Player.IsAI);
+        // The battle's settings offer a survivor the surrender (its cooldown from SkillCast 1001).
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelBattle/Setting/Image"));
+        Assert.True(Until(() => Client.Text("tvLayer/PanelSetting/bg/btnSurrender/Text") == "发起投降"));
+        EventSystem.SimulateClick(Client.Find("tvLayer/PanelSetting/bg/btnClose"));
 
         IMGUI.Click("GUI/GM");
         Client.Frames(2);
