@@ -93,4 +93,30 @@ public class ChatTests : ServerTests
             bob.Close();
         }
     }
+
+    [Fact]
+    public void ALinkInAChatMessageOpensItsPanel()
+    {
+        var bob = FriendTests.OtherPlayer(mServer, "bob", "Bob");
+        try
+        {
+            CreateRoleAndEnter("eve", "Eve");
+            lock (mServer.Sync)
+                mServer.Game.Roles.Single(r => r.Data.name == "Bob").Data.level = 2;
+            bob.Send(new tos_player_chat { channel = (int)CHAT_CHANNEL.CC_LOCALSERVER, msg = "see <a=mall>商城</a>", other_info = new ChatOtherInfo { vcode = "" } });
+            Assert.True(Until(() => Client.Text(Strip + "linetest") == "Bob: see <a=mall>商城</a>"));
+            OpenChat();
+            string link = Small + "chat/chat_view/chat_info/content/ItemChat(Clone)/chat/link_0";
+            Assert.True(Until(() => Client.Find(link) != null));
+            EventSystem.SimulateClick(Client.Find(link));
+            Assert.True(Until(() => UIManager.IsOpen<PanelMall>()));
+            CloseChat();
+            EventSystem.SimulateClick(Client.Find("contentLayer/PanelMall/UnChange/btnBack"));
+            AssertHall();
+        }
+        finally
+        {
+            bob.Close();
+        }
+    }
 }
