@@ -186,6 +186,33 @@ public class OnlineBattleTests : ServerTests
         }
     }
 
+    // A player who is no GM (its keyboard is not read) moves by touch: a finger held on the left
+    // half of the screen drives the move stick from its centre, through TouchScreenInput, the
+    // relay's frames and the logic; lifted, the actor stops.
+    [Fact]
+    public void ANonGmSurvivorMovesByTouch()
+    {
+        Role role = CreateRoleAndEnter("u_touch", "Touch");
+        EnterFight(role);
+        try
+        {
+            Assert.False(GMPanel.IsActive);
+            Vector2 center = View.Input.TouchInput.MoveCenterPoint;
+            V3 start = View.MyViewActor.Actor.Pos;
+            Input.SetTouch(1, new Vector2(Mathf.Min(center.x, Screen.width * 0.25f), center.y + 100), true);
+            Assert.True(Until(() => (View.MyViewActor.Actor.Pos - start).Magnitude() > 1), "the survivor walks");
+            Input.SetTouch(1, Vector2.zero, false);
+            Client.Frames(10);
+            V3 stop = View.MyViewActor.Actor.Pos;
+            Client.Frames(10);
+            Assert.Equal(stop, View.MyViewActor.Actor.Pos);
+        }
+        finally
+        {
+            Leave();
+        }
+    }
+
     // The client hears nothing on UDP for 10 s (its receiver stalls while the relay's frames and
     // its own moves go by): it reconnects with its token, gets the commands it lacks and runs on
     // to the relay's frame with its move in them.

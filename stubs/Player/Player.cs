@@ -2,7 +2,7 @@
 // component), runs the frame loop paced at Application.targetFrameRate against the real clock,
 // shows the screen (the UI tree, then the immediate-mode GUI's controls under GUI/) as text and takes the user's input as commands, one a line, from a script file
 // or stdin: wait S, frames N, screen, click PATH, type PATH TEXT, drag PATH DX DY, key NAME,
-// keyup NAME, touch X Y, quit.
+// keyup NAME, touch X Y (a tap), touch F X Y / touch F up (finger F held, moved, lifted), quit.
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -118,13 +118,25 @@ static class Player
                 break;
             case "touch":
             {
+                // touch X Y taps (finger 0, and the mouse); touch F X Y holds finger F there (down or
+                // moved), touch F up lifts it.
                 string[] p = arg.Split(' ');
-                Input.SetMousePosition(new Vector3(float.Parse(p[0]), float.Parse(p[1]), 0));
-                Input.SetMouseButton(0, true);
+                if (p.Length == 2 && p[1] == "up")
+                    Input.SetTouch(int.Parse(p[0]), Vector2.zero, false);
+                else if (p.Length == 3)
+                    Input.SetTouch(int.Parse(p[0]), new Vector2(float.Parse(p[1]), float.Parse(p[2])), true);
+                else
+                {
+                    Vector2 at = new Vector2(float.Parse(p[0]), float.Parse(p[1]));
+                    Input.SetMousePosition(at);
+                    Input.SetMouseButton(0, true);
+                    Input.SetTouch(0, at, true);
+                    Frame();
+                    Input.SetMouseButton(0, false);
+                    Input.SetTouch(0, at, false);
+                }
                 Frame();
-                Input.SetMouseButton(0, false);
-                Frame();
-                Console.WriteLine("touched " + arg);
+                Console.WriteLine((p.Length == 2 && p[1] == "up" ? "lifted finger " : p.Length == 3 ? "holding finger " : "touched ") + arg);
                 break;
             }
             case "quit":

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input (keys, mouse, axes, gyro), fed by the host through Input.Set*.
+// Stand-in for the Unity engine: Input (keys, mouse, touches, axes, gyro), fed by the host through Input.Set*.
 using System;
 using System.Collections.Generic;
 
@@ -63,9 +63,9 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => s_mouse.Held(button);
         public static bool GetMouseButtonDown(int button) => s_mouse.Down(button);
         public static bool GetMouseButtonUp(int button) => s_mouse.Up(button);
-        // This desktop host has no touch screen: the player's touches come in as the mouse.
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException(nameof(index)); }
+        // The host's fingers as this frame sees them (phases and deltas as Unity computes them).
+        public static int touchCount => s_frameTouches.Count;
+        public static Touch GetTouch(int index) => s_frameTouches[index];
         public static float GetAxis(string axisName) => s_axes.TryGetValue(axisName, out float v) ? v : 0f;
 
         // Host side: what the user does between frames.
@@ -73,13 +73,43 @@ namespace UnityEngine
         public static void SetMouseButton(int button, bool pressed) { s_mouse.Set(button, pressed); }
         public static void SetMousePosition(Vector3 position) { mousePosition = position; }
         public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
+        // Puts finger fingerId down at position, or moves it there while it is down; down false lifts it.
+        public static void SetTouch(int fingerId, Vector2 position, bool down)
+        {
+            Finger f = s_fingers.Find(x => x.id == fingerId);
+            if (f == null && down) s_fingers.Add(f = new Finger { id = fingerId, pos = position, framePos = position, began = true });
+            if (f == null) return;
+            f.pos = down ? position : f.pos;
+            f.lifted |= !down;
+        }
 
-        internal static void NextFrame() { s_keys.NextFrame(); s_mouse.NextFrame(); }
+        sealed class Finger { public int id; public Vector2 pos, framePos; public bool began, lifted; }
+        static readonly List<Finger> s_fingers = new List<Finger>();
+        static readonly List<Touch> s_frameTouches = new List<Touch>();
+
+        // A finger put down shows Began for one frame, then Moved (by its delta since the last
+        // frame) or Stationary, and Ended in the frame after it is lifted.
+        static void NextTouches()
+        {
+            s_frameTouches.Clear();
+            foreach (Finger f in s_fingers.ToArray())
+            {
+                TouchPhase phase = f.began ? TouchPhase.Began : f.lifted ? TouchPhase.Ended : f.pos == f.framePos ? TouchPhase.Stationary : TouchPhase.Moved;
+                s_frameTouches.Add(new Touch { fingerId = f.id, position = f.pos, deltaPosition = f.began ? Vector2.zero : f.pos - f.framePos, phase = phase });
+                f.framePos = f.pos;
+                if (phase == TouchPhase.Ended) s_fingers.Remove(f);
+                f.began = false;
+            }
+        }
+
+        internal static void NextFrame() { s_keys.NextFrame(); s_mouse.NextFrame(); NextTouches(); }
         internal static void Reset()
         {
             s_keys.Clear();
             s_mouse.Clear();
             s_axes.Clear();
+            s_fingers.Clear();
+            s_frameTouches.Clear();
             mousePosition = Vector3.zero;
         }
     }
