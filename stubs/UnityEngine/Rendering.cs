@@ -79,9 +79,19 @@ namespace UnityEngine
 
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
-        public float planeDistance { get; set; } = 100f;
+        RenderMode m_mode;
+        Camera m_camera;
+        float m_distance = 100f;
+        public RenderMode renderMode { get => m_mode; set { m_mode = value; Place(); } }
+        public Camera worldCamera { get => m_camera; set { m_camera = value; Place(); } }
+        public float planeDistance { get => m_distance; set { m_distance = value; Place(); } }
+        // A screen space camera canvas sits planeDistance in front of its camera, as Unity places it.
+        void Place()
+        {
+            if (m_mode != RenderMode.ScreenSpaceCamera || m_camera == null) return;
+            transform.position = m_camera.transform.position + m_camera.transform.forward * m_distance;
+            transform.rotation = m_camera.transform.rotation;
+        }
         public bool pixelPerfect { get; set; }
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
