@@ -188,7 +188,7 @@ public class OnlineBattleTests : ServerTests
 
     // A player who is no GM (its keyboard is not read) moves by touch: a finger held on the left
     // half of the screen drives the move stick from its centre, through TouchScreenInput, the
-    // relay's frames and the logic; lifted, the actor stops.
+    // relay's frames and the logic; lifted, the actor stops. The HUD's skill list opens.
     [Fact]
     public void ANonGmSurvivorMovesByTouch()
     {
@@ -206,6 +206,10 @@ public class OnlineBattleTests : ServerTests
             V3 stop = View.MyViewActor.Actor.Pos;
             Client.Frames(10);
             Assert.Equal(stop, View.MyViewActor.Actor.Pos);
+
+            // The HUD's skill list opens the skill info, which tells the logic (skill cast 992).
+            Assert.Empty(Errors(() => Click("contentLayer/PanelBattle/SkillList")));
+            Assert.NotNull(Client.Find("contentLayer/PanelBattle/SkillInfo/ClickArea"));
         }
         finally
         {
