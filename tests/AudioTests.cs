@@ -3,11 +3,12 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using Logic;
 using Xunit;
 
 /// <summary>
 /// Music and sound through the engine stand-in's AudioSource (it keeps its clip, volume, mute and
-/// isPlaying): the hall's music, the volume setting.
+/// isPlaying): the hall's music, the volume setting, the battle's music and a survivor's sounds.
 /// </summary>
 public class AudioTests : ServerTests
 {
@@ -30,5 +31,33 @@ public class AudioTests : ServerTests
         Assert.Equal(0.25f, playing.volume);
         Assert.Equal(0.25f, PlayerPrefs.GetFloat("Volumn"));
         Client.Find("popLayer/PanelSetting/bg/Volumn/Slider").GetComponent<Slider>().value = 0.8f;
+    }
+
+    // An offline battle as a survivor plays the battle's music; a killer's hit plays the survivor's
+    // hit and hurt sounds of its ConfigRoleSoundFx row (Boy) on its own 3D sources.
+    [Fact]
+    public void TheBattlePlaysItsMusicAndASurvivorsRoleSounds()
+    {
+        Driver.singleton.StartGame("1001", 2001, "Classic_1");
+        try
+        {
+            Assert.True(Client.RunUntil(() => Driver.singleton.mViewGame?.MyViewActor?.Body != null));
+            Assert.True(Client.RunUntil(() => Music.Any(s => s.isPlaying && s.clip.name == "aud_battleBGM")));
+            ViewGame game = Driver.singleton.mViewGame;
+            game.Dbg_AddPlayer("killer", 2, 2L, 1002);
+            Client.Frames(2);
+            ((Survivor)game.MyViewActor.MapObj.Actor.Survivor).OnDamage(game.Game.Killers[0]);
+            Client.Frames(90);
+            AudioSource hit = game.MyViewActor.ExtraTran.Find("SoundFx").GetComponent<AudioSource>();
+            AudioSource hurt = game.MyViewActor.ExtraTran.Find("SoundHurt").GetComponent<AudioSource>();
+            Assert.Equal("aud_behit2", hit.clip.name);
+            Assert.Equal("aud_hurt1", hurt.clip.name);
+            Assert.True(hit.isPlaying && hurt.isPlaying && hurt.spatialBlend == 1);
+        }
+        finally
+        {
+            Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
+            Client.RunUntil(() => Client.Find("rootLayer/PanelHall/UnChange/simulateLogin/btnLogin") != null);
+        }
     }
 }
