@@ -34,9 +34,11 @@ public class AudioTests : ServerTests
     }
 
     // An offline battle as a survivor plays the battle's music; a killer's hit plays the survivor's
-    // hit and hurt sounds of its ConfigRoleSoundFx row (Boy) on its own 3D sources.
+    // hit and hurt sounds of its ConfigRoleSoundFx row (Boy) on its own 3D sources, which end with
+    // their clips. At the death the result screen stops the music, mutes the battle's sounds and
+    // plays its defeat one-shot.
     [Fact]
-    public void TheBattlePlaysItsMusicAndASurvivorsRoleSounds()
+    public void TheBattlePlaysItsMusicAndRoleSoundsAndTheResultMutesThem()
     {
         Driver.singleton.StartGame("1001", 2001, "Classic_1");
         try
@@ -44,15 +46,27 @@ public class AudioTests : ServerTests
             Assert.True(Client.RunUntil(() => Driver.singleton.mViewGame?.MyViewActor?.Body != null));
             Assert.True(Client.RunUntil(() => Music.Any(s => s.isPlaying && s.clip.name == "aud_battleBGM")));
             ViewGame game = Driver.singleton.mViewGame;
+            Transform me = game.MyViewActor.ExtraTran;
             game.Dbg_AddPlayer("killer", 2, 2L, 1002);
             Client.Frames(2);
-            ((Survivor)game.MyViewActor.MapObj.Actor.Survivor).OnDamage(game.Game.Killers[0]);
-            Client.Frames(90);
-            AudioSource hit = game.MyViewActor.ExtraTran.Find("SoundFx").GetComponent<AudioSource>();
-            AudioSource hurt = game.MyViewActor.ExtraTran.Find("SoundHurt").GetComponent<AudioSource>();
-            Assert.Equal("aud_behit2", hit.clip.name);
-            Assert.Equal("aud_hurt1", hurt.clip.name);
-            Assert.True(hit.isPlaying && hurt.isPlaying && hurt.spatialBlend == 1);
+            var survivor = (Survivor)game.MyViewActor.MapObj.Actor.Survivor;
+            survivor.OnDamage(game.Game.Killers[0]);
+            Func<string, AudioSource> playing = name => me.Find(name)?.GetComponents<AudioSource>().FirstOrDefault(s => s.isPlaying);
+            Assert.True(Client.RunUntil(() => playing("SoundHurt") != null));
+            Assert.Equal("aud_behit2", playing("SoundFx").clip.name);
+            Assert.Equal("aud_hurt1", playing("SoundHurt").clip.name);
+            Assert.Equal(1, playing("SoundHurt").spatialBlend);
+            int sources = me.Find("SoundHurt").GetComponents<AudioSource>().Length;
+            Client.Frames(300);
+            Assert.Null(playing("SoundFx"));
+            Assert.Equal(sources, me.Find("SoundHurt").GetComponents<AudioSource>().Length);
+            AudioSource hurt = me.Find("SoundHurt").GetComponent<AudioSource>();
+
+            survivor.SetDie();
+            Assert.True(Client.RunUntil(() => UIManager.IsOpen<PanelBalance>()));
+            Assert.True(hurt.mute);
+            Assert.False(AudioManager.IsBGMPlaying());
+            Assert.True(Client.RunUntil(() => GameObject.Find("/AudioManager").GetComponents<AudioSource>().Any(s => !s.loop && s.isPlaying)), "the defeat one-shot plays");
         }
         finally
         {

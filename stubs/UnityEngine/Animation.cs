@@ -84,7 +84,12 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public bool isPlaying { get; private set; }
+        // A play that does not loop, and a one-shot, end when their clip does (a blank placeholder
+        // clip holds one second of silence), so sources the code pools come free again.
+        bool m_playing;
+        float m_end, m_oneShotEnd;
+        static float Length(AudioClip c) => c.frequency > 0 ? (float)c.samples / c.frequency : 1f;
+        public bool isPlaying => m_playing && (loop || Time.realtimeSinceStartup < m_end) || Time.realtimeSinceStartup < m_oneShotEnd;
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
@@ -99,9 +104,9 @@ namespace UnityEngine
         public float maxDistance { get; set; } = 500f;
         public AudioRolloffMode rolloffMode { get; set; }
 
-        public void Play() { isPlaying = clip != null; time = 0; }
-        public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        public void Play() { m_playing = clip != null; time = 0; if (m_playing) m_end = Time.realtimeSinceStartup + Length(clip); }
+        public void Stop() { m_playing = false; m_oneShotEnd = 0; }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) m_oneShotEnd = Math.Max(m_oneShotEnd, Time.realtimeSinceStartup + Length(clip)); }
         public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) { }
     }
 
