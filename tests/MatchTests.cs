@@ -245,7 +245,8 @@ public class MatchTests : ServerTests
                 Click(Custom + "bg/modelBtn/btnModel");
             EventSystem.SimulateClick(Client.Find(Custom + "bg/model/content").transform.GetChild(2).gameObject);
             Assert.True(Until(() => Client.Text(Custom + "bg/modelBtn/btnModel/Text") == "躲猫猫" && Client.Find(Custom + "bg/KillerList/content/teammateItem3") != null));
-            Assert.Equal("Hide_1", bob.Get<toc_player_room_info>().gamerule);
+            // The room info reaches Bob on the stand-in's thread: the one with the new rule is waited for.
+            Assert.True(Until(() => bob.All<toc_player_room_info>().LastOrDefault()?.gamerule == "Hide_1"));
 
             Click(Custom + "bg/iconAddAI");
             if (Client.Find(Custom + "bg/addAIButton/btnAddAll") == null)
