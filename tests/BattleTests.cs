@@ -17,7 +17,7 @@ public class BattleTests
     {
         // The rule the tutorial starts a map with: its first in MapList.
         string rule = ConfigMgr.GetTextCfg<ConfigMapList>()["1001"].GameRule[0];
-        var b = new Battle(rule, 4, new[] { Killer, Surv, Surv, Surv, Surv }).Run(3000);
+        var b = new Battle(rule, 1, new[] { Killer, Surv, Surv, Surv, Surv }).Run(3000);
 
         Assert.IsType<GameClassic>(b.Game.CurGameMode);
         Assert.False(b.Game.IsRunning);

@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Logic;
+using Xunit;
+
+/// <summary>
+/// The battle HUD's QTE during a repair (PanelQTE from QTETrigger) and spectating after an escape.
+/// </summary>
+public class QteWatchTests : ServerTests
+{
+    static bool RunUntilLong(Func<bool> done) { for (int i = 0; i < 5 && !done(); i++) Client.RunUntil(done); return done(); }
+
+    // A repair rolls its ConfigQuickTimeEvent row; the trigger opens PanelQTE, a tap on its button
+    // while the mark is in the ring casts the success skill and the logic counts it and adds
+    // progress; an unanswered QTE fails, which breaks the repair and freezes the machine.
+    [Fact]
+    public void ARepairQteOpensThePanelAndItsHitOrMissReachesTheLogic()
+    {
+        Driver.singleton.StartGame("1001", 2001, "Classic_1");
+        try
+        {
+            Assert.True(Client.RunUntil(() => Driver.singleton.mViewGame?.MyViewActor?.Body != null), "body");
+            ViewGame game = Driver.singleton.mViewGame;
+            var me = (Survivor)game.MyViewActor.MapObj.Actor;
+            FireworksMachine machine = ((LogicGame)game.Game).FireworksList[0];
+            me.SetPos(machine.Areas[0].operatingPoint.pos);
+            Client.Frames(5);
+            game.Dbg_SkillButton(10, true);
+            Assert.True(RunUntilLong(() => UIManager.IsOpen<PanelQTE>()), "panel");
+            Assert.Equal(FireworksMachineStatus.Repairing, machine.Status);
+            machine.GM_SetProgress(0);
+            var move = Client.Find("tipLayer/PanelQTE").GetComponentsInChildren<RectTransform>(true).First(t => t.name == "move");
+            Assert.True(Client.RunUntil(() => move.anchoredPosition.magnitude < 20), "mark " + move.anchoredPosition);
+            double before = machine.RepairRatio;
+            EventSystem.SimulateClick(move.parent.Find("btnHit").gameObject);
+            Assert.True(Client.RunUntil(() => me.QteNum == 1), "counted");
+            Assert.Equal(1, me.QteSuccessNum);
+            Assert.True(machine.RepairRatio > before + 0.05, before + " " + machine.RepairRatio);
+
+            machine.GM_SetProgress(0);
+            Assert.True(RunUntilLong(() => me.CurQTE.Active && UIManager.IsOpen<PanelQTE>()), "second");
+            Assert.True(Client.RunUntil(() => machine.IsFreezeRepair()), "frozen");
+            Assert.Equal(1, me.QteSuccessNum);
+        }
+        finally
+        {
+            Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
+            Client.RunUntil(() => Client.Find("rootLayer/PanelHall/UnChange/simulateLogin/btnLogin") != null);
+        }
+    }
+}
