@@ -50,4 +50,39 @@ public class QteWatchTests : ServerTests
             Client.RunUntil(() => Client.Find("rootLayer/PanelHall/UnChange/simulateLogin/btnLogin") != null);
         }
     }
+
+    // A dead survivor's result panel offers Top/btnWatch while the match runs; it enters
+    // spectating on the first survivor still playing, and PanelBattle's Watch/next and Watch/prev
+    // move the camera's actor between the two living teammates.
+    [Fact]
+    public void AfterDeathTheResultPanelWatchesTheOthersNextAndPrevious()
+    {
+        Driver.singleton.StartGame("1001", 2001, "Classic_1");
+        try
+        {
+            Assert.True(Client.RunUntil(() => Driver.singleton.mViewGame?.MyViewActor?.Body != null));
+            ViewGame game = Driver.singleton.mViewGame;
+            var me = game.MyViewActor;
+            game.Dbg_AddPlayer("killer", 2, 2L, 1002);
+            game.Dbg_AddPlayer("Amy", 3, 3L, 2001);
+            game.Dbg_AddPlayer("Ben", 4, 4L, 2001);
+            Client.Frames(2);
+            ((Survivor)me.MapObj.Actor).SetDie();
+            Assert.True(Client.RunUntil(() => Client.Find("popLayer/PanelBalance/Top/btnWatch")?.activeInHierarchy == true));
+            EventSystem.SimulateClick(Client.Find("popLayer/PanelBalance/Top/btnWatch"));
+            Client.Frames(2);
+            Assert.True(game.IsWatch);
+            Assert.Equal("Amy", game.MyViewActor.Actor.Player.PlayerName);
+            EventSystem.SimulateClick(Client.Find("contentLayer/PanelBattle/Watch/next"));
+            Assert.Equal("Ben", game.MyViewActor.Actor.Player.PlayerName);
+            Assert.Equal("Ben", Client.Text("contentLayer/PanelBattle/Watch/watch_player/name"));
+            EventSystem.SimulateClick(Client.Find("contentLayer/PanelBattle/Watch/prev"));
+            Assert.Equal("Amy", game.MyViewActor.Actor.Player.PlayerName);
+        }
+        finally
+        {
+            Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
+            Client.RunUntil(() => Client.Find("rootLayer/PanelHall/UnChange/simulateLogin/btnLogin") != null);
+        }
+    }
 }
