@@ -24,11 +24,7 @@ public class GmTests : ServerTests, IDisposable
     /// <summary>The panel goes with the test: the next account gets its own, and the UI its input.</summary>
     public new void Dispose()
     {
-        if (GMPanel.singletion != null)
-            UnityEngine.Object.Destroy(GMPanel.singletion);
-        Client.Frames(1);
-        GameObject.Find("EventSystem").GetComponent<EventSystem>().enabled = true;
-        Time.timeScale = 1;
+        CloseGmPanel();
         base.Dispose();
     }
 

@@ -15,11 +15,7 @@ public class GuideTests : ServerTests, IDisposable
     /// <summary>The GM panel that the GM account got goes with the test, and the UI gets its input back.</summary>
     public new void Dispose()
     {
-        if (GMPanel.singletion != null)
-            UnityEngine.Object.Destroy(GMPanel.singletion);
-        Client.Frames(1);
-        GameObject.Find("EventSystem").GetComponent<EventSystem>().enabled = true;
-        Time.timeScale = 1;
+        CloseGmPanel();
         base.Dispose();
     }
 

@@ -40,6 +40,17 @@ public abstract class ServerTests : IDisposable
         Until(() => Client.Find(Login + "btnLogin") != null);
     }
 
+    /// <summary>A GM account's panel goes with its test: the next account gets its own, and the UI
+    /// gets its input and the normal speed back.</summary>
+    protected static void CloseGmPanel()
+    {
+        if (GMPanel.singletion != null)
+            UnityEngine.Object.Destroy(GMPanel.singletion);
+        Client.Frames(1);
+        GameObject.Find("EventSystem").GetComponent<EventSystem>().enabled = true;
+        Time.timeScale = 1;
+    }
+
     /// <summary>The client's server list names these servers, with ids from 1.</summary>
     protected static void WriteServerList(params GameServer[] servers)
     {
