@@ -48,7 +48,7 @@ public class AudioTests : ServerTests
             ViewGame game = Driver.singleton.mViewGame;
             Transform me = game.MyViewActor.ExtraTran;
             game.Dbg_AddPlayer("killer", 2, 2L, 1002);
-            Client.Frames(2);
+            Assert.True(Client.RunUntil(() => game.Game.Killers.Count > 0));
             var survivor = (Survivor)game.MyViewActor.MapObj.Actor.Survivor;
             survivor.OnDamage(game.Game.Killers[0]);
             Func<string, AudioSource> playing = name => me.Find(name)?.GetComponents<AudioSource>().FirstOrDefault(s => s.isPlaying);
