@@ -27,6 +27,7 @@ public class RewardTests : ServerTests
         EventSystem.SimulateClick(Client.Find("tipLayer/PanelRewardItemTip/bg/btnOK"));
         Assert.True(Until(() => UIManager.IsOpen<PanelRoleLvlUp>()), "then the level-up");
         Assert.Equal(2, PlayerSystem.roleData.level);
+        Assert.NotNull(Client.Find("tipLayer/PanelRoleLvlUp/lvl_up/bg/lvl/LvlUIWidget/lvl_0"));
         EventSystem.SimulateClick(Client.Find("tipLayer/PanelRoleLvlUp/ClickArea"));
         Assert.True(Until(() => !UIManager.IsOpen<PanelRoleLvlUp>()));
     }

@@ -82,9 +82,15 @@ namespace UnityEngine
             return m_children[index];
         }
 
-        // No scene or prefab files exist: each missing path segment is created as an active child.
+        // UI prefabs the game loads on its own (bundles under UI/); no prefab holds one by itself.
+        internal static readonly HashSet<string> s_uiPrefabs = new HashSet<string>();
+
+        // No scene or prefab files exist: each missing path segment is created as an active child,
+        // except the bare name of a UI prefab the game loads on its own: that look-up asks whether
+        // an instance of it was put there.
         public Transform Find(string path)
         {
+            if (s_uiPrefabs.Contains(path) && FindExisting(path) == null) return null;
             Transform t = this;
             foreach (string part in path.Split('/'))
             {
