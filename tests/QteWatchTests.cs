@@ -66,7 +66,7 @@ public class QteWatchTests : ServerTests
             game.Dbg_AddPlayer("killer", 2, 2L, 1002);
             game.Dbg_AddPlayer("Amy", 3, 3L, 2001);
             game.Dbg_AddPlayer("Ben", 4, 4L, 2001);
-            Client.Frames(2);
+            Assert.True(Client.RunUntil(() => game.Game.Survivors.Count == 3));
             ((Survivor)me.MapObj.Actor).SetDie();
             Assert.True(Client.RunUntil(() => Client.Find("popLayer/PanelBalance/Top/btnWatch")?.activeInHierarchy == true));
             EventSystem.SimulateClick(Client.Find("popLayer/PanelBalance/Top/btnWatch"));
