@@ -91,7 +91,7 @@ public class OnlineBattleTests : ServerTests
 
     // A public match from the hall's battle button: once the player is ready and everyone has
     // loaded, the match's fight starts on the relay with the player and seven AIs (negative ids),
-    // and the client plays it with its views and HUD.
+    // and the client plays it with its views and HUD, quick chat included.
     [Fact]
     public void AMatchFromTheHallPlaysOnTheRelayWithAis()
     {
@@ -111,6 +111,18 @@ public class OnlineBattleTests : ServerTests
             Assert.Equal(role.Id, View.MyViewActor.Actor.Player.PlayerId);
             Assert.True(UIManager.IsOpen<PanelBattle>());
             Assert.Equal("Match", Client.Text("contentLayer/PanelBattle/Players/player(Clone)/Text"));
+
+            // The rule turns quick chat on: a survivor's line comes back on the camp's fight
+            // channel as the player's bubble, and the button cools down (a click then opens nothing).
+            Click("contentLayer/PanelBattle/QuiteChatInfo/Image");
+            Assert.True(Until(() => UIManager.IsOpen<PanelBattleQuickInput>()));
+            Click("popLayer/PanelBattleQuickInput/bg/inputList/content/item(Clone)");
+            Assert.True(Until(() => Client.Text("contentLayer/PanelBattle/QuiteChatInfo/Text") == "5"), "the button cools down");
+            Assert.True(Until(() => Client.Text("contentLayer/PanelBattle/Players/player(Clone)/bg/Text") == "我来修机"), "the line comes back");
+            Assert.False(UIManager.IsOpen<PanelBattleQuickInput>());
+            Click("contentLayer/PanelBattle/QuiteChatInfo/Image");
+            Client.Frames(2);
+            Assert.False(UIManager.IsOpen<PanelBattleQuickInput>(), "no line while it cools down");
         }
         finally
         {
