@@ -106,6 +106,20 @@ public class MatchTests : ServerTests
         FriendModel.RequestFollowList(true);
     }
 
+    /// <summary>The client opens a custom room from the hall's battle button and invites its new
+    /// friend Bob, who accepts and takes the room's second place.</summary>
+    void InviteIntoCustomRoom(Role alice, WireClient bob)
+    {
+        Befriend(alice, bob.Id);
+        Click("contentLayer/PanelMain/mid/Battle");
+        Click("popLayer/PanelSelectCamp/UnChange/btnCustom");
+        Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem0/Text") == "Alice"));
+        EventSystem.SimulateClick(FriendRow("Bob").Find("btnInvite").gameObject);
+        Assert.Equal(alice.Id, bob.Get<toc_player_room_be_invited>().player.playerid);
+        bob.Send(new tos_player_room_reply_invite { host_id = alice.Id, ret = 1 });
+        Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem1/Text") == "Bob"));
+    }
+
     /// <summary>The client opens the team room of a camp from the hall's battle button.</summary>
     static void OpenMatchRoom(string campButton)
     {
@@ -231,14 +245,7 @@ public class MatchTests : ServerTests
         Role alice = CreateRoleAndEnter("m_alice", "Alice");
         using (var bob = new WireClient(mServer, "m_bob", "Bob"))
         {
-            Befriend(alice, bob.Id);
-            Click("contentLayer/PanelMain/mid/Battle");
-            Click("popLayer/PanelSelectCamp/UnChange/btnCustom");
-            Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem0/Text") == "Alice"));
-            EventSystem.SimulateClick(FriendRow("Bob").Find("btnInvite").gameObject);
-            Assert.Equal(alice.Id, bob.Get<toc_player_room_be_invited>().player.playerid);
-            bob.Send(new tos_player_room_reply_invite { host_id = alice.Id, ret = 1 });
-            Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem1/Text") == "Bob"));
+            InviteIntoCustomRoom(alice, bob);
 
             Click(Custom + "bg/modelBtn/btnModel");
             if (Client.Find(Custom + "bg/model/content/item(Clone)") == null)
@@ -268,13 +275,7 @@ public class MatchTests : ServerTests
         Role alice = CreateRoleAndEnter("m_alice", "Alice");
         using (var bob = new WireClient(mServer, "m_bob", "Bob"))
         {
-            Befriend(alice, bob.Id);
-            Click("contentLayer/PanelMain/mid/Battle");
-            Click("popLayer/PanelSelectCamp/UnChange/btnCustom");
-            EventSystem.SimulateClick(FriendRow("Bob").Find("btnInvite").gameObject);
-            bob.Get<toc_player_room_be_invited>();
-            bob.Send(new tos_player_room_reply_invite { host_id = alice.Id, ret = 1 });
-            Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem1/Text") == "Bob"));
+            InviteIntoCustomRoom(alice, bob);
             int room = bob.Get<toc_player_room_join_player>().room_id;
             bob.Send(new tos_player_room_all_ai { room_id = room });
             Assert.Equal("只有房主可以操作", bob.Get<toc_player_err_msg>().err_msg);
