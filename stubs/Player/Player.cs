@@ -2,8 +2,11 @@
 // component), runs the frame loop paced at Application.targetFrameRate against the real clock,
 // shows the screen (the UI tree, then the immediate-mode GUI's controls under GUI/) as text and takes the user's input as commands, one a line, from a script file
 // or stdin: wait S, frames N, screen, click PATH, type PATH TEXT, drag PATH DX DY, key NAME,
-// keyup NAME, touch X Y (a tap), touch F X Y / touch F up (finger F held, moved, lifted), quit.
+// keyup NAME, touch X Y (a tap), touch F X Y / touch F up (finger F held, moved, lifted),
+// sdk switch / sdk logout (the SDK's own account window), quit. Of the active children that share
+// a name, the second and later are NAME#2, NAME#3... in a path, as screen prints them.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -139,6 +142,13 @@ static class Player
                 Console.WriteLine((p.Length == 2 && p[1] == "up" ? "lifted finger " : p.Length == 3 ? "holding finger " : "touched ") + arg);
                 break;
             }
+            case "sdk":
+                // The SDK's account window: its switch or logout goes to the SDK client, whose
+                // login-state callback the game set.
+                FNSDK.FNSDKApi<FNSDK.FNSDKClient>.invoke(arg == "switch" ? "switchUser" : arg == "logout" ? "logout" : throw new Exception("sdk switch or sdk logout"));
+                Frame();
+                Console.WriteLine("sdk " + arg);
+                break;
             case "quit":
                 Application.Quit();
                 return false;
@@ -151,10 +161,27 @@ static class Player
 
     static GameObject Find(string path)
     {
-        GameObject go = GameObject.Find(path.StartsWith("/") ? path : "/" + path);
+        string[] names = path.TrimStart('/').Split('/');
+        GameObject go = GameObject.Find("/" + names[0]);
+        for (int i = 1; go != null && i < names.Length; i++)
+            go = ActiveChildren(go.transform).FirstOrDefault(c => c.Value == names[i]).Key?.gameObject;
         if (go == null)
             throw new Exception("no active object at " + path);
         return go;
+    }
+
+    // The active children with the names that screen prints: NAME, then NAME#2, NAME#3...
+    static IEnumerable<KeyValuePair<Transform, string>> ActiveChildren(Transform t)
+    {
+        var seen = new Dictionary<string, int>();
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform child = t.GetChild(i);
+            if (!child.gameObject.activeSelf)
+                continue;
+            seen[child.name] = seen.TryGetValue(child.name, out int n) ? n + 1 : 1;
+            yield return new KeyValuePair<Transform, string>(child, seen[child.name] == 1 ? child.name : child.name + "#" + seen[child.name]);
+        }
     }
 
     // The active UI tree: every active object under a canvas, by path, with what it shows.
@@ -181,11 +208,7 @@ static class Player
         if (slider != null) sb.Append(" [" + slider.value.ToString("0.##") + "]");
         if (t.GetComponents<Button>().Any()) sb.Append(" [button]");
         Console.WriteLine(sb.ToString());
-        for (int i = 0; i < t.childCount; i++)
-        {
-            Transform child = t.GetChild(i);
-            if (child.gameObject.activeSelf)
-                Print(child, path + "/" + child.name);
-        }
+        foreach (var child in ActiveChildren(t))
+            Print(child.Key, path + "/" + child.Value);
     }
 }
