@@ -1,5 +1,8 @@
-// Stand-in for the Bugly crash-reporting SDK: the log level that ConfigAutoReportLogLevel takes.
+// Stand-in for the Bugly crash-reporting SDK: the log levels, lowest first; ConfigAutoReportLogLevel
+// takes the lowest that is reported.
 public enum LogSeverity
 {
+    LogInfo,
     LogError,
+    LogException,
 }
