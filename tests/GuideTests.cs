@@ -90,4 +90,37 @@ public class GuideTests : ServerTests, IDisposable
         lock (mServer.Sync)
             Assert.Equal(new[] { 7, 8 }, mServer.Game.Accounts["u_001"].Roles.Single().LogEvents);
     }
+
+    // The camp choice's tutorial: a tab a view, each view's pages moved between by btnNext/btnPre,
+    // a swipe and the page toggles; the killer group's header shows the killer's first view.
+    [Fact]
+    public void TheTutorialFromTheCampChoiceTurnsItsPagesAndSwitchesTabs()
+    {
+        const string Bg = "contentLayer/PanelTutorial/bg/", View = Bg + "viewSurvivor/1/";
+        CreateRoleAndEnter("tina", "Tina");
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/mid/Battle"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelSelectCamp>()));
+        Assert.Empty(Errors(() =>
+        {
+            EventSystem.SimulateClick(Client.Find("popLayer/PanelSelectCamp/UnChange/btnTutorial"));
+            Assert.True(Until(() => Client.Find(View + "toggleGrid/1") != null), "the first survivor tab's view");
+        }));
+        Func<int, bool> onPage = page => Client.Find(View + "toggleGrid/" + page).GetComponent<Toggle>().isOn
+            && Client.Find(View + "pageGrid").GetComponent<ScrollRect>().horizontalNormalizedPosition == page - 1;
+        Assert.True(onPage(1) && Client.Find(View + "btnPre") == null);
+        EventSystem.SimulateClick(Client.Find(View + "btnNext"));
+        Assert.True(Until(() => onPage(2) && Client.Find(View + "btnNext") == null), "btnNext scrolls to the second page");
+        EventSystem.SimulateDrag(Client.Find(View + "SlideArea"), new Vector2(80, 0));
+        Assert.True(Until(() => onPage(1)), "a swipe to the right goes back");
+        EventSystem.SimulateClick(Client.Find(View + "toggleGrid/2"));
+        Assert.True(Until(() => onPage(2) && !Client.Find(View + "toggleGrid/1").GetComponent<Toggle>().isOn), "the page's toggle");
+        EventSystem.SimulateClick(Client.Find(View + "btnPre"));
+        Assert.True(Until(() => onPage(1)));
+
+        EventSystem.SimulateClick(Client.Find(Bg + "ToggleList/content/Survivor/ScrollRect/content/2"));
+        Assert.True(Until(() => Client.Find(Bg + "viewSurvivor/2") != null && Client.Find(Bg + "viewSurvivor/1") == null), "the second tab's view");
+        EventSystem.SimulateClick(Client.Find(Bg + "ToggleList/content/Killer/Toggle"));
+        Assert.True(Until(() => Client.Find(Bg + "viewKiller/1/toggleGrid/1") != null && Client.Find(Bg + "viewSurvivor/2") == null), "the killer's first view");
+        Assert.False(Client.Find(Bg + "ToggleList/content/Survivor/Toggle").GetComponent<Toggle>().isOn);
+    }
 }

@@ -133,7 +133,7 @@ namespace UnityEngine.UI
             }
         }
 
-        // Setting isOn raises onValueChanged when it changes; in a group, turning one on turns the others off.
+        // Setting isOn raises onValueChanged when it changes; in a group, turning one on first turns the others off, as in Unity.
         public bool isOn
         {
             get => m_IsOn;
