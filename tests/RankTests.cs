@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -29,6 +31,32 @@ public class RankTests : ServerTests
         Assert.True(Until(() => Client.Text(Rank + "page/pageNum") == "2/2"));
         var names = Client.Find(Rank + "ScrollView/Viewport/Content").GetComponentsInChildren<RankItem>().Select(item => item.transform.Find("name").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(new[] { "R2", "R1", "Lena" }, names);
+    }
+
+    [Fact]
+    public void TheFriendsFilterAsksForTheFriendBoardAndListsOnlyFriends()
+    {
+        Role tess = CreateRoleAndEnter("tess", "Tess");
+        lock (mServer.Sync)
+        {
+            var others = new Account { Name = "others" };
+            others.Roles.Add(new Role { Id = 20001, Data = new RoleData { name = "Fred", level = 5 } });
+            others.Roles.Add(new Role { Id = 20002, Data = new RoleData { name = "Nora", level = 9 } });
+            mServer.Game.Accounts[others.Name] = others;
+            tess.Follows.Add(20001);
+            others.Roles[0].Follows.Add(tess.Id);
+            others.Roles[1].Follows.Add(tess.Id);
+        }
+        Func<string[]> top = () => new[] { 1, 2, 3 }.Select(i => Client.Text(Rank + "ScrollView/Viewport/top/rank" + i + "/name")).ToArray();
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/left/btnRank"));
+        Assert.True(Until(() => top().SequenceEqual(new[] { "Nora", "Fred", "Tess" })), "the whole board");
+        EventSystem.SimulateClick(Client.Find(Rank + "toggleGroup/friendToggle"));
+        Assert.True(Until(() => top().SequenceEqual(new[] { "Fred", "Tess", "" })), "a fan who is not followed back is no friend");
+        Assert.False(Client.Find(Rank + "toggleGroup/AllToggle").GetComponent<Toggle>().isOn);
+        Assert.True(Until(() => Client.Text(Rank + "myRank") == "我的排名：2"));
+        EventSystem.SimulateClick(Client.Find(Rank + "toggleGroup/AllToggle"));
+        Assert.True(Until(() => top()[0] == "Nora"));
+        Assert.False(Client.Find(Rank + "toggleGroup/friendToggle").GetComponent<Toggle>().isOn);
     }
 
     [Fact]
