@@ -198,6 +198,42 @@ public class OnlineBattleTests : ServerTests
         }
     }
 
+    // A settled match counts in the hall at once: the missions of a finished match and the
+    // survivors' first achievement are done (not the killers'), and the achievement pops up back in
+    // the hall; the hero played gains mastery on the result and in its data; the profile's career
+    // counts a survivor's game of the season.
+    [Fact]
+    public void ASettledMatchMovesTheMissionsTheHeroAndTheCareer()
+    {
+        Role role = CreateRoleAndEnter("u_hall", "Hall");
+        EnterFight(role);
+        try
+        {
+            View.ShowGameResult(View.MyViewActor);
+            Assert.True(Until(() => ViewGame.SettleData != null), "the result comes back");
+            Assert.True(Until(() => Client.Text("popLayer/PanelBalance/Center/PersonDataView/rewardView/Pro/txtIncrease") == "+" + ServerData.SettleLoseDegree));
+            Assert.Equal(ServerData.SettleLoseDegree, PlayerSystem.heroData[2001].exp);
+            Assert.Equal(ServerData.SettleLoseDegree + "/100", Client.Text("popLayer/PanelBalance/Center/PersonDataView/rewardView/Pro/txtProgress"));
+            // Daily 102 and growth 402 (one match), the survivors' 501 are done, 103 (three) moves,
+            // the killers' 502 does not.
+            var done = SyncMission.MISSION_STATE.DONE;
+            lock (mServer.Sync)
+                Assert.Equal(new[] { done, done, done, SyncMission.MISSION_STATE.DOING, SyncMission.MISSION_STATE.ACCEPT },
+                    new[] { 102, 402, 501, 103, 502 }.Select(id => (SyncMission.MISSION_STATE)role.Missions.Single(m => m.id == id).status).ToArray());
+
+            EventSystem.SimulateClick(Client.Find("popLayer/PanelBalance/Top/btnReturn"));
+            Assert.True(Until(() => Client.Text("tipLayer/PanelAchievementGet/badge/name") == "初次逃脱"), "the achievement pops up");
+            EventSystem.SimulateClick(Client.Find(Head + "headPortrait"));
+            Assert.True(Until(() => Client.Text("popLayer/PanelPlayerInfo/bg/PanelCareerOverall/Right/SSeasonGame/txtTimes") == "1"), "the career counts the game");
+            Assert.Equal("0", Client.Text("popLayer/PanelPlayerInfo/bg/PanelCareerOverall/Right/KSeasonGame/txtTimes"));
+            EventSystem.SimulateClick(Client.Find("popLayer/PanelPlayerInfo/bg/btnClose"));
+        }
+        finally
+        {
+            Leave();
+        }
+    }
+
     // A player who is no GM (its keyboard is not read) moves by touch: a finger held on the left
     // half of the screen drives the move stick from its centre, through TouchScreenInput, the
     // relay's frames and the logic; lifted, the actor stops. The HUD's skill list opens.

@@ -63,8 +63,9 @@ public partial class Game
         }
     }
 
-    /// <summary>The client's result of its match, paid once: coins and experience by win or loss
-    /// (ServerData), levels by ConfigRoleLevel's NeedExp.</summary>
+    /// <summary>The client's result of its match, paid once: coins, experience and the hero's
+    /// mastery by win or loss (ServerData), levels by ConfigRoleLevel's NeedExp and the hero's by
+    /// ConfigLevelSurvivor/ConfigLevelKiller; the match counts in the career and the missions.</summary>
     void Settle(Session s, Role r, tos_fight_settle m)
     {
         Fight fight = r.Fight;
@@ -81,8 +82,9 @@ public partial class Game
             playerid = r.Id, heroid = m.heroid,
             coin = win ? ServerData.SettleWinCoin : ServerData.SettleLoseCoin,
             exp = win ? ServerData.SettleWinExp : ServerData.SettleLoseExp,
+            degree = hero != null ? win ? ServerData.SettleWinDegree : ServerData.SettleLoseDegree : 0,
             old_level = r.Data.level, old_exp = r.Data.exp,
-            hero_old_level = hero?.level ?? 0, hero_new_level = hero?.level ?? 0,
+            hero_old_level = hero?.level ?? 0, hero_old_degree = hero?.exp ?? 0,
         };
         Grant(r, new[] { new Attachment { item_id = (int)EnumMoneyType.coin, item_cnt = reply.coin } }, false);
         r.Data.exp += reply.exp;
@@ -92,14 +94,65 @@ public partial class Game
             r.Data.exp -= levels[r.Data.level].NeedExp;
             r.Data.level++;
             Push(r, new toc_player_player_attribute { key = "level_up", val = r.Data.level });
+            MissionProgress(r, "level_up", r.Data.level, true);
         }
         Push(r, new toc_player_player_attribute { key = "add_exp", val = r.Data.exp });
         reply.new_level = r.Data.level;
         reply.new_exp = r.Data.exp;
+        if (hero != null)
+            HeroMastery(r, hero, reply.degree);
+        reply.hero_new_level = hero?.level ?? 0;
+        reply.hero_new_degree = hero?.exp ?? 0;
         s.Send(reply);
         if (r.Match != null && r.Match.MatchType == "rank")
             RankScore(r, r.Match, m.heroid, win);
+        int camp = ConfigMgr.GetTextCfg<ConfigActor>()[m.heroid].Camp;
+        AddCareer(r, camp, m.behavior_score);
+        MissionProgress(r, "finish_match", 1, camp: camp);
         GameServer.Log("settled " + r.Data.name + ": " + (win ? "win" : "loss") + ", coin " + reply.coin + ", exp " + reply.exp);
+    }
+
+    /// <summary>The NeedExp of a hero's level in its camp's table, or null without a row.</summary>
+    static int? HeroNeedExp(HeroData hero, int level) => hero.camp == 1
+        ? ConfigMgr.GetTextCfg<ConfigLevelKiller>().GetLine(hero.heroid, level)?.NeedExp
+        : ConfigMgr.GetTextCfg<ConfigLevelSurvivor>().GetLine(hero.heroid, level)?.NeedExp;
+
+    /// <summary>The hero gains mastery (its exp), and a level for each NeedExp while the table has
+    /// the next level; each change goes to the client (toc_player_hero_attribute).</summary>
+    void HeroMastery(Role r, HeroData hero, int degree)
+    {
+        hero.exp += degree;
+        while (HeroNeedExp(hero, hero.level + 1) != null && hero.exp >= HeroNeedExp(hero, hero.level))
+        {
+            hero.exp -= HeroNeedExp(hero, hero.level).Value;
+            hero.level++;
+            Push(r, new toc_player_hero_attribute { heroid = hero.heroid, key = "level_up", val = hero.level });
+        }
+        Push(r, new toc_player_hero_attribute { heroid = hero.heroid, key = "add_exp", val = hero.exp });
+    }
+
+    /// <summary>The match counts in the role's career of the season in force ("match" mode, as the
+    /// profile reads it): a game of the camp played, and the behaviour scores by
+    /// BehaviourScoreType (Order 1 ... Sacrifice 8).</summary>
+    static void AddCareer(Role r, int camp, int[] scores)
+    {
+        int season = MatchRankModel.GetNowSeason(ConfigMgr.GetTextCfg<ConfigRankSeason>().All)?.Season ?? 0;
+        CareerData c = r.Careers.FirstOrDefault(o => o.game_mode == "match" && o.game_season == season);
+        if (c == null)
+            r.Careers.Add(c = new CareerData { game_mode = "match", game_season = season });
+        if (camp == 1)
+            c.killer_count++;
+        else
+            c.survivor_count++;
+        int Score(BehaviourScoreType type) => scores.ElementAtOrDefault((int)type);
+        c.Target += Score(BehaviourScoreType.Order);
+        c.Explore += Score(BehaviourScoreType.Exploration);
+        c.Cooperation += Score(BehaviourScoreType.Assistance);
+        c.Brave += Score(BehaviourScoreType.Courage);
+        c.Cruel += Score(BehaviourScoreType.Brutaity);
+        c.Break += Score(BehaviourScoreType.Break);
+        c.Hunt += Score(BehaviourScoreType.Hunter);
+        c.Kill += Score(BehaviourScoreType.Sacrifice);
     }
 
     /// <summary>A ranked match moves the role's grade of the camp it played (a win adds, a loss

@@ -26,9 +26,10 @@ public partial class Game
             Error(s, "player", "gm", "无效的GM命令", 1);
             return;
         }
-        // role level_up: the role goes up a level.
+        // role level_up: the role goes up a level, and its level missions move.
         s.Role.Data.level++;
         s.Send(new toc_player_player_attribute { key = "level_up", val = s.Role.Data.level });
+        MissionProgress(s.Role, "level_up", s.Role.Data.level, true);
         GameServer.Log("gm " + m.name + " " + m.cmd + ": " + s);
     }
 }

@@ -67,13 +67,15 @@ public partial class Game
     /// <summary>Moves the progress of the role's unfinished missions of a condition (adds amount, or
     /// sets it), up to the mission's Count, where it is done; with push, each change goes to the
     /// role's client (toc_player_modify_mission). A finished match counts as
-    /// MissionProgress(r, "finish_match", 1).</summary>
-    internal void MissionProgress(Role r, string cond, int amount, bool set = false, bool push = true)
+    /// MissionProgress(r, "finish_match", 1, camp: the camp played), where an achievement of the
+    /// killer (1) or survivor (2) group counts for its camp only.</summary>
+    internal void MissionProgress(Role r, string cond, int amount, bool set = false, bool push = true, int camp = 0)
     {
         foreach (p_mission_data_toc m in r.Missions)
         {
             ConfigMissionLine line = MissionLine(m.id);
-            if (line.Cond != cond || m.status >= (int)State.DONE)
+            if (line.Cond != cond || m.status >= (int)State.DONE
+                || (camp != 0 && line.Type == (int)Type.ACHIEVEMENT && (line.GroupId == 1 || line.GroupId == 2) && line.GroupId != camp))
                 continue;
             int progress = Math.Min(line.Count, set ? amount : m.progress + amount);
             if (progress == m.progress)

@@ -7,7 +7,7 @@ using Logic;
 
 public partial class Role
 {
-    /// <summary>The role's career per game mode and season (the battles add to it).</summary>
+    /// <summary>The role's career per game mode and season (each settled match adds to it, Fighting.cs).</summary>
     public readonly List<CareerData> Careers = new List<CareerData>();
 }
 

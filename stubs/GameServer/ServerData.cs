@@ -15,8 +15,10 @@ public static class ServerData
         { "btn_acc", 1 }, { "btn_contactus", 1 }, { "voice", 1 }, { "voice_translate", 1 }, { "ActivityButton", 1 }, { "Sales", 1 },
     };
 
-    /// <summary>What a match's result pays: coins and experience for a win and for a loss.</summary>
+    /// <summary>What a match's result pays: coins and experience for a win and for a loss, and the
+    /// mastery the hero played gains.</summary>
     public const int SettleWinCoin = 100, SettleLoseCoin = 40, SettleWinExp = 60, SettleLoseExp = 30;
+    public const int SettleWinDegree = 40, SettleLoseDegree = 20;
 
     /// <summary>What a ranked match adds to the grade of the camp played for a win, and takes for a
     /// loss.</summary>
