@@ -128,6 +128,17 @@ public class MatchTests : ServerTests
         Assert.True(Until(() => UIManager.IsOpen<PanelMatchRoom>() && UIManager.IsOpen<PanelInviteInfo>()));
     }
 
+    /// <summary>The client opens the survivors' team room and invites its new friend Bob, who
+    /// accepts and joins the team.</summary>
+    void TeamUp(Role alice, WireClient bob)
+    {
+        Befriend(alice, bob.Id);
+        OpenMatchRoom("btnSurvivor");
+        EventSystem.SimulateClick(FriendRow("Bob").Find("btnInvite").gameObject);
+        bob.Send(new tos_player_reply_invite { camp = bob.Get<toc_player_be_invited>().camp, host_id = alice.Id, ret = 1 });
+        Assert.True(Until(() => Client.Text(Room + "bg/TeammateList/content/teammateItem(Clone)/Text") == "Bob"));
+    }
+
     /// <summary>Leaves the team the client is in, so that the next test starts without one.</summary>
     static void LeaveTeam()
     {
@@ -142,13 +153,8 @@ public class MatchTests : ServerTests
         Role alice = CreateRoleAndEnter("m_alice", "Alice");
         using (var bob = new WireClient(mServer, "m_bob", "Bob"))
         {
-            Befriend(alice, bob.Id);
-            OpenMatchRoom("btnSurvivor");
-            EventSystem.SimulateClick(FriendRow("Bob").Find("btnInvite").gameObject);
-            toc_player_be_invited invited = bob.Get<toc_player_be_invited>();
-            Assert.Equal("Alice", invited.player.name);
-            bob.Send(new tos_player_reply_invite { camp = invited.camp, host_id = alice.Id, ret = 1 });
-            Assert.True(Until(() => Client.Text(Room + "bg/TeammateList/content/teammateItem(Clone)/Text") == "Bob"));
+            TeamUp(alice, bob);
+            Assert.Equal("Alice", bob.Get<toc_player_be_invited>().player.name);
             Assert.Equal(2, bob.Get<toc_player_team_info>().players.Length);
 
             Click(Room + "bg/btnStartMatch");
@@ -288,12 +294,17 @@ public class MatchTests : ServerTests
         }
     }
 
-    /// <summary>The client and the other player, each alone, queue for the same public match and
-    /// confirm it: the hero pick opens.</summary>
-    static int EnterBattleRoom(WireClient bob)
+    /// <summary>The client and the other player, each alone or (with the client's role) as the
+    /// client's team, queue for the same public match and confirm it: the hero pick opens.</summary>
+    int EnterBattleRoom(WireClient bob, Role team = null)
     {
-        bob.Send(new tos_player_start_match { match_type = "2v6", camp = 2 });
-        OpenMatchRoom("btnSurvivor");
+        if (team != null)
+            TeamUp(team, bob);
+        else
+        {
+            bob.Send(new tos_player_start_match { match_type = "2v6", camp = 2 });
+            OpenMatchRoom("btnSurvivor");
+        }
         Click(Room + "bg/btnStartMatch");
         Assert.True(Until(() => Client.Find(Quick + "Success/btnConfirm") != null), "the match is found");
         toc_player_response_match found = bob.Get<toc_player_response_match>();
@@ -357,6 +368,29 @@ public class MatchTests : ServerTests
             Assert.True(Until(() => Client.Text("tipLayer/PanelTip/bg/btnGroup/btnCancel/Text") == "放弃比赛"), "a lost battle asks again");
             Click("tipLayer/PanelTip/bg/btnGroup/btnCancel");
             Assert.True(Until(() => { lock (mServer.Sync) return alice.Match == null; }), "giving up leaves the match");
+        }
+    }
+
+    // A role that logs out of its running match is out of its team (the teammate hears it leave),
+    // and once it gives up the rejoin its next login opens a custom room.
+    [Fact]
+    public void AFledRoleIsOutOfItsTeamAndItsNextLoginOpensARoom()
+    {
+        Role alice = CreateRoleAndEnter("m_alice", "Alice");
+        using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        {
+            LoadBattle(alice, bob, EnterBattleRoom(bob, alice));
+            Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
+            Assert.True(Until(() => Client.Find(Login + "btnLogin") != null));
+            LogIn("m_alice");
+            Click("tipLayer/PanelTip/bg/btnGroup/btnCancel");
+            Assert.True(Until(() => { lock (mServer.Sync) return alice.Match == null; }), "giving up leaves the match");
+            Assert.Equal(alice.Id, bob.Get<toc_player_leave_team>().playerid);
+
+            Click("contentLayer/PanelMain/mid/Battle");
+            Click("popLayer/PanelSelectCamp/UnChange/btnCustom");
+            Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem0/Text") == "Alice"), "a room opens");
+            Click(Custom + "UnChange/btnBack");
         }
     }
 

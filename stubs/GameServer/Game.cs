@@ -57,10 +57,13 @@ public partial class Game
 
     bool Online(Role role) => mServer.Sessions.Any(s => s.Role == role && s.Socket != null);
 
+    /// <summary>A role that logs out leaves its team and room.</summary>
     internal void Left(Session s)
     {
-        if (s.Role != null)
-            s.Role.LogoutTime = Now;
+        if (s.Role == null)
+            return;
+        s.Role.LogoutTime = Now;
+        LeaveTeamAndRoom(s.Role);
     }
 
     static void Error(Session s, string type, string key, string msg, int code)

@@ -1,7 +1,8 @@
 // Stands in for the game server's matchmaker: teams (invite, apply, kick, leave, leader, camp), the
 // queue of public matches, whose places no client takes are filled with AI players after a short
 // wait, custom rooms, and a match from the confirm through hero pick and ready to loading; a role
-// whose match runs is offered to rejoin it. Teams, rooms, the queue and matches are kept in memory.
+// whose match runs is offered to rejoin it, and one that logs out or flees is out of its team and
+// room. Teams, rooms, the queue and matches are kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -546,7 +547,7 @@ public partial class Game
             s.Send(new toc_player_in_fight { fight = true, roomid = r.Match.Id });
     }
 
-    /// <summary>Yes loads the match again; no leaves it, as fleeing.</summary>
+    /// <summary>Yes loads the match again; no leaves it, as fleeing, and the team with it.</summary>
     void FightReconnect(Role r, tos_player_fight_reconnect m)
     {
         Match match = r.Match;
@@ -571,8 +572,16 @@ public partial class Game
                 seat.Loaded = true;
             }
             r.Match = null;
+            LeaveTeamAndRoom(r);
             StartBattleWhenLoaded(match);
         }
+    }
+
+    /// <summary>A role that logs out or flees its match is out of its team and its room.</summary>
+    void LeaveTeamAndRoom(Role r)
+    {
+        LeaveTeam(r);
+        LeaveRoom(r);
     }
 
     void CheckFight(Session s, Role r)
