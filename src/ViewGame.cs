@@ -931,10 +931,13 @@ class ViewGame : IDisposable
                             mSceneCamera.LookTowardLerp(rot, 0.2f);
                         }
                     }
-                    // ReadCmd returning false means the stream has no more commands. The stream is
-                    // closed and mPlay cleared, so later Updates skip playback.
+                    // ReadCmd returning false means the stream has no more commands. The logic runs
+                    // the frame that carries out the last one, then the stream is closed and mPlay
+                    // cleared, so later Updates skip playback.
                     if (!mPlay.ReadCmd())
                     {
+                        mLogicGame.Update();
+                        LogicFrameUpdate();
                         mPlay.Close();
                         mPlay = null;
                         Logger.Log("record play over.");

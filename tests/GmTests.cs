@@ -83,8 +83,9 @@ public class GmTests : ServerTests, IDisposable
     const string StartSingle = Win + "\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000\u3000开始战斗";
 
     // The GM's record of a single game (saved under the persistent folder's Rec/) plays back to its
-    // last recorded frame with the same state: the killer walked forward and stopped, and the
-    // replay walks him to the same place; a damaged record is refused with the code's error.
+    // last recorded frame with the same state: the survivor walked forward, stopped and last used
+    // an item, and the replay walks him to the same place and uses it up as the game did; a
+    // damaged record is refused with the code's error.
     [Fact]
     public void RecordedGameReplaysToTheSameFinalState()
     {
@@ -93,6 +94,7 @@ public class GmTests : ServerTests, IDisposable
         Gui("GM");
         Gui(Win + "GM/...");
         Gui(Win + "单人模式/...");
+        Gui(Win + "2001");
         Gui(StartSingle);
         Assert.True(Client.RunUntil(() => Driver.singleton.mViewGame?.MyViewActor?.Body != null));
         V3 born = Driver.singleton.mViewGame.MyViewActor.Actor.Pos;
@@ -102,7 +104,13 @@ public class GmTests : ServerTests, IDisposable
         Client.Frames(30);
         IActor me = Driver.singleton.mViewGame.MyViewActor.Actor;
         V3 stop = me.Pos;
-        Assert.True((stop - born).Magnitude() > 1, "the killer walked");
+        Assert.True((stop - born).Magnitude() > 1, "the survivor walked");
+        const string count = "contentLayer/PanelBattle/Skill/Item/imgCount/Text";
+        Assert.Equal("3", Client.Text(count));
+        Input.SetKey(KeyCode.C, true);
+        Client.Frames(1);
+        Input.SetKey(KeyCode.C, false);
+        Assert.True(Client.RunUntil(() => Client.Text(count) == "2"), "the item is used");
 
         string rec = Path.Combine(Application.persistentDataPath, "Rec");
         if (Directory.Exists(rec))
@@ -123,6 +131,8 @@ public class GmTests : ServerTests, IDisposable
             Client.Frames(1);
         Assert.False(replay.IsRecord, "the replay reaches its last command");
         Assert.Equal(stop, replay.MyViewActor.Actor.Pos);
+        Client.Frames(30);
+        Assert.Equal("2", Client.Text(count));
 
         // A damaged record: its first command's length runs past the file.
         File.WriteAllBytes(file, File.ReadAllBytes(file).Take(9).ToArray());
