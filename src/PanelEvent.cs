@@ -200,7 +200,7 @@ public class PanelEvent : BasePanel {
                 curView = UIManager.PopPanel<PanelEventList>(new object[] { eventThemeLine }, false, this);
                 break;
             case "Page":
-                curView = UIManager.PopPanel<PanelEventPage>(new object[] { eventThemeLine }, false, this);
+                curView = UIManager.PopPanel<PanelEventPage>(new object[] { eventThemeLine }, false, this, true);
                 break;
             case "Text":
                 curView = UIManager.PopPanel<PanelEventNotice>(new object[] { eventThemeLine }, false, this);
