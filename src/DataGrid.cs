@@ -330,8 +330,8 @@ public class DataGrid : MonoBehaviour
             return pooled;
         }
         GameObject go = Instantiate(m_template);
-        // A template loaded as a prefab has no parent: its copies go under the grid.
-        go.transform.SetParent(m_template.transform.parent != null ? m_template.transform.parent : transform, false);
+        // The copies go under the grid, wherever the template lies (beside the grid, or a prefab with no parent).
+        go.transform.SetParent(transform, false);
         go.SetActive(true);
         ItemRender render = go.AddComponent(m_renderType) as ItemRender;
         // Under a hidden grid (the battle room's skin tab) the engine wakes the render only when it

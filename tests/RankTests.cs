@@ -24,6 +24,10 @@ public class RankTests : ServerTests
         Assert.True(Until(() => Client.Text(Rank + "myRank") == "我的排名：13"), "the role's own rank, below the twelve");
         Assert.Equal("1/2", Client.Text(Rank + "page/pageNum"));
         Assert.Equal(new[] { "R12", "R11", "R10" }, new[] { 1, 2, 3 }.Select(i => Client.Text(Rank + "ScrollView/Viewport/top/rank" + i + "/name")));
+        // The grade tab's boards are copies of its menuToggle, which lies beside its menuItems:
+        // they go in menuItems, where the tab's header looks for its sub-tabs.
+        const string grade = "contentLayer/PanelRank/leftTabs/ToggleList/content/ItemRankTabbar(Clone)/";
+        Assert.Equal(new[] { "rank_survivor", "rank_killer" }, Client.Find(grade + "menuItems").transform.Cast<UnityEngine.Transform>().Select(t => t.name));
 
         EventSystem.SimulateClick(Client.Find(Rank + "page/btnNext"));
         Assert.True(Until(() => Client.Text(Rank + "page/pageNum") == "2/2"));
