@@ -542,6 +542,7 @@ public class PanelCustomRoom : BasePanel
     private void HandleProto(toc_player_dismiss_room data)
     {
         TipsManager.Instance.showTips("房主已解散房间");
+        UIManager.ShowPanel<PanelMain>();
         HidePanel();
     }
 
