@@ -26,15 +26,18 @@ public class RankTests : ServerTests
         Assert.True(Until(() => Client.Text(Rank + "myRank") == "我的排名：13"), "the role's own rank, below the twelve");
         Assert.Equal("1/2", Client.Text(Rank + "page/pageNum"));
         Assert.Equal(new[] { "R12", "R11", "R10" }, new[] { 1, 2, 3 }.Select(i => Client.Text(Rank + "ScrollView/Viewport/top/rank" + i + "/name")));
-        // The grade tab's boards are copies of its menuToggle, which lies beside its menuItems:
-        // they go in menuItems, where the tab's header looks for its sub-tabs.
-        const string grade = "contentLayer/PanelRank/leftTabs/ToggleList/content/ItemRankTabbar(Clone)/";
-        Assert.Equal(new[] { "rank_survivor", "rank_killer" }, Client.Find(grade + "menuItems").transform.Cast<UnityEngine.Transform>().Select(t => t.name));
-
         EventSystem.SimulateClick(Client.Find(Rank + "page/btnNext"));
         Assert.True(Until(() => Client.Text(Rank + "page/pageNum") == "2/2"));
         var names = Client.Find(Rank + "ScrollView/Viewport/Content").GetComponentsInChildren<RankItem>().Select(item => item.transform.Find("name").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(new[] { "R2", "R1", "Lena" }, names);
+
+        // The grade tab's boards are copies of its menuToggle, which lies beside its menuItems:
+        // they go in menuItems, where the tab's header finds its sub-tabs and asks for the first.
+        const string grade = "contentLayer/PanelRank/leftTabs/ToggleList/content/ItemRankTabbar(Clone)/";
+        Assert.Equal(new[] { "rank_survivor", "rank_killer" }, Client.Find(grade + "menuItems").transform.Cast<UnityEngine.Transform>().Select(t => t.name));
+        EventSystem.SimulateClick(Client.Find(grade + "ToggleSurvivor"));
+        Assert.True(Until(() => Client.Text(Rank + "ScrollView/Viewport/top/txt_Num") == "段位"), "the survivors' grade board");
+        Assert.True(Client.Find(grade + "menuItems/rank_survivor").GetComponent<Toggle>().isOn);
     }
 
     [Fact]
