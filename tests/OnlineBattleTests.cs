@@ -134,7 +134,8 @@ public class OnlineBattleTests : ServerTests
     }
 
     // A matched fight: the server sends the role in (enter_battle), the client plays it on the
-    // relay with the AIs; when its actor's match ends the result panel opens and the settle goes
+    // relay with the AIs; its repair scores; when its actor's match ends the result panel shows
+    // the score and the settle goes
     // out once; its coins and experience reach the role, the panel and, after Return, the hall's
     // bar; a settle sent again is not paid. The match is ranked: the loss takes from the
     // survivor grade, and Return first shows the rank score.
@@ -152,6 +153,16 @@ public class OnlineBattleTests : ServerTests
         try
         {
             Assert.Equal(2, View.Game.Actors.Count);
+            // The survivor repairs the last tenth of a machine: its share scores (Target).
+            var me = (Survivor)View.MyViewActor.MapObj.Actor;
+            FireworksMachine machine = ((LogicGame)View.Game).FireworksList[0];
+            me.SetPos(machine.Areas[0].operatingPoint.pos);
+            int placed = View.FrameCount;
+            Assert.True(Until(() => View.FrameCount > placed + 2));
+            View.Dbg_SkillButton(10, true);
+            Assert.True(Until(() => machine.Status == FireworksMachineStatus.Repairing), "the repair starts");
+            machine.GM_SetProgress(0.9);
+            Assert.True(Until(() => machine.Status == FireworksMachineStatus.Repaired), "the machine is repaired");
             // The result panel is open before the server answers (its first load takes frames).
             lock (mServer.Sync)
             {
@@ -161,6 +172,10 @@ public class OnlineBattleTests : ServerTests
             Assert.True(Until(() => ViewGame.SettleData != null), "the result comes back");
             Client.Frames(2);
             Assert.Equal(ServerData.SettleLoseCoin.ToString(), Client.Text("popLayer/PanelBalance/Center/PersonDataView/rewardView/Gold/Num"));
+            const string Person = "popLayer/PanelBalance/Center/PersonDataView/survivorView/";
+            Assert.InRange(me.TypeScore[1], 10, 20);
+            Assert.Equal(me.TypeScore[1].ToString(), Client.Text(Person + "Target/Text"));
+            Assert.Equal(me.TotalScore.ToString(), Client.Text(Person + "totalScore"));
             lock (mServer.Sync)
             {
                 Assert.Equal(coin + ServerData.SettleLoseCoin, role.Data.coin);
