@@ -244,9 +244,10 @@ public class OnlineBattleTests : ServerTests
         }
     }
 
-    // The client hears nothing on UDP for 10 s (its receiver stalls while the relay's frames and
-    // its own moves go by): it reconnects with its token, gets the commands it lacks and runs on
-    // to the relay's frame with its move in them.
+    // The client hears nothing on UDP for 10 s (the GM's simulated delay stalls its receiver while
+    // the relay's frames and its own moves go by): it reconnects with its token, the new receiver
+    // does not wait again, gets the commands it lacks and runs on to the relay's frame with its
+    // move in them.
     [Fact]
     public void TenSecondsWithoutUdpReconnectsAndGetsTheMissedCommands()
     {
@@ -266,7 +267,6 @@ public class OnlineBattleTests : ServerTests
             Assert.True(stalled < frame + 5, "no frames reach the client");
             Input.SetKey(KeyCode.W, false);
 
-            net.mSimulateUdpDelayTime = 0;
             typeof(LogicNet).GetField("mLastSocketRecvTime", Field).SetValue(net, DateTime.Now.AddSeconds(-11));
             Client.Frames(1);
             Assert.NotSame(socket, typeof(LogicNet).GetField("mSk", Field).GetValue(net));

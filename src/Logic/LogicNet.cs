@@ -250,11 +250,10 @@ namespace Logic
                 int len;
                 try
                 {
-                    if (mSimulateUdpDelayTime > 0)
-                    {
-                        System.Threading.Thread.Sleep(mSimulateUdpDelayTime);
-                        mSimulateUdpDelayTime = 0;
-                    }
+                    // Taken before the sleep, so a worker aborted in it leaves no delay for the next.
+                    int simulateDelay = Interlocked.Exchange(ref mSimulateUdpDelayTime, 0);
+                    if (simulateDelay > 0)
+                        System.Threading.Thread.Sleep(simulateDelay);
 
                     // Always receives at bufPos with a full MaxUdpPack of space, which is why
                     // NextRecvPos reserves that much.
