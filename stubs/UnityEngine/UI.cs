@@ -271,8 +271,10 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         float m_Horizontal, m_Vertical;
-        public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
+        // The prefab's parts as the game's scroll views have them: the child "content", seen through the view itself.
+        RectTransform m_Content, m_Viewport;
+        public RectTransform content { get => m_Content ?? (RectTransform)transform.FindExisting("content"); set => m_Content = value; }
+        public RectTransform viewport { get => m_Viewport ?? (RectTransform)transform; set => m_Viewport = value; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public float elasticity { get; set; } = 0.1f;
