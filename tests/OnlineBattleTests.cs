@@ -134,7 +134,8 @@ public class OnlineBattleTests : ServerTests
     }
 
     // A matched fight: the server sends the role in (enter_battle), the client plays it on the
-    // relay with the AIs; when its actor's match ends the result panel opens and the settle goes
+    // relay with the AIs; its repair scores; when its actor's match ends the result panel shows
+    // the score and the settle goes
     // out once; its coins and experience reach the role, the panel and, after Return, the hall's
     // bar; a settle sent again is not paid. The match is ranked: the loss takes from the
     // survivor grade, and Return first shows the rank score.
@@ -152,6 +153,17 @@ public class OnlineBattleTests : ServerTests
         try
         {
             Assert.Equal(2, View.Game.Actors.Count);
+            // The survivor repairs the last tenth of the machine farthest from the killer: its
+            // share scores (Target) when the machine is done or the repair stops.
+            var me = (Survivor)View.MyViewActor.MapObj.Actor;
+            FireworksMachine machine = ((LogicGame)View.Game).FireworksList.OrderBy(m => m.Pos.DistanceSquare(View.Game.Killers[0].Pos)).Last();
+            me.SetPos(machine.Areas[0].operatingPoint.pos);
+            int placed = View.FrameCount;
+            Assert.True(Until(() => View.FrameCount > placed + 2));
+            View.Dbg_SkillButton(10, true);
+            Assert.True(Until(() => machine.Status == FireworksMachineStatus.Repairing), "the repair starts");
+            machine.GM_SetProgress(0.9);
+            Assert.True(Until(() => me.TypeScore[1] > 0), "the repair scores");
             // The result panel is open before the server answers (its first load takes frames).
             lock (mServer.Sync)
             {
@@ -161,6 +173,9 @@ public class OnlineBattleTests : ServerTests
             Assert.True(Until(() => ViewGame.SettleData != null), "the result comes back");
             Client.Frames(2);
             Assert.Equal(ServerData.SettleLoseCoin.ToString(), Client.Text("popLayer/PanelBalance/Center/PersonDataView/rewardView/Gold/Num"));
+            const string Person = "popLayer/PanelBalance/Center/PersonDataView/survivorView/";
+            Assert.Equal(me.TypeScore[1].ToString(), Client.Text(Person + "Target/Text"));
+            Assert.Equal(me.TotalScore.ToString(), Client.Text(Person + "totalScore"));
             lock (mServer.Sync)
             {
                 Assert.Equal(coin + ServerData.SettleLoseCoin, role.Data.coin);
@@ -265,9 +280,10 @@ public class OnlineBattleTests : ServerTests
         }
     }
 
-    // The client hears nothing on UDP for 10 s (its receiver stalls while the relay's frames and
-    // its own moves go by): it reconnects with its token, gets the commands it lacks and runs on
-    // to the relay's frame with its move in them.
+    // The client hears nothing on UDP for 10 s (the GM's simulated delay stalls its receiver while
+    // the relay's frames and its own moves go by): it reconnects with its token, the new receiver
+    // does not wait again, gets the commands it lacks and runs on to the relay's frame with its
+    // move in them.
     [Fact]
     public void TenSecondsWithoutUdpReconnectsAndGetsTheMissedCommands()
     {
@@ -287,7 +303,6 @@ public class OnlineBattleTests : ServerTests
             Assert.True(stalled < frame + 5, "no frames reach the client");
             Input.SetKey(KeyCode.W, false);
 
-            net.mSimulateUdpDelayTime = 0;
             typeof(LogicNet).GetField("mLastSocketRecvTime", Field).SetValue(net, DateTime.Now.AddSeconds(-11));
             Client.Frames(1);
             Assert.NotSame(socket, typeof(LogicNet).GetField("mSk", Field).GetValue(net));
