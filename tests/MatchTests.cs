@@ -372,7 +372,8 @@ public class MatchTests : ServerTests
     }
 
     // A role that logs out of its running match is out of its team (the teammate hears it leave),
-    // and once it gives up the rejoin its next login opens a custom room.
+    // and once it gives up the rejoin its next login opens a custom room, which it keeps across a
+    // dropped connection that comes back by its token: as the leader it still adds an AI.
     [Fact]
     public void AFledRoleIsOutOfItsTeamAndItsNextLoginOpensARoom()
     {
@@ -390,6 +391,14 @@ public class MatchTests : ServerTests
             Click("contentLayer/PanelMain/mid/Battle");
             Click("popLayer/PanelSelectCamp/UnChange/btnCustom");
             Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem0/Text") == "Alice"), "a room opens");
+
+            mServer.DropConnections();
+            Assert.True(Until(() => { lock (mServer.Sync) return mServer.Sessions.Any(s => s.Role == alice && s.Socket != null); }), "the client reconnects");
+            Click(Custom + "bg/iconAddAI");
+            if (Client.Find(Custom + "bg/addAIButton/btnAddAISurvivor") == null)
+                Click(Custom + "bg/iconAddAI");
+            Click(Custom + "bg/addAIButton/btnAddAISurvivor");
+            Assert.True(Until(() => Client.Text(Custom + "bg/TeammateList/content/teammateItem1/Text")?.StartsWith("AI") == true), "the room is kept");
             Click(Custom + "UnChange/btnBack");
         }
     }

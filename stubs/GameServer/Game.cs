@@ -57,13 +57,28 @@ public partial class Game
 
     bool Online(Role role) => mServer.Sessions.Any(s => s.Role == role && s.Socket != null);
 
-    /// <summary>A role that logs out leaves its team and room.</summary>
+    /// <summary>A role that logs out leaves its team, room and queue.</summary>
     internal void Left(Session s)
     {
         if (s.Role == null)
             return;
         s.Role.LogoutTime = Now;
         LeaveTeamAndRoom(s.Role);
+    }
+
+    /// <summary>A closed connection keeps its role's team, room and queue for the client's
+    /// reconnect tries; a session not back by then has logged out, and its token is refused.</summary>
+    internal void Dropped(Session s)
+    {
+        if (s.Role != null)
+            s.Role.LogoutTime = Now;
+        After(ServerData.ReconnectSeconds, () =>
+        {
+            if (s.Socket != null || !mServer.Sessions.Contains(s))
+                return;
+            Left(s);
+            mServer.End(s);
+        });
     }
 
     static void Error(Session s, string type, string key, string msg, int code)

@@ -176,7 +176,7 @@ public class GameServer
                 if (session != null && session.Socket == socket)
                 {
                     session.Socket = null;
-                    Game.Left(session);
+                    Game.Dropped(session);
                 }
             }
             socket.Close();

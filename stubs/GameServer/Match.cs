@@ -577,9 +577,10 @@ public partial class Game
         }
     }
 
-    /// <summary>A role that logs out or flees its match is out of its team and its room.</summary>
+    /// <summary>A role that logs out or flees its match is out of the queue, its team and its room.</summary>
     void LeaveTeamAndRoom(Role r)
     {
+        CancelMatch(r);
         LeaveTeam(r);
         LeaveRoom(r);
     }

@@ -28,6 +28,10 @@ public static class ServerData
     /// ended (a client in a fight sends its input at least every 10 s).</summary>
     public const int FightIdleSeconds = 30;
 
+    /// <summary>A dropped connection keeps its session this long for the client's token reconnect
+    /// (NetLayer tries at once, then three times 3 s apart, and gives up about 9 s on).</summary>
+    public const double ReconnectSeconds = 12;
+
     /// <summary>The rule of the GM's net test game (the GM's offline game plays it too).</summary>
     public const string GmFightRule = "Classic_1";
 
