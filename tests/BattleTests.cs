@@ -142,6 +142,37 @@ public class BattleTests
     }
 
     [Fact]
+    public void RunAndCrouchButtonsSwitchTheGaitAndItsSpeed()
+    {
+        var b = new Battle("Classic_1", 1, new[] { Killer, Surv }, human: true);
+        var s = b.Survivor(0);
+        var start = new V3(0, 0, -8);
+        // Ten frames of the same stick input from the same spot; the distance covered on the ground.
+        Func<double> stride = () =>
+        {
+            s.SetPos(start);
+            b.Input(2).SetMove(1, 0);
+            b.Run(10);
+            b.Input(2).SetMove(0, 0);
+            b.Run(2);
+            return Math.Sqrt((s.Pos.x - start.x) * (s.Pos.x - start.x) + (s.Pos.z - start.z) * (s.Pos.z - start.z));
+        };
+
+        double walk = stride();
+        Assert.Equal(SurvivorMoveState.Walk, s.MoveState);
+        b.Click(2, 2);
+        double run = stride();
+        Assert.Equal(SurvivorMoveState.Run, s.MoveState);
+        b.Click(2, 3);
+        double crouch = stride();
+        Assert.Equal(SurvivorMoveState.Crouch, s.MoveState);
+        Assert.True(run > 1.5 * walk, "runs faster: " + run + " vs " + walk);
+        Assert.InRange(crouch, 0.3 * walk, 0.7 * walk);
+        b.Click(2, 3).Run(1);
+        Assert.Equal(SurvivorMoveState.Walk, s.MoveState);
+    }
+
+    [Fact]
     public void LoaderRejectsAnUnknownMapAndAMissingFightMiscKey()
     {
         Assert.Throws<KeyNotFoundException>(() => new Battle("Classic_1", 1, new int[0], map: "9999"));
