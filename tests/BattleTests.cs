@@ -118,10 +118,28 @@ public class BattleTests
         Assert.Equal(SurvivorStatus.HangUp, s.Status);
         Assert.Same(s, launcher.Locked);
         Assert.False(k.Catching);
+
+        // A teammate at the save area frees them, injured; hung again, they bleed out.
+        var t = b.Survivor(1);
+        b.Run(10).Place(t, launcher.GetOAByType("save")).Click(3, 12).Run(11);
+        Assert.Equal(SurvivorStatus.Injured, s.Status);
+        Assert.Null(launcher.Locked);
+        s.SetPos(new V3(0, 0, -8));
+        k.SetPos(new V3(0, 0, -6.5));
+        k.SetRotate(0, 0, -1);
+        b.Press(1, 4).Run(12).Click(1, 5).Run(14);
+        b.Place(k, launcher.GetOAByType("lock")).Click(1, 6).Run(2);
+        Assert.Same(s, launcher.Locked);
         b.Run(300, () => s.Status == SurvivorStatus.Dead);
         Assert.Equal(SurvivorStatus.Dead, s.Status);
         Assert.Equal(1, k.KillNum);
         Assert.True(b.Game.IsRunning, "the other survivor still plays");
+
+        // Renewed and empty, the launcher is broken by the teammate.
+        b.Run(100, () => launcher.Status == LauncherStatus.Normal);
+        b.Place(t, launcher.GetOAByType("lock")).Click(3, 105).Run(150, () => launcher.Status == LauncherStatus.Broken);
+        Assert.Equal(LauncherStatus.Broken, launcher.Status);
+        Assert.Equal(1, b.Count("LauncherBroken Launcher"));
     }
 
     [Fact]
