@@ -125,10 +125,11 @@ public class BattleTests
     }
 
     [Fact]
-    public void SurvivorVaultsTheWindowAndDropsTheBoard()
+    public void SurvivorVaultsTheWindowAndTheDroppedBoardThenTheKillerBreaksItAndKicksAMachine()
     {
         var b = new Battle("Classic_1", 1, new[] { Killer, Surv }, human: true);
         var s = b.Survivor(0);
+        var k = b.Killer;
         var window = (Window)b.Game.Physics.GetMapObjAround(V3.Zero, 99, SceneItemType.Window);
         var wood = (Wood)b.Game.Physics.GetMapObjAround(V3.Zero, 99, SceneItemType.Wood);
 
@@ -139,6 +140,33 @@ public class BattleTests
         b.Place(s, wood.Areas[0]).Click(2, 11).Run(10);
         Assert.Equal(BoardStatus.GroundDown, wood.Status);
         Assert.Equal(1, b.Count("WoodGroundDown Wood"));
+
+        b.Click(2, 17).Run(5);
+        Assert.NotNull(s.CurAction); // a vault takes its time
+        b.Run(10);
+        Assert.Equal(1, b.Count("ActorCrossWood P2"));
+        Assert.True((s.Pos - wood.Areas[1].operatingPoint.pos).Magnitude() < 0.3, "vaulted the board");
+
+        // The killer faces what he works on: the board from the side the survivor left, then a
+        // machine the survivor has left part repaired (not an untouched one, nor while he repairs).
+        k.SetRotate(wood.Areas[0].operatingPoint.dir.x, 0, wood.Areas[0].operatingPoint.dir.z);
+        b.Place(k, wood.Areas[0]).Click(1, 15).Run(25);
+        Assert.Equal(BoardStatus.Destoryed, wood.Status);
+        Assert.Equal(1, b.Count("WoodBreak Wood"));
+
+        var machine = b.Game.FireworksList[0];
+        var kickFrom = machine.Areas[1].operatingPoint;
+        k.SetRotate(kickFrom.dir.x, 0, kickFrom.dir.z);
+        b.Place(k, machine.Areas[1]).Click(1, 16).Run(1);
+        Assert.Equal(FireworksMachineStatus.Normal, machine.Status); // untouched: nothing to kick
+        b.Place(s, machine.Areas[0]).Click(2, 10).Run(20).Click(1, 16).Run(1);
+        Assert.Equal(FireworksMachineStatus.Repairing, machine.Status);
+        b.Input(2).SetMove(-machine.Areas[0].operatingPoint.dir.x, -machine.Areas[0].operatingPoint.dir.z);
+        b.Run(5).Input(2).SetMove(0, 0);
+        Assert.Equal(FireworksMachineStatus.Normal, machine.Status);
+        b.Click(1, 16).Run(25);
+        Assert.Equal(FireworksMachineStatus.Broken, machine.Status);
+        Assert.Equal(1, b.Count("ActorBreakFireworksMachine P1"));
     }
 
     [Fact]
