@@ -137,7 +137,7 @@ public class BattleTests
 
         // Renewed and empty, the launcher is broken by the teammate.
         b.Run(100, () => launcher.Status == LauncherStatus.Normal);
-        b.Place(t, launcher.GetOAByType("lock")).Click(3, 105).Run(150, () => launcher.Status == LauncherStatus.Broken);
+        b.Place(t, launcher.GetOAByType("lock")).Click(3, 11).Run(150, () => launcher.Status == LauncherStatus.Broken);
         Assert.Equal(LauncherStatus.Broken, launcher.Status);
         Assert.Equal(1, b.Count("LauncherBroken Launcher"));
     }
@@ -155,7 +155,7 @@ public class BattleTests
         Assert.Equal(1, b.Count("ActorCrossWindow P2"));
         Assert.True((s.Pos - window.Areas[1].operatingPoint.pos).Magnitude() < 0.3, "landed on the far side");
 
-        b.Place(s, wood.Areas[0]).Click(2, 11).Run(10);
+        b.Place(s, wood.Areas[0]).Click(2, 13).Run(10);
         Assert.Equal(BoardStatus.GroundDown, wood.Status);
         Assert.Equal(1, b.Count("WoodGroundDown Wood"));
 
