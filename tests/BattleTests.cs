@@ -125,6 +125,43 @@ public class BattleTests
     }
 
     [Fact]
+    public void TeammateCuresTheInjuredThenItStrugglesFreeIsDroppedAndCuresItself()
+    {
+        var b = new Battle("Classic_1", 1, new[] { Killer, Surv, Surv }, human: true);
+        var k = b.Killer;
+        var s = b.Survivor(0);
+        var mate = b.Survivor(1);
+        s.SetPos(new V3(0, 0, -8));
+        k.SetPos(new V3(0, 0, -6.5));
+        k.SetRotate(0, 0, -1);
+        b.Press(1, 4).Run(12);
+        Assert.Equal(SurvivorStatus.Injured, s.Status);
+
+        mate.SetPos(new V3(0.8, 0, -8.8));
+        b.Run(1).Click(3, 9).Run(50);
+        Assert.InRange(s.CureRatio, 0.4, 0.6);
+        b.Run(60, () => s.Status == SurvivorStatus.Normal);
+        Assert.Equal(SurvivorStatus.Normal, s.Status);
+        Assert.Null(mate.CurAction);
+
+        mate.SetPos(new V3(10, 0, 10));
+        b.Press(1, 4).Run(12).Press(1, 4).Run(12).Click(1, 5).Run(14);
+        Assert.Equal(SurvivorStatus.Lifted, s.Status);
+        b.Click(2, 107).Run(60, () => s.Status != SurvivorStatus.Lifted);
+        Assert.Equal(SurvivorStatus.Injured, s.Status);
+        Assert.False(k.Catching);
+        Assert.Equal(1, b.Count("ShakeOff P2"));
+
+        k.SetPos(new V3(s.Pos.x, 0, s.Pos.z + 1.5));
+        b.Run(25).Press(1, 4).Run(12).Click(1, 5).Run(14).Click(1, 7).Run(11);
+        Assert.Equal(SurvivorStatus.Fall, s.Status);
+        Assert.Equal(1, b.Count("ActorBeDropDown P2"));
+        k.SetPos(new V3(10, 0, 0));
+        b.Run(1).Click(2, 8).Run(110, () => s.Status != SurvivorStatus.Fall);
+        Assert.Equal(SurvivorStatus.Injured, s.Status);
+    }
+
+    [Fact]
     public void SurvivorVaultsTheWindowAndDropsTheBoard()
     {
         var b = new Battle("Classic_1", 1, new[] { Killer, Surv }, human: true);

@@ -160,11 +160,11 @@ public class GmTests : ServerTests, IDisposable
             Assert.True(tool.WaitConnected(5000));
 
             string skills = tool.GetCfg()["ConfigSkillCast"];
-            Assert.False(ConfigMgr.GetTextCfg<ConfigSkillCast>().Has(9));
-            tool.SetCfg("ConfigSkillCast", skills + "9\tCastSelfBuff\tSkill\n");
-            Assert.True(Until(() => ConfigMgr.GetTextCfg<ConfigSkillCast>().Has(9)), "the table is reloaded");
+            Assert.False(ConfigMgr.GetTextCfg<ConfigSkillCast>().Has(99));
+            tool.SetCfg("ConfigSkillCast", skills + "99\tCastSelfBuff\tSkill\n");
+            Assert.True(Until(() => ConfigMgr.GetTextCfg<ConfigSkillCast>().Has(99)), "the table is reloaded");
             tool.SetCfg("ConfigSkillCast", skills);
-            Assert.True(Until(() => !ConfigMgr.GetTextCfg<ConfigSkillCast>().Has(9)));
+            Assert.True(Until(() => !ConfigMgr.GetTextCfg<ConfigSkillCast>().Has(99)));
         }
         finally
         {
