@@ -59,8 +59,11 @@ namespace UnityEngine
 
         public AnimationState this[string name] => m_states.TryGetValue(name, out AnimationState s) ? s : null;
         public void AddClip(AnimationClip clip, string newName) { m_states[newName] = new AnimationState(); }
+        /// <summary>A blank placeholder holds each clip the code plays: playing one makes its state.</summary>
         public bool Play(string animation)
         {
+            if (!m_states.ContainsKey(animation))
+                m_states[animation] = new AnimationState();
             isPlaying = true;
             return true;
         }
