@@ -12,6 +12,14 @@ public class BattleTests
 
     public BattleTests() { Battle.Load(); }
 
+    /// <summary>The survivor stands at (0, -8) and the killer 1.5 behind, facing it.</summary>
+    static void FaceKiller(Battle b, Survivor s)
+    {
+        s.SetPos(new V3(0, 0, -8));
+        b.Killer.SetPos(new V3(0, 0, -6.5));
+        b.Killer.SetRotate(0, 0, -1);
+    }
+
     [Fact]
     public void ClassicBotMatchEndsWithAResultAfterBothSidesPlayed()
     {
@@ -95,9 +103,7 @@ public class BattleTests
         var b = new Battle("Classic_1", 1, new[] { Killer, Surv, Surv }, human: true);
         var k = b.Killer;
         var s = b.Survivor(0);
-        s.SetPos(new V3(0, 0, -8));
-        k.SetPos(new V3(0, 0, -6.5));
-        k.SetRotate(0, 0, -1);
+        FaceKiller(b, s);
 
         b.Press(1, 4).Run(12);
         Assert.Equal(SurvivorStatus.Injured, s.Status);
@@ -124,9 +130,7 @@ public class BattleTests
         b.Run(10).Place(t, launcher.GetOAByType("save")).Click(3, 12).Run(31);
         Assert.Equal(SurvivorStatus.Injured, s.Status);
         Assert.Null(launcher.Locked);
-        s.SetPos(new V3(0, 0, -8));
-        k.SetPos(new V3(0, 0, -6.5));
-        k.SetRotate(0, 0, -1);
+        FaceKiller(b, s);
         b.Press(1, 4).Run(12).Click(1, 5).Run(14);
         b.Place(k, launcher.GetOAByType("lock")).Click(1, 6).Run(2);
         Assert.Same(s, launcher.Locked);
@@ -149,9 +153,7 @@ public class BattleTests
         var k = b.Killer;
         var s = b.Survivor(0);
         var mate = b.Survivor(1);
-        s.SetPos(new V3(0, 0, -8));
-        k.SetPos(new V3(0, 0, -6.5));
-        k.SetRotate(0, 0, -1);
+        FaceKiller(b, s);
         b.Press(1, 4).Run(12);
         Assert.Equal(SurvivorStatus.Injured, s.Status);
 
