@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Internal;
 using Logic;
 using Xunit;
 
@@ -12,12 +13,16 @@ public class QteWatchTests : ServerTests
 {
     static bool RunUntilLong(Func<bool> done) { for (int i = 0; i < 5 && !done(); i++) Client.RunUntil(done); return done(); }
 
+    static void Gui(string path) { IMGUI.Click("GUI/" + path); Client.Frames(2); }
+
     // A repair rolls its ConfigQuickTimeEvent row; the trigger opens PanelQTE, a tap on its button
     // while the mark is in the ring casts the success skill and the logic counts it and adds
-    // progress; an unanswered QTE fails, which breaks the repair and freezes the machine.
+    // progress; the GM's QTE成功 answers the next one through the same row; an unanswered QTE
+    // fails, which breaks the repair and freezes the machine.
     [Fact]
     public void ARepairQteOpensThePanelAndItsHitOrMissReachesTheLogic()
     {
+        CreateRoleAndEnter("u_001", "Alice");
         Driver.singleton.StartGame("1001", 2001, "Classic_1");
         try
         {
@@ -41,11 +46,25 @@ public class QteWatchTests : ServerTests
 
             machine.GM_SetProgress(0);
             Assert.True(RunUntilLong(() => me.CurQTE.Active && UIManager.IsOpen<PanelQTE>()), "second");
+            Gui("GM");
+            Gui("GM 面板/测试/...");
+            Gui("GM 面板/逃生者/...");
+            Client.Frames(15); // past the row's DelayTime
+            Gui("GM 面板/QTE成功");
+            Assert.True(Client.RunUntil(() => me.QteNum == 2), "the GM's answer");
+            Assert.Equal(2, me.QteSuccessNum);
+            Gui("GM 面板/X");
+            Assert.True(Client.RunUntil(() => !UIManager.IsOpen<PanelQTE>()), "closed");
+            Assert.False(machine.IsFreezeRepair(), "the panel's own run-out is no second answer");
+
+            machine.GM_SetProgress(0);
+            Assert.True(RunUntilLong(() => me.CurQTE?.Active == true && UIManager.IsOpen<PanelQTE>()), "third");
             Assert.True(Client.RunUntil(() => machine.IsFreezeRepair()), "frozen");
-            Assert.Equal(1, me.QteSuccessNum);
+            Assert.Equal(2, me.QteSuccessNum);
         }
         finally
         {
+            CloseGmPanel();
             Driver.singleton.ReturnToLogin(PanelHall.LoginType.Normal);
             Client.RunUntil(() => Client.Find("rootLayer/PanelHall/UnChange/simulateLogin/btnLogin") != null);
         }

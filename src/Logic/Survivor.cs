@@ -116,7 +116,8 @@ namespace Logic
 
         private static bool CastQTEResult(Survivor owner, int count, ConfigSkillCastLine cfg, bool isTry)
         {
-            if (owner.mCurQTE == null)
+            // A repair keeps its QTE between triggers: only one that waits for its answer takes it.
+            if (owner.mCurQTE == null || !owner.mCurQTE.Active)
                 return false;
             if (count%2 == 0 || isTry)
                 return true;
