@@ -1,10 +1,12 @@
 using System.Linq;
+using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>
 /// The bag from the hall's bag button against the game server stand-in: an item sold through
-/// PanelBagOperate and the confirm tip, and a sale of more than is held.
+/// PanelBagOperate and the confirm tip, and a sale of more than is held; a boost card used, and
+/// its bonus in the match room.
 /// </summary>
 public class BagTests : ServerTests
 {
@@ -42,6 +44,38 @@ public class BagTests : ServerTests
         lock (mServer.Sync)
             Assert.Equal(ServerData.StartCoin + 100, role.Data.coin);
         EventSystem.SimulateClick(Client.Find("contentLayer/PanelBag/UnChange/btnBack"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
+    }
+
+    [Fact]
+    public void ABoostCardUsedFromTheBagShowsItsBonusInTheMatchRoom()
+    {
+        Role role = CreateRoleAndEnter("ben", "Ben");
+        lock (mServer.Sync)
+            mServer.Game.Grant(role, new[] { new Attachment { item_id = 7203, item_cnt = 1 } }, false);
+        Assert.True(Until(() => BagModel.Bag.Any(i => i.item_id == 7203)));
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/bottom/bg/btnGroup/btnBag"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelBag>()));
+        EventSystem.SimulateClick(Client.Find(Bag + "ItemList/content").GetComponentsInChildren<ItemRender>().Single(r => ((ItemBag)r.m_renderData).item_id == 7203).gameObject);
+        EventSystem.SimulateClick(Client.Find(Bag + "ItemInfo/BtnUse"));
+        Assert.True(Until(() => Client.Find("tipLayer/PanelTip/bg/btnGroup/btnOK") != null));
+        EventSystem.SimulateClick(Client.Find("tipLayer/PanelTip/bg/btnGroup/btnOK"));
+        Assert.True(Until(() => TipShown("熟练度加成卡开始生效！")));
+        Assert.DoesNotContain(BagModel.Bag, i => i.item_id == 7203);
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelBag/UnChange/btnBack"));
+        Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
+
+        // The match room shows the mastery bonus alone, its tip the matches left.
+        EventSystem.SimulateClick(Client.Find("contentLayer/PanelMain/mid/Battle"));
+        Assert.True(Until(() => Client.Find("popLayer/PanelSelectCamp/UnChange/btnSurvivor") != null));
+        EventSystem.SimulateClick(Client.Find("popLayer/PanelSelectCamp/UnChange/btnSurvivor"));
+        const string Buffs = "popLayer/PanelMatchRoom/UnChange/buffGroup/";
+        Assert.True(Until(() => Client.Text(Buffs + "Pro/Text") == "x1.5"));
+        Assert.Null(Client.Find(Buffs + "Coin"));
+        Assert.Null(Client.Find(Buffs + "Exp"));
+        GameObject pro = Client.Find(Buffs + "Pro");
+        Assert.Equal("<color='#FFD31CFF'>+50%</color> 剩余3场", pro.GetComponent<MiniTipsManager>().miniTipsDataFunc(pro).dec);
+        EventSystem.SimulateClick(Client.Find("popLayer/PanelMatchRoom/UnChange/btnBack"));
         Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
     }
 }
