@@ -137,8 +137,9 @@ public class OnlineBattleTests : ServerTests
     // relay with the AIs; its repair scores; when its actor's match ends the result panel shows
     // the score and the settle goes
     // out once; its coins and experience reach the role, the panel and, after Return, the hall's
-    // bar; a settle sent again is not paid. The match is ranked: the loss takes from the
-    // survivor grade, and Return first shows the rank score.
+    // bar; a settle sent again is not paid. The role's coin and exp cards (+50%) raise both, and
+    // the match counts on them: the coin card has one match left, the used up exp card goes. The
+    // match is ranked: the loss takes from the survivor grade, and Return first shows the rank score.
     [Fact]
     public void ASettlesRewardsReachTheRoleOnce()
     {
@@ -148,7 +149,10 @@ public class OnlineBattleTests : ServerTests
         {
             role.Match = new Match { Id = 9, MatchType = "rank" };
             role.Data.grade_survivor = 50;
+            role.Buffs.Add(new buff { buff_id = 1, left_num = 2 });
+            role.Buffs.Add(new buff { buff_id = 2, left_num = 1 });
         }
+        int paid = ServerData.SettleLoseCoin * 3 / 2;
         EnterFight(role);
         try
         {
@@ -172,21 +176,24 @@ public class OnlineBattleTests : ServerTests
             }
             Assert.True(Until(() => ViewGame.SettleData != null), "the result comes back");
             Client.Frames(2);
-            Assert.Equal(ServerData.SettleLoseCoin.ToString(), Client.Text("popLayer/PanelBalance/Center/PersonDataView/rewardView/Gold/Num"));
+            Assert.Equal(paid.ToString(), Client.Text("popLayer/PanelBalance/Center/PersonDataView/rewardView/Gold/Num"));
+            Assert.Equal("+50%", Client.Text("popLayer/PanelBalance/Center/PersonDataView/rewardView/Gold/Num/Buff/txtBuff"));
             const string Person = "popLayer/PanelBalance/Center/PersonDataView/survivorView/";
             Assert.Equal(me.TypeScore[1].ToString(), Client.Text(Person + "Target/Text"));
             Assert.Equal(me.TotalScore.ToString(), Client.Text(Person + "totalScore"));
             lock (mServer.Sync)
             {
-                Assert.Equal(coin + ServerData.SettleLoseCoin, role.Data.coin);
-                Assert.Equal(ServerData.SettleLoseExp, role.Data.exp);
+                Assert.Equal(coin + paid, role.Data.coin);
+                Assert.Equal(ServerData.SettleLoseExp * 3 / 2, role.Data.exp);
                 Assert.Null(role.Fight);
             }
+            Assert.True(Until(() => PlayerSystem.buffData.Count == 1), "the used up exp card goes");
+            Assert.Equal(1, PlayerSystem.buffData[0].left_num);
 
             View.RequestSettle();
             Assert.True(Until(() => TipShown("没有要结算的战斗")), "a second settle is refused");
             lock (mServer.Sync)
-                Assert.Equal(coin + ServerData.SettleLoseCoin, role.Data.coin);
+                Assert.Equal(coin + paid, role.Data.coin);
 
             // The overall tab lists both players; the other one is reported from its row.
             const string Overall = "popLayer/PanelBalance/Center/OverallDataView/";

@@ -2,8 +2,8 @@
 // have loaded it starts the match's fight on the relay and sends each role in
 // (toc_player_enter_battle with the relay's address and the role's token), takes the frame rate
 // the client reports, pays a match's result once when the client settles it (coins and experience
-// by win or loss, applied to the role; a ranked match's grade through toc_rank_result), and ends
-// the match when the relay ends its fight.
+// by win or loss, raised by the role's boost cards, applied to the role; a ranked match's grade
+// through toc_rank_result), and ends the match when the relay ends its fight.
 using System.Collections.Generic;
 using System.Linq;
 using Logic;
@@ -64,7 +64,8 @@ public partial class Game
     }
 
     /// <summary>The client's result of its match, paid once: coins, experience and the hero's
-    /// mastery by win or loss (ServerData), levels by ConfigRoleLevel's NeedExp and the hero's by
+    /// mastery by win or loss (ServerData), each raised by the ratio of the role's buffs in force
+    /// (the match counts on them), levels by ConfigRoleLevel's NeedExp and the hero's by
     /// ConfigLevelSurvivor/ConfigLevelKiller; the match counts in the career and the missions.</summary>
     void Settle(Session s, Role r, tos_fight_settle m)
     {
@@ -77,12 +78,14 @@ public partial class Game
         r.Fight = null;
         bool win = m.win_lose == 1;
         HeroData hero = r.Heroes.FirstOrDefault(h => h.heroid == m.heroid);
+        float buffCoin = BuffRatio(r, "coin"), buffExp = BuffRatio(r, "exp"), buffDegree = BuffRatio(r, "pro");
         var reply = new toc_fight_settle
         {
             playerid = r.Id, heroid = m.heroid,
-            coin = win ? ServerData.SettleWinCoin : ServerData.SettleLoseCoin,
-            exp = win ? ServerData.SettleWinExp : ServerData.SettleLoseExp,
-            degree = hero != null ? win ? ServerData.SettleWinDegree : ServerData.SettleLoseDegree : 0,
+            coin = Boosted(win ? ServerData.SettleWinCoin : ServerData.SettleLoseCoin, buffCoin),
+            exp = Boosted(win ? ServerData.SettleWinExp : ServerData.SettleLoseExp, buffExp),
+            degree = hero != null ? Boosted(win ? ServerData.SettleWinDegree : ServerData.SettleLoseDegree, buffDegree) : 0,
+            buffCoin = buffCoin, buffExp = buffExp, buffDegree = buffDegree,
             old_level = r.Data.level, old_exp = r.Data.exp,
             hero_old_level = hero?.level ?? 0, hero_old_degree = hero?.exp ?? 0,
         };
@@ -104,12 +107,37 @@ public partial class Game
         reply.hero_new_level = hero?.level ?? 0;
         reply.hero_new_degree = hero?.exp ?? 0;
         s.Send(reply);
+        CountBuffs(r);
         if (r.Match != null && r.Match.MatchType == "rank")
             RankScore(r, r.Match, m.heroid, win);
         int camp = ConfigMgr.GetTextCfg<ConfigActor>()[m.heroid].Camp;
         AddCareer(r, camp, m.behavior_score);
         MissionProgress(r, "finish_match", 1, camp: camp);
         GameServer.Log("settled " + r.Data.name + ": " + (win ? "win" : "loss") + ", coin " + reply.coin + ", exp " + reply.exp);
+    }
+
+    /// <summary>The buff's ConfigBuffItem row while it is in force as PlayerSystem counts it (a
+    /// Type 1 with matches left, a Type 2 before its time limit), else null.</summary>
+    static ConfigBuffItemLine InForce(buff b)
+    {
+        ConfigBuffItemLine line = ConfigMgr.GetTextCfg<ConfigBuffItem>().GetLine(b.buff_id);
+        return line != null && (line.Type == 1 ? b.left_num > 0 : line.Type == 2 && b.time_limit > Now) ? line : null;
+    }
+
+    /// <summary>The summed Ratio of the role's buffs in force of an AddType (coin, exp, pro), 0 for
+    /// none.</summary>
+    static float BuffRatio(Role r, string addType) => r.Buffs.Select(InForce).Where(l => l?.AddType == addType).Sum(l => l.Ratio);
+
+    static int Boosted(int amount, float ratio) => (int)System.Math.Round(amount * (1 + ratio));
+
+    /// <summary>A settled match counts on the role's buffs: a match card has one match fewer, and
+    /// one used up or run out leaves the list, which goes to the client.</summary>
+    void CountBuffs(Role r)
+    {
+        foreach (buff b in r.Buffs.Where(b => InForce(b)?.Type == 1))
+            b.left_num--;
+        r.Buffs.RemoveAll(b => InForce(b) == null);
+        Push(r, new toc_player_buff_list { list = r.Buffs.ToArray() });
     }
 
     /// <summary>The NeedExp of a hero's level in its camp's table, or null without a row.</summary>
