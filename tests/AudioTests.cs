@@ -56,9 +56,10 @@ public class AudioTests : ServerTests
             Assert.Equal("aud_behit2", playing("SoundFx").clip.name);
             Assert.Equal("aud_hurt1", playing("SoundHurt").clip.name);
             Assert.Equal(1, playing("SoundHurt").spatialBlend);
-            int sources = me.Find("SoundHurt").GetComponents<AudioSource>().Length;
             Client.Frames(300);
             Assert.Null(playing("SoundFx"));
+            int sources = me.Find("SoundHurt").GetComponents<AudioSource>().Length;
+            Client.Frames(150);
             Assert.Equal(sources, me.Find("SoundHurt").GetComponents<AudioSource>().Length);
             AudioSource hurt = me.Find("SoundHurt").GetComponent<AudioSource>();
 

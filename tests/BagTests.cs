@@ -74,7 +74,10 @@ public class BagTests : ServerTests
         Assert.Null(Client.Find(Buffs + "Coin"));
         Assert.Null(Client.Find(Buffs + "Exp"));
         GameObject pro = Client.Find(Buffs + "Pro");
-        Assert.Equal("<color='#FFD31CFF'>+50%</color> 剩余3场", pro.GetComponent<MiniTipsManager>().miniTipsDataFunc(pro).dec);
+        PointerEventData press = EventSystem.SimulatePointerDown(pro, Vector2.zero);
+        Assert.True(Until(() => Client.Find("tipLayer/PanelMiniTip") != null), "the tip shows while pressed");
+        Assert.Contains(Client.Find("tipLayer/PanelMiniTip").GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == "<color='#FFD31CFF'>+50%</color> 剩余3场");
+        EventSystem.SimulatePointerUp(press, false);
         EventSystem.SimulateClick(Client.Find("popLayer/PanelMatchRoom/UnChange/btnBack"));
         Assert.True(Until(() => UIManager.IsOpen<PanelMain>()));
     }

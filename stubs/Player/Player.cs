@@ -1,7 +1,7 @@
 // Stand-in for the engine's player: opens the boot scene (a GameObject with the game's Driver
 // component), runs the frame loop paced at Application.targetFrameRate against the real clock,
 // shows the screen (the UI tree, then the immediate-mode GUI's controls under GUI/) as text and takes the user's input as commands, one a line, from a script file
-// or stdin: wait S, frames N, screen, click PATH, type PATH TEXT, drag PATH DX DY, key NAME,
+// or stdin: wait S, frames N, screen, click PATH, press PATH / release, type PATH TEXT, drag PATH DX DY, key NAME,
 // keyup NAME, touch X Y (a tap), touch F X Y / touch F up (finger F held, moved, lifted),
 // sdk switch / sdk logout (the SDK's own account window), quit. Of the active children that share
 // a name, the second and later are NAME#2, NAME#3... in a path, as screen prints them.
@@ -105,6 +105,17 @@ static class Player
                 Console.WriteLine("typed into " + (arg.StartsWith("GUI/") ? arg : p[0]));
                 break;
             }
+            case "press":
+                // Holds the pointer down on PATH (a tip that shows while pressed) until release.
+                s_pressed = EventSystem.SimulatePointerDown(Find(arg), Vector2.zero);
+                Frame();
+                Console.WriteLine("pressing " + arg);
+                break;
+            case "release":
+                EventSystem.SimulatePointerUp(s_pressed, false);
+                Frame();
+                Console.WriteLine("released");
+                break;
             case "drag":
             {
                 string[] p = arg.Split(' ');
@@ -158,6 +169,8 @@ static class Player
         }
         return true;
     }
+
+    static PointerEventData s_pressed = new PointerEventData(null);
 
     static GameObject Find(string path)
     {

@@ -83,10 +83,11 @@ namespace UnityEngine
         internal Component FindComponent(Type type) =>
             m_components.FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c));
 
-        // No scene or prefab files exist: a component that is looked up and missing is added.
+        // No scene or prefab files exist: an engine component that is looked up and missing is
+        // added. The game's own scripts are not: its code adds them (and sets them up) itself.
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => FindComponent(type) ?? AddIfPossible(type);
-        internal Component AddIfPossible(Type type) =>
+        internal Component AddIfPossible(Type type) => type.Assembly == typeof(GameObject).Assembly &&
             !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type) ? AddComponent(type) : null;
 
         public T[] GetComponents<T>() => m_components.Where(c => !c.m_destroyed && c is T).Cast<T>().ToArray();
