@@ -81,7 +81,7 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static void Box(Rect position, string text) { }
         public static bool Button(Rect position, string text) => Internal.IMGUI.Button(text);
-        public static void Label(Rect position, string text, GUIStyle style) { }
+        public static void Label(Rect position, string text, GUIStyle style) { Internal.IMGUI.Label(text); }
         public static void DragWindow(Rect position) { }
     }
 
