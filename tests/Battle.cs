@@ -39,7 +39,8 @@ class Battle
     }
 
     /// <summary>Recording on, InitGame, SetMyCtrlId(1), then one PlayerJoin per actor id; ctrl ids
-    /// from 1 and negative player ids, so every actor gets its AI tree unless human is set.</summary>
+    /// from 1 and negative player ids, so every actor gets its AI tree unless human is set; a human
+    /// is ready at once (ViewActor casts RemoveBornFixBuffSkillId once its actor is shown).</summary>
     public Battle(string rule, uint seed, int[] actors, bool human = false, string map = "1001")
     {
         Game.CallBack = (g, type, obj, p) => Log.Add(type + " " + Describe(obj));
@@ -58,6 +59,7 @@ class Battle
                 bw.Write((byte)skills.Length);
                 foreach (int s in skills) bw.Write(s);
             });
+            if (human) Click(ctrlId, ConfigMgr.FightMisc["RemoveBornFixBuffSkillId"].ValueInt);
         }
         Game.Update();
     }

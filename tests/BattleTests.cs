@@ -84,6 +84,16 @@ public class BattleTests
         Assert.False(gate.IsOpen);
         Assert.False(gate.CanUnlock());
 
+        // Unanswered, a repair QTE fails: the machine freezes and the survivor stiffens, held at it
+        // for RepairStiffTime (1 s) before he can walk off.
+        var from = machines[1].Areas[0].operatingPoint;
+        b.Place(s, machines[1].Areas[0]).Click(2, 10).Run(100, () => s.CurQTE != null && s.CurQTE.Active);
+        b.Run(30, () => machines[1].IsFreezeRepair());
+        int failed = b.Game.FrameCount;
+        b.Input(2).SetMove(-from.dir.x, -from.dir.z);
+        b.Run(20, () => s.CurAction == null).Input(2).SetMove(0, 0);
+        Assert.Equal(10, b.Game.FrameCount - failed);
+
         b.Place(s, machines[1].Areas[0]).Click(2, 10).Run(200, () => b.Game.UnlockGateAvailable);
         Assert.True(b.Game.UnlockGateAvailable);
         Assert.All(machines, m => Assert.Equal(FireworksMachineStatus.Repaired, m.Status));
@@ -171,9 +181,15 @@ public class BattleTests
         Assert.Equal(SurvivorStatus.Injured, s.Status);
         Assert.False(k.Catching);
         Assert.Equal(1, b.Count("ShakeOff P2"));
+        // The struggle stuns the killer for ShakeOffStunTime (2 s): held, then he walks.
+        int freed = b.Game.FrameCount;
+        V3 at = k.Pos;
+        b.Input(1).SetMove(1, 0);
+        b.Run(30, () => k.Pos != at).Input(1).SetMove(0, 0);
+        Assert.Equal(20, b.Game.FrameCount - freed);
 
         k.SetPos(new V3(s.Pos.x, 0, s.Pos.z + 1.5));
-        b.Run(25).Press(1, 4).Run(12).Click(1, 5).Run(14).Click(1, 7).Run(11);
+        b.Run(5).Press(1, 4).Run(12).Click(1, 5).Run(14).Click(1, 7).Run(11);
         Assert.Equal(SurvivorStatus.Fall, s.Status);
         Assert.Equal(1, b.Count("ActorBeDropDown P2"));
         k.SetPos(new V3(10, 0, 0));
@@ -194,7 +210,15 @@ public class BattleTests
         Assert.Equal(1, b.Count("ActorCrossWindow P2"));
         Assert.True((s.Pos - window.Areas[1].operatingPoint.pos).Magnitude() < 0.3, "landed on the far side");
 
-        b.Place(s, wood.Areas[0]).Click(2, 13).Run(10);
+        // Dropped on the killer close at its far side, the board stuns him for PutDownWoodStunTime
+        // (2 s): he is held, then walks on.
+        k.SetPos((wood.Pos + wood.Areas[1].operatingPoint.pos) / 2);
+        b.Place(s, wood.Areas[0]).Click(2, 13).Run(10, () => b.Count("WoodStun") > 0);
+        int stunned = b.Game.FrameCount;
+        V3 at = k.Pos;
+        b.Input(1).SetMove(0, 1);
+        b.Run(30, () => k.Pos != at).Input(1).SetMove(0, 0);
+        Assert.Equal(20, b.Game.FrameCount - stunned);
         Assert.Equal(BoardStatus.GroundDown, wood.Status);
         Assert.Equal(1, b.Count("WoodGroundDown Wood"));
 
@@ -205,9 +229,10 @@ public class BattleTests
         Assert.True((s.Pos - wood.Areas[1].operatingPoint.pos).Magnitude() < 0.3, "vaulted the board");
 
         // The killer faces what he works on: the board from the side the survivor left, then a
-        // machine the survivor has left part repaired (not an untouched one, nor while he repairs).
+        // machine the survivor has left part repaired (not an untouched one, nor while he repairs),
+        // once the pause after the board (BreakWoodAfterTime) is over.
         k.SetRotate(wood.Areas[0].operatingPoint.dir.x, 0, wood.Areas[0].operatingPoint.dir.z);
-        b.Place(k, wood.Areas[0]).Click(1, 15).Run(25);
+        b.Place(k, wood.Areas[0]).Click(1, 15).Run(35);
         Assert.Equal(BoardStatus.Destoryed, wood.Status);
         Assert.Equal(1, b.Count("WoodBreak Wood"));
 
@@ -219,7 +244,8 @@ public class BattleTests
         b.Place(s, machine.Areas[0]).Click(2, 10).Run(20).Click(1, 16).Run(1);
         Assert.Equal(FireworksMachineStatus.Repairing, machine.Status);
         b.Input(2).SetMove(-machine.Areas[0].operatingPoint.dir.x, -machine.Areas[0].operatingPoint.dir.z);
-        b.Run(5).Input(2).SetMove(0, 0);
+        // A QTE under way fails as he moves off, and its stiffness holds him a second first.
+        b.Run(15, () => machine.Status == FireworksMachineStatus.Normal).Input(2).SetMove(0, 0);
         Assert.Equal(FireworksMachineStatus.Normal, machine.Status);
         b.Click(1, 16).Run(25);
         Assert.Equal(FireworksMachineStatus.Broken, machine.Status);
@@ -255,6 +281,39 @@ public class BattleTests
         Assert.InRange(crouch, 0.3 * walk, 0.7 * walk);
         b.Click(2, 3).Run(1);
         Assert.Equal(SurvivorMoveState.Walk, s.MoveState);
+    }
+
+    [Fact]
+    public void AChasingKillerReachesAPursuitStageAndSpeedsUpThenDropsBackOutOfSight()
+    {
+        var b = new Battle("Classic_1", 1, new[] { Killer, Surv }, human: true);
+        var k = b.Killer;
+        var s = b.Survivor(0);
+        FaceKiller(b, s);
+        V3 start = k.Pos;
+        // Ten frames of a sideways step from his place, the survivor kept in sight ahead.
+        Func<double> stride = () =>
+        {
+            k.SetPos(start);
+            b.Input(1).SetMove(1, 0);
+            b.Run(10);
+            b.Input(1).SetMove(0, 0);
+            double covered = (k.Pos - start).Magnitude();
+            k.SetPos(start);
+            return covered;
+        };
+        Func<int, bool> inStage = stage => k.BuffList.Any(buff => buff.Cfg.Id == ConfigMgr.GetTextCfg<ConfigKillerPursuitBuff>()[stage].BuffID);
+
+        double walk = stride();
+        b.Run(100, () => inStage(1));
+        Assert.True(inStage(1), "the first stage after its pursuit time");
+        double chase = stride();
+        Assert.True(chase > 1.05 * walk, "faster: " + chase + " vs " + walk);
+
+        s.SetPos(new V3(10, 0, 10));
+        b.Run(100, () => !inStage(1));
+        Assert.False(inStage(1));
+        Assert.Equal(walk, stride(), 3);
     }
 
     [Fact]

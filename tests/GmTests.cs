@@ -97,6 +97,8 @@ public class GmTests : ServerTests, IDisposable
         Gui(Win + "2001");
         Gui(StartSingle);
         Assert.True(Client.RunUntil(() => Driver.singleton.mViewGame?.MyViewActor?.Body != null));
+        // The hold at the start lasts until the view's ready cast, once the entrance has played.
+        Assert.True(Client.RunUntil(() => Driver.singleton.mViewGame.MyViewActor.Actor.CanMove));
         V3 born = Driver.singleton.mViewGame.MyViewActor.Actor.Pos;
         Input.SetKey(KeyCode.W, true);
         Client.Frames(30);

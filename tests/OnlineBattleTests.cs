@@ -377,6 +377,9 @@ public class OnlineBattleTests : ServerTests
         {
             Assert.True(Until(() => { a.Run(1); b.Run(1); return a.Game.FrameCount == 1 && b.Game.FrameCount == 1; }));
             V3 killer = a.Game.Killers[0].Pos, survivor = a.Game.Survivors[0].Pos;
+            // Each is ready at once, as its view's ready cast lifts the hold at the start.
+            a.Op.SkillButton(ConfigMgr.FightMisc["RemoveBornFixBuffSkillId"].ValueInt);
+            b.Op.SkillButton(ConfigMgr.FightMisc["RemoveBornFixBuffSkillId"].ValueInt);
             a.Op.SetMove(1, 0);
             b.Op.SetMove(0, 1);
             Assert.True(Until(() => { a.Run(60); b.Run(60); return a.Game.FrameCount == 60 && b.Game.FrameCount == 60; }), "both run 60 frames");
