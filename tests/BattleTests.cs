@@ -20,6 +20,17 @@ public class BattleTests
         b.Killer.SetRotate(0, 0, -1);
     }
 
+    /// <summary>The frames from now until the killer, his stick held at (x, z), leaves his place
+    /// (at most 30).</summary>
+    static int FramesUntilTheKillerMoves(Battle b, double x, double z)
+    {
+        int from = b.Game.FrameCount;
+        V3 at = b.Killer.Pos;
+        b.Input(1).SetMove(x, z);
+        b.Run(30, () => b.Killer.Pos != at).Input(1).SetMove(0, 0);
+        return b.Game.FrameCount - from;
+    }
+
     [Fact]
     public void ClassicBotMatchEndsWithAResultAfterBothSidesPlayed()
     {
@@ -182,11 +193,7 @@ public class BattleTests
         Assert.False(k.Catching);
         Assert.Equal(1, b.Count("ShakeOff P2"));
         // The struggle stuns the killer for ShakeOffStunTime (2 s): held, then he walks.
-        int freed = b.Game.FrameCount;
-        V3 at = k.Pos;
-        b.Input(1).SetMove(1, 0);
-        b.Run(30, () => k.Pos != at).Input(1).SetMove(0, 0);
-        Assert.Equal(20, b.Game.FrameCount - freed);
+        Assert.Equal(20, FramesUntilTheKillerMoves(b, 1, 0));
 
         k.SetPos(new V3(s.Pos.x, 0, s.Pos.z + 1.5));
         b.Run(5).Press(1, 4).Run(12).Click(1, 5).Run(14).Click(1, 7).Run(11);
@@ -214,11 +221,7 @@ public class BattleTests
         // (2 s): he is held, then walks on.
         k.SetPos((wood.Pos + wood.Areas[1].operatingPoint.pos) / 2);
         b.Place(s, wood.Areas[0]).Click(2, 13).Run(10, () => b.Count("WoodStun") > 0);
-        int stunned = b.Game.FrameCount;
-        V3 at = k.Pos;
-        b.Input(1).SetMove(0, 1);
-        b.Run(30, () => k.Pos != at).Input(1).SetMove(0, 0);
-        Assert.Equal(20, b.Game.FrameCount - stunned);
+        Assert.Equal(20, FramesUntilTheKillerMoves(b, 0, 1));
         Assert.Equal(BoardStatus.GroundDown, wood.Status);
         Assert.Equal(1, b.Count("WoodGroundDown Wood"));
 

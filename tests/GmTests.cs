@@ -14,13 +14,6 @@ public class GmTests : ServerTests, IDisposable
 {
     const string Win = "GM 面板/";
 
-    /// <summary>Clicks the GM panel's control at path and draws the next frame.</summary>
-    static void Gui(string path)
-    {
-        IMGUI.Click("GUI/" + path);
-        Client.Frames(2);
-    }
-
     /// <summary>The panel goes with the test: the next account gets its own, and the UI its input.</summary>
     public new void Dispose()
     {

@@ -22,12 +22,6 @@ public class OnlineBattleTests : ServerTests
         GameObject.Find("EventSystem").GetComponent<EventSystem>().enabled = true;
     }
 
-    static void Gui(string path)
-    {
-        IMGUI.Click("GUI/" + path);
-        Client.Frames(2);
-    }
-
     // A GM account's net test game from the GM panel (host "" and port 0) reaches the battle
     // server at the server list's address; the relay starts the room's fight, the views and the
     // first person camera come up, and W (the keyboard plays while the GM panel is on) moves the

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Internal;
 using Logic;
 using Xunit;
 
@@ -12,8 +11,6 @@ using Xunit;
 public class QteWatchTests : ServerTests
 {
     static bool RunUntilLong(Func<bool> done) { for (int i = 0; i < 5 && !done(); i++) Client.RunUntil(done); return done(); }
-
-    static void Gui(string path) { IMGUI.Click("GUI/" + path); Client.Frames(2); }
 
     // A repair rolls its ConfigQuickTimeEvent row; the trigger opens PanelQTE, a tap on its button
     // while the mark is in the ring casts the success skill and the logic counts it and adds

@@ -40,6 +40,13 @@ public abstract class ServerTests : IDisposable
         Until(() => Client.Find(Login + "btnLogin") != null);
     }
 
+    /// <summary>Clicks the GM panel's control at path and draws the next frame.</summary>
+    protected static void Gui(string path)
+    {
+        UnityEngine.Internal.IMGUI.Click("GUI/" + path);
+        Client.Frames(2);
+    }
+
     /// <summary>A GM account's panel goes with its test: the next account gets its own, and the UI
     /// gets its input and the normal speed back.</summary>
     protected static void CloseGmPanel()
