@@ -36,7 +36,7 @@ public class BattleTests
     {
         // The rule the tutorial starts a map with: its first in MapList.
         string rule = ConfigMgr.GetTextCfg<ConfigMapList>()["1001"].GameRule[0];
-        var b = new Battle(rule, 1, new[] { Killer, Surv, Surv, Surv, Surv }).Run(3000);
+        var b = new Battle(rule, 10, new[] { Killer, Surv, Surv, Surv, Surv }).Run(3000);
 
         Assert.IsType<GameClassic>(b.Game.CurGameMode);
         Assert.False(b.Game.IsRunning);
@@ -48,6 +48,8 @@ public class BattleTests
         Assert.True(b.Count("ActorBeHit") >= 2);
         Assert.Equal(1, b.Count("ActorCatch P1"));
         Assert.Equal(1, b.Count("ActorBeHook Launcher"));
+        // The bots answer their repair QTEs by their tree's success rate: some hit, some miss.
+        Assert.InRange(b.Game.Survivors.Sum(s => s.QteSuccessNum), 1, b.Game.Survivors.Sum(s => s.QteNum) - 1);
         var escaped = b.Game.Survivors.Where(s => s.Status == SurvivorStatus.Escaped).ToList();
         Assert.Equal(3, escaped.Count);
         Assert.Single(b.Game.Survivors, s => s.Status == SurvivorStatus.Dead);
