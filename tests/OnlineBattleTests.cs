@@ -134,6 +134,7 @@ public class OnlineBattleTests : ServerTests
     // bar; a settle sent again is not paid. The role's coin and exp cards (+50%) raise both, and
     // the match counts on them: the coin card has one match left, the used up exp card goes. The
     // match is ranked: the loss takes from the survivor grade, and Return first shows the rank score.
+    // The settle ends the role's match: its next match starts at once.
     [Fact]
     public void ASettlesRewardsReachTheRoleOnce()
     {
@@ -207,6 +208,12 @@ public class OnlineBattleTests : ServerTests
             Assert.Equal("-" + ServerData.RankLoseScore, Client.Text("tipLayer/PanelRankMatchScore/scoreObj/allScoreTxt"));
             EventSystem.SimulateClick(Client.Find("popLayer/PanelBalance/Top/btnReturn"));
             AssertHall();
+
+            Click("contentLayer/PanelMain/mid/Battle");
+            Click("popLayer/PanelSelectCamp/UnChange/btnSurvivor");
+            Click("popLayer/PanelMatchRoom/bg/btnStartMatch");
+            Assert.True(Until(() => UIManager.IsOpen<PanelQuickMatch>()), "the queue opens");
+            Assert.False(TipShown("已在比赛中"));
         }
         finally
         {

@@ -3,7 +3,8 @@
 // (toc_player_enter_battle with the relay's address and the role's token), takes the frame rate
 // the client reports, pays a match's result once when the client settles it (coins and experience
 // by win or loss, raised by the role's boost cards, applied to the role; a ranked match's grade
-// through toc_rank_result), and ends the match when the relay ends its fight.
+// through toc_rank_result) and ends the role's match with it, and ends the match for the others
+// when the relay ends its fight.
 using System.Collections.Generic;
 using System.Linq;
 using Logic;
@@ -66,7 +67,8 @@ public partial class Game
     /// <summary>The client's result of its match, paid once: coins, experience and the hero's
     /// mastery by win or loss (ServerData), each raised by the ratio of the role's buffs in force
     /// (the match counts on them), levels by ConfigRoleLevel's NeedExp and the hero's by
-    /// ConfigLevelSurvivor/ConfigLevelKiller; the match counts in the career and the missions.</summary>
+    /// ConfigLevelSurvivor/ConfigLevelKiller; the match counts in the career and the missions, and
+    /// the role is out of it (its next start_match is taken, no rejoin is offered).</summary>
     void Settle(Session s, Role r, tos_fight_settle m)
     {
         Fight fight = r.Fight;
@@ -110,6 +112,7 @@ public partial class Game
         CountBuffs(r);
         if (r.Match != null && r.Match.MatchType == "rank")
             RankScore(r, r.Match, m.heroid, win);
+        r.Match = null;
         int camp = ConfigMgr.GetTextCfg<ConfigActor>()[m.heroid].Camp;
         AddCareer(r, camp, m.behavior_score);
         MissionProgress(r, "finish_match", 1, camp: camp);
