@@ -15,7 +15,8 @@ public class QteWatchTests : ServerTests
     // A repair rolls its ConfigQuickTimeEvent row; the trigger opens PanelQTE, a tap on its button
     // while the mark is in the ring casts the success skill and the logic counts it and adds
     // progress; the GM's QTE成功 answers the next one through the same row; an unanswered QTE
-    // fails, which breaks the repair and freezes the machine.
+    // fails, which breaks the repair, freezes the machine and stiffens the survivor, shown in the
+    // HUD's buff list while it lasts.
     [Fact]
     public void ARepairQteOpensThePanelAndItsHitOrMissReachesTheLogic()
     {
@@ -60,6 +61,10 @@ public class QteWatchTests : ServerTests
             Assert.True(RunUntilLong(() => me.CurQTE?.Active == true), "third");
             Assert.True(Client.RunUntil(() => machine.IsFreezeRepair()), "frozen");
             Assert.Equal(2, me.QteSuccessNum);
+            Func<bool> stiffShown = () => Client.Find("contentLayer/PanelBattle/BuffList").GetComponentsInChildren<UnityEngine.UI.Text>()
+                .Any(t => t.text == ConfigMgr.GetTextCfg<ConfigBuff>()[4].BuffDescribe);
+            Assert.True(Client.RunUntil(stiffShown), "the stiffness shows in the buff list");
+            Assert.True(Client.RunUntil(() => !stiffShown()), "and leaves when it ends");
         }
         finally
         {
