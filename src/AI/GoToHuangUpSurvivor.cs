@@ -9,7 +9,6 @@ namespace AI
     [BehaviorNodeAttr(BehaviorNodeOwner.All, "去附近上钩的逃生者位置", "去附近上钩的逃生者位置")]
     class GoToHuangUpSurvivor : Action
     {
-        Survivor mSurvivor;
         [DoubleFieldAttr("距离", "米", 0, 100, 0.01f, 2, "m")]
         double Radius = 0;
 
@@ -20,7 +19,8 @@ namespace AI
         public override void Initialize(WorkingData data)
         {
             base.Initialize(data);
-            this.mSurvivor = null;
+            var ctx = GetContext<GoToHuangUpSurvivorContext>(data);
+            ctx.Survivor = null;
             // -1 is passed where the sector angle sits, with the bot's facing; the first result is
             // used as is.
             var ss = data.Owner.Game.Physics.GetSectorSurvivors(data.Owner.Pos, data.Owner.CurDir, -1, Radius, SurvivorStatus.HangUp);
@@ -28,13 +28,13 @@ namespace AI
             {
                 return;
             }
-            mSurvivor = ss[0];
-            data.Owner.AutoPath(mSurvivor.Pos, 0.5);
+            ctx.Survivor = ss[0];
+            data.Owner.AutoPath(ctx.Survivor.Pos, 0.5);
         }
 
         public override BehaviorStatus Update(WorkingData data)
         {
-            if (mSurvivor == null)
+            if (GetContext<GoToHuangUpSurvivorContext>(data).Survivor == null)
             {
                 return BehaviorStatus.Failure;
             }
@@ -48,6 +48,16 @@ namespace AI
             }
 
             return BehaviorStatus.Running;
+        }
+
+        public override BehaviorContext GetContext(WorkingData workingData)
+        {
+            return workingData.GetContext<GoToHuangUpSurvivorContext>(mUniqueKey);
+        }
+
+        class GoToHuangUpSurvivorContext : BehaviorContext
+        {
+            public Survivor Survivor;
         }
     }
 }

@@ -9,7 +9,6 @@ namespace AI
     [BehaviorNodeAttr(BehaviorNodeOwner.All, "去附近受伤的逃生者位置", "去附近受伤的逃生者位置")]
     class GoToInjuredSurvivor : Action
     {
-        Survivor mSurvivor;
         [DoubleFieldAttr("距离", "米", 0, 100, 0.01f, 2, "m")]
         double Radius = 0;
 
@@ -20,21 +19,22 @@ namespace AI
         public override void Initialize(WorkingData data)
         {
             base.Initialize(data);
-            this.mSurvivor = null;
+            var ctx = GetContext<GoToInjuredSurvivorContext>(data);
+            ctx.Survivor = null;
             // The bot's facing and -1 go to the query; only injured survivors match.
             var ss = data.Owner.Game.Physics.GetSectorSurvivors(data.Owner.Pos, data.Owner.CurDir, -1, Radius, SurvivorStatus.Injured);
             if (ss.Count == 0)
             {
                 return;
             }
-            mSurvivor = ss[0];
+            ctx.Survivor = ss[0];
 
-            data.Owner.AutoPath(mSurvivor.Pos, 0.2);
+            data.Owner.AutoPath(ctx.Survivor.Pos, 0.2);
         }
 
         public override BehaviorStatus Update(WorkingData data)
         {
-            if (mSurvivor == null)
+            if (GetContext<GoToInjuredSurvivorContext>(data).Survivor == null)
             {
                 return BehaviorStatus.Failure;
             }
@@ -48,6 +48,16 @@ namespace AI
             }
 
             return BehaviorStatus.Running;
+        }
+
+        public override BehaviorContext GetContext(WorkingData workingData)
+        {
+            return workingData.GetContext<GoToInjuredSurvivorContext>(mUniqueKey);
+        }
+
+        class GoToInjuredSurvivorContext : BehaviorContext
+        {
+            public Survivor Survivor;
         }
     }
 }

@@ -12,12 +12,6 @@ namespace AI
         [BoolFieldAttr("需要交互", "一定会停在物品的交互区内，便于后续的交互操作")]
         bool NeedOperate = false;
 
-        /// <summary>
-        /// Kept on the node, not in a per-owner context, so all owners sharing this node share the
-        /// target.
-        /// </summary>
-        MapObj TargetObj = null;
-
         public override void InitByCDict(CDict dict)
         {
             this.NeedOperate = dict.Bool("NeedOperate");
@@ -26,7 +20,8 @@ namespace AI
         public override void Initialize(WorkingData data)
         {
             base.Initialize(data);
-            TargetObj = null;
+            var ctx = GetContext<GoToNearbyLauncherContext>(data);
+            ctx.TargetObj = null;
             double mindistance = double.MaxValue;
             List<MapObj> findsceneitems = data.Owner.Game.Physics.GetSceneItemsAround<Launcher>(V3.Zero, 9999999);
             for (int i = 0; i < findsceneitems.Count; i++)
@@ -39,19 +34,19 @@ namespace AI
                     if (mindistance >= distance)
                     {
                         mindistance = distance;
-                        TargetObj = fm;
+                        ctx.TargetObj = fm;
                     }
                 }
             }
-            if (TargetObj == null) return;
+            if (ctx.TargetObj == null) return;
             // Radius 0 with NeedOperate so the bot reaches the interaction area; otherwise stop
             // within 0.5 m.
-            data.Owner.AutoPath(TargetObj.Pos, NeedOperate? 0 : 0.5f);
+            data.Owner.AutoPath(ctx.TargetObj.Pos, NeedOperate? 0 : 0.5f);
         }
 
         public override BehaviorStatus Update(WorkingData data)
         {
-            if(TargetObj == null)
+            if(GetContext<GoToNearbyLauncherContext>(data).TargetObj == null)
             {
                 return BehaviorStatus.Failure;
             }
@@ -84,7 +79,20 @@ namespace AI
         public override void Terminate(WorkingData data, BehaviorStatus status)
         {
             base.Terminate(data, status);
-            TargetObj = null;
+            GetContext<GoToNearbyLauncherContext>(data).TargetObj = null;
+        }
+
+        public override BehaviorContext GetContext(WorkingData workingData)
+        {
+            return workingData.GetContext<GoToNearbyLauncherContext>(mUniqueKey);
+        }
+
+        /// <summary>
+        /// Kept per owner, so each owner sharing this node keeps its own target.
+        /// </summary>
+        class GoToNearbyLauncherContext : BehaviorContext
+        {
+            public MapObj TargetObj = null;
         }
     }
 }

@@ -17,8 +17,6 @@ namespace AI
         [BoolFieldAttr("需要翻窗", "寻路过程中自动翻窗翻木板等")]
         bool NeedAutoAction = false;
 
-        int mStartFrame = 0;
-
         /// <summary>
         /// Reads the values the editor attributes above declare; TargetType is parsed by enum name,
         /// so an unknown name throws here.
@@ -80,7 +78,7 @@ namespace AI
             data.Owner.AutoPath(ctx.TargetObj.Pos, NeedOperate? 0 : AutoMoveCheckRadius);
 
             // Start frame for the 20-frame retarget interval used in Update.
-            this.mStartFrame = data.Owner.Game.FrameCount;
+            ctx.StartFrame = data.Owner.Game.FrameCount;
         }
 
         public override BehaviorStatus Update(WorkingData data)
@@ -114,11 +112,11 @@ namespace AI
 
 				// At most once every 20 frames, and only within 5 m (squared distance 25), repath
 				// to a random interaction point on the target.
-				if (data.Owner.Game.FrameCount > mStartFrame + 20)
+				if (data.Owner.Game.FrameCount > ctx.StartFrame + 20)
 				{
                     if (data.Owner.Pos.DistanceSquare(ctx.TargetObj.Pos) < 25)
                     {
-                        this.mStartFrame = data.Owner.Game.FrameCount;
+                        ctx.StartFrame = data.Owner.Game.FrameCount;
                         OperatingArea operatingArea = data.Owner.Game.Rand<OperatingArea>(ctx.TargetObj.Areas);
                         data.Owner.AutoPath(operatingArea.operatingPoint.pos, 0);
                     }
@@ -192,6 +190,7 @@ namespace AI
         class SearchForSceneItemContext : BehaviorContext
         {
             public MapObj TargetObj;
+            public int StartFrame;
         }
     }
 }
