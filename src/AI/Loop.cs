@@ -43,19 +43,18 @@ namespace AI
 
 		public override BehaviorStatus Update(WorkingData data) {
 			BehaviorStatus status = mChildren[0].Update(data);
-			if (status == BehaviorStatus.Failure) {
+			if (status == BehaviorStatus.Failure || status == BehaviorStatus.Running) {
 				return status;
 			}		
 
 			var ctx = GetContext<LoopContext>(data);
-			// The count goes up only for non-failure results. With TotalTimes 3, the third Success
-			// or Running result is returned as is.
+			// The count goes up only for Success results. With TotalTimes 3, the third Success
+			// result is returned as is.
 			if(++ctx.LoopTimes >= mTotalTimes)
 			{
 				return status;
 			}
-			// The child is terminated between passes so the next Update starts it fresh, even
-			// after a Running result.
+			// The child is terminated between passes so the next Update starts it fresh.
 			mChildren[0].Terminate(data, status);
 			return BehaviorStatus.Running;
 		}
