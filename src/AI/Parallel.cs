@@ -143,7 +143,7 @@ namespace AI
 			// Failure. With no runnable child, Failure comes back.
 			var status = BehaviorStatus.Failure;
 			foreach (var kv in ctx.ChildrenStatus) {
-				if (status == BehaviorStatus.Failure) {
+				if (status == BehaviorStatus.Failure || kv.Value == BehaviorStatus.Running) {
 					status = kv.Value;
 				}
 
