@@ -114,7 +114,7 @@ public class AchievementDataMananger
             list = singleton.commonAchievementPointStatuses;
         }
 
-        for (int i = 0; i < list.Length; i++)
+        for (int i = 0; list != null && i < list.Length; i++)
         {
             if (list[i].id == id)
             {
@@ -142,7 +142,7 @@ public class AchievementDataMananger
             list = singleton.commonAchievementPointStatuses;
         }
 
-        for (int i = 0; i < list.Length; i++)
+        for (int i = 0; list != null && i < list.Length; i++)
         {
             if (list[i].id == id)
             {
