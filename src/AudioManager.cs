@@ -124,11 +124,12 @@ public class AudioManager
             oldSource.volume = (1.0f - m_fadeValue) * m_musicVolume;
             curSource.volume = m_fadeValue * m_musicVolume;
             m_fadeValue += Time.deltaTime * 0.8f;
-            // Only past 1.0 does the fade end; the last frame writes volumes from the value before
-            // this step.
+            // Only past 1.0 does the fade end; the last frame then sets the new source to the full
+            // music volume.
             if (m_fadeValue > 1.0f)
             {
                 m_isBgCrossFading = false;
+                curSource.volume = m_musicVolume;
                 oldSource.Stop();
             }
         }

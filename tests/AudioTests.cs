@@ -24,6 +24,7 @@ public class AudioTests : ServerTests
         AudioSource playing = Music.Single(s => s.isPlaying);
         Assert.Equal("aud_bghall2", playing.clip.name);
         Assert.True(AudioManager.IsBGMPlaying());
+        Assert.True(Client.RunUntil(() => playing.volume == AudioManager.MusicVolume), "the crossfade ends at the music volume");
 
         EventSystem.SimulateClick(Client.Find("rootLayer/PanelHall/UnChange/gridGo/btnGroup/btnSetting"));
         Assert.True(Until(() => Client.Find("popLayer/PanelSetting/bg/Volumn/Slider") != null));
