@@ -113,7 +113,15 @@ public class AudioSourceWrap : MonoBehaviour
             mainAudioSource.loop = loop;
             mainAudioSource.volume = volume * SoundManager.TotalVolume;
 
-            mainAudioSource.PlayOneShot(clip, volumeScale);
+            if (loop)
+            {
+                mainAudioSource.volume *= volumeScale;
+                mainAudioSource.Play();
+            }
+            else
+            {
+                mainAudioSource.PlayOneShot(clip, volumeScale);
+            }
         }
     }
 

@@ -79,7 +79,15 @@ public class MixAudioSourceWrap : AudioSourceWrap
             item.audioSource.loop = loop;
             item.audioSource.volume = volume * SoundManager.TotalVolume;
 
-            item.audioSource.PlayOneShot(clip, volumeScale);
+            if (loop)
+            {
+                item.audioSource.volume *= volumeScale;
+                item.audioSource.Play();
+            }
+            else
+            {
+                item.audioSource.PlayOneShot(clip, volumeScale);
+            }
         }
     }
 
