@@ -103,8 +103,7 @@ public class BaiduVoiceProxy
                 request.Proxy = objName;
             }
 
-            // Only WebException is caught. File or JSON errors end the delegate with the state
-            // left mid-way, and EndInvoke rethrows the exception on the callback thread.
+            // Web, file or JSON errors end the delegate with the state set to Failure.
             mState = RecognitionState.LoadingFile;
 
             var info = new FileInfo(mFilePath);
@@ -201,6 +200,11 @@ public class BaiduVoiceProxy
         {
             mState = RecognitionState.Failure;
             mMsg = ex.Status.ToString();
+        }
+        catch (Exception ex)
+        {
+            mState = RecognitionState.Failure;
+            mMsg = ex.Message;
         }
     }
 
