@@ -20,11 +20,11 @@ public class BgSoundService : ISoundService
         {
             if (m_Playable != value)
             {
-                m_Playable = value;
-                if (!m_Playable)
+                if (!value)
                 {
                     Stop();
                 }
+                m_Playable = value;
             }
         }
     }
@@ -126,8 +126,9 @@ public class BgSoundService : ISoundService
                 {
                     string clipName = audioTask.clipName;
                     // If the clip is not cached yet, it is loaded here and played when the load
-                    // completes. The queue is not advanced meanwhile, because the source is still
-                    // not playing.
+                    // completes. The queue is not advanced meanwhile, because sequence checking
+                    // is paused until the load completes.
+                    m_CheckSequencePlay = false;
                     ResourceManager.LoadAudio(StringMapping.GetSoundFxPath(clipName), delegate (AudioClip clip)
                     {
                         // A second load of the same name may finish first, so the cache is checked
@@ -139,9 +140,9 @@ public class BgSoundService : ISoundService
 
                         if (m_Playable && clip != null)
                         {
-                            m_CheckSequencePlay = true;
                             m_AudioSourceWrap.Play(clip, audioTask.playVersion, true, audioTask.loop, audioTask.volume);
                         }
+                        m_CheckSequencePlay = true;
                     });
                 }
 
@@ -214,6 +215,10 @@ public class BgSoundService : ISoundService
         if (audioTaskQueue.Count > 0)
         {
             AudioTask firstAudioTask = audioTaskQueue.Dequeue();
+            if (audioTaskQueue.Count > 0)
+            {
+                firstAudioTask.loop = false;
+            }
             VTAudioSourceWrap audioSourceWrap = GetIdleAudioSourceWrap();
             int version = ++audioSourceWrap.version;
 
