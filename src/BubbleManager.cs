@@ -169,7 +169,7 @@ class BubbleManager
         txt.alignment = TextAnchor.MiddleCenter;
 
         // This final offset replaces the zero anchored position set above.
-        rect.localPosition = new Vector3(-10, -10, 0);
+        rect.anchoredPosition = new Vector2(-10, -10);
 
         return txt;
     }
