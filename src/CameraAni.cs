@@ -44,7 +44,7 @@ class CameraAni : MonoBehaviour
 
     void LateUpdate()
     {
-        if (!string.IsNullOrEmpty(mAnimName) && mPlaying)
+        if (!string.IsNullOrEmpty(mAnimName) && mPlaying && mAnim.isPlaying)
         {
             // Runs after the Animation has written the pose each frame. It mirrors the animated
             // rotation: yaw turned by 180 degrees, pitch and roll negated.
