@@ -796,9 +796,8 @@ public class ConfigBase<TConfigLine> : ScriptableObject, IConfig where TConfigLi
 		}
 		else if (type.BaseType == TYPE_ENUM)
 		{
-			// Enum names are written in uppercase. Because Enum.Parse here is case-sensitive, they
-			// reload only when the members are spelled in uppercase.
-			result = value.ToString().ToUpper();
+			// Enum names are written as declared, so the case-sensitive Enum.Parse reads them back.
+			result = value.ToString();
 		}
 		else if (type == TYPE_VECTOR2)
 		{
@@ -893,7 +892,19 @@ public class ConfigBase<TConfigLine> : ScriptableObject, IConfig where TConfigLi
 		for (int i = 0; i < values.Length; i++)
 		{
 			string val;
-			code = AntiParseValue(eleType, values.GetValue(i), out  val);
+			if (eleType.IsArray)
+			{
+				// Inner arrays are joined with "#", the separator ParseArray splits them on.
+				code = AntiParseArray(eleType.GetElementType(), (Array)values.GetValue(i), out val);
+				if (val != null)
+				{
+					val = val.Replace(SPLIT_ARRAY, SPLIT_SUB_ARRAY);
+				}
+			}
+			else
+			{
+				code = AntiParseValue(eleType, values.GetValue(i), out  val);
+			}
 			if (code != ERROR_CODE_SUCCESS)
 			{
 				break;
