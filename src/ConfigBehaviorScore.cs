@@ -46,11 +46,12 @@ class ConfigBehaviorScore : ConfigTextKey<ConfigBehaviorScoreLine, int>
         {
             ConfigBehaviorScoreLine line = All[i];
             Dictionary<BehaviourScore, BehaviourScore> triggerDic;
-            // An empty GameType cell leaves a null string, which Dictionary rejects as a key.
-            if (!mAllTriggerId2RealIdDic.TryGetValue(line.GameType, out triggerDic))
+            // An empty GameType cell leaves a null string, which Dictionary rejects as a key, so it is keyed as "".
+            string gameType = line.GameType ?? string.Empty;
+            if (!mAllTriggerId2RealIdDic.TryGetValue(gameType, out triggerDic))
             {
                 triggerDic = new Dictionary<BehaviourScore, BehaviourScore>();
-                mAllTriggerId2RealIdDic[line.GameType] = triggerDic;
+                mAllTriggerId2RealIdDic[gameType] = triggerDic;
             }
             triggerDic[line.TriggerId] = line.Id;
         }
