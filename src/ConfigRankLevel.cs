@@ -39,6 +39,10 @@ class ConfigRankLevel : ConfigTextKey<ConfigRankLevelLine, int>
         ConfigRankLevelLine line = null;
         if (TryGet(id, out line))
         {
+            if (line != null && line.UpNeedScore == 0)
+            {
+                UpdateRankLevelData();
+            }
             return line;
         }
         if (LogicUtil.IsShowLog)
