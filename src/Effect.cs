@@ -216,6 +216,8 @@ public class Effect
         ret.mCompleteParam = completeParam;
         ret.mOnLoadedCallBack = onLoadedCallBack;
         ret.mOnLoadedParam = onLoadedParam;
+        ret.mDestroy = false;
+        ret.mHide = false;
         ret.mEffectName = name;
         ret.mParentTran = parent;
         if (string.IsNullOrEmpty(name))
@@ -366,7 +368,7 @@ public class Effect
     public void Recycle()
     {
         // Marks the Effect as destroyed so a load still in progress does nothing. A later
-        // ShowEffect from the pool does not clear this flag.
+        // ShowEffect from the pool clears this flag.
         mDestroy = true;
         if (mTimerUid > 0)
         {
