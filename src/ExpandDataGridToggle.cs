@@ -183,13 +183,15 @@ public class ExpandDataGridToggle : MonoBehaviour
 
         Reset();
 
-        // Handlers are added again on every call, so repeated rebuilds can deliver more than one
-        // onTabClick per click if Get returns the same handler.
+        // Handlers are removed before being added on every call, so repeated rebuilds deliver one
+        // onTabClick per click.
         for (int i = 0; i < m_tgArr.Length; i++)
         {
             if (m_tgArr[i].name != m_tgFirst.name)
             {
-                UGUIClickHandler.Get(m_tgArr[i], true).onPointerClick += OnClickToggleArr;
+                var handler = UGUIClickHandler.Get(m_tgArr[i], true);
+                handler.onPointerClick -= OnClickToggleArr;
+                handler.onPointerClick += OnClickToggleArr;
             }
         }
     }
