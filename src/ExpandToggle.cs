@@ -115,9 +115,9 @@ public class ExpandToggle : MonoBehaviour
             {
                 if (m_tgArr[i].name != m_tgFirst.name)
                 {
-                    // Moving down stops once the next step would pass the recorded start y, so
-                    // each tab comes to rest within one step of its layout position.
-                    float _posY = m_rectTrans[i].anchoredPosition.y - m_speed;
+                    // Moving down is clamped at the recorded start y, so each tab comes to rest
+                    // at its layout position.
+                    float _posY = Mathf.Max(m_rectTrans[i].anchoredPosition.y - m_speed, m_OriginPos[i].y);
                     if (_posY >= m_OriginPos[i].y)
                     {
                         m_rectTrans[i].anchoredPosition = new Vector2(m_rectTrans[i].anchoredPosition.x, _posY);
@@ -142,9 +142,9 @@ public class ExpandToggle : MonoBehaviour
             {
                 if (m_tgArr[i].name != m_tgFirst.name)
                 {
-                    float _posY = m_rectTrans[i].anchoredPosition.y + m_speed;
-                    // Moving up is capped just below y = 0, the recorded folded position.
-                    if (_posY < m_MovedPos[i].y)
+                    float _posY = Mathf.Min(m_rectTrans[i].anchoredPosition.y + m_speed, m_MovedPos[i].y);
+                    // Moving up is clamped at y = 0, the recorded folded position.
+                    if (_posY <= m_MovedPos[i].y)
                     {
                         m_rectTrans[i].anchoredPosition = new Vector2(m_rectTrans[i].anchoredPosition.x, _posY);
                     }
