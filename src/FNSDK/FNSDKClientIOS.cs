@@ -20,27 +20,33 @@ namespace FNSDK
 
 		//基本上iOS上的回调都设置一个默认回调模式，不需要除了 setCallbackInitState 和 setCallbackLoginState 这两个回调其他的每个调用传递进去
 		[AOT.MonoPInvokeCallback(typeof(FNClientIOSCallBack))]
-		private void CallBackFunc(IntPtr param)
+		private static void CallBackFunc(IntPtr param)
 		{
 			// Callbacks are ignored until setInvoker has run. The native string is read as ANSI.
-			if(invoker != null)
+			FNInvoker current = sInvoker;
+			if(current != null)
 			{
 				string str = Marshal.PtrToStringAnsi(param);
-				invoker.onCallbackDefault(str);
+				current.onCallbackDefault(str);
 			}
 		}
 		//********************************
 
 		private FNInvoker invoker;
 
+		private static FNInvoker sInvoker;
+
+		private static readonly FNClientIOSCallBack sCallBack = CallBackFunc;
+
 		public void setInvoker(FNInvoker invoker)
 		{
 			this.invoker = invoker;
+			sInvoker = invoker;
 		}
 
 		public override string invoke(string apiName, string jsonStr)
 		{
-			IntPtr result = _nativeInvokeFNSDK(apiName, jsonStr, CallBackFunc);
+			IntPtr result = _nativeInvokeFNSDK(apiName, jsonStr, sCallBack);
 			// A null pointer from native code becomes a null string.
 			return Marshal.PtrToStringAnsi(result);
 		}
