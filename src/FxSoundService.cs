@@ -23,11 +23,11 @@ public class FxSoundService : ISoundService
         {
             if (m_Playable != value)
             {
-                m_Playable = value;
-                if (!m_Playable)
+                if (!value)
                 {
                     Stop();
                 }
+                m_Playable = value;
             }
         }
     }
@@ -48,8 +48,8 @@ public class FxSoundService : ISoundService
                 return;
             }
             m_Mute = value;
-            // Mute is pushed to the pooled sources and to the GameObject sources. Positional
-            // sources get the mute state only when they are created.
+            // Mute is pushed to the pooled sources, the GameObject sources and the positional
+            // sources.
             for (int i = 0; i < m_AudioSourceList.Count; i++)
             {
                 if (m_AudioSourceList[i] != null)
@@ -64,6 +64,14 @@ public class FxSoundService : ISoundService
                 if (audioSourceWrap != null)
                 {
                     audioSourceWrap.mute = m_Mute;
+                }
+            }
+
+            for (int i = 0; i < m_PosSourceWrapList.Count; i++)
+            {
+                if (m_PosSourceWrapList[i] != null)
+                {
+                    m_PosSourceWrapList[i].mute = m_Mute;
                 }
             }
         }

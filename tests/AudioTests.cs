@@ -64,9 +64,11 @@ public class AudioTests : ServerTests
             Assert.Equal(sources, me.Find("SoundHurt").GetComponents<AudioSource>().Length);
             AudioSource hurt = me.Find("SoundHurt").GetComponent<AudioSource>();
 
+            SoundManager.Instance.PlayFxSoundAtPos(me.position, "Battle/Common/aud_ballonBreak");
             survivor.SetDie();
             Assert.True(Client.RunUntil(() => UIManager.IsOpen<PanelBalance>()));
             Assert.True(hurt.mute);
+            Assert.True(GameObject.Find("/PosSound0").GetComponent<AudioSource>().mute, "a positional sound is muted too");
             Assert.False(AudioManager.IsBGMPlaying());
             Assert.True(Client.RunUntil(() => GameObject.Find("/AudioManager").GetComponents<AudioSource>().Any(s => !s.loop && s.isPlaying)), "the defeat one-shot plays");
         }
