@@ -137,6 +137,11 @@ public class GrowUpLevelItem : ItemRender
         GameDispatcher.RemoveEventListener("proxy_growup_mission_data_updated", UpdateStars);
     }
 
+    private void OnDestroy()
+    {
+        Destroy();
+    }
+
     private void OnClickGo(GameObject target, UnityEngine.EventSystems.PointerEventData eventData)
     {
         if (!isOpen)
