@@ -99,9 +99,9 @@ public class GrowUpMissionItem : ItemRender
             }
             else
             {
-                // This branch runs only when missionData is null, yet it reads
-                // missionData.m_configCount.
-                m_txtDesc.text = string.Format("{0}\n{1}/{2}", m_missionConf.Desc, 0, missionData.m_configCount);
+                // This branch runs only when missionData is null, so the count is taken
+                // from the config line.
+                m_txtDesc.text = string.Format("{0}\n{1}/{2}", m_missionConf.Desc, 0, m_missionConf.Count);
             }
         }
         m_missionData = missionData;
@@ -133,7 +133,7 @@ public class GrowUpMissionItem : ItemRender
     private void OnClickGainReward(GameObject target, UnityEngine.EventSystems.PointerEventData eventData)
     {
         // The claim is sent only for DONE, so clicks on an already claimed reward are ignored.
-        if (m_missionData.m_status == SyncMission.MISSION_STATE.DONE)
+        if (m_missionData != null && m_missionData.m_status == SyncMission.MISSION_STATE.DONE)
             PlayerMissionData.getMissionReward(m_missionData.m_iMissionId);
     }
 
@@ -142,7 +142,7 @@ public class GrowUpMissionItem : ItemRender
         string roomId = null;
 
         //跳转相关配置
-        ConfigMissionLine line = Logic.ConfigMgr.GetTextCfg<ConfigMission>().GetLine(m_missionData.m_iMissionId);
+        ConfigMissionLine line = m_missionConf;
         if (null == line)
         {
             return;
@@ -196,7 +196,7 @@ public class GrowUpMissionItem : ItemRender
     {
         bool flag = true;
         timeDis = int.MaxValue;
-        ConfigMissionLine line = Logic.ConfigMgr.GetTextCfg<ConfigMission>().GetLine(m_missionData.m_iMissionId);
+        ConfigMissionLine line = m_missionConf;
 
         content = "前往";
         if (null == line)
