@@ -14,13 +14,17 @@ internal class GuidePrefab : Guide
     }
 
     /// <summary>
-    /// Loading is asynchronous. If the step finished first, the result is ignored and no position
+    /// Loading is asynchronous. If the step finished first, the loaded object is destroyed and no position
     /// or rotation is applied.
     /// </summary>
     private void OnLoaded(GameObject go, uint crc)
     {
         if (mStatus == GuideStatus.Finish)
         {
+            if (go != null)
+            {
+                Object.Destroy(go);
+            }
             return;
         }
         mGo = go;
