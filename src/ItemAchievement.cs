@@ -49,11 +49,14 @@ public class ItemAchievement : ItemRender
         m_data = data as ConfigMissionLine;
         m_txtName.text = m_data.Name;
         syncMission = PlayerMissionData.singleton.GetMission(m_data.ID);
-        // No server record yet: shows zero progress and the mask, and leaves icon and badge as
-        // they were, since cells are reused.
+        // No server record yet: shows zero progress and the mask, and sets icon and badge for
+        // this line, since cells are reused.
         if (syncMission == null)
         {
             m_txtPro.text = string.Format("0/{0}", m_data.Count);
+            m_imgIcon.SetSprite(ResourceManager.LoadSprite("Achievement", m_data.Icon), "");
+            List<ConfigMissionLine> teamList = Logic.ConfigMgr.GetTextCfg<ConfigMission>().GetListByTypeAndGroupAndTeam((int)PlayerMissionData.MISSION_TYPE.ACHIEVEMENT, m_data.GroupId, m_data.TeamId);
+            m_imgBadge.SetSprite(ResourceManager.LoadSprite("Achievement", teamList.Count == 1 ? m_data.Badge : Math.Min(int.Parse(m_data.Badge) + 1,3).ToString()), "");
             m_imgBar.fillAmount = 0;
             m_goBubble.TrySetActive(false);
             m_imgDone.gameObject.TrySetActive(false);
