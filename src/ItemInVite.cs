@@ -44,6 +44,11 @@ internal class ItemInvite : ItemRender
         GameDispatcher.RemoveEventListener<int, long>("UI_TEAM_INVITE_RESULT", UpdateCd);
     }
 
+    private void OnDestroy()
+    {
+        Destroy();
+    }
+
     /// <summary>
     /// Only result code 2 for the friend shown in this row starts a 20-second cooldown on both
     /// buttons. Assumes OnSetData has already bound a FriendData.

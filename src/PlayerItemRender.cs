@@ -49,6 +49,11 @@ class PlayerItemRender : ItemRender
         GameDispatcher.AddEventListener<ChatRecord>("UI_NEW_CHAT_FIGHT_QUICK_MSG", NewQuickInputMsg);
     }
 
+    void OnDestroy()
+    {
+        GameDispatcher.RemoveEventListener<ChatRecord>("UI_NEW_CHAT_FIGHT_QUICK_MSG", NewQuickInputMsg);
+    }
+
     void Update()
     {
         if (m_cd >= 0)
