@@ -313,9 +313,9 @@ public class ItemMallHeroRender : ItemRender
 
             // Normalized spacing assumes the grid shows three tiles at once, so a scroll range of
             // 0..1 covers Length - 3 steps. Example: 7 items give perLen = 0.25, and item index 3
-            // is centred at horPos = 0.5. Exactly three items would divide by zero, which ScaleGo
-            // avoids by taking its own branch.
-            perLen = (1f) / (m_parentGrid.Data.Length - 3);
+            // is centred at horPos = 0.5. With three items or fewer the step count is held at one,
+            // and ScaleGo gives exactly three items its own branch.
+            perLen = (1f) / Mathf.Max(m_parentGrid.Data.Length - 3, 1);
             horPos = perLen * (index - 1);
 
             ScaleGo();

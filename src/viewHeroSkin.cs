@@ -506,11 +506,11 @@ public class viewHeroSkin : BasePanel
         reset = true;
         perdistances.Clear();
         // One snap position per real card (Count-2 of them), spread evenly over 0 to 1. For Count
-        // 4 this divides by 1 and gives one position at 0. For Count 3 it divides by 0, but the
-        // single i=0 entry still yields 0 in float arithmetic.
+        // 4 this divides by 1 and gives one position at 0. For Count 3 the divisor is held at one,
+        // so the single i=0 entry gives 0.
         for (var i = 0; i < mallList.Count - 2; i++)
         {
-            perdistances.Add((1.0f/(mallList.Count - 3))*i);
+            perdistances.Add((1.0f/UnityEngine.Mathf.Max(mallList.Count - 3, 1))*i);
         }
     }
 
