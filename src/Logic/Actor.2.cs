@@ -374,7 +374,8 @@ namespace Logic
                 ActorBuff buff = FindBuff(buffAddArray[i].BuffId);
                 if (buff == null)
                 {
-                    AddParamBuff(caster, buffAddArray[i]);
+                    if (enable)
+                        AddParamBuff(caster, buffAddArray[i]);
                 }
                 else
                 {
@@ -466,9 +467,9 @@ namespace Logic
                 {
                     if (node.Value.EndFrame >= buff.EndFrame)
                     {
-                        // This early return skips setting mBuffChanged; only the append at the
-                        // tail sets it.
+                        // Both the insert here and the append at the tail set mBuffChanged.
                         mBufferList.AddBefore(node, buff.Node);
+                        mBuffChanged = true;
                         return;
                     }
                 }
