@@ -8,6 +8,9 @@ namespace Logic
     /// </summary>
     internal partial class Actor : MapObj, IActor
     {
+        private bool mIdleCheckLast;
+        private int mIdleCheckBeginFrame;
+
         #region ctrl
         public abstract class CtrlBase
         {
@@ -97,19 +100,18 @@ namespace Logic
 
             // The idle start frame is recorded only on the change from not idle to idle, so
             // continuous idling keeps the first frame.
-            if(!mLastCheckIdle)
+            if(!owner.mIdleCheckLast)
             {
                 if(checkIdle)
                 {
-                    mBeginIdleFrame = owner.mGame.FrameCount;
+                    owner.mIdleCheckBeginFrame = owner.mGame.FrameCount;
                 }
             }
-            // mLastCheckIdle and mBeginIdleFrame are shared by every caller of this static check,
-            // not kept per actor.
-            mLastCheckIdle = checkIdle;
+            // The last idle state and the idle start frame are kept per actor.
+            owner.mIdleCheckLast = checkIdle;
             // Frames run at 10 per second: with Param1 = 3 and idling from frame 100, this returns
             // false until frame 130. A Param1 of 0 or less needs no minimum duration.
-            if(cfg.Param1>0&&cfg.Param1 * 10 + mBeginIdleFrame > owner.mGame.FrameCount)
+            if(cfg.Param1>0&&cfg.Param1 * 10 + owner.mIdleCheckBeginFrame > owner.mGame.FrameCount)
             {
                 return false;
             }

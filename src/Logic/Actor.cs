@@ -24,8 +24,6 @@ namespace Logic
         private static Dictionary<string, CheckFunc> msBuffCheck = new Dictionary<string, CheckFunc>();
         private static Dictionary<string, CastFunc<int>> msSkillClick = new Dictionary<string, CastFunc<int>>();
         private static Dictionary<string, CastFunc<bool>> msSkillPress = new Dictionary<string, CastFunc<bool>>();
-        private static double mBeginIdleFrame;
-        private static bool mLastCheckIdle;
 
         //角色配置信息
         protected ConfigActorLine mCfg;
