@@ -831,7 +831,7 @@ namespace Logic
             if (!mCfgTableSkillCast.TryGet(skillId, out cfg))
                 return false;
             // Releasing a held skill (open false) skips every check so a hold can always end.
-            if (open && !(CanCast(cfg, isTry) && !IsSkillInCD(cfg, fillCastable) && IsSkillHasCount(cfg, fillCastable) && IsSkillHadEnergy(cfg, fillCastable)))
+            if (open && !(!IsSkillInCD(cfg, fillCastable) && IsSkillHasCount(cfg, fillCastable) && IsSkillHadEnergy(cfg, fillCastable) && CanCast(cfg, isTry)))
                 return false;
             return _SkillCast<bool>(msSkillPress, "Press", this, skillId, open, isTry);
         }
@@ -841,7 +841,7 @@ namespace Logic
             ConfigSkillCastLine cfg;
             if (!mCfgTableSkillCast.TryGet(skillId, out cfg))
                 return false;
-            return CanCast(cfg, isTry) && !IsSkillInCD(cfg, fillCastable) && IsSkillHasCount(cfg, fillCastable) && IsSkillHadEnergy(cfg, fillCastable)
+            return !IsSkillInCD(cfg, fillCastable) && IsSkillHasCount(cfg, fillCastable) && IsSkillHadEnergy(cfg, fillCastable) && CanCast(cfg, isTry)
                 && _SkillCast<int>(msSkillClick, "Click", this, skillId, count, isTry);
         }
 
