@@ -177,7 +177,7 @@ namespace Logic
             Type eleType = field.field.FieldType;
             // For "int[][]" at level 0, one GetElementType step gives "int[]", the element type of
             // the outer array.
-            for (int j = field.array - arrayLevel; j > 0; --j)
+            for (int j = arrayLevel + (field.dynary ? 2 : 1); j > 0; --j)
                 eleType = eleType.GetElementType();
 
             var val2sArray = Array.CreateInstance(eleType, datas.Length);
