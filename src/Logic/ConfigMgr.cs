@@ -8,18 +8,13 @@ namespace Logic
         private static Dictionary<string, AI.BehaviorNode> mAllBehaviorTree = new Dictionary<string, AI.BehaviorNode>();
 
         /// <summary>
-        /// Double-checked cache: a lock-free read first, then a second check under the lock so each
+        /// Locked cache: one check under the lock so each
         /// file is loaded once. A type mismatch on an existing entry returns null through the 'as'
         /// cast.
         /// </summary>
         static TCfg GetCfg<TCfg>(string fileName) where TCfg : IConfig,new()
         {
             IConfig cfg = null;
-            if (msAllCfg.TryGetValue(fileName, out cfg))
-            {
-                return cfg as TCfg;
-            }
-
             lock (msAllCfg)
             {
                 if (msAllCfg.TryGetValue(fileName, out cfg))
@@ -78,11 +73,6 @@ namespace Logic
         public static AI.BehaviorNode GetBehaviorTree(string fileName)
         {
             AI.BehaviorNode node = null;
-            if(mAllBehaviorTree.TryGetValue(fileName, out node))
-            {
-                return node;
-            }
-
             lock (mAllBehaviorTree)
             {
                 if (mAllBehaviorTree.TryGetValue(fileName, out node))
@@ -106,11 +96,13 @@ namespace Logic
 
         public static void UnloadAllCfg()
         {
-            // Both caches are cleared under the config lock only, although behavior trees are
-            // normally filled under their own lock.
+            // Each cache is cleared under its own lock, the same lock used to fill it.
             lock (msAllCfg)
             {
                 msAllCfg.Clear();
+            }
+            lock (mAllBehaviorTree)
+            {
                 mAllBehaviorTree.Clear();
             }
         }
