@@ -36,7 +36,7 @@ public class BattleTests
     {
         // The rule the tutorial starts a map with: its first in MapList.
         string rule = ConfigMgr.GetTextCfg<ConfigMapList>()["1001"].GameRule[0];
-        var b = new Battle(rule, 10, new[] { Killer, Surv, Surv, Surv, Surv }).Run(3000);
+        var b = new Battle(rule, 3, new[] { Killer, Surv, Surv, Surv, Surv }).Run(3000);
 
         Assert.IsType<GameClassic>(b.Game.CurGameMode);
         Assert.False(b.Game.IsRunning);
@@ -128,9 +128,9 @@ public class BattleTests
         var s = b.Survivor(0);
         FaceKiller(b, s);
 
-        b.Press(1, 4).Run(12);
+        b.Press(1, 4).Run(22);
         Assert.Equal(SurvivorStatus.Injured, s.Status);
-        b.Press(1, 4).Run(12);
+        b.Press(1, 4).Run(22);
         Assert.Equal(SurvivorStatus.Fall, s.Status);
         Assert.Equal(2, b.Count("ActorBeHit P2"));
 
@@ -154,7 +154,7 @@ public class BattleTests
         Assert.Equal(SurvivorStatus.Injured, s.Status);
         Assert.Null(launcher.Locked);
         FaceKiller(b, s);
-        b.Press(1, 4).Run(12).Click(1, 5).Run(14);
+        b.Press(1, 4).Run(22).Click(1, 5).Run(14);
         b.Place(k, launcher.GetOAByType("lock")).Click(1, 6).Run(2);
         Assert.Same(s, launcher.Locked);
         b.Run(300, () => s.Status == SurvivorStatus.Dead);
@@ -177,7 +177,7 @@ public class BattleTests
         var s = b.Survivor(0);
         var mate = b.Survivor(1);
         FaceKiller(b, s);
-        b.Press(1, 4).Run(12);
+        b.Press(1, 4).Run(22);
         Assert.Equal(SurvivorStatus.Injured, s.Status);
 
         mate.SetPos(new V3(0.8, 0, -8.8));
@@ -188,7 +188,7 @@ public class BattleTests
         Assert.Null(mate.CurAction);
 
         mate.SetPos(new V3(10, 0, 10));
-        b.Press(1, 4).Run(12).Press(1, 4).Run(12).Click(1, 5).Run(14);
+        b.Press(1, 4).Run(22).Press(1, 4).Run(22).Click(1, 5).Run(14);
         Assert.Equal(SurvivorStatus.Lifted, s.Status);
         b.Click(2, 107).Run(60, () => s.Status != SurvivorStatus.Lifted);
         Assert.Equal(SurvivorStatus.Injured, s.Status);
@@ -198,7 +198,7 @@ public class BattleTests
         Assert.Equal(20, FramesUntilTheKillerMoves(b, 1, 0));
 
         k.SetPos(new V3(s.Pos.x, 0, s.Pos.z + 1.5));
-        b.Run(5).Press(1, 4).Run(12).Click(1, 5).Run(14).Click(1, 7).Run(11);
+        b.Run(5).Press(1, 4).Run(22).Click(1, 5).Run(14).Click(1, 7).Run(11);
         Assert.Equal(SurvivorStatus.Fall, s.Status);
         Assert.Equal(1, b.Count("ActorBeDropDown P2"));
         k.SetPos(new V3(10, 0, 0));

@@ -620,8 +620,7 @@ namespace Logic
                 this.AddBuff(this, cfg.BuffID, cfg.BuffFrame);
             }
             
-            // The six stage flags are refreshed here, while the step-up path refreshes only the
-            // three exact-stage flags.
+            // The six stage flags are refreshed here, as in the step-up path.
             this.CheckAutoEnabled(AutoEnabledType.PursuitStage1, this.mCurPursuitStage == 1);
             this.CheckAutoEnabled(AutoEnabledType.PursuitStage2, this.mCurPursuitStage == 2);
             this.CheckAutoEnabled(AutoEnabledType.PursuitStage3, this.mCurPursuitStage == 3);
@@ -780,6 +779,9 @@ namespace Logic
                     this.CheckAutoEnabled(AutoEnabledType.PursuitStage1, this.mCurPursuitStage == 1);
                     this.CheckAutoEnabled(AutoEnabledType.PursuitStage2, this.mCurPursuitStage == 2);
                     this.CheckAutoEnabled(AutoEnabledType.PursuitStage3, this.mCurPursuitStage == 3);
+                    this.CheckAutoEnabled(AutoEnabledType.PursuitStage1More, this.mCurPursuitStage >= 1);
+                    this.CheckAutoEnabled(AutoEnabledType.PursuitStage2More, this.mCurPursuitStage >= 2);
+                    this.CheckAutoEnabled(AutoEnabledType.PursuitStage3More, this.mCurPursuitStage >= 3);
                     this.OnBehaviorDone(BehaviourScore.StartTrack);
                     if (LogicUtil.IsShowLog)
                     {
@@ -1283,9 +1285,12 @@ namespace Logic
                         }
                     }
 
-                    // This resets the end frame every frame, overriding the hit and wall
-                    // back-swing times set above.
-                    mEndFrame = mStartFrame + (int) (mOwner.Prop.AttackMissBackSwingTime*10);
+                    // A swing that hit nothing keeps the miss back-swing time; the hit and wall
+                    // back-swing times set above are kept.
+                    if (mHitType == HitType.None || mHitType == HitType.HitAir)
+                    {
+                        mEndFrame = mStartFrame + (int) (mOwner.Prop.AttackMissBackSwingTime*10);
+                    }
                     return true;
                 }
                 mKiller.TriggerAutoCast(AutoCastType.AttackEnd);
@@ -1556,6 +1561,11 @@ namespace Logic
             {
                 base.Stop();
                 ((Killer) mOwner).SetLockCurDir(false);
+
+                if (this.mWood != null && !this.mWood.Removed)
+                {
+                    this.mWood.Locked = false;
+                }
                 
                 mOwner.TriggerAutoCast(AutoCastType.BreakWoodEnd);
             }
