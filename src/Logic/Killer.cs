@@ -1240,9 +1240,8 @@ namespace Logic
                                     mKiller.TriggerAutoCast(AutoCastType.CatchingAttackSuccess, survivor);
                                 }
 
-                                // The cast binds before the multiply, so the back-swing time is
-                                // truncated to whole seconds before conversion.
-                                mEndFrame = mStartFrame + (int) mOwner.Prop.AttackBackSwingTime * 10;
+                                // The back-swing time is scaled to frames before the cast.
+                                mEndFrame = mStartFrame + (int) (mOwner.Prop.AttackBackSwingTime * 10);
                                 mHitType = HitType.HitEnemy;
                             }
                             else
@@ -1256,7 +1255,7 @@ namespace Logic
                                 if (hitWall)
                                 {
                                     mKiller.CastEvent(LogicGame.EventType.ActorAttackFail);
-                                    mEndFrame = mStartFrame + (int) mOwner.Prop.AttackWallBackSwingTime * 10;
+                                    mEndFrame = mStartFrame + (int) (mOwner.Prop.AttackWallBackSwingTime * 10);
                                     mHitType = HitType.HitWall;
                                 }
                             }

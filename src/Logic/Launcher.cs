@@ -39,8 +39,8 @@ namespace Logic
 
             ConfigFightMisc misc = ConfigMgr.FightMisc;
             // Renew delay is configured in seconds and stored in frames at ten per second; the
-            // cast truncates before multiplying, so 2.7 becomes 20 frames.
-            mRenewFrame = (int)misc["LauncherRenewTime"].ValueDouble * 10;
+            // value is scaled before the cast, so 2.7 becomes 27 frames.
+            mRenewFrame = (int)(misc["LauncherRenewTime"].ValueDouble * 10);
             mBreakProgressMax = (int)misc["BreakLauncherProgressMax"].ValueDouble;
             mBreakSpeedRatios = misc["BreakLauncherSpeedRatio"].ValueArray;
         }
