@@ -50,6 +50,8 @@ namespace Logic
             using (BinaryReader br = new BinaryReader(tcpClient.GetStream()))
             using (BinaryWriter bw = new BinaryWriter(tcpClient.GetStream()))
             {
+                try
+                {
                 while (tcpClient.Connected)
                 {
                     tcpClient.Client.Poll(-1, SelectMode.SelectRead);
@@ -72,6 +74,11 @@ namespace Logic
                         default:
                             throw new Exception("unknown cmd: " + op);
                     }
+                }
+                }
+                catch (Exception)
+                {
+                    tcpClient.Close();
                 }
             }
 
