@@ -41,7 +41,7 @@ namespace Logic
         Socket mSk;
         long mToken;
         MemoryStream mRecvBuff;
-        int mRecvPos, mReadPos;
+        int mRecvPos, mReadPos, mWrapPos;
         BinaryWriter mBinWriter;
         BinaryReader mBinReader;
         Thread mWorkerThread;
@@ -194,6 +194,7 @@ namespace Logic
                 mRecvCmdId = 0;
                 mRecvFrame = 0;
                 mServerStateId = -1;
+                mCacheCmdList.Clear();
             }
 
             mWorkerThread = new Thread(RecvWorker);
@@ -205,7 +206,7 @@ namespace Logic
             // token asks for up to 1000 commands from mRecvCmdId + 1.
             mNextCmdReq = DateTime.MinValue;
             if (token != 0)
-                SendReqCmd(MaxReqCmdCount);
+                SendReqCmd(mRecvCmdId + MaxReqCmdCount);
 
             return true;
         }
@@ -320,7 +321,10 @@ namespace Logic
             if (endPos <= mRecvBuff.Length)
                 return mRecvPos;
             if (mReadPos > MaxUdpPack)
+            {
+                mWrapPos = mRecvPos; //回绕前已写数据的末尾
                 return 0;
+            }
             return -1;
         }
 
@@ -510,9 +514,9 @@ namespace Logic
             while (mCacheCmdList.Count > 0)
             {
                 var item = mCacheCmdList[0];
-                // Cached entries now behind the last executed frame or id are stale and are
-                // dropped.
-                if (item.frame >= mRecvFrame && item.cmdId >= mRecvCmdId)
+                // Cached entries now behind the last executed frame or id, and a control command
+                // with the id just executed, are stale and are dropped.
+                if (item.frame >= mRecvFrame && (item.cmdId > mRecvCmdId || item.pt != Proto.CtrlCmd))
                     break;
                 if (LogicUtil.IsShowLog)
                     PrintCmdInfo("缓存过期删除",item.pt,item.frame,item.cmdId,-1);
@@ -538,13 +542,10 @@ namespace Logic
                 //防溢出
                 if (mReadPos + MaxUdpPack > mRecvBuff.Length) 
                 {
-                    // A packet was never written this close to the end, because the writer wrapped
-                    // to 0. If the writer is still ahead, this branch continues without changing
-                    // mReadPos.
-                    if (mRecvPos < mReadPos)
+                    // Once the writer has wrapped to 0, nothing was written past mWrapPos, so
+                    // reading moves to 0 there; otherwise packets are read normally.
+                    if (mRecvPos < mReadPos && mReadPos >= mWrapPos)
                         mReadPos = 0;
-                    else
-                        continue;
                 }
 
                 mRecvBuff.Position = mReadPos;
@@ -568,7 +569,7 @@ namespace Logic
                     frame = mBinReader.ReadInt32();
                     cmdId = mBinReader.ReadInt32();
 
-                    if (cmdId < mRecvCmdId || frame < mRecvFrame)
+                    if (cmdId < mRecvCmdId || frame < mRecvFrame || (cmdId == mRecvCmdId && pt == Proto.CtrlCmd))
                     {
                         if (LogicUtil.IsShowLog)
                             PrintCmdInfo("丢弃",pt,frame,cmdId,len);
