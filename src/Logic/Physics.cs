@@ -43,7 +43,7 @@ namespace Logic
             for (int i = 0; i < sceneitemList.Count; i++)
             {
                 var sceneItem = sceneitemList[i];
-                mQuadTreeSceneItem.Add(sceneItem, new AABB(sceneItem.Collider.min, sceneItem.Collider.max));
+                AddQuadTreeNode(sceneItem);
             }
 
             mActorList = actorList;
@@ -370,6 +370,8 @@ namespace Logic
             for (int i = 0; i < mCacheSceneItemList.Count; i++)
             {
                 var sceneItem = mCacheSceneItemList[i];
+                if (sceneItem.Removed)
+                    continue;
                 if (TryBulletMoveCore(paramObj, sceneItem.Collider, self.Cfg.SizeForBuilding))
                 {
                     pos = pos + step * Math.Max(paramObj.minT, 0.0);
@@ -1104,7 +1106,7 @@ namespace Logic
                 return false;
 
             V2 pi;
-            if (param.pos3.y <= cld.min.y && (param.pos3 + param.v3).y >= cld.min.y && param.v3.y != 0)
+            if (param.pos3.y <= cld.min.y && (param.v3.y > 0 ? param.max.y : param.min.y) >= cld.min.y && param.v3.y != 0)
             {
                 double multiplier = (cld.min.y - param.pos3.y) / (param.v3.y * param.length2to3);
                 pi = param.pos2 + (param.v2 * multiplier);
@@ -1114,7 +1116,7 @@ namespace Logic
                     return true;
                 }
             }
-            else if (param.pos3.y >= cld.max.y && (param.pos3 + param.v3).y <= cld.max.y && param.v3.y != 0)
+            else if (param.pos3.y >= cld.max.y && (param.v3.y > 0 ? param.max.y : param.min.y) <= cld.max.y && param.v3.y != 0)
             {
                 double multiplier = (param.pos3.y - cld.max.y) / (param.v3.y * param.length2to3);
                 pi = param.pos2 - (param.v2 * multiplier);
