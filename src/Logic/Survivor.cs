@@ -2297,7 +2297,7 @@ namespace Logic
                 base.Stop();
                 if (null != mOwner.CurQTE && mOwner.CurQTE.Cfg.Type == "Save")
                     mOwner.DestroyQTE();
-                if (null != mLauncher.Locked)
+                if (null != mLauncher && null != mLauncher.Locked)
                 {
                     mLauncher.Locked.mCurDir = mLockOa.operatingPoint.dir;
                     mLauncher.Locked.CastEvent(LogicGame.EventType.KeepHooking);
