@@ -63,7 +63,10 @@ internal static class LuaAutoTest {
                     var d = new CDict();
                     
                     while (lua.Next(index)) {
-                        d[lua.ToString(top + 1)] = _LuaToObj(lua, top + 2);
+                        lua.PushValue(top + 1);
+                        string key = lua.ToString(-1);
+                        lua.Pop(1);
+                        d[key] = _LuaToObj(lua, top + 2);
                         lua.Pop(1);
                     }
                     return d;

@@ -60,6 +60,7 @@ namespace UniLua
 
         // push
         void PushNil();
+        void PushValue(int index);
         void PushBoolean(bool b);
         void PushInteger(int n);
         void PushNumber(double n);

@@ -176,6 +176,11 @@ namespace UniLua
             Push(DynValue.Nil);
         }
 
+        public void PushValue(int index)
+        {
+            Push(At(index));
+        }
+
         public void PushBoolean(bool b)
         {
             Push(DynValue.NewBoolean(b));
