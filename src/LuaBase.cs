@@ -113,7 +113,8 @@ internal static class LuaBase {
                     break;
                 }
             case MemberTypes.Property: {
-                    var pmi = (member as PropertyInfo).GetGetMethod();
+                    var pmi = (member as PropertyInfo).GetGetMethod(true);
+                    lua.L_ArgCheck(pmi != null, 1, "property has no getter");
                     CheckStaticMember(lua, pmi.IsStatic, obj, 2);
                     PPushC(lua, () => { return pmi.Invoke(obj, null); }, isCall);
                     break;
@@ -184,7 +185,8 @@ internal static class LuaBase {
                 }
             case MemberTypes.Property: {
                     var pi = member as PropertyInfo;
-                    var pmi = pi.GetSetMethod();
+                    var pmi = pi.GetSetMethod(true);
+                    lua.L_ArgCheck(pmi != null, 1, "property has no setter");
                     CheckStaticMember(lua, pmi.IsStatic, obj, 2);
                     object pv = GetLuaValue(lua, 3, pi.PropertyType);
                     PCallC(lua, () => { pmi.Invoke(obj, new object[] { pv }); });
