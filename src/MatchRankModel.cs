@@ -98,8 +98,8 @@ public class MatchRankModel
             isRestTime = true;
         }
 
-        // TimeLimitStamp is filled once and then reused, so it holds the day type and the date of
-        // the first call; later calls on another day compare against those stored stamps.
+        // TimeLimitStamp is rebuilt on each call from today's date and the day type of nowTime.
+        cfg.TimeLimitStamp = null;
         if(cfg.TimeLimitStamp == null)
         {
             //初始化每个时间段的时间戳
@@ -165,6 +165,7 @@ public class MatchRankModel
         }
 
         var timeLimitStrings = isRestTime ? cfg.RestDayLimitTime : cfg.WorkdayLimitTime;
+        cfg.TimeLimitStamp = null;
         if (cfg.TimeLimitStamp == null)
         {
             //初始化每个时间段的时间戳          

@@ -81,6 +81,17 @@ public class RankTests : ServerTests
         Client.Frames(30);
         Assert.False(UIManager.IsOpen<PanelRankSeason>(), "a season already announced is not announced again");
 
+        // A day later the season's time windows are those of that day.
+        var season = MatchRankModel.GetNowSeason(Logic.ConfigMgr.GetTextCfg<ConfigRankSeason>().All);
+        Assert.True(MatchRankModel.isInTimeLimit(season, TimeUtil.GetNowTimeStamp()));
+        int offset = TimeUtil.GetNowTimeStamp() - TimeUtil.GetTimeStamp(DateTime.Now);
+        TimeUtil.UpdateTime(offset + 86400);
+        try
+        {
+            Assert.True(MatchRankModel.isInTimeLimit(season, TimeUtil.GetNowTimeStamp()), "the next day's window is open");
+        }
+        finally { TimeUtil.UpdateTime(offset); }
+
         // Outside every season the button only shows the code's tip.
         string seasons = Logic.LogicUtil.TxtCfg["ConfigRankSeason"];
         try
