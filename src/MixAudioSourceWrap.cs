@@ -124,10 +124,7 @@ public class MixAudioSourceWrap : AudioSourceWrap
                     m_curveDic.Add(itemKey, curve);
                 }
 
-                if (itemKey != m_lastCurveKey)
-                {
-                    item.audioSource.SetCustomCurve(AudioSourceCurveType.CustomRolloff, m_curveDic[itemKey]);
-                }
+                item.audioSource.SetCustomCurve(AudioSourceCurveType.CustomRolloff, m_curveDic[itemKey]);
                 item.audioSource.minDistance = clipLine.MinDistance;
                 item.audioSource.maxDistance = clipLine.MaxDistance;
                 item.audioSource.rolloffMode = AudioRolloffMode.Custom;
