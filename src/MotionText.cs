@@ -22,10 +22,10 @@ public class MotionText : MonoBehaviour
     private const string OCCUPY_SUF_STR = "</color>";
 
     /// <summary>
-    /// Also matches literal brackets in the message, which moves link indices out of step with
-    /// m_link_list; the loop below pairs matches and entries by order.
+    /// Only matches brackets written by OnMatchLinkKey (marked by an empty bold tag), so literal
+    /// brackets in the message are skipped; the loop below pairs matches and entries by order.
     /// </summary>
-    private const string REGEX_MATCH_LINK = @"\[.*?\]";
+    private const string REGEX_MATCH_LINK = @"\[<b></b>.*?\]";
     /// <summary>
     /// Only the underscores inside the transparent colour tag, across any newlines inserted into
     /// it, count as an emoticon slot; plain underscores in chat text do not match.
@@ -265,7 +265,7 @@ public class MotionText : MonoBehaviour
     {
         string linkKey = match.Groups[1].Value;
         m_link_list.Add(new KeyValue<string, List<GameObject>>(linkKey, new List<GameObject>()));
-        return "[" + match.Groups[2].Value + "]";
+        return "[<b></b>" + match.Groups[2].Value + "]";
     }
 
     string OnMatchMotionKey(Match match)
