@@ -49,10 +49,14 @@ class NetConnect
 		IPAddress ip;
 		if (!IPAddress.TryParse (host, out ip)) {
 			IPAddress[] rslt = new IPAddress[]{ null };
-			var ar = Dns.BeginGetHostEntry (host, DnsCallBack, rslt);
+			var ar = Dns.BeginGetHostEntry (host, null, rslt);
 			if (!ar.AsyncWaitHandle.WaitOne (3000))
 				return _ConnectError (ErrorType.DNSResolveTimeout, null);
-			ip = rslt [0];
+			try {  //domain address
+				ip = rslt [0] = Dns.EndGetHostEntry (ar).AddressList [0];
+			} catch (Exception) {
+				ip = null;
+			}
 			if (ip == null)
 				return _ConnectError (ErrorType.DNSResolveFail, null);
 		}
