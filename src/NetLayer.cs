@@ -320,9 +320,10 @@ internal static class NetLayer
 			// about 9 s in all.
 			if ((m_lastCanReconnect && LastConnectError == NetConnect.ErrorType.ReconnectRefuse) || 
 				mTryReconnectCount > 3) {
-                // Marking the connection refused stops further attempts. The counter is only reset
-                // when the tip is confirmed.
+                // Marking the connection refused stops further attempts. The counter is reset here
+                // so the tip is opened once per cycle.
                 msLastConnectError = NetConnect.ErrorType.ReconnectRefuse;
+                mTryReconnectCount = 0;
                 if(m_showMask) {
                     UIManager.HideMask();
                     m_showMask = false;
