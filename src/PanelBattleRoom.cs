@@ -622,6 +622,8 @@ public partial class PanelBattleRoom : BasePanel
         // Enabled is the flag read by the ready click and by DisableBtn, not just a visual state.
         m_btnReady.enabled = true;
         Util.SetNormalShader(m_btnReady);
+        clickFlag = true;
+        m_txtReady.text = "准备";
 
         mLastTime = 0;
         // The wait countdown starts from the configured value until the server sends a sync.
