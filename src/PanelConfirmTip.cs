@@ -25,6 +25,7 @@ public class PanelConfirmTip : BasePanel
     private int count;
     private bool isSend;
     private long friendId;
+    private bool m_bRequested;
 
     public PanelConfirmTip()
     {
@@ -74,6 +75,7 @@ public class PanelConfirmTip : BasePanel
         // isSend is reset on every show, but friendId is not. A show without param 5 keeps the
         // friend id from the previous show.
         isSend = false;
+        m_bRequested = false;
         if (m_params.Length > 4)
             isSend = (bool)m_params[4];
         if (m_params.Length > 5)
@@ -155,10 +157,20 @@ public class PanelConfirmTip : BasePanel
     {
     }
 
+    void HandleProto(toc_player_err_msg proto)
+    {
+        // A refused purchase or gift leaves the dialog open, so OK may be tapped again.
+        if (proto.proto_type == "player" && proto.proto_key == "buy_item")
+            m_bRequested = false;
+    }
+
     private void OnClickBtnOK(GameObject target, PointerEventData eventData)
     {
         // OK does not hide the panel itself. The dialog closes when the "ui_mall_data_update"
         // event arrives.
+        if (m_bRequested)
+            return;
+        m_bRequested = true;
         if (!isSend)
         {
             NetLayer.Send(new tos_player_mall_buy_item

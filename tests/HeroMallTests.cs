@@ -130,6 +130,28 @@ public class HeroMallTests : ServerTests
     }
 
     [Fact]
+    public void ASecondTapOnTheConfirmBuysNothingMore()
+    {
+        Role role = CreateRoleAndEnter("otto", "Otto");
+        Click("contentLayer/PanelMain/right/btnMall");
+        Assert.True(Until(() => Client.Find(Mall + "ToggleList/content/tabPref") != null));
+        Click(Mall + "ToggleList/content/tabPref");
+        string card = Mall + "viewMallPref/prefList/content/ItemMallWareRender(Clone)/scaleGo/btnBuy";
+        Assert.True(Until(() => Client.Text(card + "/money") == "50"));
+        Click(card);
+        Assert.True(Until(() => Client.Find("tvLayer/PanelItemInfo/bg/btnBuy") != null));
+        Click("tvLayer/PanelItemInfo/bg/btnBuy");
+        Assert.True(Until(() => Client.Find(Confirm + "btnGroup/btnOK") != null));
+        Click(Confirm + "btnGroup/btnOK");
+        Click(Confirm + "btnGroup/btnOK");
+        Assert.True(Until(() => UIManager.IsOpen<PanelRewardItemTip>()));
+        System.Threading.Thread.Sleep(300);
+        Client.Frames(10);
+        lock (mServer.Sync)
+            Assert.Equal(ServerData.StartCoin - 50, role.Data.coin);
+    }
+
+    [Fact]
     public void ASkinSentToAFriendIsPaidByTheSenderAndArrivesInTheFriendsMail()
     {
         Role sender = CreateRoleAndEnter("ada", "Ada");
