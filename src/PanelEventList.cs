@@ -99,9 +99,13 @@ public class PanelEventList : BasePanel {
             } else {
                 Logger.Error("[ConfigEventTheme] 活动主题Id: {0}找不到对应活动广告图AdvertPic: {1}", cfg.ThemeId, cfg.AdvertPic);
             }
-        } else if (hasTime && hasIntro) {
-            m_txtTime.text = cfg.TimeDec;
-            m_txtIntro.text = cfg.Content.Replace("\\n", "\n");
+        } else {
+            if (hasTime) {
+                m_txtTime.text = cfg.TimeDec;
+            }
+            if (hasIntro) {
+                m_txtIntro.text = cfg.Content.Replace("\\n", "\n");
+            }
         }
         UpdateEvent();
     }
