@@ -89,13 +89,20 @@ public class PanelEventNotice : BasePanel
 
         if (line.EventList == null || line.EventList.Length == 0)
             return ;
-        // eventListLine is kept from an earlier show when this entry is missing or hidden, so the
-        // old event's buttons can remain.
+        // eventListLine is cleared and the buttons hidden when this entry is missing or hidden.
+        eventListLine = null;
         if (ConfigMgr.GetTextCfg<ConfigEventList>().Has(line.EventList[0]))
         {
             ConfigEventListLine cfg = ConfigMgr.GetTextCfg<ConfigEventList>()[line.EventList[0]];
             if (EventDataManger.isEventShow(cfg))
                 eventListLine = cfg;
+        }
+        if (eventListLine == null)
+        {
+            m_btnGoto.gameObject.TrySetActive(false);
+            m_btnGet.gameObject.TrySetActive(false);
+            m_btnStatus.TrySetActive(false);
+            m_btnUndo.TrySetActive(false);
         }
         UpdateButton();
     }
