@@ -84,11 +84,21 @@ public class PanelEventPage : BasePanel
         // not loaded either.
         if (line == null ||line.EventList == null || line.EventList.Length == 0)
             return ;
+        eventListLine = null;
         if (ConfigMgr.GetTextCfg<ConfigEventList>().Has(line.EventList[0]))
         {
             ConfigEventListLine cfg = ConfigMgr.GetTextCfg<ConfigEventList>()[line.EventList[0]];
             if (EventDataManger.isEventShow(cfg))
                 eventListLine = cfg;
+        }
+        if (eventListLine == null)
+        {
+            m_btnGoto.gameObject.TrySetActive(false);
+            m_btnGet.gameObject.TrySetActive(false);
+            m_btnStatus.TrySetActive(false);
+            m_btnUndo.TrySetActive(false);
+            m_goProgress.TrySetActive(false);
+            m_txtCondition.text = "";
         }
         UpdateView(line);
     }
