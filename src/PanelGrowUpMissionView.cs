@@ -80,7 +80,8 @@ public class PanelGrowUpMissionView : BasePanel
         // Centering is delayed by 0.3 seconds so the grid layout can settle first. GetDefaultItem
         // can return null here when no node matches.
         TimerManager.SetTimeOut(0.3f, () => {
-            CenterToSeleced(GetDefaultItem().gameObject);
+            var item = GetDefaultItem();
+            if (item != null) CenterToSeleced(item.gameObject);
         });
     }
 
@@ -99,7 +100,8 @@ public class PanelGrowUpMissionView : BasePanel
         SelectLevelItem(true, GetDefaultItem());
 
         TimerManager.SetTimeOut(0.3f, () => {
-            CenterToSeleced(GetDefaultItem().gameObject);
+            var item = GetDefaultItem();
+            if (item != null) CenterToSeleced(item.gameObject);
         });
     }
 
