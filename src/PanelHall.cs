@@ -493,7 +493,7 @@ public class PanelHall : BasePanel
             Logger.Error(www.error);
             UIManager.ShowTipPanel("服务器列表加载失败", () =>
             {
-                Driver.singleton.StartCoroutine(LoadServerList(UpdateView));
+                Driver.singleton.StartCoroutine(LoadServerList(UpdateView, callBack));
             },
             null, false, false, "重试");
             //加载错误，检测是否Dns服务器问题

@@ -23,6 +23,22 @@ public class LoginTests : ServerTests
     }
 
     [Fact]
+    public void ARetryAfterTheServerListFailsToLoadGoesOnWithTheLogin()
+    {
+        string file = System.IO.Path.Combine(Client.Data, "serverlist.txt"), text = System.IO.File.ReadAllText(file);
+        System.IO.File.Delete(file);
+        try
+        {
+            LogIn("rhea");
+            Assert.True(Until(() => Client.Text("tipLayer/PanelTip/bg/tipDesc/txtContent") == "服务器列表加载失败"));
+            System.IO.File.WriteAllText(file, text);
+            EventSystem.SimulateClick(Client.Find("tipLayer/PanelTip/bg/btnGroup/btnOK"));
+            Assert.True(Until(() => UIManager.IsOpen<PanelCreateRole>()), "the login goes on");
+        }
+        finally { System.IO.File.WriteAllText(file, text); }
+    }
+
+    [Fact]
     public void SdkLoginFromTheLoginButtonReachesTheHall()
     {
         // Logged out of the SDK (login-state code 5), the login button starts the SDK's login.
