@@ -277,14 +277,17 @@ public partial class PanelBattleRoom : BasePanel
 
     void UpdateAbility(int abilityId)
     {
-        // An ability id of 0 means no ability, which hides the whole ability slot.
+        // An ability id of 0 means no ability, which hides only the icon; the slot stays so an
+        // ability can be chosen.
         if (abilityId == 0)
         {
-            m_heroAbility.TrySetActive(false);
+            m_imgAbility.gameObject.TrySetActive(false);
+            m_heroAbility.TrySetActive(true);
         }
         else
         {
             m_imgAbility.SetSprite(ResourceManager.LoadSkillIcon(ConfigMgr.GetTextCfg<ConfigAbility>()[abilityId].AbilityIcon));
+            m_imgAbility.gameObject.TrySetActive(true);
             m_heroAbility.TrySetActive(true);
         }
     }

@@ -258,15 +258,17 @@ public class PanelHeroInfo : BasePanel
 
     private void UpdateAbility(int abilityId)
     {
-        // An abilityId of 0 hides the whole ability tab, not just the icon.
+        // An abilityId of 0 hides only the icon; the tab stays so an ability can be chosen.
         if(abilityId != 0)
         {
             m_imgAbility.SetSprite(ResourceManager.LoadSkillIcon(ConfigMgr.GetTextCfg<ConfigAbility>()[abilityId].AbilityIcon));
+            m_imgAbility.gameObject.TrySetActive(true);
             m_heroAbility.TrySetActive(true);
         }
         else
         {
-            m_heroAbility.TrySetActive(false);
+            m_imgAbility.gameObject.TrySetActive(false);
+            m_heroAbility.TrySetActive(true);
         }
     }
     
