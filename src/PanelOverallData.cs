@@ -150,9 +150,9 @@ public class PanelOverallData : BasePanel
             p.isSurvivor                  = viewSurvivors[i].IsSurvivor;
             p.isKiller                    = viewSurvivors[i].IsKiller;
             // New rows take the current panel mode, so a refresh while in report mode keeps the
-            // report buttons. The reported flag is not set here; it stays false until
-            // UpdateReportOrFollow runs.
+            // report buttons. The reported flag is taken from the reports recorded so far.
             p.isReportMode                = m_isReportMode;
+            p.reported                    = m_reportedPlayers != null && Array.IndexOf(m_reportedPlayers, p.playerId) != -1;
             list.Add(p); 
         }
         for (int i = 0; i < viewKillers.Count; i++)
@@ -175,6 +175,7 @@ public class PanelOverallData : BasePanel
             p.isSurvivor                  = viewKillers[i].IsSurvivor;
             p.isKiller                    = viewKillers[i].IsKiller;
             p.isReportMode                = m_isReportMode;
+            p.reported                    = m_reportedPlayers != null && Array.IndexOf(m_reportedPlayers, p.playerId) != -1;
             list.Add(p);
         }
 
@@ -423,18 +424,25 @@ public class PanelOverallData : BasePanel
             {
                 m_imgHero.SetSprite(ResourceManager.LoadIcon(cfg.Icon));
             }
-            // The icons are only ever turned on here, never off. Because rows are reused, a row
-            // that once had an icon keeps that image visible with its old sprite when later data
-            // has no icon.
+            // Rows are reused, so each icon image is shown only when this data has an icon and
+            // hidden otherwise.
             if (!string.IsNullOrEmpty(info.abilityIcon))
             {
                 m_imgAbility.gameObject.TrySetActive(true);
                 m_imgAbility.SetSprite(ResourceManager.LoadSprite("SkillIcon", info.abilityIcon));
             }
+            else
+            {
+                m_imgAbility.gameObject.TrySetActive(false);
+            }
             if (!string.IsNullOrEmpty(info.inheritIcon))
             {
                 m_imgInherit.gameObject.TrySetActive(true);
                 m_imgInherit.SetSprite(ResourceManager.LoadSprite("SkillIcon", info.inheritIcon));
+            }
+            else
+            {
+                m_imgInherit.gameObject.TrySetActive(false);
             }
 
             // Follow is offered only for a positive id that is not the local player.
@@ -492,6 +500,9 @@ public class PanelOverallData : BasePanel
         /// </summary>
         private void OnClickBtnReport(GameObject target, PointerEventData eventData)
         {
+            if (!m_btnReport.enabled)
+                return;
+
             UIManager.PopPanel<PanelReport>(new object[] { mPlayerId });
         }
     }
