@@ -162,6 +162,8 @@ public class PanelRankMatchScore : BasePanel
            openUpGrade =(int)m_params[1] == 2;
         }
         m_txtTips.gameObject.TrySetActive(false);
+        m_objScoreList.TrySetActive(true);
+        m_imgLevelUp.gameObject.TrySetActive(false);
         m_data = m_params[0] as toc_rank_result;
         m_scoreObj.TrySetActive(true);
         m_txtAddScore.text = string.Format("{0}{1}", m_data.score_add >= 0 ? "+" : "", m_data.score_add);
