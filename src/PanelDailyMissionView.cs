@@ -433,8 +433,8 @@ public class PanelDailyMissionView : BasePanel
             int missionId = missionList[i];
             missionCfgList.Add(PlayerMissionData.singleton.GetMissionCfg(missionId));
         }
-        // The comparer never returns 0, so equal Index values end up in no fixed order.
-        missionCfgList.Sort((a, b) => { return a.Index <= b.Index ? -1 : 1; });
+        // Equal Index values end up in no fixed order.
+        missionCfgList.Sort((a, b) => { return a.Index.CompareTo(b.Index); });
         for (int i = 0; i < missionList.Count; i++)
         {
             // Writes the sorted IDs back into the same list in place; the caller's list is

@@ -182,9 +182,8 @@ public class PlayerMissionData
         m_levelClientCfgList = m_configMissionData.GetListByType((int)MISSION_TYPE.LEVEL);
         m_levelClientCfgList.Sort((a, b) =>
         {
-            // Ascending GroupId. The comparator never returns 0, so equal groups keep no defined
-            // relative order.
-            return a.GroupId <= b.GroupId ? -1 : 1;
+            // Ascending GroupId. Equal groups keep no defined relative order.
+            return a.GroupId.CompareTo(b.GroupId);
         });
     }
     /// <summary>
@@ -192,8 +191,8 @@ public class PlayerMissionData
     /// </summary>
     public void Reset()
     {
-        // Clears the kind lists, the sync cache and most badge counters. The three achievement
-        // counters, dailyMissionActivity, FinishList and the level config list keep their values.
+        // Clears the kind lists, the sync cache and the badge counters. dailyMissionActivity,
+        // FinishList and the level config list keep their values.
         m_dailyMissionList = new List<int>();
         m_achievementMissionList = new List<int>();
         m_masterMissionList = new List<int>();
@@ -224,6 +223,9 @@ public class PlayerMissionData
         reward_InviteOldPlayerNum = 0;
         reward_OldplayerNum = 0;
         reward_CardMissionNum = 0;
+        reward_Achievement_Killer_TaskNum = 0;
+        reward_Achievement_Survivor_TaskNum = 0;
+        reward_Achievement_Common_TaskNum = 0;
     }
 
 
@@ -660,11 +662,11 @@ public class PlayerMissionData
         {
             p_mission_data_toc missionData = m_pMissionData[i];
 
-            // Ids already in the cache are skipped completely. They are not updated, listed or
-            // counted again.
-            if (!singleton.m_syncMissionData.ContainsKey(missionData.id))
+            // Ids already in the cache are updated and listed, but they are not counted again.
+            bool isNewMission = !singleton.m_syncMissionData.ContainsKey(missionData.id);
+            singleton.ServerSyncMissiondata(missionData); //更新活动数据
+            if (isNewMission)
             {
-                singleton.ServerSyncMissiondata(missionData); //更新活动数据
                 // Each mission is counted in the first matching kind only, so the order of these
                 // checks decides which badge it feeds. Newcomer comes first, then card, daily,
                 // bounty, growth, train, old player, invite, the three achievement groups, and
