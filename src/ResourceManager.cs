@@ -312,7 +312,7 @@ public static class ResourceManager
     public static string LoadText(string path)
     {
         ResourceItem item = LoadCore(path, EResType.Text);
-        return item.MainAsset != null ? item.MainAsset.ToString() : string.Empty;
+        return item != null && item.MainAsset != null ? item.MainAsset.ToString() : string.Empty;
     }
 
     public static void LoadBattlePrefab(string path,  Action<GameObject, uint> callBack, EResType resType = EResType.Battle, bool clearDepend = false, bool needCRC = false)
