@@ -46,10 +46,10 @@ abstract class SimpleTween<T>
     {
         get
         {
-            // Progress is not clamped. Past the duration the factor goes beyond 1 and the lerp
-            // clamps it, except for EaseIn and EaseOut where the sine turns back.
+            // Progress is not clamped. Past the duration the factor handed to the curve is capped
+            // at 1, so EaseIn and EaseOut end on the target.
             mTime = (Time.time - mStartTime) / mTotalTime;
-            float value = GetTweenFactor(mTime);
+            float value = GetTweenFactor(Mathf.Min(mTime, 1f));
             return LerpFunction(value);
         }
     }
