@@ -150,7 +150,7 @@ internal class Skin : IDisposable
                     obj.transform.SetParent(mBipDic["Bip_RightHand"], false);
                     mRenderers[num2] = obj.GetComponentInChildren<Renderer>();
                     mOriginMat[num2] = mRenderers[num2].sharedMaterial;
-                    mRenderers[num2].enabled = IsRender;
+                    mRenderers[num2].enabled = IsRender && IsInHandRender;
                 }
             });
         }
@@ -184,7 +184,7 @@ internal class Skin : IDisposable
             }
             ResourceManager.LoadMulti(resourceItems, null, delegate
             {
-                if (!mDisposed)
+                if (!mDisposed && mBody == null)
                 {
                     GameObject bodyPrefab = ResourceManager.LoadAsset(mResPath) as GameObject;
                     GameObject weaponPrefab = string.IsNullOrEmpty(mWeaponPath) ? null : ResourceManager.LoadAsset(mWeaponPath) as GameObject;
