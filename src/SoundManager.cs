@@ -302,15 +302,15 @@ public class SoundManager
         // An effect is dropped when its group is ranked no higher than the last played group and
         // less than 4 s have passed since it. For example, a Low sound at 2.5 s after a Middle
         // sound is skipped, while a High one still plays. Groups missing from the list get index
-        // -1 and are always suppressed within the window.
-        if (groupPriority.IndexOf(groupId) <= groupPriority.IndexOf(lastGroupId) && Time.timeSinceLevelLoad - lastSoundTime < 4f)
+        // -1 and rank above every listed group.
+        if (groupPriority.IndexOf(groupId) >= groupPriority.IndexOf(lastGroupId) && Time.time - lastSoundTime < 4f)
         {
             Logger.Log("音效触发group优先级或组内cd,不再播放,lastGroupId={0}, lastSoundTime={1}, groupId={2}", lastGroupId, lastSoundTime, groupId);
             return;
         }
         // Only sounds that actually play reset the window and the reference group.
         lastGroupId = groupId;
-        lastSoundTime = Time.timeSinceLevelLoad;
+        lastSoundTime = Time.time;
         PlayFxSound(go, clipName, isLoop);
     }
 
