@@ -19,11 +19,11 @@ public class SpeechSoundService : ISoundService
         {
             if (m_Playable != value)
             {
-                m_Playable = value;
-                if (!m_Playable)
+                if (!value)
                 {
                     Stop();
                 }
+                m_Playable = value;
             }
         }
     }
@@ -123,6 +123,7 @@ public class SpeechSoundService : ISoundService
                 else
                 {
                     string clipName = audioTask.clipName;
+                    m_CheckSequencePlay = false;
                     ResourceManager.LoadAudio("SoundFx/" + audioTask.clipName, delegate (AudioClip clip)
                     {
                         if (!m_audioDic.ContainsKey(clipName))
@@ -132,9 +133,9 @@ public class SpeechSoundService : ISoundService
 
                         if (m_Playable && clip != null)
                         {
-                            m_CheckSequencePlay = true;
                             m_AudioSourceWrap.Play(clip, audioTask.playVersion, true, audioTask.loop, audioTask.volume);
                         }
+                        m_CheckSequencePlay = true;
                     });
                 }
 
@@ -224,10 +225,13 @@ public class SpeechSoundService : ISoundService
         int version = ++audioSourceWrap.version;
         TimerManager.SetTimeOut(delaySec, () =>
         {
-            // The queue is cleared when the timer fires, not when the call is made, so a sequence
-            // started during the delay is cut off.
-            m_CheckSequencePlay = false;
-            m_AudioTaskQueue.Clear();
+            // The queue is cleared when the timer fires, and only if no later request has bumped
+            // the version during the delay.
+            if (version == audioSourceWrap.version)
+            {
+                m_CheckSequencePlay = false;
+                m_AudioTaskQueue.Clear();
+            }
 
             if (m_audioDic.ContainsKey(clipName))
             {
@@ -272,6 +276,10 @@ public class SpeechSoundService : ISoundService
         if (audioTaskQueue.Count > 0)
         {
             AudioTask firstAudioTask = audioTaskQueue.Dequeue();
+            if (audioTaskQueue.Count > 0)
+            {
+                firstAudioTask.loop = false;
+            }
             AudioSourceWrap audioSourceWrap = GetIdleAudioSourceWrap();
             int version = ++audioSourceWrap.version;
 
