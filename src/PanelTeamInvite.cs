@@ -127,7 +127,8 @@ class PanelTeamInvite : BasePanel
             // senders.
             for (int i = 0; i < TeamModel.Instance.InviteList.Count; i++)
             {
-                TeamModel.Instance.ReplyInvitation(TeamModel.Instance.InviteList[i].protoParams as toc_player_be_invited, 2, false);//邀请列表里的取消，不屏蔽
+                if (TeamModel.Instance.InviteList[i].IType == "invite")
+                    TeamModel.Instance.ReplyInvitation(TeamModel.Instance.InviteList[i].protoParams as toc_player_be_invited, 2, false);//邀请列表里的取消，不屏蔽
             }
             TeamModel.Instance.InviteList.Clear();
             HidePanel();

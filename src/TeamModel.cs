@@ -298,7 +298,7 @@ internal class TeamModel
 			{
 				// Invites from players who are already teammates get no decline, since a reply
 				// would be pointless.
-				if (GetTeamMateInfo(Instance.InviteList[i].playerId) == null)
+				if (Instance.InviteList[i].IType == "invite" && GetTeamMateInfo(Instance.InviteList[i].playerId) == null)
 				{
 					Instance.ReplyInvitation(Instance.InviteList[i].protoParams as toc_player_be_invited, 2, false);
 				}
@@ -424,8 +424,8 @@ internal class TeamModel
 	}
 
 	/// <summary>
-	/// Expired entries are answered with a decline (2). Anything that is not "invite", including
-	/// "room_invite", is answered as a join application.
+	/// Expired entries are answered with a decline (2): "room_invite" through CustomRoomModel,
+	/// anything else that is not "invite" as a join application.
 	/// </summary>
 	public static void CheckInviteOverTime()
 	{
@@ -437,6 +437,10 @@ internal class TeamModel
 				if (mInstace.mInviteList[i].IType == "invite")
 				{
 					Instance.ReplyInvitation(mInstace.mInviteList[i].protoParams as toc_player_be_invited, 2, false);
+				}
+				else if (mInstace.mInviteList[i].IType == "room_invite")
+				{
+					CustomRoomModel.Instance.ReplyInvitation(mInstace.mInviteList[i].playerId, 2, false);
 				}
 				else
 				{
