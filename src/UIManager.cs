@@ -803,7 +803,7 @@ public static class UIManager
     public static void DestroyUnusedPanel()
     {
         // Keys are collected first and removed after the loop, because removing from m_panelDic
-        // while enumerating it throws. The same panels stay in m_panelLoopList.
+        // while enumerating it throws. The same panels are dropped from m_panelLoopList too.
         List<string> removeNames = new List<string>();
         foreach (var item in m_panelDic)
         {
@@ -815,6 +815,7 @@ public static class UIManager
         }
         for (int i = 0; i < removeNames.Count; i++)
         {
+            m_panelLoopList.Remove(m_panelDic[removeNames[i]]);
             m_panelDic.Remove(removeNames[i]);
         }
         removeNames.Clear();
