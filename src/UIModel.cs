@@ -39,6 +39,7 @@ public class UIModel : IDisposable
     private BasePanel mBasePanel;
     private int mSortOrder = 0;
     private bool mUiFront = false;
+    private bool mDisposed = false;
 
     public UIModel(GameObject bgGo, GameObject modelParent, BasePanel basePanel)
     {
@@ -69,6 +70,7 @@ public class UIModel : IDisposable
 
         mModelId = skinLineCfg.Model[0];
         mUiFront = uiFront;
+        mDisposed = false;
 
         if (!string.IsNullOrEmpty(panelName))
         {
@@ -101,7 +103,7 @@ public class UIModel : IDisposable
     {
         int sortOrder = mBasePanel.SortingOrder;
         // Renderers are only reapplied when the panel's sorting order changes. mSortOrder is reset
-        // to 0 on each load so a new model is updated once.
+        // on each load so a new model is updated once.
         if (mModelGo != null && mSortOrder != sortOrder)
         {
             mSortOrder = sortOrder;
@@ -122,12 +124,17 @@ public class UIModel : IDisposable
 
     private void OnSkinLoaded(GameObject go)
     {
-        // An inactive previous model is not destroyed here.
-        if (mModelGo != null && mModelGo.activeInHierarchy)
+        if (mDisposed)
+        {
+            GameObject.Destroy(go);
+            return;
+        }
+        // The previous model is destroyed here.
+        if (mModelGo != null)
         {
             GameObject.Destroy(mModelGo);
         }
-        mSortOrder = 0;
+        mSortOrder = int.MinValue;
         mModelGo = go;
         ExtendFuncHelper.SetLayer(mModelGo.transform, Layer.UI);
         ExtendFuncHelper.SetLocation(mModelGo.transform, mModelParent.transform, mLocation.x, mLocation.y, mLocation.z);
@@ -143,6 +150,7 @@ public class UIModel : IDisposable
 
     public void Dispose()
     {
+        mDisposed = true;
         GameObject.Destroy(mModelGo);
     }
 
