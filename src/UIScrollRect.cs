@@ -26,12 +26,12 @@ class UIScrollRect : ScrollRect
         Vector2 pos = contentBounds.position - viewRect.rect.position;
         if (horizontal)
         {
-            if (pos.x >= padding)
+            if (pos.x >= padding && eventData.delta.x > 0)
             {
                 pos.x = padding;
                 atEdge = true;
             }
-            else if (pos.x <= viewRect.rect.width - contentBounds.width - padding)
+            else if (pos.x <= viewRect.rect.width - contentBounds.width - padding && eventData.delta.x < 0)
             {
                 pos.x = viewRect.rect.width - contentBounds.width - padding;
                 atEdge = true;
@@ -40,12 +40,12 @@ class UIScrollRect : ScrollRect
 
         if (vertical)
         {
-            if (pos.y >= padding)
+            if (pos.y >= padding && eventData.delta.y > 0)
             {
                 pos.y = padding;
                 atEdge = true;
             }
-            else if (pos.y <= viewRect.rect.height - contentBounds.height - padding)
+            else if (pos.y <= viewRect.rect.height - contentBounds.height - padding && eventData.delta.y < 0)
             {
                 pos.y = viewRect.rect.height - contentBounds.height - padding;
                 atEdge = true;
@@ -54,7 +54,7 @@ class UIScrollRect : ScrollRect
 
         if (atEdge)
         {
-            // Once the limit is reached, the content is pinned at the clamped position and the
+            // Once the limit is reached and the drag pushes further out, the content is pinned at the clamped position and the
             // base drag is skipped for this event, so dragging stops at the edge.
             content.localPosition = viewRect.rect.position + pos - content.rect.position;
         }
