@@ -20,11 +20,11 @@ public class UISoundService : ISoundService
         {
             if (m_Playable != value)
             {
-                m_Playable = value;
-                if (!m_Playable)
+                if (!value)
                 {
                     Stop();
                 }
+                m_Playable = value;
             }
         }
     }
