@@ -101,10 +101,10 @@ public class VTAudioSourceWrap : AudioSourceWrap
 
             mainAudioSource.clip = clip;
             mainAudioSource.loop = loop;
-            mainAudioSource.volume = volume * SoundManager.TotalVolume;
+            mainAudioSource.volume = volume * SoundManager.TotalVolume * volumeScale;
 
 
-            mainAudioSource.PlayOneShot(clip, volumeScale);
+            mainAudioSource.Play();
         }
     }
 
@@ -118,8 +118,8 @@ public class VTAudioSourceWrap : AudioSourceWrap
     }
 
     /// <summary>
-    /// Each frame multiplies the back volume by startVolume × remaining / 0.5. With start volume 1
-    /// and 0.25 s left, the factor is 0.5. The closure clears itself once the time runs out.
+    /// Each frame sets the back volume to startVolume × remaining / 0.5. With start volume 1
+    /// and 0.25 s left, the volume is 0.5. The closure clears itself once the time runs out.
     /// </summary>
     protected virtual void SetupTransition(bool stopMainAudio)
     {
@@ -128,7 +128,7 @@ public class VTAudioSourceWrap : AudioSourceWrap
         m_VolumeTransitionAct = () =>
         {
             m_RemainTransitionTime -= Time.deltaTime;
-            m_BackAudioSource.volume *= Mathf.Max(0, startVolume * m_RemainTransitionTime / 0.5f);
+            m_BackAudioSource.volume = Mathf.Max(0, startVolume * m_RemainTransitionTime / 0.5f);
             if (m_RemainTransitionTime <= 0)
             {
                 m_VolumeTransitionAct = null;
