@@ -16,8 +16,8 @@ internal class ViewFireBottle : ViewBullet
             if ((Bullet.Owner != null) && !Bullet.Owner.Removed)
             {
                 ViewKiller viewOwner = Bullet.Owner.GetView<ViewKiller>();
-                // Unlike in UpdateThrowPos, viewOwner is used here without a null check.
-                if (viewOwner.CurPv == PersionView.FP)
+                // As in UpdateThrowPos, viewOwner is checked for null before use.
+                if (viewOwner != null && viewOwner.CurPv == PersionView.FP)
                 {
                     if (Body != null && Body.gameObject.layer != Layer.Default)
                     {
