@@ -327,12 +327,13 @@ class ViewGame : IDisposable
 
     public void Dbg_SaveRecord(string url)
     {
+        if (mRecorder == null)
+            return;
+
         if (mPlay != null)
             mPlay.Close();
 
-        byte[] bBuffer = new byte[mRecorder.Length];
-        mRecorder.Position = 0;
-        mRecorder.Read(bBuffer, 0, bBuffer.Length);
+        byte[] bBuffer = mRecorder.ToArray();
 
         if (File.Exists(url))
             File.Delete(url);
@@ -462,6 +463,8 @@ class ViewGame : IDisposable
 
     private int mWatchNextTimerEvent = -1;
 
+    private int mStopWatchTimerEvent = -1;
+
     private WatchType mWatchType;
 
     public int mWatchIndex;
@@ -562,6 +565,11 @@ class ViewGame : IDisposable
     {
         mWatchIndex = 0;
         mWatchType = WatchType.None;
+        if (mStopWatchTimerEvent != -1)
+        {
+            TimerManager.RemoveTimeOut(mStopWatchTimerEvent);
+            mStopWatchTimerEvent = -1;
+        }
         if (mWatchNextTimerEvent != -1)
         {
             TimerManager.RemoveTimeOut(mWatchNextTimerEvent);
@@ -976,15 +984,16 @@ class ViewGame : IDisposable
                         WatchNext();
                     });
                 }
-                else if (!Game.IsRunning)
+                else if (!Game.IsRunning && mStopWatchTimerEvent == -1)
                 {
                     if (mWatchNextTimerEvent != -1)
                     {
                         TimerManager.RemoveTimeOut(mWatchNextTimerEvent);
                         mWatchNextTimerEvent = -1;
                     }
-                    TimerManager.SetTimeOut(2f, () =>
+                    mStopWatchTimerEvent = TimerManager.SetTimeOut(2f, () =>
                     {
+                        mStopWatchTimerEvent = -1;
                         StopWatchGame();
                     });
                 }
@@ -1209,6 +1218,11 @@ class ViewGame : IDisposable
         // Teardown can run before any game was set up, so each resource is null-checked. StopGame
         // calls this at the start of every new match.
         Singleton<GuideManager>.Instance.DestoryGuidingWhenLeaveBattle(this.mMapId);
+        if (mStopWatchTimerEvent != -1)
+        {
+            TimerManager.RemoveTimeOut(mStopWatchTimerEvent);
+            mStopWatchTimerEvent = -1;
+        }
         for (int i = 0; mObjList != null && i < mObjList.Count; i++)
         {
             mObjList[i].Dispose();
