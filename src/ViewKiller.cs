@@ -133,7 +133,7 @@ class ViewKiller : ViewActor
 				if( Actor.Prop.BeKillerXRayRadius > 0 )
 				{
 					V3 p = self.Pos;
-					if( p.Distance( Actor.Pos ) <= self.Prop.BeKillerXRayRadius )
+					if( p.Distance( Actor.Pos ) <= Actor.Prop.BeKillerXRayRadius )
 					{
 						SetMaterial( "XRay_Green" );
 						return;
