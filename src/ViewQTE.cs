@@ -324,6 +324,10 @@ class ViewQTE
             mIsIncreasingProgress = ((UnityEngine.Time.timeSinceLevelLoad - mLastHitTime) < mConfigQTE.Param1);
             mLastHitTime = UnityEngine.Time.timeSinceLevelLoad;
         }
+        else if ((UnityEngine.Time.timeSinceLevelLoad - mLastHitTime) >= mConfigQTE.Param1)
+        {
+            mIsIncreasingProgress = false;
+        }
 
         if (mIsIncreasingProgress)
         {
