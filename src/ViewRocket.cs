@@ -35,8 +35,8 @@ internal class ViewRocket : ViewSceneItem {
     protected override void OnSkinLoaded() {
         base.OnSkinLoaded();
         if (ExtraTran != null) {
-            // The sound object exists only when ExtraTran is set; PlaySound and Destroy use it
-            // without a check.
+            // The sound object exists only when ExtraTran is set; PlaySound and Destroy hand it
+            // to the sound manager without a check.
             mSoundFx = new GameObject("SoundFx");
             mSoundFx.transform.SetParent(ExtraTran, false);
             mSoundFx.transform.localPosition = Vector3.zero;
@@ -62,7 +62,9 @@ internal class ViewRocket : ViewSceneItem {
         SoundManager.Instance.StopFxSound(mSoundFx);
         // The break sound plays at the sound object's world position, read before the skin is
         // deactivated.
-        SoundManager.Instance.PlayFxSoundAtPos(mSoundFx.transform.position, "Battle/Common/aud_ballonBreak");
+        if (mSoundFx != null) {
+            SoundManager.Instance.PlayFxSoundAtPos(mSoundFx.transform.position, "Battle/Common/aud_ballonBreak");
+        }
         if (Body != null) {
             mSkin.DeactiveSkin();
             // Assumes UseRocket ran first; otherwise mFlyEffect is still null.

@@ -25,7 +25,9 @@ internal class ViewWood : ViewSceneItem {
 
 
     public void WoodDestroy() {
-        SoundManager.Instance.PlayFxSoundAtPos(mSoundFx.transform.position, "Battle/Common/aud_woodBreak");
+        if (mSoundFx != null) {
+            SoundManager.Instance.PlayFxSoundAtPos(mSoundFx.transform.position, "Battle/Common/aud_woodBreak");
+        }
 
         if (Body != null) {
             if (mWood.Status == Logic.BoardStatus.Destoryed) {
