@@ -70,9 +70,9 @@ class ViewSurvivor : ViewActor
         if (ConfigMgr.GetTextCfg<ConfigRoleSoundFx>().TryGet(sound, out line2))
         {
             // The upper bound of the integer overload of Random.Range is exclusive, so this picks
-            // an index from 1 to Behit.Length - 1 and index 0 is never chosen. The hit clip is
+            // an index from 0 to Behit.Length - 1. The hit clip is
             // fixed once for the lifetime of this view.
-            int total = UnityEngine.Random.Range(1, line2.Behit.Length);
+            int total = UnityEngine.Random.Range(0, line2.Behit.Length);
             dropWoodClip = string.Format("{0}{1}", "Battle/Survivor/aud_dropWood", line2.DropWood);
             runItemClip = string.Format("{0}{1}", "Battle/Survivor/aud_runItem", line2.RunItem);
             behitClip = string.Format("{0}{1}", "Battle/Survivor/aud_behit", line2.Behit[total]);

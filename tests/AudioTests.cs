@@ -54,7 +54,7 @@ public class AudioTests : ServerTests
             survivor.OnDamage(game.Game.Killers[0]);
             Func<string, AudioSource> playing = name => me.Find(name)?.GetComponents<AudioSource>().FirstOrDefault(s => s.isPlaying);
             Assert.True(Client.RunUntil(() => playing("SoundHurt") != null));
-            Assert.Equal("aud_behit2", playing("SoundFx").clip.name);
+            Assert.Contains(playing("SoundFx").clip.name, new[] { "aud_behit1", "aud_behit2" });
             Assert.Equal("aud_hurt1", playing("SoundHurt").clip.name);
             Assert.Equal(1, playing("SoundHurt").spatialBlend);
             Client.Frames(300);
