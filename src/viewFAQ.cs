@@ -72,9 +72,10 @@ public class viewFAQ : BasePanel
         string[] array = Util.GetPlatformContent("CommonQuestion").Split(';');
         for (int i = 0; i < array.Length; i++)
         {
-            // Int32.Parse throws on any non-numeric entry, including an empty one from a trailing
-            // ';'. Unknown ids are skipped.
-            if (ConfigMgr.GetTextCfg<ConfigFAQ>().TryGet(Int32.Parse(array[i]), out cfgLine))
+            // Non-numeric entries, including an empty one from a trailing ';', are skipped.
+            // Unknown ids are skipped.
+            int id;
+            if (Int32.TryParse(array[i], out id) && ConfigMgr.GetTextCfg<ConfigFAQ>().TryGet(id, out cfgLine))
             {
                 cfgs.Add(cfgLine);
             }
