@@ -149,10 +149,17 @@ public class viewHeroInfo : BasePanel
         m_txtName.text = m_cfg.Name;
 
         HeroData heroData = PlayerSystem.heroData.GetValue(m_cfg.Id, null);
-        // A hero the player does not own shows class and name only; level, exp and skills keep
-        // their previous values.
+        // A hero the player does not own shows class and name only; level and exp are cleared and
+        // skill slots hidden.
         if (heroData == null)
         {
+            m_txtLevel.text = string.Empty;
+            m_txtProgress.text = string.Empty;
+            ExpBar = 0f;
+            for (int i = 0; i < SKILL_NUM; i++)
+            {
+                m_skillItem[i].SetActive(false);
+            }
             return;
         }
 
