@@ -139,7 +139,6 @@ public class viewHeroSkin : BasePanel
             }
             else
             {
-                reset = false;   //设置卡牌的位置只进行一次
                 // Null padding entries are skipped. If the requested id is not in the list,
                 // control falls through to the block below.
                 for (int i = 0; i < m_skinList.Data.Length; i++)
@@ -149,6 +148,7 @@ public class viewHeroSkin : BasePanel
                         int id = (m_skinList.Data[i] as MallInfo).itemData.Id;
                         if (id == m_skinId)
                         {
+                            reset = false;   //设置卡牌的位置只进行一次
                             // Select only raises OnItemSelected when the index changes, so an
                             // unchanged index calls the handler directly.
                             if (m_skinList.SeletedIndex != i)
@@ -170,6 +170,7 @@ public class viewHeroSkin : BasePanel
         // A list of 3 has a single real card between two null pads, so index 1 is that card.
         if (reset && m_skinList.Data.Length == 3)
         {
+            reset = false;
             m_skinList.Select(1);
             PlaySoundFx(m_skinList.SelectedData<object>());
         }
@@ -490,12 +491,12 @@ public class viewHeroSkin : BasePanel
             Logger.Error("[ConfigMall] 商品Id: {0}不存在", m_cfgActor.MallId);
         }
         //获取途径
-        this.m_getWay.text = cfgMall.GetWay;
+        this.m_getWay.text = cfgMall != null ? cfgMall.GetWay : "";
         UpdateBuy();
         this.m_tabSkin.isOn = true;
         this.m_tabJewelry.interactable = false;
-        var cfgItem = Logic.ConfigMgr.GetTextCfg<ConfigItemHero>()[cfgMall.ItemId];
-        mallInfo = new MallInfo { mallData = cfgMall, itemData = cfgItem };
+        var cfgItem = cfgMall != null ? Logic.ConfigMgr.GetTextCfg<ConfigItemHero>()[cfgMall.ItemId] : null;
+        mallInfo = cfgMall != null ? new MallInfo { mallData = cfgMall, itemData = cfgItem } : null;
         GetMallList(m_cfgActor.Id, mallList, ToString());
         m_skinList.ClearSelectedData();
         m_skinList.Data = mallList.ToArray();
