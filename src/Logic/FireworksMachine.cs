@@ -181,13 +181,13 @@ namespace Logic
                 }
                 return 0.0;
             }
-            double num = progressAdd;
+            double appliedProgress = progressAdd;
             // With the maximum at 1.0, progress at 0.95 and 0.1 added, only 0.05 is applied.
             if ((this.mRepairProgress + progressAdd) > this.mRepairProgressMax)
             {
-                num = this.mRepairProgressMax - this.mRepairProgress;
+                appliedProgress = this.mRepairProgressMax - this.mRepairProgress;
             }
-            this.mRepairProgress += num;
+            this.mRepairProgress += appliedProgress;
             if (LogicUtil.IsShowLog && ((base.mGame.FrameCount % 10) == 0))
             {
                 LogicUtil.LogDebug("维修进度：{0}%", new object[] { (int) (this.RepairRatio * 100.0) });
@@ -199,12 +199,12 @@ namespace Logic
                 bool multipleRepair = this.mRepairers.Count > 1;
                 // The applied fraction is split evenly: 0.02 of the maximum shared by two
                 // repairers credits 0.01 to each.
-                double num2 = (num / this.mRepairProgressMax) / ((double) this.mRepairers.Count);
+                double repairerShare = (appliedProgress / this.mRepairProgressMax) / ((double) this.mRepairers.Count);
                 using (Dictionary<Survivor, OperatingArea>.Enumerator enumerator = this.mRepairers.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
-                        enumerator.Current.Key.AddRepairRatio(num2, multipleRepair);
+                        enumerator.Current.Key.AddRepairRatio(repairerShare, multipleRepair);
                     }
                 }
             }
@@ -234,7 +234,7 @@ namespace Logic
                 base.CastEventToNotifyToKiller(EventNotifyId.KILLER_FOUND_FIREWORK_FIX);
                 base.CastEventToNotifyToSurvivors(EventNotifyId.SURVIVOR_FOUND_FIREWORK_FIX, actors);
             }
-            return (num / this.mRepairProgressMax);
+            return (appliedProgress / this.mRepairProgressMax);
         }
 
         public void SetRepaired()
@@ -293,23 +293,23 @@ namespace Logic
                 this.BeginRepair();
                 // The ratio for the current crowd size, at index count - 1, scales the summed
                 // speed.
-                double num = this.mRepairSpeedRatios[this.mRepairers.Count - 1];
-                double num2 = 0.0;
+                double crowdSpeedRatio = this.mRepairSpeedRatios[this.mRepairers.Count - 1];
+                double totalSpeed = 0.0;
                 using (Dictionary<Survivor, OperatingArea>.Enumerator enumerator = this.mRepairers.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
                         // Each repairer's speed is a percentage product: speed 100 with factor 80
                         // gives 0.8 per second, which is then clamped by the per-escaper range.
-                        double num3 = (enumerator.Current.Key.Prop.RepairSpeed * enumerator.Current.Key.Prop.RepairSpeedFactor) / 100.0;
-                        num3 = LogicUtil.Clamp(num3, ConfigMgr.FightMisc["ClampSurvivorRepairSpeed"].ValueArray);
-                        num2 += num3;
+                        double repairerSpeed = (enumerator.Current.Key.Prop.RepairSpeed * enumerator.Current.Key.Prop.RepairSpeedFactor) / 100.0;
+                        repairerSpeed = LogicUtil.Clamp(repairerSpeed, ConfigMgr.FightMisc["ClampSurvivorRepairSpeed"].ValueArray);
+                        totalSpeed += repairerSpeed;
                     }
                 }
-                num2 *= num;
-                num2 = LogicUtil.Clamp(num2, ConfigMgr.FightMisc["ClampFireworksMachineRepairSpeed"].ValueArray);
+                totalSpeed *= crowdSpeedRatio;
+                totalSpeed = LogicUtil.Clamp(totalSpeed, ConfigMgr.FightMisc["ClampFireworksMachineRepairSpeed"].ValueArray);
                 // Per-second speed converted to per-frame progress at 10 frames per second.
-                this.AddRepairProgress(num2 / 10.0, false);
+                this.AddRepairProgress(totalSpeed / 10.0, false);
             }
         }
 
