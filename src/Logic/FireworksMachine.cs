@@ -299,8 +299,8 @@ namespace Logic
                 {
                     while (enumerator.MoveNext())
                     {
-                        // Each repairer's speed is a percentage product: speed 100 with factor 80
-                        // gives 0.8 per second, which is then clamped by the per-escaper range.
+                        // Each repairer's speed is a percentage product: speed 10 with factor 100
+                        // gives 10 per second, which is then clamped by the per-escaper range.
                         double repairerSpeed = (enumerator.Current.Key.Prop.RepairSpeed * enumerator.Current.Key.Prop.RepairSpeedFactor) / 100.0;
                         repairerSpeed = LogicUtil.Clamp(repairerSpeed, ConfigMgr.FightMisc["ClampSurvivorRepairSpeed"].ValueArray);
                         totalSpeed += repairerSpeed;
