@@ -131,7 +131,7 @@ namespace Logic
         {
             // Time is in seconds at 10 frames per second, so 1.5 seconds freezes repair for 15
             // frames.
-            this.mFreezeEndFram = base.mGame.FrameCount + ((int) (time * 10.0));
+            this.mFreezeEndFram = base.mGame.FrameCount + ((int) (time * LogicConst.FPS));
         }
 
         public void UnFreezeRepair()
@@ -272,7 +272,7 @@ namespace Logic
             if (this.mStatus == FireworksMachineStatus.Broken)
             {
                 // mBrokenSpeed is per second, so each 10 Hz frame removes a tenth of it.
-                this.mRepairProgress -= this.mBrokenSpeed / 10.0;
+                this.mRepairProgress -= this.mBrokenSpeed / LogicConst.FPS;
                 if (this.mRepairProgress <= 0.0)
                 {
                     this.mRepairProgress = 0.0;
@@ -309,7 +309,7 @@ namespace Logic
                 totalSpeed *= crowdSpeedRatio;
                 totalSpeed = LogicUtil.Clamp(totalSpeed, ConfigMgr.FightMisc["ClampFireworksMachineRepairSpeed"].ValueArray);
                 // Per-second speed converted to per-frame progress at 10 frames per second.
-                this.AddRepairProgress(totalSpeed / 10.0, false);
+                this.AddRepairProgress(totalSpeed / LogicConst.FPS, false);
             }
         }
 
