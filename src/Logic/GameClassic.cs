@@ -17,15 +17,15 @@ namespace Logic
         public override bool CalcActorResult(IActor actor)
         {
             ConfigMisc textCfg = ConfigMgr.GetTextCfg<ConfigMisc>();
-            int num = textCfg["survivor_win_score"].ValueInt;
-            int num2 = textCfg["killer_win_score"].ValueInt;
+            int survivorWinScore = textCfg["survivor_win_score"].ValueInt;
+            int killerWinScore = textCfg["killer_win_score"].ValueInt;
             if (actor.IsKiller)
             {
-                return (actor.Killer.KillNum >= 2) && (actor.Killer.TotalScore >= num2);
+                return (actor.Killer.KillNum >= 2) && (actor.Killer.TotalScore >= killerWinScore);
             }
             if (actor.IsSurvivor)
             {
-                return (actor.Survivor.Status == SurvivorStatus.Escaped) && (actor.Survivor.TotalScore >= num);
+                return (actor.Survivor.Status == SurvivorStatus.Escaped) && (actor.Survivor.TotalScore >= survivorWinScore);
             }
             LogicUtil.LogError("游戏角色既非挑战者，也非馆长", new object[0]);
             // An actor that is neither role counts as a winner, after logging an error.
@@ -34,42 +34,42 @@ namespace Logic
 
         public override void CalcGameResult()
         {
-            bool flag = false;
-            // flag2 marks the first survivor, so flag ends up true only when every survivor is
-            // escaped, dead, hung up or removed; with no survivors flag stays false.
-            bool flag2 = true;
-            int num = 0;
-            int num2 = 0;
+            bool allSettled = false;
+            // isFirstSurvivor marks the first survivor, so allSettled ends up true only when every
+            // survivor is escaped, dead, hung up or removed; with no survivors allSettled stays false.
+            bool isFirstSurvivor = true;
+            int deadCount = 0;
+            int activeCount = 0;
             for (int i = 0; i < base.mGame.Survivors.Count; i++)
             {
                 Survivor survivor = base.mGame.Survivors[i];
                 if (survivor.Status == SurvivorStatus.Dead)
                 {
-                    num++;
+                    deadCount++;
                 }
                 if (!survivor.InStatus(SurvivorStatus.Dead | SurvivorStatus.Escaped))
                 {
-                    num2++;
+                    activeCount++;
                 }
-                if (flag2)
+                if (isFirstSurvivor)
                 {
-                    flag = survivor.InStatus(SurvivorStatus.Escaped | SurvivorStatus.Dead | SurvivorStatus.HangUp) || survivor.Removed;
-                    flag2 = false;
+                    allSettled = survivor.InStatus(SurvivorStatus.Escaped | SurvivorStatus.Dead | SurvivorStatus.HangUp) || survivor.Removed;
+                    isFirstSurvivor = false;
                 }
                 else
                 {
-                    flag = flag && (survivor.InStatus(SurvivorStatus.Escaped | SurvivorStatus.Dead | SurvivorStatus.HangUp) || survivor.Removed);
+                    allSettled = allSettled && (survivor.InStatus(SurvivorStatus.Escaped | SurvivorStatus.Dead | SurvivorStatus.HangUp) || survivor.Removed);
                 }
             }
             // The exit hole unlocks once enough escapers are dead or when exactly one escaper is
             // left neither dead nor escaped.
-            if ((num >= this.mActivateExitHoleNeedKillCnt) || (num2 == 1))
+            if ((deadCount >= this.mActivateExitHoleNeedKillCnt) || (activeCount == 1))
             {
                 base.mGame.UnlockExitHoleAvailable = true;
             }
             // The result event fires when no survivor can still act or when the game has already
             // stopped running.
-            if (flag || !base.mGame.IsRunning)
+            if (allSettled || !base.mGame.IsRunning)
             {
                 for (int j = 0; j < base.mGame.Actors.Count; j++)
                 {
@@ -79,7 +79,7 @@ namespace Logic
                         actor.CastEvent(LogicGame.EventType.GameResult, null);
                         // At a natural end, escapers still hung up are killed so they count as
                         // dead in the results.
-                        if (flag && ((actor is Survivor) && (actor.Survivor.Status == SurvivorStatus.HangUp)))
+                        if (allSettled && ((actor is Survivor) && (actor.Survivor.Status == SurvivorStatus.HangUp)))
                         {
                             (actor as Survivor).SetDie();
                         }
