@@ -53,15 +53,15 @@ namespace Logic
         public override void CalcGameResult()
         {
             List<Survivor> survivors = base.mGame.Survivors;
-            bool flag = true;
+            bool allDead = true;
             // All rounds have run once the index has gone past the last process.
-            bool flag2 = this.mCurrentProcessIndex == this.mProcessList.Count;
+            bool allRoundsDone = this.mCurrentProcessIndex == this.mProcessList.Count;
             for (int i = 0; i < survivors.Count; i++)
             {
                 if (!survivors[i].InStatus(SurvivorStatus.Dead))
                 {
-                    flag = false;
-                    if (flag2)
+                    allDead = false;
+                    if (allRoundsDone)
                     {
                         // When time runs out, every living escaper escapes and is scored for
                         // surviving to the end.
@@ -70,11 +70,11 @@ namespace Logic
                     }
                 }
             }
-            if (flag || flag2)
+            if (allDead || allRoundsDone)
             {
                 // The hunter wins only when every escaper is dead; at timeout with any survivor
                 // alive the escapers win.
-                this.mKillerWin = flag;
+                this.mKillerWin = allDead;
                 for (int j = 0; j < base.mGame.Killers.Count; j++)
                 {
                     Killer killer = base.mGame.Killers[j];
@@ -105,13 +105,13 @@ namespace Logic
             char[] separator = new char[] { ';'};
             // Param1 holds rounds separated by ';', each as
             // id#seconds#name#killerTips#survivorTips; fewer than five fields throws.
-            foreach (string str2 in gameTypeParam.Split(separator))
+            foreach (string roundParam in gameTypeParam.Split(separator))
             {
-                string[] strArray3 = str2.Split(new char[] { '#' });
+                string[] roundFields = roundParam.Split(new char[] { '#' });
                 // Durations accumulate into absolute end frames: 30 and 60 seconds give end frames
                 // 300 and 900.
-                endFrame += ((int) double.Parse(strArray3[1])) * 10;
-                this.mProcessList.Add(new ProcessStruct { id = strArray3[0], endFrame = endFrame, name = strArray3[2], killerTips = strArray3[3], survivorTips = strArray3[4] });
+                endFrame += ((int) double.Parse(roundFields[1])) * 10;
+                this.mProcessList.Add(new ProcessStruct { id = roundFields[0], endFrame = endFrame, name = roundFields[2], killerTips = roundFields[3], survivorTips = roundFields[4] });
             }
             // The total game length equals the end of the last round.
             base.mGame.EndFrame = endFrame;
@@ -150,12 +150,12 @@ namespace Logic
             {
                 survivor.CastEvent(LogicGame.EventType.DamageOnGameHide, null);
                 ConfigBehaviorScoreLine line = ConfigMgr.GetTextCfg<ConfigBehaviorScore>()[50];
-                double num = line.Param[0];
-                double num2 = line.Param[1];
+                double secondsPerStep = line.Param[0];
+                double scorePerStep = line.Param[1];
                 // The score grows with elapsed time: frames/10 gives seconds, divided by Param[0]
                 // and multiplied by Param[1]; for example, 120 seconds with params 30 and 5 gives
                 // 20.
-                survivor.OnBehaviorDone(BehaviourScore.LastSurvival, (int) ((((long) (base.mGame.FrameCount / 10)) / num) * num2));
+                survivor.OnBehaviorDone(BehaviourScore.LastSurvival, (int) ((((long) (base.mGame.FrameCount / 10)) / secondsPerStep) * scorePerStep));
                 survivor.SetDie();
             }
         }
@@ -187,13 +187,13 @@ namespace Logic
             {
                 this.AddRoundWandCnt(base.mGame.Survivors[i], this.mRoundAddWandCnt);
             }
-            List<Killer> list2 = new List<Killer>();
-            list2.AddRange(base.mGame.Killers);
-            for (int j = 0; j < list2.Count; j++)
+            List<Killer> killerSnapshot = new List<Killer>();
+            killerSnapshot.AddRange(base.mGame.Killers);
+            for (int j = 0; j < killerSnapshot.Count; j++)
             {
                 // Each hunter is respawned at a random birth point from a popped group, with its
                 // player's actor id.
-                list2[j].ChangeActor(base.mGame.Killers[j].Actor.Player.ActorId, base.mGame.Rand<PosAndRot>(base.mGame.PopKillerBpGroup().BornPoints), new List<int>());
+                killerSnapshot[j].ChangeActor(base.mGame.Killers[j].Actor.Player.ActorId, base.mGame.Rand<PosAndRot>(base.mGame.PopKillerBpGroup().BornPoints), new List<int>());
             }
         }
 
