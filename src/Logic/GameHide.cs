@@ -110,7 +110,7 @@ namespace Logic
                 string[] roundFields = roundParam.Split(new char[] { '#' });
                 // Durations accumulate into absolute end frames: 30 and 60 seconds give end frames
                 // 300 and 900.
-                endFrame += ((int) double.Parse(roundFields[1])) * 10;
+                endFrame += (int) (((int) double.Parse(roundFields[1])) * LogicConst.FPS);
                 this.mProcessList.Add(new ProcessStruct { id = roundFields[0], endFrame = endFrame, name = roundFields[2], killerTips = roundFields[3], survivorTips = roundFields[4] });
             }
             // The total game length equals the end of the last round.
@@ -155,7 +155,7 @@ namespace Logic
                 // The score grows with elapsed time: frames/10 gives seconds, divided by Param[0]
                 // and multiplied by Param[1]; for example, 120 seconds with params 30 and 5 gives
                 // 20.
-                survivor.OnBehaviorDone(BehaviourScore.LastSurvival, (int) ((((long) (base.mGame.FrameCount / 10)) / secondsPerStep) * scorePerStep));
+                survivor.OnBehaviorDone(BehaviourScore.LastSurvival, (int) ((((long) (base.mGame.FrameCount / LogicConst.FPS)) / secondsPerStep) * scorePerStep));
                 survivor.SetDie();
             }
         }
@@ -278,7 +278,7 @@ namespace Logic
             {
                 // Remaining seconds at 10 frames per second; this goes negative once all rounds
                 // have finished, because the end frame is then -1.
-                return (((double) (this.mRoundEndFrame - base.mGame.FrameCount)) / 10.0);
+                return (((double) (this.mRoundEndFrame - base.mGame.FrameCount)) / LogicConst.FPS);
             }
         }
 
@@ -286,7 +286,7 @@ namespace Logic
         {
             get
             {
-                return (((double) (base.mGame.FrameCount - this.mRoundStartFrame)) / 10.0);
+                return (((double) (base.mGame.FrameCount - this.mRoundStartFrame)) / LogicConst.FPS);
             }
         }
     }
