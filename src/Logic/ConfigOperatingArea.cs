@@ -40,9 +40,9 @@ namespace Logic
                     break;
                 }
 
-                int num2 = reader.ReadInt32();
-                OperatingAreaInfo[] oaInfos = new OperatingAreaInfo[num2];
-                for (int j = 0; j < num2; j++)
+                int areaCount = reader.ReadInt32();
+                OperatingAreaInfo[] oaInfos = new OperatingAreaInfo[areaCount];
+                for (int j = 0; j < areaCount; j++)
                 {
                     OperatingAreaInfo oaInfo = new OperatingAreaInfo();
                     oaInfo.id = reader.ReadInt32();
