@@ -43,35 +43,35 @@ public class PanelTutorial : BasePanel
 		ExtendFuncHelper.AddMissingComponent<ToggleLine>(m_tabKiller.gameObject);
 		m_tgSurvivor = new List<Transform>();
 		m_tgKiller = new List<Transform>();
-		string text = "bg/ToggleList/content/Survivor/ScrollRect/content";
+		string survivorTabsPath = "bg/ToggleList/content/Survivor/ScrollRect/content";
 		// Tab order follows the child order under content. OnSTabClick and OnKTabClick map the
 		// i-th tab to the i-th view, so both lists must stay the same length.
-		foreach (Transform item in m_tran.Find(text))
+		foreach (Transform child in m_tran.Find(survivorTabsPath))
 		{
-			Transform item2 = m_tran.Find(text + "/" + item.name);
-			m_tgSurvivor.Add(item2);
+			Transform survivorTab = m_tran.Find(survivorTabsPath + "/" + child.name);
+			m_tgSurvivor.Add(survivorTab);
 		}
-		string text2 = "bg/ToggleList/content/Killer/ScrollRect/content";
-		foreach (Transform item3 in m_tran.Find(text2))
+		string killerTabsPath = "bg/ToggleList/content/Killer/ScrollRect/content";
+		foreach (Transform child in m_tran.Find(killerTabsPath))
 		{
-			Transform item4 = m_tran.Find(text2 + "/" + item3.name);
-			m_tgKiller.Add(item4);
+			Transform killerTab = m_tran.Find(killerTabsPath + "/" + child.name);
+			m_tgKiller.Add(killerTab);
 		}
-		string text3 = "bg/viewSurvivor";
-		int childCount = m_tran.Find(text3).childCount;
-		m_viewSurvivor = new viewTutorial[childCount];
-		for (int i = 0; i < childCount; i++)
+		string survivorViewsPath = "bg/viewSurvivor";
+		int survivorViewCount = m_tran.Find(survivorViewsPath).childCount;
+		m_viewSurvivor = new viewTutorial[survivorViewCount];
+		for (int i = 0; i < survivorViewCount; i++)
 		{
 			// View children must be named "1".."n" in order, because they are looked up by name
 			// rather than by index.
-			m_viewSurvivor[i] = AddView<viewTutorial>(string.Format("{0}/{1}", text3, i + 1));
+			m_viewSurvivor[i] = AddView<viewTutorial>(string.Format("{0}/{1}", survivorViewsPath, i + 1));
 		}
-		string text4 = "bg/viewKiller";
-		int childCount2 = m_tran.Find(text4).childCount;
-		m_viewKiller = new viewTutorial[childCount2];
-		for (int j = 0; j < childCount2; j++)
+		string killerViewsPath = "bg/viewKiller";
+		int killerViewCount = m_tran.Find(killerViewsPath).childCount;
+		m_viewKiller = new viewTutorial[killerViewCount];
+		for (int j = 0; j < killerViewCount; j++)
 		{
-			m_viewKiller[j] = AddView<viewTutorial>(string.Format("{0}/{1}", text4, j + 1));
+			m_viewKiller[j] = AddView<viewTutorial>(string.Format("{0}/{1}", killerViewsPath, j + 1));
 		}
 	}
 
