@@ -36,35 +36,35 @@ internal class TipsTweener : MonoBehaviour
 		{
 			return;
 		}
-		float num = Time.time - _data.time;
+		float elapsed = Time.time - _data.time;
 		if (_step == 0)
 		{
 			Vector3 localScale = Vector3.one;
 			base.transform.localScale = localScale;
 			base.transform.localPosition = Vector2.zero;
 			// The first 0.5 s shows the tip fully opaque at the origin.
-			if ((double)num >= 0.5)
+			if ((double)elapsed >= 0.5)
 			{
 				_step = 1;
 			}
 		}
 		else if (_step == 1)
 		{
-			num -= 0.5f;
+			elapsed -= 0.5f;
 			Vector2 localPosition = Vector2.zero;
 			base.transform.localPosition = localPosition;
 			// With duration 1, alpha falls from 1 at 0.5 s into this phase to 0 at 1 s.
-			if (num >= _data.duration / 2f)
+			if (elapsed >= _data.duration / 2f)
 			{
-				float a = UpdateByEase(num - _data.duration / 2f, _data.duration / 2f, -1f, 1f);
+				float alpha = UpdateByEase(elapsed - _data.duration / 2f, _data.duration / 2f, -1f, 1f);
 				Color color = _bg.color;
-				color.a = a;
+				color.a = alpha;
 				_bg.color = color;
 				color = _txt.color;
-				color.a = a;
+				color.a = alpha;
 				_txt.color = color;
 			}
-			if (num >= _data.duration)
+			if (elapsed >= _data.duration)
 			{
 				_step = -1;
 			}
@@ -78,10 +78,10 @@ internal class TipsTweener : MonoBehaviour
 
 	private float UpdateByEaseOut(float t, float d, float c, float b, float s = 3.14f)
 	{
-		float num = c;
-		float num2 = t / d - 1f;
-		t = num2;
-		return num * (num2 * t * ((s + 1f) * t + s) + 1f) + b;
+		float change = c;
+		float shiftedTime = t / d - 1f;
+		t = shiftedTime;
+		return change * (shiftedTime * t * ((s + 1f) * t + s) + 1f) + b;
 	}
 
 	private float UpdateByEase(float t, float d, float c, float b)
