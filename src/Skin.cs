@@ -135,8 +135,8 @@ internal class Skin : IDisposable
         mInHandResPath = resPath;
         if (mBody != null)
         {
-            string resPath2 = mInHandResPath;
-            ResourceManager.LoadBattlePrefab(resPath2, delegate (GameObject obj, uint crc)
+            string inHandPath = mInHandResPath;
+            ResourceManager.LoadBattlePrefab(inHandPath, delegate (GameObject obj, uint crc)
             {
                 // The load can finish after Dispose. The new object is then destroyed here,
                 // because mRenderers is already null.
@@ -146,11 +146,11 @@ internal class Skin : IDisposable
                 }
                 else
                 {
-                    int num2 = 2;
+                    int inHandSlot = 2;
                     obj.transform.SetParent(mBipDic["Bip_RightHand"], false);
-                    mRenderers[num2] = obj.GetComponentInChildren<Renderer>();
-                    mOriginMat[num2] = mRenderers[num2].sharedMaterial;
-                    mRenderers[num2].enabled = IsRender && IsInHandRender;
+                    mRenderers[inHandSlot] = obj.GetComponentInChildren<Renderer>();
+                    mOriginMat[inHandSlot] = mRenderers[inHandSlot].sharedMaterial;
+                    mRenderers[inHandSlot].enabled = IsRender && IsInHandRender;
                 }
             });
         }
@@ -210,13 +210,13 @@ internal class Skin : IDisposable
         mBody.SetParent(mParent, false);
         // Bip_ names must be unique across the body and weapon hierarchies, because Dictionary.Add
         // throws on a duplicate key.
-        Transform[] componentsInChildren = mBody.GetComponentsInChildren<Transform>();
-        foreach (Transform transform in componentsInChildren)
+        Transform[] bodyTransforms = mBody.GetComponentsInChildren<Transform>();
+        foreach (Transform child in bodyTransforms)
         {
-            string name = transform.name;
-            if (name.StartsWith("Bip_"))
+            string childName = child.name;
+            if (childName.StartsWith("Bip_"))
             {
-                mBipDic.Add(name, transform);
+                mBipDic.Add(childName, child);
             }
         }
         if (!string.IsNullOrEmpty(mWeaponPath))
@@ -227,25 +227,25 @@ internal class Skin : IDisposable
             }
             else
             {
-                Transform transform2 = UnityEngine.Object.Instantiate(weaponPrefab).transform;
-                Transform[] componentsInChildren2 = transform2.GetComponentsInChildren<Transform>();
-                foreach (Transform transform3 in componentsInChildren2)
+                Transform weapon = UnityEngine.Object.Instantiate(weaponPrefab).transform;
+                Transform[] weaponTransforms = weapon.GetComponentsInChildren<Transform>();
+                foreach (Transform weaponChild in weaponTransforms)
                 {
-                    string name2 = transform3.name;
-                    if (name2.StartsWith("Bip_"))
+                    string weaponChildName = weaponChild.name;
+                    if (weaponChildName.StartsWith("Bip_"))
                     {
-                        mBipDic.Add(name2, transform3);
+                        mBipDic.Add(weaponChildName, weaponChild);
                     }
                 }
                 // The weapon takes the body prefab's name and the right-hand bone's layer, so
                 // camera culling treats it like the body.
-                transform2.name = bodyPrefab.name;
-                transform2.SetParent(mBipDic["Bip_RightHandCenter"], false);
-                transform2.SetLayer(transform2.parent.gameObject.layer);
+                weapon.name = bodyPrefab.name;
+                weapon.SetParent(mBipDic["Bip_RightHandCenter"], false);
+                weapon.SetLayer(weapon.parent.gameObject.layer);
             }
         }
-        Renderer[] componentsInChildren3 = mBody.GetComponentsInChildren<Renderer>();
-        foreach (Renderer renderer in componentsInChildren3)
+        Renderer[] renderers = mBody.GetComponentsInChildren<Renderer>();
+        foreach (Renderer renderer in renderers)
         {
             if (renderer.name == "skinbody")
             {
@@ -256,18 +256,18 @@ internal class Skin : IDisposable
                 mRenderers[1] = renderer;
             }
         }
-        int num2;
-        for (num2 = 0; num2 < mRenderers.Length; num2++)
+        int slot;
+        for (slot = 0; slot < mRenderers.Length; slot++)
         {
-            if (mRenderers[num2] != null)
+            if (mRenderers[slot] != null)
             {
-                mOriginMat[num2] = mRenderers[num2].sharedMaterial;
-                mRenderers[num2].enabled = IsRender;
+                mOriginMat[slot] = mRenderers[slot].sharedMaterial;
+                mRenderers[slot].enabled = IsRender;
             }
         }
         mAnimators[0] = mBody.GetComponent<Animator>();
-        Animator[] componentsInChildren4 = mBody.GetComponentsInChildren<Animator>();
-        foreach (Animator animator in componentsInChildren4)
+        Animator[] animators = mBody.GetComponentsInChildren<Animator>();
+        foreach (Animator animator in animators)
         {
             if (animator.name == "skinbody")
             {
