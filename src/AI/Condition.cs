@@ -383,13 +383,13 @@ namespace AI
             }
 
             //超过最大追逐时间，没有理由追逐
-            if (data.Owner.Game.FrameCount >= fc + TraceMaxTime * 10)
+            if (data.Owner.Game.FrameCount >= fc + TraceMaxTime * LogicConst.FPS)
             {
                 return false;
             }
 
             //追逐时间小于最小追逐时间，就没理由不继续追
-            if (data.Owner.Game.FrameCount >= fc + TraceMinTime * 10)
+            if (data.Owner.Game.FrameCount >= fc + TraceMinTime * LogicConst.FPS)
             {
                 //在最大-最小时间区间，逃生者已经在追逐距离之外
                 if (data.Owner.Pos.DistanceSquare(survivor.Pos) >= TraceDis * TraceDis)
@@ -508,7 +508,7 @@ namespace AI
 
 		    // The threshold is in frames at 10 per second, so 3 s needs 30 frames without a
 		    // sighting.
-		    return data.Owner.Game.FrameCount - lastInSightFrame >= Second * 10;
+		    return data.Owner.Game.FrameCount - lastInSightFrame >= Second * LogicConst.FPS;
 		}
 
 		public override void InitByCDict(CDict dict)

@@ -45,7 +45,7 @@ namespace AI
                 return BehaviorStatus.Success;
 			}
             // WaitTime seconds becomes frames at ten per second, for example 3 s gives 30 frames.
-            if (data.Owner.Game.FrameCount >= ctx.StartFrameCount + WaitTime * 10)
+            if (data.Owner.Game.FrameCount >= ctx.StartFrameCount + WaitTime * LogicConst.FPS)
             {
                 return BehaviorStatus.Success;
             }

@@ -214,7 +214,7 @@ namespace Logic
                 if (SkillClick(skillId, 1, true))
                 {
                     // lastFrame 0 marks a skill that has never fired.
-                    if (lastFrame == 0 || curFrame > lastFrame + cd * 10)
+                    if (lastFrame == 0 || curFrame > lastFrame + (int)(cd * LogicConst.FPS))
                     {
                         if (this is Survivor)
                         {
@@ -389,7 +389,7 @@ namespace Logic
         public bool AddParamBuff(Actor caster, double param1, double param2)
         {
             // param2 is in seconds: ten logic frames per second, so 1.5 becomes 15 frames.
-            return AddBuff(caster, (int)param1, (int)(param2 * 10));
+            return AddBuff(caster, (int)param1, (int)(param2 * LogicConst.FPS));
         }
 
         public bool AddBuff(Actor caster, int id, int frame, Action<ConfigBuffLine> onBuffDel = null)

@@ -111,7 +111,7 @@ namespace Logic
             owner.mIdleCheckLast = checkIdle;
             // Frames run at 10 per second: with Param1 = 3 and idling from frame 100, this returns
             // false until frame 130. A Param1 of 0 or less needs no minimum duration.
-            if(cfg.Param1>0&&cfg.Param1 * 10 + owner.mIdleCheckBeginFrame > owner.mGame.FrameCount)
+            if(cfg.Param1>0&&cfg.Param1 * LogicConst.FPS + owner.mIdleCheckBeginFrame > owner.mGame.FrameCount)
             {
                 return false;
             }
@@ -143,8 +143,8 @@ namespace Logic
             /// <summary>
             /// Frames are converted to seconds at 10 frames per second.
             /// </summary>
-            public double StartTime { get { return mStartFrame / 10.0; } }
-            public double EndTime { get { return mEndFrame / 10.0; } }
+            public double StartTime { get { return mStartFrame / LogicConst.FPS; } }
+            public double EndTime { get { return mEndFrame / LogicConst.FPS; } }
             public virtual bool CanMove { get { return false; } }
             public virtual bool CanCast { get { return false; } }
             public ConfigSkillCastLine CfgSkill { get { return mCfgSkill; } }

@@ -279,7 +279,7 @@ namespace Logic
         /// <summary>
         /// Ten logic frames make one second.
         /// </summary>
-        public double BornLogicTime { get { return mBornFrame / 10.0; } }
+        public double BornLogicTime { get { return mBornFrame / LogicConst.FPS; } }
         public QuickTimeEvent CurQTE { get { return mCurQTE; } }
         public bool IsAICanOperateQTE { get { return mCurQTE != null && mCurQTE.IsAICanOperate; } }
         public virtual ProgressInfo CurOpProgress
@@ -781,7 +781,7 @@ namespace Logic
             if (cdFrame <= mGame.FrameCount)
                 return 0;
             // Ten logic frames make one second. Ending at frame 130 at frame 100 returns 3.0.
-            return (cdFrame - mGame.FrameCount) / 10.0;
+            return (cdFrame - mGame.FrameCount) / LogicConst.FPS;
         }
 
         public double SkillRemainEnergy(int skillId)

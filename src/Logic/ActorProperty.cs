@@ -108,7 +108,7 @@ namespace Logic
             /// An EndFrame of Int32.MaxValue or more marks a permanent buff: RestTime is -1 and
             /// RestProgress is 1.
             /// </summary>
-            public double RestTime { get { return EndFrame >= Int32.MaxValue ? -1 : (EndFrame - mOwner.Game.FrameCount) / 10.0; } }
+            public double RestTime { get { return EndFrame >= Int32.MaxValue ? -1 : (EndFrame - mOwner.Game.FrameCount) / LogicConst.FPS; } }
             public double RestProgress { get { return EndFrame >= Int32.MaxValue ? 1 : ((EndFrame - mOwner.Game.FrameCount) * 1.0) / BuffFrame; } }
 
             public bool AutoCastCDFinish
@@ -146,7 +146,7 @@ namespace Logic
                     {
                         return 0;
                     }
-                    return frame / 10.0;
+                    return frame / LogicConst.FPS;
                 }
             }
 
@@ -335,7 +335,7 @@ namespace Logic
                 if (array.Length > 1)
                 {
                     ret.BuffTime = double.Parse(array[1]);
-                    ret.BuffFrame = (int)(ret.BuffTime * 10);
+                    ret.BuffFrame = (int)(ret.BuffTime * LogicConst.FPS);
                 }
                 else
                 {

@@ -153,7 +153,7 @@ namespace Logic
                 for (int i = 0; Cfg.HitBuffs != null && i < Cfg.HitBuffs.Length; i++)
                 {
                     // Buff duration param2 is scaled by 10 to the unit AddBuff takes.
-                    collideObj.AddBuff(mOwner, (int)Cfg.HitBuffs[i].param1, (int)(Cfg.HitBuffs[i].param2 * 10), null);
+                    collideObj.AddBuff(mOwner, (int)Cfg.HitBuffs[i].param1, (int)(Cfg.HitBuffs[i].param2 * LogicConst.FPS), null);
                 }
                 if (Cfg.HitDamage && collideObj is Survivor)
                 {
@@ -196,7 +196,7 @@ namespace Logic
                 Survivor survivor = list[i];
                 for (int j = 0; Cfg.ExploreBuffs != null && j < Cfg.ExploreBuffs.Length; j++)
                 {
-                    survivor.AddBuff(mOwner, (int)Cfg.ExploreBuffs[j].param1, (int)(Cfg.ExploreBuffs[j].param2 * 10), null);
+                    survivor.AddBuff(mOwner, (int)Cfg.ExploreBuffs[j].param1, (int)(Cfg.ExploreBuffs[j].param2 * LogicConst.FPS), null);
                     if (Cfg.ExploreDamage)
                     {
                         bool success = survivor.OnDamage(mOwner as Killer);

@@ -139,7 +139,7 @@ namespace Logic
             
             // A new shake starts only after the trigger cooldown has passed since the last one;
             // inside the cooldown the drift continues until its finish frame and then stops.
-            if (mGame.FrameCount - this.mLastStartShakeFrame < (int) (this.mProp.CatchingShakeTriggerCD*10))
+            if (mGame.FrameCount - this.mLastStartShakeFrame < (int) (this.mProp.CatchingShakeTriggerCD*LogicConst.FPS))
             {
                 if (this.mGame.FrameCount <= this.mShakeFinishFrame)
                 {
@@ -148,7 +148,7 @@ namespace Logic
                 return delta;
             }
             var dis = this.mGame.Rand(this.mProp.CatchingShakeMoveDisMin, this.mProp.CatchingShakeMoveDisMax);
-            var time = (int)(this.mGame.Rand(this.mProp.CatchingShakeMoveTimeMin, this.mProp.CatchingShakeMoveTimeMax)* 10);
+            var time = (int)(this.mGame.Rand(this.mProp.CatchingShakeMoveTimeMin, this.mProp.CatchingShakeMoveTimeMax)* LogicConst.FPS);
             // Left or right of the facing direction is picked at random, by crossing the facing
             // with up in either order.
             var shakeDir = (mGame.Rand(2) == 0) ? V3.Cross(mCurDir, V3.Up) : V3.Cross(V3.Up, mCurDir);
@@ -183,7 +183,7 @@ namespace Logic
             TriggerBattleTip("StunByShakeOff");
             Int32 shakeOffStunBuffID = ConfigMgr.FightMisc["ShakeOffStunBuffID"].ValueInt;
             
-            this.AddBuff(this, shakeOffStunBuffID, (int)(this.mProp.ShakeOffStunTime * catching.Prop.ShakeOffStunTimeFactor / 100 * 10));
+            this.AddBuff(this, shakeOffStunBuffID, (int)(this.mProp.ShakeOffStunTime * catching.Prop.ShakeOffStunTimeFactor / 100 * LogicConst.FPS));
 
             this.CastEvent(LogicGame.EventType.ActorFallDownStun);
         }
@@ -574,7 +574,7 @@ namespace Logic
 
             ConfigFightMiscLine cfgPursuitDelayLine;
             LogicUtil.Assert(ConfigMgr.FightMisc.TryGet("KillerPursuitLostDelay", out cfgPursuitDelayLine));
-            this.mPursuitLostDelay = (int) (cfgPursuitDelayLine.ValueDouble * 10);
+            this.mPursuitLostDelay = (int) (cfgPursuitDelayLine.ValueDouble * LogicConst.FPS);
         }
 
         /// <summary>
@@ -585,15 +585,15 @@ namespace Logic
         {
             if (this.mCurPursuitStage == 2)
             {
-                return cfg.PursuitFrame - (int)(this.mProp.PursuitStage3ReduceTime * 10);
+                return cfg.PursuitFrame - (int)(this.mProp.PursuitStage3ReduceTime * LogicConst.FPS);
             }
             
             if (this.mCurPursuitStage == 1)
             {
-                return cfg.PursuitFrame - (int)(this.mProp.PursuitStage2ReduceTime * 10);
+                return cfg.PursuitFrame - (int)(this.mProp.PursuitStage2ReduceTime * LogicConst.FPS);
             }
             
-            return cfg.PursuitFrame - (int)(this.mProp.PursuitStage1ReduceTime * 10);
+            return cfg.PursuitFrame - (int)(this.mProp.PursuitStage1ReduceTime * LogicConst.FPS);
         }
         
         /// <summary>
@@ -1108,7 +1108,7 @@ namespace Logic
             {
                 // The action may end early from TryStop only after the configured minimum frames;
                 // otherwise it runs until the attack time.
-                mEndFrame = mStartFrame + (int) (owner.Prop.AttackTime * 10);
+                mEndFrame = mStartFrame + (int) (owner.Prop.AttackTime * LogicConst.FPS);
                 mMinEndFrame = mStartFrame + cfg.Frame;
                 mCfg = cfg;
                 this.mKiller.TryToTrackSurvivor();
@@ -1200,7 +1200,7 @@ namespace Logic
 
                 mKiller.TriggerAutoCast(AutoCastType.AttackBegin);
 
-                mEndFrame = mStartFrame + (int)(mOwner.Prop.AttackMissBackSwingTime * 10);
+                mEndFrame = mStartFrame + (int)(mOwner.Prop.AttackMissBackSwingTime * LogicConst.FPS);
             }
 
             public override bool Update()
@@ -1241,7 +1241,7 @@ namespace Logic
                                 }
 
                                 // The back-swing time is scaled to frames before the cast.
-                                mEndFrame = mStartFrame + (int) (mOwner.Prop.AttackBackSwingTime * 10);
+                                mEndFrame = mStartFrame + (int) (mOwner.Prop.AttackBackSwingTime * LogicConst.FPS);
                                 mHitType = HitType.HitEnemy;
                             }
                             else
@@ -1255,7 +1255,7 @@ namespace Logic
                                 if (hitWall)
                                 {
                                     mKiller.CastEvent(LogicGame.EventType.ActorAttackFail);
-                                    mEndFrame = mStartFrame + (int) (mOwner.Prop.AttackWallBackSwingTime * 10);
+                                    mEndFrame = mStartFrame + (int) (mOwner.Prop.AttackWallBackSwingTime * LogicConst.FPS);
                                     mHitType = HitType.HitWall;
                                 }
                             }
@@ -1288,7 +1288,7 @@ namespace Logic
                     // back-swing times set above are kept.
                     if (mHitType == HitType.None || mHitType == HitType.HitAir)
                     {
-                        mEndFrame = mStartFrame + (int) (mOwner.Prop.AttackMissBackSwingTime*10);
+                        mEndFrame = mStartFrame + (int) (mOwner.Prop.AttackMissBackSwingTime*LogicConst.FPS);
                     }
                     return true;
                 }
@@ -1551,7 +1551,7 @@ namespace Logic
                 }
                 
                 // The after-break buff is added even if the board was removed during the action.
-                this.mOwner.AddBuff(this.mOwner, 20, (int)(this.mOwner.Prop.BreakWoodAfterTime * 10));
+                this.mOwner.AddBuff(this.mOwner, 20, (int)(this.mOwner.Prop.BreakWoodAfterTime * LogicConst.FPS));
 
                 return false;
             }
@@ -1597,12 +1597,12 @@ namespace Logic
                 {
                     owner.CastEvent(LogicGame.EventType.OpenCloset);
                     this.mCloset.CastEvent(LogicGame.EventType.OpenCloset, UnionParam.Ctor(owner));
-                    this.mEndFrame = this.mStartFrame + (int)(owner.mProp.SearchClosetTime1 * 10);
+                    this.mEndFrame = this.mStartFrame + (int)(owner.mProp.SearchClosetTime1 * LogicConst.FPS);
                 }
                 else
                 {
                     // 未启动能量机驱赶
-                    this.mEndFrame = this.mStartFrame + (int)(owner.mProp.SearchClosetTime2 * 10);
+                    this.mEndFrame = this.mStartFrame + (int)(owner.mProp.SearchClosetTime2 * LogicConst.FPS);
 
                 }
                 // 直接打开
@@ -1775,14 +1775,14 @@ namespace Logic
 
                     owner.mKillerScore.stealthStartFrame = this.mStartFrame;
 
-                    owner.mStealthTweenEndTweenEndTime = (owner.Game.FrameCount + cfg.Frame)/10.0;
+                    owner.mStealthTweenEndTweenEndTime = (owner.Game.FrameCount + cfg.Frame)/LogicConst.FPS;
                     owner.mStealthValue = 0.1f;
                     
                 }
                 else
                 {
                     this.mOwner.CheckAutoEnabled(AutoEnabledType.Stealthing, false);
-                    owner.mStealthTweenEndTweenEndTime = (owner.Game.FrameCount + cfg.Frame) / 10.0;
+                    owner.mStealthTweenEndTweenEndTime = (owner.Game.FrameCount + cfg.Frame) / LogicConst.FPS;
                     owner.mStealthValue = 1;
                     
                     var paramAnim = UnionParam.Ctor("attackStiff");

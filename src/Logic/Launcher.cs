@@ -40,7 +40,7 @@ namespace Logic
             ConfigFightMisc misc = ConfigMgr.FightMisc;
             // Renew delay is configured in seconds and stored in frames at ten per second; the
             // value is scaled before the cast, so 2.7 becomes 27 frames.
-            mRenewFrame = (int)(misc["LauncherRenewTime"].ValueDouble * 10);
+            mRenewFrame = (int)(misc["LauncherRenewTime"].ValueDouble * LogicConst.FPS);
             mBreakProgressMax = (int)misc["BreakLauncherProgressMax"].ValueDouble;
             mBreakSpeedRatios = misc["BreakLauncherSpeedRatio"].ValueArray;
         }

@@ -246,7 +246,7 @@ namespace Logic
             get
             {
                 // 10 logic frames per second.
-                return mFrameCount/10.0;
+                return mFrameCount/LogicConst.FPS;
             }
         }
         public double RemainTime
@@ -254,7 +254,7 @@ namespace Logic
             get
             {
                 // Goes negative only if frames continue after the end frame.
-                return (mEndFrame-mFrameCount)/10.0;
+                return (mEndFrame-mFrameCount)/LogicConst.FPS;
             }
         }
         // 投降倒计时
@@ -455,7 +455,7 @@ namespace Logic
             InitSceneItems();
             // MatchTime is in seconds, and the logic runs 10 frames per second, the same rate
             // GameTime uses. Example: 300 gives end frame 3000.
-            mEndFrame = ConfigMgr.FightMisc["MatchTime"].ValueInt * 10;
+            mEndFrame = (int)(ConfigMgr.FightMisc["MatchTime"].ValueInt * LogicConst.FPS);
             mExitGateUnLockStageArray = mGameRuleLine.OpenGatePrecondition;
             if (mExitGateUnLockStageArray != null)
             {
@@ -1457,7 +1457,7 @@ namespace Logic
                 return 0.0;
             }
             // Frames to seconds at 10 frames per second. Example: 25 frames left gives 2.5.
-            return (rfc - FrameCount) / 10.0;
+            return (rfc - FrameCount) / LogicConst.FPS;
         }
 
         public int GetSkillLogicValidFrame(ConfigSkillCastLine cfg)
@@ -1494,7 +1494,7 @@ namespace Logic
             {
                 return 0.0;
             }
-            return (rfc - FrameCount) / 10.0;
+            return (rfc - FrameCount) / LogicConst.FPS;
         }
 
         public int GetSkillViewValidFrame(ConfigSkillCastLine cfg)
@@ -1531,7 +1531,7 @@ namespace Logic
             {
                 return 0.0;
             }
-            return (rfc - FrameCount) / 10.0;
+            return (rfc - FrameCount) / LogicConst.FPS;
         }
 
         public void InitDicVote(long sponsorId)

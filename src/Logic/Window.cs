@@ -54,8 +54,8 @@ namespace Logic
             checkCount = ConfigMgr.FightMisc["AcrossWindowCountRange"].ValueInt; //规定时间内越窗次数上限
             // Config values are in seconds and the logic runs 10 frames per second here, so 1.5 s
             // becomes 15 frames.
-            checkFrame = (int)(ConfigMgr.FightMisc["AcrossWindowTimeRange"].ValueDouble * 10);//统计越窗次数的时间范围
-            sealedFrame = (int)(ConfigMgr.FightMisc["LimitWindowTime"].ValueDouble * 10);//受限制越窗时间
+            checkFrame = (int)(ConfigMgr.FightMisc["AcrossWindowTimeRange"].ValueDouble * LogicConst.FPS);//统计越窗次数的时间范围
+            sealedFrame = (int)(ConfigMgr.FightMisc["LimitWindowTime"].ValueDouble * LogicConst.FPS);//受限制越窗时间
         }
 
 
