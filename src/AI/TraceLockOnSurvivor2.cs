@@ -112,14 +112,14 @@ namespace AI
             }
 
             // 总帧数>最大时间             
-            if (data.Owner.Game.FrameCount >= context.StartFrameCount + TraceMaxTime * 10f)
+            if (data.Owner.Game.FrameCount >= context.StartFrameCount + TraceMaxTime * LogicConst.FPS)
             {
                 data.Owner.StopAutoPath();
                 return BehaviorStatus.Failure;
             }
 
             // 总帧数>=最小时间 
-            if (data.Owner.Game.FrameCount >= context.StartFrameCount + TraceMinTime * 10.0f)
+            if (data.Owner.Game.FrameCount >= context.StartFrameCount + TraceMinTime * LogicConst.FPS)
             {
                 // 足够时间了 检查是否需要继续追逐
                 if (data.Owner.Pos.DistanceSquare(context.TargetObj.Pos) > TraceDis * TraceDis)

@@ -433,10 +433,10 @@ namespace Logic
                 }
                 // Time is in seconds: 0.8 s gives an end 8 frames later and a per-frame step of
                 // move/8. A time of 0 would divide by zero.
-                mEndFrame = mStartFrame + (int)(time * 10.0);
+                mEndFrame = mStartFrame + (int)(time * LogicConst.FPS);
                 // Position sync for the view is held off until the crossing ends.
                 owner.mStopViewPosSyncEndFrame = mEndFrame;
-                mMoveStep = move / (time * 10.0);
+                mMoveStep = move / (time * LogicConst.FPS);
                 mMoveTarget = owner.Pos + move;
                 mOwner.CastEvent(LogicGame.EventType.ActorCrossWindow, UnionParam.Ctor(oa.oaCfg.areaAnim));
                 mWindow = window;

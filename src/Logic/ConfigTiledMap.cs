@@ -20,7 +20,7 @@ namespace Logic
         }
         public static CfgTime Parse(string s)
         {
-            return new CfgTime((int)(double.Parse(s) * 10.0));
+            return new CfgTime((int)(double.Parse(s) * LogicConst.FPS));
         }
     }
     class ConfigTiledMap : IConfig
