@@ -362,8 +362,8 @@ namespace Logic
                 var array = str.Split(',');
                 var ret = new ProgressAutoCastInfo();
                 ret.checkSkillId = int.Parse(array[0]);
-                ret.trueAddRate = double.Parse(array[1]) / 10.0;
-                ret.falseAddRate = double.Parse(array[2]) / 10.0;
+                ret.trueAddRate = double.Parse(array[1]) / LogicConst.FPS;
+                ret.falseAddRate = double.Parse(array[2]) / LogicConst.FPS;
                 ret.maxValue = double.Parse(array[3]);
                 if (array.Length > 4)
                 {
@@ -394,8 +394,8 @@ namespace Logic
                 ret.max = double.Parse(array[0]);
                 ret.value = double.Parse(array[1]);
                 ret.cost = double.Parse(array[2]);
-                ret.costRate = double.Parse(array[3]) / 10.0;
-                ret.addRate = double.Parse(array[4]) / 10.0;
+                ret.costRate = double.Parse(array[3]) / LogicConst.FPS;
+                ret.addRate = double.Parse(array[4]) / LogicConst.FPS;
                 return ret;
             }
         }
