@@ -260,6 +260,45 @@ public class OnlineBattleTests : ServerTests
     // A player who is no GM (its keyboard is not read) moves by touch: a finger held on the left
     // half of the screen drives the move stick from its centre, through TouchScreenInput, the
     // relay's frames and the logic; lifted, the actor stops. The HUD's skill list opens.
+    // The relay packs several commands to a datagram; one that the client's 4 KB command ring
+    // takes in its last 1472 bytes is read whole, and the commands after the ring wraps too.
+    [Fact]
+    public void CommandsAtTheRingsEndAreReadAndTheRingWraps()
+    {
+        MethodInfo pack = typeof(BattleRelay).GetMethod("Pack", BindingFlags.NonPublic | BindingFlags.Static);
+        int id = 0;
+        Func<int, byte[]> cmd = size => (byte[])pack.Invoke(null, new object[] { LogicNet.Proto.CtrlCmd, 0, ++id, new byte[] { 0, 1 }.Concat(new byte[size]).ToArray() });
+        var relay = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
+        relay.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+        var net = new LogicNet(4096);
+        try
+        {
+            net.Connect("127.0.0.1", ((System.Net.IPEndPoint)relay.LocalEndPoint).Port, 0);
+            net.BeginPack(LogicNet.Proto.GMCmd);
+            net.EndPack();
+            System.Net.EndPoint client = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+            relay.ReceiveFrom(new byte[2000], ref client);
+            Func<byte[][], int> read = packets =>
+            {
+                relay.SendTo(packets.SelectMany(p => p).ToArray(), client);
+                System.Threading.Thread.Sleep(100);
+                int count = 0;
+                var reader = new System.Threading.Thread(() => { while (net.RecvCmd() != null) count++; }) { IsBackground = true };
+                reader.Start();
+                return reader.Join(1000) ? count : -1;
+            };
+            Assert.Equal(2, read(new[] { cmd(480), cmd(480) }));
+            Assert.Equal(1, read(new[] { cmd(1380) }));
+            Assert.Equal(3, read(new[] { cmd(385), cmd(385), cmd(385) }));
+            Assert.Equal(1, read(new[] { cmd(100) }));
+        }
+        finally
+        {
+            net.Close();
+            relay.Close();
+        }
+    }
+
     [Fact]
     public void ANonGmSurvivorMovesByTouch()
     {
