@@ -180,6 +180,7 @@ public class MatchTests : ServerTests
         const string Invite = "tipLayer/PanelTeamInvite/bg/";
         Role alice = CreateRoleAndEnter("m_alice", "Alice");
         using (var bob = new WireClient(mServer, "m_bob", "Bob"))
+        using (var carol = new WireClient(mServer, "m_carol", "Carol"))
         {
             Befriend(alice, bob.Id);
             bob.Send(new tos_player_invite { camp = 2, guest_id = alice.Id, game_rule = "2v6" });
@@ -188,6 +189,13 @@ public class MatchTests : ServerTests
             Assert.Equal(2, bob.Get<toc_player_reply_invite>().ret);
             bob.Send(new tos_player_invite { camp = 2, guest_id = alice.Id, game_rule = "2v6" });
             Assert.True(Until(() => UIManager.IsOpen<PanelTeamInvite>()));
+            // A room invite that comes while the team invite is shown waits in the queue; taking
+            // the team invite still joins the team.
+            Befriend(alice, carol.Id);
+            carol.Send(new tos_player_create_room { gamerule = "Classic_1", map_id = "0" });
+            carol.Get<toc_player_create_room>();
+            carol.Send(new tos_player_room_invite { guest_id = alice.Id });
+            Assert.True(Until(() => TeamModel.Instance.InviteList.Any(i => i.IType == "room_invite")));
             Click(Invite + "btnGroup/btnOK");
             Assert.True(Until(() => UIManager.IsOpen<PanelMatchRoom>() && Client.Text(Room + "bg/TeammateList/content/teammateItem(Clone)/Text") == "Bob"));
             Assert.Null(Client.Find(Room + "bg/btnStartMatch"));
