@@ -18,6 +18,17 @@ public class HeroMallTests : ServerTests
 
     static void Click(string path) => EventSystem.SimulateClick(Client.Find(path));
 
+    /// <summary>From the hall, the mall's props tab and its rename card (50 coin).</summary>
+    static void OpenTheRenameCard()
+    {
+        Click("contentLayer/PanelMain/right/btnMall");
+        Assert.True(Until(() => Client.Find(Mall + "ToggleList/content/tabPref") != null));
+        Click(Mall + "ToggleList/content/tabPref");
+        string card = Mall + "viewMallPref/prefList/content/ItemMallWareRender(Clone)/scaleGo/btnBuy";
+        Assert.True(Until(() => Client.Text(card + "/money") == "50"));
+        Click(card);
+    }
+
     [Fact]
     public void UpgradingASkillTakesItsPointsAndRaisesItsLevelAndWithoutPointsIsRefused()
     {
@@ -106,12 +117,7 @@ public class HeroMallTests : ServerTests
     public void AShortfallIsMadeUpInVounchAtTheExchangeRatio()
     {
         Role role = CreateRoleAndEnter("vera", "Vera");
-        Click("contentLayer/PanelMain/right/btnMall");
-        Assert.True(Until(() => Client.Find(Mall + "ToggleList/content/tabPref") != null));
-        Click(Mall + "ToggleList/content/tabPref");
-        string card = Mall + "viewMallPref/prefList/content/ItemMallWareRender(Clone)/scaleGo/btnBuy";
-        Assert.True(Until(() => Client.Text(card + "/money") == "50"));
-        Click(card);
+        OpenTheRenameCard();
         Assert.True(Until(() => Client.Find("tvLayer/PanelItemInfo/bg/CntSlider/Slider") != null));
         // 21 rename cards cost 1050 coin: the missing 50 is 5 vounch at coin#10.
         Client.Find("tvLayer/PanelItemInfo/bg/CntSlider/Slider").GetComponent<UnityEngine.UI.Slider>().value = 21;
@@ -133,12 +139,7 @@ public class HeroMallTests : ServerTests
     public void ASecondTapOnTheConfirmBuysNothingMore()
     {
         Role role = CreateRoleAndEnter("otto", "Otto");
-        Click("contentLayer/PanelMain/right/btnMall");
-        Assert.True(Until(() => Client.Find(Mall + "ToggleList/content/tabPref") != null));
-        Click(Mall + "ToggleList/content/tabPref");
-        string card = Mall + "viewMallPref/prefList/content/ItemMallWareRender(Clone)/scaleGo/btnBuy";
-        Assert.True(Until(() => Client.Text(card + "/money") == "50"));
-        Click(card);
+        OpenTheRenameCard();
         Assert.True(Until(() => Client.Find("tvLayer/PanelItemInfo/bg/btnBuy") != null));
         Click("tvLayer/PanelItemInfo/bg/btnBuy");
         Assert.True(Until(() => Client.Find(Confirm + "btnGroup/btnOK") != null));
