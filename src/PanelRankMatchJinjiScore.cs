@@ -25,7 +25,7 @@ public class PanelRankMatchJinjiScore : BasePanel
 
     private Image m_imgLevelUp;
     private Image m_imgWinOrLose;
-    private toc_rank_result m_data;
+    private toc_rank_upgrade_result m_data;
     private UIEffect m_eff;
     public PanelRankMatchJinjiScore()
     {
@@ -112,7 +112,7 @@ public class PanelRankMatchJinjiScore : BasePanel
 
     public override void OnShow()
     {
-        toc_rank_upgrade_result upData = m_params[0] as toc_rank_upgrade_result;
+        toc_rank_upgrade_result upData = m_data = m_params[0] as toc_rank_upgrade_result;
         // m_params[1] must be an int; the cast throws on any other type.
         m_state = (int)m_params[1];
         m_objJinji.TrySetActive(true);

@@ -12,7 +12,7 @@ public class PanelTests
     const string List = "popLayer/PanelServerList/bg/";
 
     /// <summary>A received message, handed on as NetLayer.ProtoUpdate hands on what it reads.</summary>
-    static void Receive(toc_base proto)
+    internal static void Receive(toc_base proto)
     {
         typeof(NetLayer).GetMethod("_HandleProto", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { proto });
     }

@@ -109,4 +109,21 @@ public class RankTests : ServerTests
             Logic.ConfigMgr.UnloadCfg("ConfigRankSeason");
         }
     }
+
+    // A promotion series' result, popped as the result screen pops it with the state known then:
+    // the state that arrives while it shows is kept, and the first click shows it over the scores.
+    [Fact]
+    public void APromotionStateThatArrivesWhileTheSeriesResultShowsIsShownOnTheFirstClick()
+    {
+        CreateRoleAndEnter("rita", "Rita");
+        var result = new toc_rank_upgrade_result { fight_id = 7, list = new p_result_data[0], record = new uint[] { 1, 0 }, ranklevel_id = 1 };
+        UIManager.PopPanel<PanelRankMatchJinjiScore>(new object[] { result, -1 }, false, null, true, LayerType.Tip, false, 0.5f);
+        Assert.True(Until(() => UIManager.IsOpen<PanelRankMatchJinjiScore>()));
+        PanelTests.Receive(new toc_rank_upgrade_state { id = 7, state = 1 });
+        EventSystem.SimulateClick(Client.Find("tipLayer/PanelRankMatchJinjiScore/ClickArea"));
+        Assert.True(UIManager.IsOpen<PanelRankMatchJinjiScore>(), "the first click shows the state and does not close");
+        Assert.Null(Client.Find("tipLayer/PanelRankMatchJinjiScore/scoreObj"));
+        EventSystem.SimulateClick(Client.Find("tipLayer/PanelRankMatchJinjiScore/ClickArea"));
+        Assert.False(UIManager.IsOpen<PanelRankMatchJinjiScore>());
+    }
 }
