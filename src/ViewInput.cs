@@ -22,12 +22,11 @@ class ViewInput
     }
 
     /// <summary>
-    /// The getter is true only when CastSkill is the sole ban set, while the setter sets or clears
-    /// all three bans at once.
+    /// True when all three bans are set; the setter sets or clears all three at once.
     /// </summary>
     public bool BanInput
     {
-        get { return mInputBan == InputBan.CastSkill; }
+        get { return mInputBan == (InputBan.Move | InputBan.CastSkill | InputBan.RotateCamera); }
         set { mInputBan = value ? (InputBan.Move | InputBan.CastSkill | InputBan.RotateCamera) : InputBan.None; }
     }
 
