@@ -50,8 +50,7 @@ public partial class PopMenu
         AddCommon(PopMenuItem.KickOut, "踢出", TeamModel.Instance.RemoveTeamMate);
         AddCommon(PopMenuItem.QuitTeam, "退出", TeamModel.Instance.LeaveTeam);
         AddCommon(PopMenuItem.KickRoomOut, "踢出", CustomRoomModel.Instance.RemoveRoomMate);
-        // The room-leader entry calls TeamModel.Instance.LeaveTeam, as written.
-        AddCommon(PopMenuItem.SetRoomLeader, "转让房主", TeamModel.Instance.LeaveTeam);
+        AddCommon(PopMenuItem.SetRoomLeader, "转让房主", CustomRoomModel.Instance.SetRoomLeader);
         GameObject globalPanel = new GameObject("PanelPopMenu");
         globalPanel.AddComponent<CanvasRenderer>();
         globalPanel.layer = Layer.UI;
