@@ -346,8 +346,7 @@ public class PanelAchievement : BasePanel
                 listNotDone.Add(map[line.Value.TeamId]);
             }
         }
-        // The comparer never returns 0, so equal Index values have no stable order.
-        listNotDone.Sort((m, n) => { if (m.Index >= n.Index) return -1; return 1;});
+        listNotDone.Sort((m, n) => n.Index.CompareTo(m.Index));
         listDone.AddRange(listNotDone);
         return listDone.ToArray();
     }
@@ -363,7 +362,7 @@ public class PanelAchievement : BasePanel
             int id = missionList[i];
             list.Add(PlayerMissionData.singleton.GetMissionCfg(id));
         }
-        list.Sort((m1, m2) => {  if (m1.Index <= m2.Index) return -1; return 1;});
+        list.Sort((m1, m2) => m1.Index.CompareTo(m2.Index));
         for (int i = 0; i < missionList.Count; i++)
         {
             missionList[i] = list[i].ID;
