@@ -746,10 +746,10 @@ public class PanelHall : BasePanel
             {
                 versionCheckServerlistDic = Global.Dic["VersionCheckServerlistDic"] as Dictionary<string, string>;
             }
-            // The comparison is ordinal, character by character. An app version that sorts after
-            // the current version gets the check list: a per-version file if one is mapped,
-            // otherwise serverlistCheck.txt.
-            if (string.Compare(Global.appVersion, Global.currentVersion, StringComparison.Ordinal) > 0)
+            // The versions compare part by part as numbers. An app version newer than the current
+            // version gets the check list: a per-version file if one is mapped, otherwise
+            // serverlistCheck.txt.
+            if (Global.appVersion != null && new Version(Global.appVersion) > new Version(Global.currentVersion))
             {
                 if (versionCheckServerlistDic != null &&
                     versionCheckServerlistDic.ContainsKey(Global.appVersion) &&
