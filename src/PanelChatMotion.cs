@@ -65,7 +65,8 @@ class PanelChatMotion : BasePanel
 
                 GameObject data_class;
                 // Cells already in the prefab are reused first, and only the missing ones are
-                // cloned and given the click handler; any extra cells are hidden below.
+                // cloned; each gets the click handler once, also when the view is built again over
+                // the same cells, and any extra cells are hidden below.
                 if (i < motion_list.childCount)
                 {
                     data_class = motion_list.GetChild(i).gameObject;
@@ -75,8 +76,9 @@ class PanelChatMotion : BasePanel
                     data_class = UIHelper.Instantiate(motion_class);
                     data_class.transform.SetParent(motion_list);
                     data_class.transform.localScale = Vector3.one;
-                    UGUIClickHandler.Get(data_class).onPointerClick += OnMotionClick;
                 }
+                UGUIClickHandler.Get(data_class).onPointerClick -= OnMotionClick;
+                UGUIClickHandler.Get(data_class).onPointerClick += OnMotionClick;
                 ExtendFuncHelper.TrySetActive(data_class, true);
                 data_class.name = "#" + row + column;
                 Image emotion = data_class.transform.Find("emotion").GetComponent<Image>();
