@@ -188,23 +188,22 @@ namespace Logic
                 CastEvent(LogicGame.EventType.BulletExplore, UnionParam.Ctor(Cfg));
             }
             bool isAttackSuccess = false;
-            // Damage is attempted once per explode buff entry, so a config with no buffs deals no
-            // explosion damage. The behavior score is counted once per explosion, not per
-            // survivor.
+            // Each survivor in range gets the explode buffs and, with ExploreDamage, one hit. The
+            // behavior score is counted once per explosion, not per survivor.
             for (int i = 0; i < list.Count; i++)
             {
                 Survivor survivor = list[i];
                 for (int j = 0; Cfg.ExploreBuffs != null && j < Cfg.ExploreBuffs.Length; j++)
                 {
                     survivor.AddBuff(mOwner, (int)Cfg.ExploreBuffs[j].param1, (int)(Cfg.ExploreBuffs[j].param2 * LogicConst.FPS), null);
-                    if (Cfg.ExploreDamage)
+                }
+                if (Cfg.ExploreDamage)
+                {
+                    bool success = survivor.OnDamage(mOwner as Killer);
+                    isAttackSuccess |= success;
+                    if (success)
                     {
-                        bool success = survivor.OnDamage(mOwner as Killer);
-                        isAttackSuccess |= success;
-                        if (success)
-                        {
-                            mOwner.TriggerAutoCast(Logic.Actor.AutoCastType.AttackSuccess, survivor);
-                        }
+                        mOwner.TriggerAutoCast(Logic.Actor.AutoCastType.AttackSuccess, survivor);
                     }
                 }
                 if (mCfg.Id.Contains("firebottle"))
