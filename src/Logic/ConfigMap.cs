@@ -248,7 +248,7 @@ namespace Logic
         public void UpdateCubePos(V3 pos, V3 size, V2 dir)
         {
             // A zero size turns the collider off and drops its geometry rather than leaving a
-            // degenerate box.
+            // degenerate box; a later non-zero size turns it on again.
             if (size.IsZero)
             {
                 points = normal = null;
@@ -256,6 +256,7 @@ namespace Logic
                 Enable = false;
                 return;
             }
+            Enable = true;
 
             if (points == null || points.Length != 4)
             {
