@@ -278,9 +278,8 @@ internal class Skin : IDisposable
                 mAnimators[2] = animator;
             }
         }
-        // Clearing both keys makes the first LogicFrameUpdate after loading see no change, leaving
-        // the freshly captured original materials in place.
-        mMatKeyName = null;
+        // Clearing the last key makes the first LogicFrameUpdate after loading apply a key set
+        // before the load; with none set, the freshly captured original materials stay.
         mLastMatKeyName = null;
         OnSkinLoaded();
         // DeactiveSkin may have been called while the load was still pending. The hide is applied
