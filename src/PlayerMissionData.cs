@@ -535,7 +535,7 @@ public class PlayerMissionData
             list.Sort((a, b) =>
             {
                 // The lines in a group are ordered by ascending ID.
-                return a.ID < b.ID ? -1 : 1;
+                return a.ID.CompareTo(b.ID);
             });
             arr = list.ToArray();
         }
