@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using FNSDK;
 using UnityEngine;
 using Xunit;
@@ -42,7 +41,7 @@ public class SdkCameraChatTests
     static void Arrive(int channel, long from, string msg)
     {
         var proto = new toc_player_chat_msg { channel = channel, from = from, msg = msg, info = new ChatPlayerInfo { name = "P" + from } };
-        typeof(NetLayer).GetMethod("_HandleProto", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { proto });
+        PanelTests.Receive(proto);
     }
 
     // Chat messages from the server land in their channel's records, newest first, and as tips on
